@@ -1,0 +1,36 @@
+-- Nyx: MariaDB schema (a table per entity, named as the class, one column per stored property).
+
+-- Framework (security stand-in): users with hashed passwords, and the passports of their sign-ins.
+CREATE TABLE Usuario (
+  Login VARCHAR(50) NOT NULL PRIMARY KEY,
+  Password VARCHAR(200) NOT NULL
+);
+
+CREATE TABLE Passport (
+  Token CHAR(32) NOT NULL PRIMARY KEY,
+  UserId INT UNSIGNED NOT NULL,
+  Login VARCHAR(50) NOT NULL,
+  Dias INT NOT NULL,
+  Expira DATETIME NOT NULL
+);
+
+-- Staff and devices.
+CREATE TABLE Empleado (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(150) NOT NULL,
+  Login VARCHAR(50) NULL UNIQUE,
+  ExternalAccess TINYINT(1) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Dispositivo (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Clave VARCHAR(100) NOT NULL UNIQUE,
+  Descripcion VARCHAR(150) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.
+INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);
+INSERT INTO Dispositivo (Clave, Descripcion, Status) VALUES ('NYX-DEV-0001', 'Equipo de oficina', 1);
+INSERT INTO Usuario (Login, Password) VALUES ('admin', 'AAECAwQFBgcICQoLDA0ODw==:3vboZnuCiqRzIkXhiinncdfi7I045whYu6Y4DNIyDh4=');

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Dapper;
+using MySqlConnector;
+using Nyx.DataLibrary.Configuration;
+
+namespace Nyx.DataLibrary.Common
+{
+    /// <summary>
+    /// Opens connections to the ERP database and runs Dapper queries; the shared pieces of the BM classes.
+    /// </summary>
+    public static class Db
+    {
+        /// <summary>Status value of a cancelled record (Nyx.Entities.Status.Cancelado).</summary>
+        const int Cancelado = 2;
+
+        static readonly ConcurrentDictionary<string, string[]> _columnas = new ConcurrentDictionary<string, string[]>();
+
+        public static IDbConnection Open()
+        {
+            var cn = new MySqlConnection(Globales.ConnectionString);
+            cn.Open();
+            return cn;
+        }
+
+        public static List<T> Query<T>(string sql, object args = null)
+        {
+            using (var cn = Open()) return cn.Query<T>(sql, args).ToList();
+        }
+
+        public static T First<T>(string sql, object args = null)
+        {
+            using (var cn = Open()) return cn.QueryFirstOrDefault<T>(sql, args);
+        }
+
+        public static int Execute(string sql, object args = null)
+        {
+            using (var cn = Open()) return cn.Execute(sql, args);
+        }
+
+        /// <summary>Runs work in one transaction: committed when it returns true, rolled back otherwise.</summary>
+        public static bool InTransaction(Func<IDbConnection, IDbTransaction, bool> work)
+        {
+            using (var cn = Open())
+            using (var tx = cn.BeginTransaction())
+            {
+                if (!work(cn, tx)) { tx.Rollback(); return false; }
+                tx.Commit();
+                return true;
+            }
+        }
+
+        static string[] Columnas(IDbConnection cn, IDbTransaction tx, string tabla)
+        {
+            return _columnas.GetOrAdd(tabla, t => cn.Query<string>(
+                "SELECT COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @t", new { t }, tx).ToArray());
+        }
+
+        /// <summary>
+        /// Stores the entity's properties that are columns of the table: a new row when Id is 0 (the new Id
+        /// is written back), else an update of the row with that Id.
+        /// </summary>
+        public static bool Save<T>(T entity, string tabla, IDbConnection cn, IDbTransaction tx = null)
+        {
+            var id = typeof(T).GetProperty("Id");
+            var props = typeof(T).GetProperties().Select(p => p.Name).ToList();
+            var cols = Columnas(cn, tx, tabla).Where(c => c != "Id" && props.Contains(c)).ToArray();
+            if (Convert.ToUInt32(id.GetValue(entity)) == 0)
+            {
+                cn.Execute("INSERT INTO " + tabla + " (" + string.Join(", ", cols) + ") VALUES ("
+                    + string.Join(", ", cols.Select(c => "@" + c)) + ")", entity, tx);
+                id.SetValue(entity, Convert.ChangeType(cn.ExecuteScalar<ulong>("SELECT LAST_INSERT_ID()", null, tx), id.PropertyType));
+                return true;
+            }
+            return cn.Execute("UPDATE " + tabla + " SET " + string.Join(", ", cols.Select(c => c + " = @" + c))
+                + " WHERE Id = @Id", entity, tx) > 0;
+        }
+
+        public static bool Save<T>(T entity, string tabla)
+        {
+            using (var cn = Open()) return Save(entity, tabla, cn);
+        }
+
+        /// <summary>Marks the row cancelled.</summary>
+        public static bool Cancel(string tabla, uint id)
+        {
+            return Execute("UPDATE " + tabla + " SET Status = @Cancelado WHERE Id = @id", new { Cancelado, id }) > 0;
+        }
+
+        /// <summary>Marks the rows cancelled in one transaction and returns them as they now stand.</summary>
+        public static List<T> Cancel<T>(string tabla, uint[] ids)
+        {
+            if (ids == null || ids.Length == 0) return new List<T>();
+            using (var cn = Open())
+            using (var tx = cn.BeginTransaction())
+            {
+                cn.Execute("UPDATE " + tabla + " SET Status = @Cancelado WHERE Id IN @ids", new { Cancelado, ids }, tx);
+                tx.Commit();
+                return cn.Query<T>("SELECT * FROM " + tabla + " WHERE Id IN @ids", new { ids }).ToList();
+            }
+        }
+    }
+}

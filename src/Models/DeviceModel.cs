@@ -1,0 +1,7 @@
+namespace Nyx.Models
+{
+    public class DeviceModel
+    {
+        public string Hash { get; set; }
+    }
+}

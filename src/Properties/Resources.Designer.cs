@@ -1,0 +1,30 @@
+namespace Nyx.Properties
+{
+    using System.Globalization;
+    using System.Resources;
+
+    /// <summary>
+    /// The strings of Resources.resx.
+    /// </summary>
+    public class Resources
+    {
+        static ResourceManager resourceMan;
+
+        public static ResourceManager ResourceManager
+        {
+            get
+            {
+                if (resourceMan == null)
+                    resourceMan = new ResourceManager("Nyx.Properties.Resources", typeof(Resources).Assembly);
+                return resourceMan;
+            }
+        }
+
+        public static CultureInfo Culture { get; set; }
+
+        public static string DispositivoNoAcceso
+        {
+            get { return ResourceManager.GetString("DispositivoNoAcceso", Culture); }
+        }
+    }
+}
