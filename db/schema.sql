@@ -30,6 +30,51 @@ CREATE TABLE Dispositivo (
   Status INT NOT NULL DEFAULT 1
 );
 
+-- Geography, branches, regions, departments, positions, staff, VAT rates and ID types.
+CREATE TABLE Pais (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Estado (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdPais INT UNSIGNED NOT NULL,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Ciudad (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdEstado INT UNSIGNED NOT NULL,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Region (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Sucursal (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdRegion INT UNSIGNED NOT NULL DEFAULT 0,
+  IdCiudad INT UNSIGNED NOT NULL DEFAULT 0,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- (end of geography and staff)
+
+-- Articles: brands, lines, extensions, characteristics, prices, price changes, freight, web data.
+
+-- (end of articles)
+
+-- Customers: company names, customers, wholesale customers and prospects, addresses.
+
+-- (end of customers)
+
 -- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.
 INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);
 INSERT INTO Dispositivo (Clave, Descripcion, Status) VALUES ('NYX-DEV-0001', 'Equipo de oficina', 1);

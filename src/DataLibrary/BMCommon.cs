@@ -1,0 +1,6 @@
+namespace Nyx.DataLibrary
+{
+    public static partial class BMCommon
+    {
+    }
+}
