@@ -73,6 +73,64 @@ CREATE TABLE Sucursal (
 
 -- Customers: company names, customers, wholesale customers and prospects, addresses.
 
+CREATE TABLE RazonSocial (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(200) NOT NULL,
+  Rfc VARCHAR(13) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Cliente (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Tipo INT NOT NULL DEFAULT 1,
+  Nombre VARCHAR(200) NOT NULL,
+  Rfc VARCHAR(13) NULL,
+  Telefono VARCHAR(30) NULL,
+  Email VARCHAR(100) NULL,
+  Celular VARCHAR(30) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- The wholesale part of a customer (same Id as its Cliente row).
+CREATE TABLE ClienteMayoreo (
+  Id INT UNSIGNED NOT NULL PRIMARY KEY,
+  Contacto VARCHAR(150) NULL,
+  Prospecto TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ClienteRazonSocial (
+  IdCliente INT UNSIGNED NOT NULL,
+  IdRazonSocial INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdCliente, IdRazonSocial)
+);
+
+CREATE TABLE Direccion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Calle VARCHAR(150) NULL,
+  NumeroExterior VARCHAR(20) NULL,
+  NumeroInterior VARCHAR(20) NULL,
+  Colonia VARCHAR(100) NULL,
+  CodigoPostal VARCHAR(10) NULL,
+  IdCiudad INT UNSIGNED NOT NULL DEFAULT 0
+);
+
+-- The addresses of a customer and of a company name (Lugar: the address, its description and link status).
+CREATE TABLE ClienteLugar (
+  IdCliente INT UNSIGNED NOT NULL,
+  IdDireccion INT UNSIGNED NOT NULL,
+  Descripcion VARCHAR(100) NULL,
+  Status INT NOT NULL DEFAULT 1,
+  PRIMARY KEY (IdCliente, IdDireccion)
+);
+
+CREATE TABLE RazonSocialLugar (
+  IdRazonSocial INT UNSIGNED NOT NULL,
+  IdDireccion INT UNSIGNED NOT NULL,
+  Descripcion VARCHAR(100) NULL,
+  Status INT NOT NULL DEFAULT 1,
+  PRIMARY KEY (IdRazonSocial, IdDireccion)
+);
+
 -- (end of customers)
 
 -- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.

@@ -164,12 +164,12 @@ namespace Nyx.Controllers.API
         }
 
         /// <summary>
-        /// This is a GET bound to a complex model, so its values have to arrive in a form Web API
-        /// can bind for a GET.
+        /// This is a GET bound to a complex model, so [FromUri] has Web API bind it from the query
+        /// string (Cliente.Nombre=...&amp;Pagina=1&amp;Registros=20).
         /// </summary>
         [HttpGet]
         [ActionName("ObtenerClientes")]
-        public Clientes ObtenerClientes(ClienteModel request)
+        public Clientes ObtenerClientes([FromUri] ClienteModel request)
         {
             return BMCommon.ObtenerClientes(request.Cliente, request.Pagina, request.Registros);
         }
