@@ -69,6 +69,126 @@ CREATE TABLE Sucursal (
 
 -- Articles: brands, lines, extensions, characteristics, prices, price changes, freight, web data.
 
+CREATE TABLE Marca (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Caracteristica (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Linea (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Extension (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE LineaCaracteristica (
+  IdLinea INT UNSIGNED NOT NULL,
+  IdCaracteristica INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdLinea, IdCaracteristica)
+);
+
+CREATE TABLE ExtensionCaracteristica (
+  IdExtension INT UNSIGNED NOT NULL,
+  IdCaracteristica INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdExtension, IdCaracteristica)
+);
+
+CREATE TABLE Articulo (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdMarca INT UNSIGNED NOT NULL DEFAULT 0,
+  IdLinea INT UNSIGNED NOT NULL DEFAULT 0,
+  IdExtension INT UNSIGNED NOT NULL DEFAULT 0,
+  IdProveedor INT UNSIGNED NOT NULL DEFAULT 0,
+  Modelo VARCHAR(100) NULL,
+  Descripcion VARCHAR(250) NOT NULL,
+  Costo DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- The value an article gives a characteristic.
+CREATE TABLE ArticuloCaracteristica (
+  IdArticulo INT UNSIGNED NOT NULL,
+  IdCaracteristica INT UNSIGNED NOT NULL,
+  Valor VARCHAR(250) NULL,
+  PRIMARY KEY (IdArticulo, IdCaracteristica)
+);
+
+-- The branches that carry an article.
+CREATE TABLE ArticuloSucursal (
+  IdArticulo INT UNSIGNED NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdArticulo, IdSucursal)
+);
+
+CREATE TABLE ArticuloWeb (
+  Id INT UNSIGNED NOT NULL PRIMARY KEY,
+  Resumen TEXT NULL,
+  Descontinuado TINYINT(1) NOT NULL DEFAULT 0,
+  Liquidacion TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Precio (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Tipo INT NOT NULL DEFAULT 1,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE ArticuloPrecio (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdArticulo INT UNSIGNED NOT NULL,
+  IdRegion INT UNSIGNED NOT NULL,
+  IdPrecio INT UNSIGNED NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (IdArticulo, IdRegion, IdPrecio)
+);
+
+CREATE TABLE CambioPrecio (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdArticulo INT UNSIGNED NOT NULL,
+  IdRegion INT UNSIGNED NOT NULL,
+  IdPrecio INT UNSIGNED NOT NULL,
+  ImporteAnterior DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Importe DECIMAL(14,2) NOT NULL,
+  Fecha DATETIME NOT NULL,
+  IdEmpleado INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- The price type a sale under a credit policy uses (filled by the policies module).
+CREATE TABLE PoliticaPrecio (
+  IdPolitica INT UNSIGNED NOT NULL PRIMARY KEY,
+  IdPrecio INT UNSIGNED NOT NULL
+);
+
+-- Articles placed in a group, such as a discount package.
+CREATE TABLE Clasificacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdDescuento INT UNSIGNED NOT NULL DEFAULT 0,
+  IdArticulo INT UNSIGNED NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Flete (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdOrigen INT UNSIGNED NOT NULL,
+  IdDestino INT UNSIGNED NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
 -- (end of articles)
 
 -- Customers: company names, customers, wholesale customers and prospects, addresses.
