@@ -134,9 +134,8 @@ CREATE TABLE ArticuloSucursal (
 
 CREATE TABLE ArticuloWeb (
   Id INT UNSIGNED NOT NULL PRIMARY KEY,
-  Resumen TEXT NULL,
-  Descontinuado TINYINT(1) NOT NULL DEFAULT 0,
-  Liquidacion TINYINT(1) NOT NULL DEFAULT 0
+  Descripcion TEXT NULL,
+  Resumen TEXT NULL
 );
 
 CREATE TABLE Precio (

@@ -212,11 +212,12 @@ namespace Nyx.DataLibrary
             return new Caracteristicas(Db.Cancel<Caracteristica>("Caracteristica", ids));
         }
 
-        /// <summary>The article's characteristics, each with the value the article gives it.</summary>
-        public static Caracteristicas ObtenerCaracteristicasPorArticulo(uint idArticulo)
+        /// <summary>The article's characteristics with status (Todos: any), each with the value the article gives it.</summary>
+        public static Caracteristicas ObtenerCaracteristicasPorArticulo(uint idArticulo, Status status, uint pagina, uint registros)
         {
-            return new Caracteristicas(Db.Query<Caracteristica>("SELECT c.Id, c.Nombre, c.Status, x.Valor FROM Caracteristica c JOIN ArticuloCaracteristica x "
-                + "ON x.IdCaracteristica = c.Id WHERE x.IdArticulo = @idArticulo ORDER BY c.Nombre", new { idArticulo }));
+            return new Caracteristicas(Lista<Caracteristica>("SELECT c.Id, c.Nombre, c.Status, x.Valor FROM Caracteristica c JOIN ArticuloCaracteristica x "
+                + "ON x.IdCaracteristica = c.Id WHERE x.IdArticulo = @idArticulo AND (@status = 0 OR c.Status = @status) ORDER BY c.Nombre",
+                new { idArticulo, status }, pagina, registros));
         }
         #endregion
 
@@ -225,7 +226,7 @@ namespace Nyx.DataLibrary
         public static Articulo ObtenerArticulo(uint id)
         {
             var articulo = Db.First<Articulo>("SELECT * FROM Articulo WHERE Id = @id", new { id });
-            if (articulo != null) articulo.Caracteristicas = ObtenerCaracteristicasPorArticulo(id);
+            if (articulo != null) articulo.Caracteristicas = ObtenerCaracteristicasPorArticulo(id, Status.Todos, 0, 0);
             return articulo;
         }
 
@@ -550,18 +551,17 @@ namespace Nyx.DataLibrary
         #endregion
 
         #region Web
-        /// <summary>The article's web-store data (empty when none was saved yet); null for an unknown article.</summary>
+        /// <summary>The article's web-store data; null when none was saved.</summary>
         public static ArticuloWeb ObtenerParaWeb(uint id)
         {
-            if (!Existe("Articulo", id)) return null;
-            return Db.First<ArticuloWeb>("SELECT * FROM ArticuloWeb WHERE Id = @id", new { id }) ?? new ArticuloWeb { Id = id };
+            return Db.First<ArticuloWeb>("SELECT * FROM ArticuloWeb WHERE Id = @id", new { id });
         }
 
         public static bool GuardarParaWeb(ArticuloWeb registro)
         {
             if (registro == null || !Existe("Articulo", registro.Id)) return false;
-            Db.Execute("INSERT INTO ArticuloWeb (Id, Resumen, Descontinuado, Liquidacion) VALUES (@Id, @Resumen, @Descontinuado, @Liquidacion) "
-                + "ON DUPLICATE KEY UPDATE Resumen = @Resumen, Descontinuado = @Descontinuado, Liquidacion = @Liquidacion", registro);
+            Db.Execute("INSERT INTO ArticuloWeb (Id, Descripcion, Resumen) VALUES (@Id, @Descripcion, @Resumen) "
+                + "ON DUPLICATE KEY UPDATE Descripcion = @Descripcion, Resumen = @Resumen", registro);
             return true;
         }
         #endregion

@@ -298,14 +298,12 @@ namespace Nyx.Tests
         public void ArticuloWeb_ReadAndSave()
         {
             var a = NuevoArticulo("Tele " + Unico());
-            Assert.Null(api.ObtenerArticuloWeb(a.Id).Resumen);
-            api.GuardarArticuloWeb(new ArticuloWeb { Id = a.Id, Resumen = "Pantalla", Liquidacion = true });
-            api.GuardarArticuloWeb(new ArticuloWeb { Id = a.Id, Resumen = "Pantalla plana", Descontinuado = true });
+            Assert.Null(api.ObtenerArticuloWeb(a.Id));
+            api.GuardarArticuloWeb(new ArticuloWeb { Id = a.Id, Descripcion = "Televisor", Resumen = "Pantalla" });
+            api.GuardarArticuloWeb(new ArticuloWeb { Id = a.Id, Descripcion = "Televisor 50", Resumen = "Pantalla plana" });
             var web = api.ObtenerArticuloWeb(a.Id);
+            Assert.Equal("Televisor 50", web.Descripcion);
             Assert.Equal("Pantalla plana", web.Resumen);
-            Assert.True(web.Descontinuado);
-            Assert.False(web.Liquidacion);
-            Assert.Null(api.ObtenerArticuloWeb(0));
             Assert.Null(api.GuardarArticuloWeb(new ArticuloWeb { Id = 0 }));
         }
 
