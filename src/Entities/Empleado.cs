@@ -9,6 +9,12 @@ namespace Nyx.Entities
         public string Login { get; set; }
         /// <summary>May sign in from any device, not only the registered ones.</summary>
         public bool ExternalAccess { get; set; }
+        public uint IdDepartamento { get; set; }
+        public uint IdPuesto { get; set; }
+        /// <summary>May authorize expenses.</summary>
+        public bool AutorizaGasto { get; set; }
+        /// <summary>The position of IdPuesto, filled by BMPersonal.ObtenerEmpleado.</summary>
+        public Puesto Puesto { get; set; }
         public Status Status { get; set; }
     }
 

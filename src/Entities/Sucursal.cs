@@ -8,7 +8,18 @@ namespace Nyx.Entities
         public uint IdRegion { get; set; }
         public uint IdCiudad { get; set; }
         public string Nombre { get; set; }
+        /// <summary>Group number: branches with the same one form a group.</summary>
+        public uint Grupo { get; set; }
+        /// <summary>The branch gives technical service.</summary>
+        public bool Servicios { get; set; }
         public Status Status { get; set; }
+    }
+
+    /// <summary>What branches share in BMSucursales.ObtenerSucursalesPorGrupo.</summary>
+    public enum TipoGrupo
+    {
+        Grupo = 1,
+        Region = 2
     }
 
     public class Sucursales : List<Sucursal>

@@ -18,7 +18,7 @@ namespace Nyx.Controllers.API
 		[ActionName("obtenerTipodeidentificacion")]
 		public Tipodeidentificaciones obtenerTipodeidentificacion(Status status)
 		{
-			return DataLibrary.obtenerTipodeidentificacion(status);
+			return DataLibrary.BMCommon.obtenerTipodeidentificacion(status);
 		}
 	}
 }
