@@ -17,9 +17,10 @@ namespace Nyx.DataLibrary
             return new Paises(Db.Query<Pais>("SELECT * FROM Pais WHERE (@status = 0 OR Status = @status) ORDER BY Nombre", new { status }));
         }
 
-        /// <summary>The saved country (with its new Id), or null when nothing was stored.</summary>
+        /// <summary>The saved country (with its new Id), or null when nothing was stored. A record is stored Activo rather than Todos.</summary>
         public static Pais GuardarPais(Pais registro)
         {
+            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Pais") ? registro : null;
         }
 
@@ -54,6 +55,7 @@ namespace Nyx.DataLibrary
 
         public static Estado GuardarEstado(Estado registro)
         {
+            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Estado") ? registro : null;
         }
 
@@ -94,6 +96,7 @@ namespace Nyx.DataLibrary
 
         public static Ciudad GuardarCiudad(Ciudad registro)
         {
+            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Ciudad") ? registro : null;
         }
 

@@ -39,6 +39,7 @@ namespace Nyx.DataLibrary
 
         public static bool GuardarEmpleado(Empleado registro)
         {
+            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Empleado");
         }
 
