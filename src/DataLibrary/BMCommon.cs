@@ -122,7 +122,7 @@ namespace Nyx.DataLibrary
         /// <summary>VAT rates, a page of registros rows (pagina 1-based; 0 = all).</summary>
         public static IVAs ObtenerPorcentajesIVA(Status status, uint pagina, uint registros)
         {
-            var sql = "SELECT * FROM IVA WHERE (@status = 0 OR Status = @status) ORDER BY Porcentaje";
+            var sql = "SELECT * FROM IVA WHERE (@status = 0 OR Status = @status) ORDER BY Porcentaje, Id";
             if (pagina > 0) sql += " LIMIT @registros OFFSET @desde";
             return new IVAs(Db.Query<IVA>(sql, new { status, registros, desde = pagina > 0 ? (pagina - 1) * registros : 0 }));
         }
