@@ -14,28 +14,6 @@ namespace Nyx.DataLibrary
     /// </summary>
     public static class BMArticulos
     {
-        /// <summary>Runs a list query; page pagina (1-based) of registros rows, or every row when either is 0.</summary>
-        static List<T> Lista<T>(string sql, object args, uint pagina, uint registros)
-        {
-            var p = new DynamicParameters(args);
-            if (pagina > 0 && registros > 0)
-            {
-                sql += " LIMIT @pRegistros OFFSET @pOffset";
-                p.Add("pRegistros", registros);
-                p.Add("pOffset", (pagina - 1) * registros);
-            }
-            return Db.Query<T>(sql, p);
-        }
-
-        /// <summary>Stores a catalogue record; one sent without a status is stored active.</summary>
-        static bool Guardar<T>(T registro, string tabla)
-        {
-            if (registro == null) return false;
-            var status = typeof(T).GetProperty("Status");
-            if ((Status)status.GetValue(registro) == Status.Todos) status.SetValue(registro, Status.Activo);
-            return Db.Save(registro, tabla);
-        }
-
         static bool Existe(string tabla, uint id)
         {
             return Db.First<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }) > 0;
@@ -69,12 +47,12 @@ namespace Nyx.DataLibrary
 
         public static Marcas ObtenerMarcas(Status status, uint pagina, uint registros)
         {
-            return new Marcas(Lista<Marca>("SELECT * FROM Marca WHERE (@status = 0 OR Status = @status) ORDER BY Nombre", new { status }, pagina, registros));
+            return new Marcas(Db.Query<Marca>("SELECT * FROM Marca WHERE (@status = 0 OR Status = @status) ORDER BY Nombre", new { status }, pagina, registros));
         }
 
         public static bool GuardarMarca(ref Marca registro)
         {
-            return Guardar(registro, "Marca");
+            return registro != null && Db.Save(registro, "Marca");
         }
 
         public static Marca CancelarMarca(uint id)
@@ -102,13 +80,13 @@ namespace Nyx.DataLibrary
         public static Lineas ObtenerLineas(Linea filtro, uint pagina, uint registros)
         {
             var nombre = filtro?.Nombre ?? "";
-            return new Lineas(Lista<Linea>("SELECT * FROM Linea WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
+            return new Lineas(Db.Query<Linea>("SELECT * FROM Linea WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
                 new { nombre, like = "%" + nombre + "%", status = filtro?.Status ?? Status.Todos }, pagina, registros));
         }
 
         public static bool GuardarLinea(ref Linea registro)
         {
-            return Guardar(registro, "Linea");
+            return registro != null && Db.Save(registro, "Linea");
         }
 
         public static Linea CancelarLinea(uint id)
@@ -146,13 +124,13 @@ namespace Nyx.DataLibrary
         public static Extensiones ObtenerExtensiones(Extension filtro, uint pagina, uint registros)
         {
             var nombre = filtro?.Nombre ?? "";
-            return new Extensiones(Lista<Extension>("SELECT * FROM Extension WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
+            return new Extensiones(Db.Query<Extension>("SELECT * FROM Extension WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
                 new { nombre, like = "%" + nombre + "%", status = filtro?.Status ?? Status.Todos }, pagina, registros));
         }
 
         public static bool GuardarExtension(ref Extension registro)
         {
-            return Guardar(registro, "Extension");
+            return registro != null && Db.Save(registro, "Extension");
         }
 
         public static Extension CancelarExtension(uint id)
@@ -192,13 +170,13 @@ namespace Nyx.DataLibrary
         public static Caracteristicas BuscarCaracteristicas(string nombre, Status status, uint pagina, uint registros)
         {
             nombre = nombre ?? "";
-            return new Caracteristicas(Lista<Caracteristica>("SELECT * FROM Caracteristica WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
+            return new Caracteristicas(Db.Query<Caracteristica>("SELECT * FROM Caracteristica WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
                 new { nombre, like = "%" + nombre + "%", status }, pagina, registros));
         }
 
         public static bool GuardarCaracteristica(ref Caracteristica registro)
         {
-            return Guardar(registro, "Caracteristica");
+            return registro != null && Db.Save(registro, "Caracteristica");
         }
 
         public static Caracteristica CancelarCaracteristica(uint id)
@@ -215,7 +193,7 @@ namespace Nyx.DataLibrary
         /// <summary>The article's characteristics with status (Todos: any), each with the value the article gives it.</summary>
         public static Caracteristicas ObtenerCaracteristicasPorArticulo(uint idArticulo, Status status, uint pagina, uint registros)
         {
-            return new Caracteristicas(Lista<Caracteristica>("SELECT c.Id, c.Nombre, c.Status, x.Valor FROM Caracteristica c JOIN ArticuloCaracteristica x "
+            return new Caracteristicas(Db.Query<Caracteristica>("SELECT c.Id, c.Nombre, c.Status, x.Valor FROM Caracteristica c JOIN ArticuloCaracteristica x "
                 + "ON x.IdCaracteristica = c.Id WHERE x.IdArticulo = @idArticulo AND (@status = 0 OR c.Status = @status) ORDER BY c.Nombre",
                 new { idArticulo, status }, pagina, registros));
         }
@@ -238,7 +216,7 @@ namespace Nyx.DataLibrary
         {
             var f = filtro ?? new Articulo();
             texto = texto ?? "";
-            return new Articulos(Lista<Articulo>("SELECT a.* FROM Articulo a WHERE (@IdMarca = 0 OR a.IdMarca = @IdMarca)"
+            return new Articulos(Db.Query<Articulo>("SELECT a.* FROM Articulo a WHERE (@IdMarca = 0 OR a.IdMarca = @IdMarca)"
                 + " AND (@IdLinea = 0 OR a.IdLinea = @IdLinea) AND (@IdExtension = 0 OR a.IdExtension = @IdExtension)"
                 + " AND (@IdProveedor = 0 OR a.IdProveedor = @IdProveedor) AND (@Status = 0 OR a.Status = @Status)"
                 + " AND (@texto = '' OR a.Descripcion LIKE @like OR a.Modelo LIKE @like)"
@@ -280,7 +258,7 @@ namespace Nyx.DataLibrary
 
         public static bool GuardarArticulo(ref Articulo registro)
         {
-            return Guardar(registro, "Articulo");
+            return registro != null && Db.Save(registro, "Articulo");
         }
 
         public static Articulo CancelarArticulo(uint id)
@@ -367,13 +345,13 @@ namespace Nyx.DataLibrary
         /// <summary>Price types of tipo and status (Todos: any).</summary>
         public static Precios ObtenerPrecios(TipoPrecio tipo, Status status, uint pagina, uint registros)
         {
-            return new Precios(Lista<Precio>("SELECT * FROM Precio WHERE (@tipo = 0 OR Tipo = @tipo) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
+            return new Precios(Db.Query<Precio>("SELECT * FROM Precio WHERE (@tipo = 0 OR Tipo = @tipo) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
                 new { tipo, status }, pagina, registros));
         }
 
         public static bool GuardarPrecio(Precio registro)
         {
-            return Guardar(registro, "Precio");
+            return registro != null && Db.Save(registro, "Precio");
         }
 
         public static Precio CancelarPrecio(uint id)
@@ -520,7 +498,7 @@ namespace Nyx.DataLibrary
         public static Fletes ObtenerFletes(Flete filtro, uint pagina, uint registros)
         {
             var f = filtro ?? new Flete();
-            return new Fletes(Lista<Flete>("SELECT * FROM Flete WHERE (@IdOrigen = 0 OR IdOrigen = @IdOrigen) AND (@IdDestino = 0 OR IdDestino = @IdDestino) "
+            return new Fletes(Db.Query<Flete>("SELECT * FROM Flete WHERE (@IdOrigen = 0 OR IdOrigen = @IdOrigen) AND (@IdDestino = 0 OR IdDestino = @IdDestino) "
                 + "AND (@Status = 0 OR Status = @Status) ORDER BY IdOrigen, IdDestino, Id", new { f.IdOrigen, f.IdDestino, f.Status }, pagina, registros));
         }
 
@@ -528,14 +506,14 @@ namespace Nyx.DataLibrary
         public static Fletes BuscarFletes(Flete filtro, uint pagina, uint registros)
         {
             var f = filtro ?? new Flete();
-            return new Fletes(Lista<Flete>("SELECT * FROM Flete WHERE (((@IdOrigen = 0 OR IdOrigen = @IdOrigen) AND (@IdDestino = 0 OR IdDestino = @IdDestino)) "
+            return new Fletes(Db.Query<Flete>("SELECT * FROM Flete WHERE (((@IdOrigen = 0 OR IdOrigen = @IdOrigen) AND (@IdDestino = 0 OR IdDestino = @IdDestino)) "
                 + "OR ((@IdOrigen = 0 OR IdDestino = @IdOrigen) AND (@IdDestino = 0 OR IdOrigen = @IdDestino))) AND (@Status = 0 OR Status = @Status) "
                 + "ORDER BY IdOrigen, IdDestino, Id", new { f.IdOrigen, f.IdDestino, f.Status }, pagina, registros));
         }
 
         public static bool GuardarFlete(Flete registro)
         {
-            return Guardar(registro, "Flete");
+            return registro != null && Db.Save(registro, "Flete");
         }
 
         public static Flete CancelarFlete(uint id)

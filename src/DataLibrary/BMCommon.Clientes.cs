@@ -14,19 +14,7 @@ namespace Nyx.DataLibrary
         const string FiltroClientes = " AND (@tipo = 0 OR c.Tipo = @tipo) AND (@status = 0 OR c.Status = @status)"
             + " AND (c.Nombre LIKE @texto OR c.Rfc LIKE @texto OR c.Telefono LIKE @texto OR c.Celular LIKE @texto)";
 
-        /// <summary>Runs the query ordered by Nombre, one page of it when pagina (1-based) and registros are given.</summary>
-        static List<T> ConsultaPaginada<T>(string sql, object args, uint pagina, uint registros)
-        {
-            var p = new DynamicParameters(args);
-            sql += " ORDER BY Nombre, Id";
-            if (pagina > 0 && registros > 0)
-            {
-                sql += " LIMIT @desde, @registros";
-                p.Add("desde", (pagina - 1) * registros);
-                p.Add("registros", registros);
-            }
-            return Db.Query<T>(sql, p);
-        }
+        const string OrdenNombre = " ORDER BY Nombre, Id";
 
         static string Texto(string criterio)
         {
@@ -54,13 +42,12 @@ namespace Nyx.DataLibrary
         /// <summary>Company names whose name or tax id contains criterio.</summary>
         public static RazonesSociales BuscarRazonesSociales(string criterio, Status status, uint pagina, uint registros)
         {
-            return new RazonesSociales(ConsultaPaginada<RazonSocial>("SELECT * FROM RazonSocial WHERE (@status = 0 OR Status = @status)"
-                + " AND (Nombre LIKE @texto OR Rfc LIKE @texto)", new { status, texto = Texto(criterio) }, pagina, registros));
+            return new RazonesSociales(Db.Query<RazonSocial>("SELECT * FROM RazonSocial WHERE (@status = 0 OR Status = @status)"
+                + " AND (Nombre LIKE @texto OR Rfc LIKE @texto)" + OrdenNombre, new { status, texto = Texto(criterio) }, pagina, registros));
         }
 
         public static bool GuardarRazonSocial(RazonSocial registro)
         {
-            if (registro.Id == 0 && registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "RazonSocial");
         }
 
@@ -183,39 +170,37 @@ namespace Nyx.DataLibrary
         public static Clientes ObtenerClientes(Cliente filtro, uint pagina, uint registros)
         {
             filtro = filtro ?? new Cliente();
-            return new Clientes(ConsultaPaginada<Cliente>(SqlClientes + " AND (@tipo = 0 OR c.Tipo = @tipo) AND (@status = 0 OR c.Status = @status)"
-                + " AND c.Nombre LIKE @nombre AND (@rfc = '%%' OR c.Rfc LIKE @rfc)",
+            return new Clientes(Db.Query<Cliente>(SqlClientes + " AND (@tipo = 0 OR c.Tipo = @tipo) AND (@status = 0 OR c.Status = @status)"
+                + " AND c.Nombre LIKE @nombre AND (@rfc = '%%' OR c.Rfc LIKE @rfc)" + OrdenNombre,
                 new { tipo = filtro.Tipo, status = filtro.Status, nombre = Texto(filtro.Nombre), rfc = Texto(filtro.Rfc) }, pagina, registros));
         }
 
         /// <summary>Customers (not prospects) of the type and status whose name, tax id or phones contain criterio.</summary>
         public static Clientes BuscarClientes(TipoCliente tipo, string criterio, Status status, uint pagina, uint registros)
         {
-            return new Clientes(ConsultaPaginada<Cliente>(SqlClientes + FiltroClientes, new { tipo, status, texto = Texto(criterio) }, pagina, registros));
+            return new Clientes(Db.Query<Cliente>(SqlClientes + FiltroClientes + OrdenNombre, new { tipo, status, texto = Texto(criterio) }, pagina, registros));
         }
 
         public static ClientesMayoreo BuscarClientesMayoreo(TipoCliente tipo, string criterio, Status status, uint pagina, uint registros)
         {
-            return new ClientesMayoreo(ConsultaPaginada<ClienteMayoreo>(SqlMayoreo + " WHERE NOT m.Prospecto" + FiltroClientes,
+            return new ClientesMayoreo(Db.Query<ClienteMayoreo>(SqlMayoreo + " WHERE NOT m.Prospecto" + FiltroClientes + OrdenNombre,
                 new { tipo, status, texto = Texto(criterio) }, pagina, registros));
         }
 
         public static ClientesMayoreo BuscarProspectosClienteMayoreo(TipoCliente tipo, string criterio, Status status, uint pagina, uint registros)
         {
-            return new ClientesMayoreo(ConsultaPaginada<ClienteMayoreo>(SqlMayoreo + " WHERE m.Prospecto" + FiltroClientes,
+            return new ClientesMayoreo(Db.Query<ClienteMayoreo>(SqlMayoreo + " WHERE m.Prospecto" + FiltroClientes + OrdenNombre,
                 new { tipo, status, texto = Texto(criterio) }, pagina, registros));
         }
 
         public static bool GuardarCliente(ClienteAddColumns registro)
         {
-            if (registro.Id == 0 && registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Cliente");
         }
 
         /// <summary>Stores the customer row and its wholesale row in one transaction.</summary>
         public static bool GuardarCliente(ClienteMayoreo registro)
         {
-            if (registro.Id == 0 && registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.InTransaction((cn, tx) => Db.Save(registro, "Cliente", cn, tx)
                 && cn.Execute("INSERT INTO ClienteMayoreo (Id, Contacto, Prospecto) VALUES (@Id, @Contacto, @Prospecto)"
                     + " ON DUPLICATE KEY UPDATE Contacto = @Contacto, Prospecto = @Prospecto", registro, tx) > 0);

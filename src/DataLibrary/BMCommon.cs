@@ -17,10 +17,9 @@ namespace Nyx.DataLibrary
             return new Paises(Db.Query<Pais>("SELECT * FROM Pais WHERE (@status = 0 OR Status = @status) ORDER BY Nombre", new { status }));
         }
 
-        /// <summary>The saved country (with its new Id), or null when nothing was stored. A record is stored Activo rather than Todos.</summary>
+        /// <summary>The saved country (with its new Id), or null when nothing was stored.</summary>
         public static Pais GuardarPais(Pais registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Pais") ? registro : null;
         }
 
@@ -55,7 +54,6 @@ namespace Nyx.DataLibrary
 
         public static Estado GuardarEstado(Estado registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Estado") ? registro : null;
         }
 
@@ -96,7 +94,6 @@ namespace Nyx.DataLibrary
 
         public static Ciudad GuardarCiudad(Ciudad registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Ciudad") ? registro : null;
         }
 
@@ -122,9 +119,7 @@ namespace Nyx.DataLibrary
         /// <summary>VAT rates, a page of registros rows (pagina 1-based; 0 = all).</summary>
         public static IVAs ObtenerPorcentajesIVA(Status status, uint pagina, uint registros)
         {
-            var sql = "SELECT * FROM IVA WHERE (@status = 0 OR Status = @status) ORDER BY Porcentaje, Id";
-            if (pagina > 0) sql += " LIMIT @registros OFFSET @desde";
-            return new IVAs(Db.Query<IVA>(sql, new { status, registros, desde = pagina > 0 ? (pagina - 1) * registros : 0 }));
+            return new IVAs(Db.Query<IVA>("SELECT * FROM IVA WHERE (@status = 0 OR Status = @status) ORDER BY Porcentaje, Id", new { status }, pagina, registros));
         }
 
         public static Tipodeidentificaciones obtenerTipodeidentificacion(Status status)

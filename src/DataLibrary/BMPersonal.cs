@@ -39,7 +39,6 @@ namespace Nyx.DataLibrary
 
         public static bool GuardarEmpleado(Empleado registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Empleado");
         }
 

@@ -28,7 +28,6 @@ namespace Nyx.DataLibrary
 
         public static bool GuardarDepartamento(Departamento registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Departamento");
         }
 
@@ -66,7 +65,6 @@ namespace Nyx.DataLibrary
 
         public static bool GuardarPuesto(Puesto registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Puesto");
         }
 

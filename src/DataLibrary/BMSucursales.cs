@@ -52,7 +52,6 @@ namespace Nyx.DataLibrary
 
         public static bool GuardarSucursal(Sucursal registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Sucursal");
         }
 
@@ -147,7 +146,6 @@ namespace Nyx.DataLibrary
 
         public static Region GuardarRegion(Region registro)
         {
-            if (registro.Status == Status.Todos) registro.Status = Status.Activo;
             return Db.Save(registro, "Region") ? registro : null;
         }
 

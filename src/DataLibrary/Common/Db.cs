@@ -6,6 +6,7 @@ using System.Linq;
 using Dapper;
 using MySqlConnector;
 using Nyx.DataLibrary.Configuration;
+using Nyx.Entities;
 
 namespace Nyx.DataLibrary.Common
 {
@@ -29,6 +30,19 @@ namespace Nyx.DataLibrary.Common
         public static List<T> Query<T>(string sql, object args = null)
         {
             using (var cn = Open()) return cn.Query<T>(sql, args).ToList();
+        }
+
+        /// <summary>Page pagina (1-based) of registros rows of the query, or every row when either is 0.</summary>
+        public static List<T> Query<T>(string sql, object args, uint pagina, uint registros)
+        {
+            var p = new DynamicParameters(args);
+            if (pagina > 0 && registros > 0)
+            {
+                sql += " LIMIT @pRegistros OFFSET @pDesde";
+                p.Add("pRegistros", registros);
+                p.Add("pDesde", (pagina - 1) * registros);
+            }
+            return Query<T>(sql, p);
         }
 
         public static T First<T>(string sql, object args = null)
@@ -61,10 +75,13 @@ namespace Nyx.DataLibrary.Common
 
         /// <summary>
         /// Stores the entity's properties that are columns of the table: a new row when Id is 0 (the new Id
-        /// is written back), else an update of the row with that Id.
+        /// is written back), else an update of the row with that Id. A record sent without a status is stored Activo.
         /// </summary>
         public static bool Save<T>(T entity, string tabla, IDbConnection cn, IDbTransaction tx = null)
         {
+            var status = typeof(T).GetProperty("Status");
+            if (status != null && status.PropertyType == typeof(Status) && (Status)status.GetValue(entity) == Status.Todos)
+                status.SetValue(entity, Status.Activo);
             var id = typeof(T).GetProperty("Id");
             var props = typeof(T).GetProperties().Select(p => p.Name).ToList();
             var cols = Columnas(cn, tx, tabla).Where(c => c != "Id" && props.Contains(c)).ToArray();
