@@ -1,0 +1,33 @@
+using System.Web.Mvc;
+using Nyx.Controllers;
+using Nyx.Models;
+using Xunit;
+
+namespace Nyx.Tests
+{
+    public class CatalogosControllerTests
+    {
+        [Fact]
+        public void CatalogueScreens_ShowTheSignedInUser()
+        {
+            var login = Web.NuevoEmpleado();
+            Web.SignIn(login);
+            var c = new CatalogosController();
+            foreach (var result in new[] { c.Paises(), c.Estados(), c.Ciudades(), c.Regiones(), c.Sucursales(), c.Departamentos(),
+                c.Puestos(), c.Personal(), c.Marcas(), c.Caracteristicas(), c.Lineas(), c.Extensiones(), c.Articulos(), c.Precios(),
+                c.Fletes(), c.Exportar(), c.RazonesSociales(), c.Clientes() })
+                Assert.Equal(login, Assert.IsType<UserProfile>(((ViewResult)result).Model).NickName);
+        }
+
+        [Fact]
+        public void ClientesMayoreo_SharesTheCustomersScreen()
+        {
+            Web.SignIn();
+            var c = new CatalogosController();
+            var mayoreo = (ViewResult)c.ClientesMayoreo();
+            Assert.Equal("Clientes", mayoreo.ViewName);
+            Assert.True((bool)mayoreo.ViewBag.Mayoreo);
+            Assert.False((bool)((ViewResult)c.Clientes()).ViewBag.Mayoreo);
+        }
+    }
+}
