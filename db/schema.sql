@@ -315,6 +315,46 @@ CREATE TABLE RazonSocialLugar (
 
 -- (end of customers)
 
+-- Suppliers, credit terms, payment periods, credit forms, credit policies and discounts.
+
+-- (end of policies)
+
+-- Warehouses: physical, available and fiscal stock, entry-change reasons, special transfer requests.
+
+-- (end of warehouses)
+
+-- Sales: sales and their lines, deliveries, cancellations, authorizations, installations.
+
+-- (end of sales)
+
+-- Cash desk: payment methods, banks, registers, till sessions, payments, balances, cheques, insurance, cash cut, counter-receipts.
+
+-- (end of cash desk)
+
+-- Customer vouchers (CFDI): vouchers, their lines and stamps.
+
+-- (end of vouchers)
+
+-- Distribution: postal codes, zones, vehicles, stock requests, transport orders.
+
+-- (end of distribution)
+
+-- Purchases: purchase orders, purchases, supplier payments.
+
+-- (end of purchases)
+
+-- Supplier CFDIs and credit-note requests.
+
+-- (end of supplier CFDIs)
+
+-- Lender credits: credits, counter-receipts, cessions, balances, paper archive.
+
+-- (end of lender credits)
+
+-- Technical service and expenses.
+
+-- (end of service and expenses)
+
 -- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.
 INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);
 INSERT INTO Dispositivo (Clave, Descripcion, Status) VALUES ('NYX-DEV-0001', 'Equipo de oficina', 1);
