@@ -230,16 +230,14 @@ CREATE TABLE CambioPrecio (
   Status INT NOT NULL DEFAULT 1
 );
 
--- The price type a sale under a credit policy uses (filled by the policies module).
-CREATE TABLE PoliticaPrecio (
-  IdPolitica INT UNSIGNED NOT NULL PRIMARY KEY,
-  IdPrecio INT UNSIGNED NOT NULL
-);
-
--- Articles placed in a group, such as a discount package.
+-- Articles placed in a group, such as a discount package or a policy (an article, or brand/line/extension).
 CREATE TABLE Clasificacion (
   Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
   IdDescuento INT UNSIGNED NOT NULL DEFAULT 0,
+  IdPolitica INT UNSIGNED NOT NULL DEFAULT 0,
+  IdMarca INT UNSIGNED NOT NULL DEFAULT 0,
+  IdLinea INT UNSIGNED NOT NULL DEFAULT 0,
+  IdExtension INT UNSIGNED NOT NULL DEFAULT 0,
   IdArticulo INT UNSIGNED NOT NULL DEFAULT 0
 );
 
@@ -316,6 +314,119 @@ CREATE TABLE RazonSocialLugar (
 -- (end of customers)
 
 -- Suppliers, credit terms, payment periods, credit forms, credit policies and discounts.
+
+CREATE TABLE Proveedor (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(200) NOT NULL,
+  Rfc VARCHAR(13) NULL,
+  Telefono VARCHAR(30) NULL,
+  Email VARCHAR(100) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Plazo (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Pagos INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Periodo (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Dias INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE FormaCredito (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Tipo INT NOT NULL DEFAULT 1,
+  Intereses INT NOT NULL DEFAULT 0,
+  Comision INT NOT NULL DEFAULT 0,
+  FleteAparte INT NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE PoliticaCredito (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Tipo INT NOT NULL DEFAULT 1,
+  Clase CHAR(1) NULL,
+  IdPlazo INT UNSIGNED NOT NULL DEFAULT 0,
+  IdPeriodo INT UNSIGNED NOT NULL DEFAULT 0,
+  IdFormaCredito INT UNSIGNED NOT NULL DEFAULT 0,
+  IdPrecio INT UNSIGNED NOT NULL DEFAULT 0,
+  Fecha DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- The suppliers, branches, customers and employees a policy is linked to.
+CREATE TABLE PoliticaProveedor (
+  IdPolitica INT UNSIGNED NOT NULL,
+  IdProveedor INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdPolitica, IdProveedor)
+);
+
+CREATE TABLE PoliticaSucursal (
+  IdPolitica INT UNSIGNED NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdPolitica, IdSucursal)
+);
+
+CREATE TABLE PoliticaCliente (
+  IdPolitica INT UNSIGNED NOT NULL,
+  IdCliente INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdPolitica, IdCliente)
+);
+
+CREATE TABLE PoliticaEmpleado (
+  IdPolitica INT UNSIGNED NOT NULL,
+  IdEmpleado INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdPolitica, IdEmpleado)
+);
+
+-- Wallet tiers of a policy, one per lower limit.
+CREATE TABLE Tabulador (
+  IdPolitica INT UNSIGNED NOT NULL,
+  LimiteInferior DECIMAL(14,2) NOT NULL,
+  LimiteSuperior DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Porcentaje DECIMAL(5,2) NOT NULL DEFAULT 0,
+  PRIMARY KEY (IdPolitica, LimiteInferior)
+);
+
+CREATE TABLE Promocion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdPolitica INT UNSIGNED NOT NULL,
+  Descripcion VARCHAR(250) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Descuento (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Descripcion VARCHAR(250) NOT NULL,
+  IdPrecio INT UNSIGNED NOT NULL DEFAULT 0,
+  Tipo INT NOT NULL DEFAULT 1,
+  Modalidad INT NOT NULL DEFAULT 1,
+  Valor DECIMAL(14,2) NOT NULL DEFAULT 0,
+  FechaInicio DATETIME NOT NULL,
+  FechaFinal DATETIME NOT NULL,
+  Status INT NOT NULL DEFAULT 3
+);
+
+CREATE TABLE DescuentoSucursal (
+  IdDescuento INT UNSIGNED NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdDescuento, IdSucursal)
+);
+
+-- The policies a discount applies to (IdPolitica 0: every policy of credit form IdFormaCredito).
+CREATE TABLE ClasificacionPolitica (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdDescuento INT UNSIGNED NOT NULL,
+  IdFormaCredito INT UNSIGNED NOT NULL DEFAULT 0,
+  IdPolitica INT UNSIGNED NOT NULL DEFAULT 0
+);
 
 -- (end of policies)
 

@@ -82,4 +82,5 @@ namespace Zeion.Log
 namespace Telnotra.DataLibrary { internal static class Namespace { } }
 namespace Telnotra.Entities.Views { internal static class Namespace { } }
 namespace Telnotra.Mail { internal static class Namespace { } }
+namespace Telnotra.MVC { internal static class Namespace { } }
 namespace WebMatrix.WebData { internal static class Namespace { } }

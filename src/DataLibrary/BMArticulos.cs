@@ -304,7 +304,7 @@ namespace Nyx.DataLibrary
             var articulo = ObtenerArticulo(idArticulo);
             var sucursal = BMSucursales.ObtenerSucursal(idSucursal);
             if (articulo == null || articulo.Status != Status.Activo || sucursal == null) return null;
-            var idPrecio = Db.First<uint>("SELECT IdPrecio FROM PoliticaPrecio WHERE IdPolitica = @idPolitica", new { idPolitica });
+            var idPrecio = Db.First<uint>("SELECT IdPrecio FROM PoliticaCredito WHERE Id = @idPolitica", new { idPolitica });
             articulo.Precio = ObtenerPrecio(sucursal.IdRegion, idArticulo, idPrecio);
             return articulo;
         }

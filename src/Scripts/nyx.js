@@ -100,7 +100,8 @@ var Nyx = (function () {
   function show(out, v) { out.textContent = typeof v === 'string' ? v : JSON.stringify(v, null, 2); }
 
   // cfg: {title, columns: [names], forms: [{title, action, method, fields, flat}], edit: {get, save, cancel,
-  // cancelMany, fields}}. A form answer that is a list fills the table; any other answer is shown as it is.
+  // cancelMany, cancelManyPost (ids in a POST body), base (what a new record starts from), fields}}. A form
+  // answer that is a list fills the table; any other answer is shown as it is.
   function screen(cfg) {
     var host = document.getElementById('nyx') || document.body;
     var out = el('pre', { 'class': 'nyx-out' });
@@ -144,7 +145,7 @@ var Nyx = (function () {
       var buttons = [
         el('button', { text: 'Nuevo', onclick: function () { current = null; editForm.fill({}); } }),
         el('button', { text: 'Guardar', onclick: function () {
-          call('POST', edit.save, editForm.values(current)).then(function (r) { if (r) { current = r; editForm.fill(r); } show(out, r === null ? 'No se guardó' : r); }).catch(function (e) { show(out, e.message); });
+          call('POST', edit.save, editForm.values(current || edit.base)).then(function (r) { if (r) { current = r; editForm.fill(r); } show(out, r === null ? 'No se guardó' : r); }).catch(function (e) { show(out, e.message); });
         } })];
       if (edit.cancel) buttons.push(el('button', { text: 'Cancelar', onclick: function () {
         call('GET', edit.cancel, { id: current ? current.Id : 0 }).then(function (r) { show(out, r); }).catch(function (e) { show(out, e.message); });
@@ -153,7 +154,7 @@ var Nyx = (function () {
     }
     if (edit && edit.cancelMany) host.appendChild(el('button', { text: 'Cancelar seleccionados', onclick: function () {
       var ids = [].slice.call(table.querySelectorAll('input[type=checkbox]:checked')).map(function (c) { return Number(c.getAttribute('data-id')); });
-      call('GET', edit.cancelMany, { ids: ids }).then(function (r) { show(out, r); }).catch(function (e) { show(out, e.message); });
+      (edit.cancelManyPost ? call('POST', edit.cancelMany, ids) : call('GET', edit.cancelMany, { ids: ids })).then(function (r) { show(out, r); }).catch(function (e) { show(out, e.message); });
     } }));
     host.appendChild(table);
     host.appendChild(out);
