@@ -168,8 +168,7 @@ namespace Nyx.Tests
             var s = NuevaSucursal();
             var precio = Precio(a, s, 9000);
             Db.Execute("INSERT INTO ArticuloPrecio (IdArticulo, IdRegion, IdPrecio, Importe) VALUES (@Id, @IdRegion, @IdPrecio, 1200)", new { b.Id, s.IdRegion, IdPrecio = precio.Id });
-            var idPolitica = Aleatorio();
-            Db.Execute("INSERT INTO PoliticaPrecio (IdPolitica, IdPrecio) VALUES (@idPolitica, @Id)", new { idPolitica, precio.Id });
+            var idPolitica = Insertar("INSERT INTO PoliticaCredito (Nombre, IdPrecio) VALUES ('p', @Id)", new { precio.Id });
 
             Assert.Equal(9000m, api.ObtenerInfoArticulo(a.Id, s.Id, idPolitica).Precio);
             var varios = api.ObtenerInfoArticulos(new InfoArticulosModel { IdArticulos = new[] { a.Id, 0u, b.Id }, IdSucursal = s.Id, IdPolitica = idPolitica });

@@ -1,3 +1,4 @@
+using System;
 using System.Web.Mvc;
 using Nyx.Controllers;
 using Nyx.Models;
@@ -15,7 +16,7 @@ namespace Nyx.Tests
             var c = new CatalogosController();
             foreach (var result in new[] { c.Paises(), c.Estados(), c.Ciudades(), c.Regiones(), c.Sucursales(), c.Departamentos(),
                 c.Puestos(), c.Personal(), c.Marcas(), c.Caracteristicas(), c.Lineas(), c.Extensiones(), c.Articulos(), c.Precios(),
-                c.Fletes(), c.Exportar(), c.RazonesSociales(), c.Clientes() })
+                c.Fletes(), c.Exportar(), c.RazonesSociales(), c.Clientes(), c.Proveedores(), c.Plazos(), c.Periodos(), c.FormasCredito(), c.Descuentos() })
                 Assert.Equal(login, Assert.IsType<UserProfile>(((ViewResult)result).Model).NickName);
         }
 
@@ -28,6 +29,17 @@ namespace Nyx.Tests
             Assert.Equal("Clientes", mayoreo.ViewName);
             Assert.True((bool)mayoreo.ViewBag.Mayoreo);
             Assert.False((bool)((ViewResult)c.Clientes()).ViewBag.Mayoreo);
+        }
+
+        [Fact]
+        public void PoliticasScreens_ShareOneViewWithTheirKind()
+        {
+            Web.SignIn();
+            Func<Func<CatalogosController, ActionResult>, ViewResult> abrir = accion => (ViewResult)accion(new CatalogosController());
+            Assert.Equal("PoliticasCredito", abrir(c => c.PoliticasCompra()).ViewName);
+            Assert.Equal("P", (string)abrir(c => c.PoliticasCompra()).ViewBag.Tipo);
+            Assert.Equal("V", (string)abrir(c => c.PoliticasMenudeo()).ViewBag.Tipo);
+            Assert.Equal("C", (string)abrir(c => c.PoliticasMayoreo()).ViewBag.Tipo);
         }
     }
 }
