@@ -321,6 +321,90 @@ CREATE TABLE RazonSocialLugar (
 
 -- Warehouses: physical, available and fiscal stock, entry-change reasons, special transfer requests.
 
+CREATE TABLE ExistenciaFisica (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdArticulo INT UNSIGNED NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL,
+  IdReferencia INT UNSIGNED NOT NULL DEFAULT 0,
+  Origen INT NOT NULL DEFAULT 0,
+  IdOrigen INT UNSIGNED NOT NULL DEFAULT 0,
+  Movimiento INT NOT NULL,
+  Motivo INT NOT NULL DEFAULT 0,
+  Descripcion VARCHAR(250) NULL,
+  Procedencia VARCHAR(250) NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  Anterior INT UNSIGNED NOT NULL DEFAULT 0,
+  Posterior INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1,
+  AplicadoPor INT UNSIGNED NOT NULL DEFAULT 0,
+  Aplicado DATETIME NULL,
+  Creado DATETIME NOT NULL,
+  IdMotivoCambioEntrada INT UNSIGNED NOT NULL DEFAULT 0,
+  IdSolicitudNotaCredito INT UNSIGNED NOT NULL DEFAULT 0,
+  Observaciones VARCHAR(500) NULL,
+  KEY (IdArticulo, IdSucursal)
+);
+
+CREATE TABLE SerieArticulo (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdExistenciaFisica INT UNSIGNED NOT NULL,
+  Serie VARCHAR(100) NOT NULL,
+  KEY (IdExistenciaFisica)
+);
+
+CREATE TABLE ExistenciaDisponible (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdArticulo INT UNSIGNED NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL,
+  Origen INT NOT NULL DEFAULT 0,
+  IdOrigen INT UNSIGNED NOT NULL DEFAULT 0,
+  Movimiento INT NOT NULL,
+  Motivo INT NOT NULL DEFAULT 0,
+  Cantidad INT UNSIGNED NOT NULL,
+  Status INT NOT NULL DEFAULT 3,
+  Creado DATETIME NOT NULL,
+  KEY (IdArticulo, IdSucursal)
+);
+
+CREATE TABLE ExistenciaFiscal (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Origen INT NOT NULL DEFAULT 0,
+  IdOrigen INT UNSIGNED NOT NULL DEFAULT 0,
+  Movimiento INT NOT NULL,
+  Motivo INT NOT NULL DEFAULT 0,
+  Cantidad INT UNSIGNED NOT NULL,
+  Status INT NOT NULL DEFAULT 3,
+  Creado DATETIME NOT NULL,
+  KEY (IdArticulo)
+);
+
+CREATE TABLE MotivoCambioEntrada (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Movimiento INT NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- Requests to move a quantity of a special article from one branch to another (returned as DataSets).
+CREATE TABLE PeticionEspecial (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdArticulo INT UNSIGNED NOT NULL,
+  IdSucursalOrigen INT UNSIGNED NOT NULL,
+  IdSucursalDestino INT UNSIGNED NOT NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  Fecha DATETIME NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- Credit-note requests to suppliers (extended by the supplier-CFDI module).
+CREATE TABLE SolicitudNotaCredito (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdProveedor INT UNSIGNED NOT NULL DEFAULT 0,
+  IdOrigen INT UNSIGNED NOT NULL DEFAULT 0,
+  Fecha DATETIME NOT NULL
+);
+
 -- (end of warehouses)
 
 -- Sales: sales and their lines, deliveries, cancellations, authorizations, installations.
