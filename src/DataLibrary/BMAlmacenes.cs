@@ -381,9 +381,15 @@ namespace Nyx.DataLibrary
                 p.Add("pDesde", (pagina - 1) * registros);
             }
             var ds = new DataSet();
+            var tabla = ds.Tables.Add(nombre);
             using (var cn = Db.Open())
             using (var r = cn.ExecuteReader(sql, p))
-                ds.Tables.Add(nombre).Load(r);
+            {
+                // Row by row: DataTable.Load would merge the rows that share an article's key.
+                for (var i = 0; i < r.FieldCount; i++) tabla.Columns.Add(r.GetName(i), r.GetFieldType(i));
+                var valores = new object[r.FieldCount];
+                while (r.Read()) { r.GetValues(valores); tabla.Rows.Add(valores); }
+            }
             return ds;
         }
 

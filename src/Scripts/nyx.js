@@ -134,7 +134,8 @@ var Nyx = (function () {
         el('button', { text: fc.button || 'Ejecutar', onclick: function () {
           var data = f.values();
           call(fc.method || 'GET', fc.action, fc.body ? getPath(data, fc.body) : data).then(function (r) {
-            var list = Array.isArray(r) ? r : null;
+            var keys = r && typeof r === 'object' ? Object.keys(r) : [];
+            var list = Array.isArray(r) ? r : keys.length === 1 && Array.isArray(r[keys[0]]) ? r[keys[0]] : null; // a list, or a DataSet of one table
             if (list) fillTable(list);
             show(out, list ? list.length + ' registro(s)' : r);
           }).catch(function (e) { show(out, e.message); });

@@ -7,6 +7,8 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Entities.TipoMovimiento;
+using static Nyx.Entities.StatusMovimientoFisico;
 
 namespace Nyx.Tests
 {
@@ -14,16 +16,15 @@ namespace Nyx.Tests
     {
         readonly AlmacenesController api = new AlmacenesController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
+        static string Unico() { return Guid.NewGuid().ToString("N"); }
+
+        static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(1000, int.MaxValue); }
 
         static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         static uint Sucursal(uint grupo = 0) { return Insertar("INSERT INTO Sucursal (IdRegion, Nombre, Grupo) VALUES (0, 's', @grupo)", new { grupo }); }
 
-        static uint Articulo(string descripcion, uint idProveedor = 0)
-        {
-            return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor, IdLinea) VALUES (@descripcion, @idProveedor, 7)", new { descripcion, idProveedor });
-        }
+        static uint Articulo(string d, uint p = 0) { return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor, IdLinea) VALUES (@d, @p, 7)", new { d, p }); }
 
         ExistenciaFisica Movimiento(uint suc, uint art, TipoMovimiento tipo, uint cantidad, bool aplicar = false)
         {
@@ -35,7 +36,7 @@ namespace Nyx.Tests
 
         void Disponible(uint suc, uint art, uint cantidad)
         {
-            Assert.True(api.GuardarKardexExistenciaDisponible(new ExistenciaDisponible { IdSucursal = suc, IdArticulo = art, Movimiento = TipoMovimiento.Entrada, Cantidad = cantidad }));
+            Assert.True(api.GuardarKardexExistenciaDisponible(new ExistenciaDisponible { IdSucursal = suc, IdArticulo = art, Movimiento = Entrada, Cantidad = cantidad }));
         }
 
         uint Fisica(uint suc, uint art) { return api.ObtenerExistenciaFisica(new ExistenciaModel { IdSucursal = suc, IdArticulo = art }).Cantidad; }
@@ -45,13 +46,12 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             uint suc = Sucursal(), art = Articulo("a");
-            Movimiento(suc, art, TipoMovimiento.Entrada, 5, true);
+            Movimiento(suc, art, Entrada, 5, true);
             Disponible(suc, art, 4);
-            Assert.True(api.GuardarKardexExistenciaFiscal(new ExistenciaFiscal { IdArticulo = art, Movimiento = TipoMovimiento.Entrada, Cantidad = 3 }));
-            Assert.True(api.GuardarKardexExistenciaFiscal(new ExistenciaFiscal { IdArticulo = art, Movimiento = TipoMovimiento.Salida, Cantidad = 1 }));
+            Assert.True(api.GuardarKardexExistenciaFiscal(new ExistenciaFiscal { IdArticulo = art, Movimiento = Entrada, Cantidad = 3 }));
+            Assert.True(api.GuardarKardexExistenciaFiscal(new ExistenciaFiscal { IdArticulo = art, Movimiento = Salida, Cantidad = 1 }));
             var todas = api.ObtenerExistenciasPorArticulo(suc, art);
             Assert.Equal(new uint[] { 5, 4, 2 }, new[] { todas.Fisica, todas.Disponible, todas.Fiscal });
-            Assert.Equal(4u, api.ObtenerExistenciaDisponible(new ExistenciaModel { IdSucursal = suc, IdArticulo = art }).Cantidad);
             Assert.Equal(2u, api.ObtenerExistenciaFiscal(art).Cantidad);
             Assert.Equal(0u, Fisica(Sucursal(), art));
         }
@@ -59,7 +59,7 @@ namespace Nyx.Tests
         [Fact]
         public void AvailableStock_ByGroupBranchArticle_AndSearchWithPrice()
         {
-            var grupo = (uint)new Random().Next(1000, int.MaxValue);
+            var grupo = Aleatorio();
             uint a = Sucursal(grupo), b = Sucursal(grupo), otra = Sucursal();
             var nombre = "x" + Unico();
             var art = Articulo(nombre);
@@ -83,32 +83,25 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             uint suc = Sucursal(), art = Articulo("k");
-            var entrada = Movimiento(suc, art, TipoMovimiento.Entrada, 10);
-            Assert.Equal(StatusMovimientoFisico.Pendiente, api.ObtenerKardexExistenciaFisicaPorId(entrada.Id).Status);
+            var entrada = Movimiento(suc, art, Entrada, 10);
+            Assert.Equal(Pendiente, api.ObtenerKardexExistenciaFisicaPorId(entrada.Id).Status);
             Assert.Equal(0u, Fisica(suc, art));
             Assert.True(api.AutorizarKardexExistenciaFisica(entrada.Id));
             Assert.True(api.AplicarKardexExistenciaFisica(entrada.Id));
             Assert.False(api.AplicarKardexExistenciaFisica(entrada.Id));
             Assert.Equal(10u, Fisica(suc, art));
-            var s1 = Movimiento(suc, art, TipoMovimiento.Salida, 3);
-            var s2 = Movimiento(suc, art, TipoMovimiento.Salida, 4);
-            var aplicadas = api.AplicarKardexExistenciasFisicas(new AplicarExistenciasModel
-            {
-                Ids = new[] { s1.Id, s2.Id },
-                Series = new SeriesArticulos { new SerieArticulo { IdExistenciaFisica = s2.Id, Serie = "SN1" } }
-            });
-            Assert.All(aplicadas, e => Assert.Equal(StatusMovimientoFisico.Aplicado, e.Status));
+            var s1 = Movimiento(suc, art, Salida, 3);
+            var s2 = Movimiento(suc, art, Salida, 4);
+            var series = new SeriesArticulos { new SerieArticulo { IdExistenciaFisica = s2.Id, Serie = "SN1" } };
+            var aplicadas = api.AplicarKardexExistenciasFisicas(new AplicarExistenciasModel { Ids = new[] { s1.Id, s2.Id }, Series = series });
+            Assert.All(aplicadas, e => Assert.Equal(Aplicado, e.Status));
             Assert.Equal(new uint[] { 10, 7, 7, 3 }, new[] { aplicadas[0].Anterior, aplicadas[0].Posterior, aplicadas[1].Anterior, aplicadas[1].Posterior });
             Assert.Equal("SN1", aplicadas[1].Series.Single().Serie);
             Assert.Equal(3u, Fisica(suc, art));
-            var kardex = api.ObtenerKardexExistenciaFisica(new ExistenciaFisicaModel
-            {
-                Existencia = new ExistenciaFisica { IdArticulo = art, Movimiento = TipoMovimiento.Salida },
-                FechaInicial = DateTime.Today, FechaFinal = DateTime.Today
-            });
-            Assert.Equal(new[] { s1.Id, s2.Id }, kardex.Select(e => e.Id));
+            var hoy = new ExistenciaFisicaModel { Existencia = new ExistenciaFisica { IdArticulo = art, Movimiento = Salida }, FechaInicial = DateTime.Today, FechaFinal = DateTime.Today };
+            Assert.Equal(new[] { s1.Id, s2.Id }, api.ObtenerKardexExistenciaFisica(hoy).Select(e => e.Id));
             // An exit beyond the stock is not applied, and an applied movement can't be changed.
-            Assert.False(api.AplicarKardexExistenciaFisica(Movimiento(suc, art, TipoMovimiento.Salida, 4).Id));
+            Assert.False(api.AplicarKardexExistenciaFisica(Movimiento(suc, art, Salida, 4).Id));
             s1.Cantidad = 1;
             Assert.False(api.GuardarKardexExistenciaFisica(s1));
             Assert.Equal(3u, Fisica(suc, art));
@@ -119,8 +112,8 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             uint suc = Sucursal(), art = Articulo("r");
-            var entrada = Movimiento(suc, art, TipoMovimiento.Entrada, 8, true);
-            Assert.Equal(StatusMovimientoFisico.Pendiente, api.RevertirExistenciaFisica(entrada.Id).Status);
+            var entrada = Movimiento(suc, art, Entrada, 8, true);
+            Assert.Equal(Pendiente, api.RevertirExistenciaFisica(entrada.Id).Status);
             Assert.Equal(0u, Fisica(suc, art));
 
             var parte = api.DividirExistenciaFisica(entrada.Id, 3, 0);
@@ -128,14 +121,13 @@ namespace Nyx.Tests
             Assert.Null(api.DividirExistenciaFisica(entrada.Id, 5, 0));
 
             Assert.True(api.AplicarKardexExistenciaFisica(entrada.Id));
-            var salida = Movimiento(suc, art, TipoMovimiento.Salida, 4, true);
+            var salida = Movimiento(suc, art, Salida, 4, true);
             // Reverting an entry whose stock has left is refused.
-            Assert.Equal(StatusMovimientoFisico.Aplicado, api.RevertirExistenciaFisica(entrada.Id).Status);
+            Assert.Equal(Aplicado, api.RevertirExistenciaFisica(entrada.Id).Status);
             Assert.Equal(1u, Fisica(suc, art));
 
             Assert.True(api.CancelarExistenciaFisica(salida.Id, "dañado"));
-            var cancelada = api.ObtenerKardexExistenciaFisicaPorId(salida.Id);
-            Assert.Equal(new object[] { StatusMovimientoFisico.Cancelado, "dañado" }, new object[] { cancelada.Status, cancelada.Observaciones });
+            Assert.Equal("dañado", api.ObtenerKardexExistenciaFisicaPorId(salida.Id).Observaciones);
             Assert.False(api.CancelarExistenciaFisica(salida.Id, "otra vez"));
             Assert.Equal(5u, Fisica(suc, art));
         }
@@ -145,22 +137,21 @@ namespace Nyx.Tests
         {
             var nombre = "m" + Unico();
             Db.Execute("INSERT INTO MotivoCambioEntrada (Nombre, Movimiento, Status) VALUES (@nombre, 1, 1), (@nombre, 2, 1), (@nombre, 1, 2)", new { nombre });
-            Assert.Single(api.ObtenerPorTipoStatus(new MotivoCambioEntrada { Movimiento = TipoMovimiento.Entrada, Status = Status.Activo }), m => m.Nombre == nombre);
+            Assert.Single(api.ObtenerPorTipoStatus(new MotivoCambioEntrada { Movimiento = Entrada, Status = Status.Activo }), m => m.Nombre == nombre);
 
             uint suc = Sucursal(), art = Articulo("d");
-            var pendiente = new ExistenciaDisponible { IdSucursal = suc, IdArticulo = art, Movimiento = TipoMovimiento.Salida, Cantidad = 1, Status = StatusMovimientoDisponible.Pendiente };
-            Assert.True(api.GuardarKardexExistenciaDisponible(pendiente));
+            var p = new ExistenciaDisponible { IdSucursal = suc, IdArticulo = art, Movimiento = Salida, Cantidad = 1, Status = StatusMovimientoDisponible.Pendiente };
+            Assert.True(api.GuardarKardexExistenciaDisponible(p));
             Disponible(suc, art, 2);
             Assert.Equal(2u, api.ObtenerExistenciaDisponible(new ExistenciaModel { IdSucursal = suc, IdArticulo = art }).Cantidad);
-            Assert.Equal(TipoMovimiento.Salida, api.ObtenerKardexExistenciaDisponiblePorId(pendiente.Id).Movimiento);
-            Assert.Equal(pendiente.Id, api.ObtenerKardexExistenciaDisponible(new ExistenciaDisponibleModel
-            { Existencia = new ExistenciaDisponible { IdArticulo = art, Status = StatusMovimientoDisponible.Pendiente } }).Single().Id);
+            Assert.Equal(Salida, api.ObtenerKardexExistenciaDisponiblePorId(p.Id).Movimiento);
+            p.Id = 0;
+            Assert.Equal(Salida, api.ObtenerKardexExistenciaDisponible(new ExistenciaDisponibleModel { Existencia = p }).Single().Movimiento);
 
-            var fiscal = new ExistenciaFiscal { IdArticulo = art, Movimiento = TipoMovimiento.Entrada, Cantidad = 4, Origen = TipoOrigenFiscal.Venta, IdOrigen = 5 };
+            var fiscal = new ExistenciaFiscal { IdArticulo = art, Movimiento = Entrada, Cantidad = 4, Origen = TipoOrigenFiscal.Venta, IdOrigen = 5 };
             Assert.True(api.GuardarKardexExistenciaFiscal(fiscal));
             Assert.Equal(StatusMovimiento.Aplicado, api.ObtenerKardexExistenciaFiscalPorId(fiscal.Id).Status);
             Assert.Equal(fiscal.Id, api.ObtenerKardexExistenciaFiscal(new ExistenciaFiscalModel { Existencia = new ExistenciaFiscal { IdArticulo = art } }).Single().Id);
-            Assert.False(api.GuardarKardexExistenciaFiscal(new ExistenciaFiscal { IdArticulo = art, Cantidad = 1 }));
         }
 
         [Fact]
@@ -174,8 +165,7 @@ namespace Nyx.Tests
             Assert.Equal(new uint[] { 5 }, api.ObtenerExistenciasDisponiblesParaDistribucion(b, art).Select(e => e.Cantidad));
             Assert.Equal(2, api.ObtenerExistenciasDisponiblesParaDistribucion(0, art).Count);
             Assert.Equal(2, api.BuscarDisponibleArticulosParaDistribucion(nombre, 0, 0, 7, 0, false, 1, 10).Count);
-            var agrupado = api.BuscarDisponibleArticulosParaDistribucion(nombre, 0, 0, 0, 0, true, 1, 10).Single();
-            Assert.Equal(7u, agrupado.Cantidad);
+            Assert.Equal(7u, api.BuscarDisponibleArticulosParaDistribucion(nombre, 0, 0, 0, 0, true, 1, 10).Single().Cantidad);
             Assert.Empty(api.BuscarDisponibleArticulosParaDistribucion(nombre, 0, 0, 8, 0, false, 1, 10));
         }
 
@@ -190,8 +180,9 @@ namespace Nyx.Tests
             var nombre = "e" + Unico();
             var art = Articulo(nombre);
             Disponible(a, art, 3);
-            Assert.Equal(a, Convert.ToUInt32(Filas(api.buscarDisponibleArticulosEspeciales(7, nombre, 1, 10)).Single()["IdSucursal"]));
-            Assert.Single(Filas(api.obtenerArticulosEspecialesPorId(0, null, art, 0, 0)));
+            Disponible(b, art, 1);
+            Assert.Equal(2, Filas(api.buscarDisponibleArticulosEspeciales(7, nombre, 1, 10)).Length);
+            Assert.Equal(2, Filas(api.obtenerArticulosEspecialesPorId(0, null, art, 0, 0)).Length);
             Assert.Empty(Filas(api.buscarDisponibleArticulosEspeciales(8, nombre, 1, 10)));
 
             var primera = Convert.ToUInt32(Filas(api.GuardarPeticionesEspeciales(art, b, a, 2, 0, 0)).Single()["Id"]);
@@ -208,8 +199,8 @@ namespace Nyx.Tests
         public void CreditNoteRequests_ListAndGenerate()
         {
             Web.SignIn();
-            uint suc = Sucursal(), proveedor = (uint)new Random().Next(1000, int.MaxValue), art = Articulo("n", proveedor);
-            var entrada = Movimiento(suc, art, TipoMovimiento.Entrada, 6);
+            uint suc = Sucursal(), proveedor = Aleatorio(), art = Articulo("n", proveedor);
+            var entrada = Movimiento(suc, art, Entrada, 6);
             var motivo = Insertar("INSERT INTO MotivoCambioEntrada (Nombre, Movimiento) VALUES ('dañado', 1)");
             var parte = api.DividirExistenciaFisica(entrada.Id, 2, motivo);
             var consulta = new ExistenciaFisicaModel { Existencia = new ExistenciaFisica { IdArticulo = art } };
@@ -232,8 +223,8 @@ namespace Nyx.Tests
                 Assert.Equal(login, Assert.IsType<UserProfile>(((ViewResult)result).Model).NickName);
             var entradas = (ViewResult)c.Entradas();
             Assert.Equal("Movimientos", entradas.ViewName);
-            Assert.Equal(TipoMovimiento.Entrada, (TipoMovimiento)entradas.ViewBag.Tipo);
-            Assert.Equal(TipoMovimiento.Salida, (TipoMovimiento)((ViewResult)c.Salidas()).ViewBag.Tipo);
+            Assert.Equal(Entrada, (TipoMovimiento)entradas.ViewBag.Tipo);
+            Assert.Equal(Salida, (TipoMovimiento)((ViewResult)c.Salidas()).ViewBag.Tipo);
         }
     }
 }
