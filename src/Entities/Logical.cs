@@ -10,6 +10,7 @@ namespace Nyx.Entities
         True = Si,
         Verdadero = Si,
         No = 2,
+        False = No,
         Falso = No
     }
 }
