@@ -13,6 +13,10 @@ using Nyx.Controllers.API;
 using Nyx.DataLibrary.Common;
 using Nyx.Models;
 using Telnotra.Security;
+using Xunit;
+
+// System.Web swaps the configuration reader that every test needs: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Nyx.Tests
 {
