@@ -7,6 +7,7 @@ namespace Nyx.Entities
     public enum TipoOrigenFiscal
     {
         Todos = 0,
+        Compra = 1,
         Venta = 2
     }
 

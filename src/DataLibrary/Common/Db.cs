@@ -67,6 +67,29 @@ namespace Nyx.DataLibrary.Common
             }
         }
 
+        /// <summary>
+        /// " WHERE ..." of the conditions (text with {0} for the value) paired with values, leaving out those whose value
+        /// is not given (null, "", 0 or DateTime.MinValue); the values go into p. Always a WHERE: "1" when none is given.
+        /// </summary>
+        public static string Filtro(DynamicParameters p, params object[] condiciones)
+        {
+            var w = new List<string> { "1" };
+            for (var i = 0; i + 1 < condiciones.Length; i += 2)
+            {
+                var v = condiciones[i + 1];
+                if (v == null || v as string == "" || (v is DateTime d ? d == DateTime.MinValue : !(v is string) && Convert.ToDecimal(v) == 0)) continue;
+                p.Add("f" + i, v);
+                w.Add(string.Format((string)condiciones[i], "@f" + i));
+            }
+            return " WHERE " + string.Join(" AND ", w);
+        }
+
+        /// <summary>The end of a date range as an exclusive bound: the next day (MinValue stays: no bound).</summary>
+        public static DateTime Hasta(DateTime fecha)
+        {
+            return fecha == DateTime.MinValue ? fecha : fecha.Date.AddDays(1);
+        }
+
         static string[] Columnas(IDbConnection cn, IDbTransaction tx, string tabla)
         {
             return _columnas.GetOrAdd(tabla, t => cn.Query<string>(
