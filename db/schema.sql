@@ -513,7 +513,18 @@ CREATE TABLE SolicitudNotaCredito (
   Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
   IdProveedor INT UNSIGNED NOT NULL DEFAULT 0,
   IdOrigen INT UNSIGNED NOT NULL DEFAULT 0,
-  Fecha DATETIME NOT NULL
+  Fecha DATETIME NOT NULL,
+  Origen INT NOT NULL DEFAULT 0,
+  IdOrden INT UNSIGNED NOT NULL DEFAULT 0,
+  FechaEntrega DATETIME NULL,
+  Factura VARCHAR(50) NULL,
+  Serie VARCHAR(25) NULL,
+  Folio VARCHAR(40) NULL,
+  Referencia VARCHAR(100) NULL,
+  Observaciones VARCHAR(500) NULL,
+  PorcentajeImpuesto DECIMAL(5,2) NOT NULL DEFAULT 0,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
 );
 
 -- (end of warehouses)
@@ -567,6 +578,7 @@ CREATE TABLE Compra (
   IdSucursal INT UNSIGNED NOT NULL DEFAULT 0,
   IdProveedor INT UNSIGNED NOT NULL DEFAULT 0,
   IdPolitica INT UNSIGNED NOT NULL DEFAULT 0,
+  IdComprobante INT UNSIGNED NOT NULL DEFAULT 0,
   Factura VARCHAR(50) NULL,
   Fecha DATETIME NOT NULL,
   FechaFactura DATETIME NULL,
@@ -600,6 +612,8 @@ CREATE TABLE PagoProveedor (
   IdMetodoPago INT UNSIGNED NOT NULL DEFAULT 0,
   IdCheque INT UNSIGNED NOT NULL DEFAULT 0,
   IdNota INT UNSIGNED NOT NULL DEFAULT 0,
+  IdSolicitud INT UNSIGNED NOT NULL DEFAULT 0,
+  IdDetalleSolicitud INT UNSIGNED NOT NULL DEFAULT 0,
   Prioridad INT NOT NULL DEFAULT 0,
   Observaciones VARCHAR(500) NULL,
   Tipo INT NOT NULL DEFAULT 1,
@@ -629,6 +643,45 @@ CREATE TABLE MetodoPago (
 
 -- Supplier CFDIs and credit-note requests.
 
+CREATE TABLE ComprobanteProveedor (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdCompra INT UNSIGNED NOT NULL DEFAULT 0,
+  IdProveedor INT UNSIGNED NOT NULL DEFAULT 0,
+  Emisor VARCHAR(13) NULL,
+  Fecha DATETIME NOT NULL,
+  Serie VARCHAR(25) NULL,
+  Folio VARCHAR(40) NULL,
+  UUID VARCHAR(36) NULL,
+  Relacionado VARCHAR(36) NULL,
+  Moneda VARCHAR(3) NULL,
+  Version VARCHAR(5) NULL,
+  Total DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Tipo INT NOT NULL DEFAULT 1,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (IdCompra)
+);
+
+CREATE TABLE SolicitudNCDetalle (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdSolicitud INT UNSIGNED NOT NULL,
+  IdCompra INT UNSIGNED NOT NULL DEFAULT 0,
+  Desglose VARCHAR(100) NULL,
+  Referencia VARCHAR(100) NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (IdSolicitud)
+);
+
+-- The part of a supplier CFDI applied to a credit-note request.
+CREATE TABLE SolicitudCFDI (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdSolicitud INT UNSIGNED NOT NULL,
+  IdComprobante INT UNSIGNED NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  KEY (IdSolicitud),
+  KEY (IdComprobante)
+);
+
 -- (end of supplier CFDIs)
 
 -- Lender credits: credits, counter-receipts, cessions, balances, paper archive.
@@ -638,6 +691,15 @@ CREATE TABLE MetodoPago (
 -- Technical service and expenses.
 
 -- (end of service and expenses)
+
+-- Stand-ins (stubs/): the CFDI service's ledger of the UUIDs it stamped.
+CREATE TABLE CfdiTimbre (
+  UUID VARCHAR(36) NOT NULL PRIMARY KEY,
+  Rfc VARCHAR(13) NOT NULL,
+  Total DECIMAL(14,2) NOT NULL,
+  Fecha DATETIME NOT NULL,
+  Cancelado TINYINT(1) NOT NULL DEFAULT 0
+);
 
 -- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.
 INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);

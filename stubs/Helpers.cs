@@ -1,5 +1,5 @@
 // Stand-in for the Telnotra/Zeion configuration, helper, log and exception pieces: settings come
-// from Web.config appSettings, the log is a text file under App_Data.
+// from Web.config appSettings (folders under the site root), the log is a text file under App_Data.
 using System;
 using System.Configuration;
 using System.IO;
@@ -14,12 +14,26 @@ namespace Telnotra.Configuration
         {
             return ConfigurationManager.AppSettings[key];
         }
+
+        internal static string GetFolder(string key, string defaultPath)
+        {
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, GetString(key) ?? defaultPath);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+    }
+
+    public class MVCGlobals
+    {
+        public static string PathTemporal { get { return ConfigHelper.GetFolder("Nyx.Temporal", "App_Data/Temp"); } }
+
+        public static string NombreProyecto { get { return ConfigHelper.GetString("Nyx.AppName"); } }
     }
 }
 
 namespace Telnotra.Helpers
 {
-    public static class ResourceHelper
+    public class ResourceHelper
     {
         public static object GetAppSetting(string key)
         {
@@ -76,6 +90,11 @@ namespace Zeion.Log
 
         public static void AsyncLog(Exception ex) { Task.Run(() => Telnotra.Log.LogManager.Log(ex)); }
     }
+}
+
+namespace Zeion.Helpers
+{
+    public class ResourceHelper : Telnotra.Helpers.ResourceHelper { }
 }
 
 // Namespaces the code imports with nothing of them in use.

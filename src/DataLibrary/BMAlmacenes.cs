@@ -520,7 +520,7 @@ namespace Nyx.DataLibrary
                 var movimientos = cn.Query<ExistenciaFisica>("SELECT * FROM ExistenciaFisica WHERE Id IN @ids" + SinSolicitud + " FOR UPDATE", new { ids }, tx).ToList();
                 foreach (var g in movimientos.GroupBy(e => new { e.IdOrigen, IdProveedor = cn.ExecuteScalar<uint>("SELECT IdProveedor FROM Articulo WHERE Id = @IdArticulo", e, tx) }))
                 {
-                    var solicitud = new SolicitudNotaCredito { IdOrigen = g.Key.IdOrigen, IdProveedor = g.Key.IdProveedor, Fecha = DateTime.Now };
+                    var solicitud = new SolicitudNotaCredito { IdOrigen = g.Key.IdOrigen, IdProveedor = g.Key.IdProveedor, Fecha = DateTime.Now, Status = StatusSolicitudNC.Pendiente };
                     Db.Save(solicitud, "SolicitudNotaCredito", cn, tx);
                     cn.Execute("UPDATE ExistenciaFisica SET IdSolicitudNotaCredito = @Id WHERE Id IN @ids", new { solicitud.Id, ids = g.Select(e => e.Id).ToArray() }, tx);
                 }

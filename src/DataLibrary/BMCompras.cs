@@ -225,7 +225,10 @@ namespace Nyx.DataLibrary
                 fechaFacturaInicial, fechaFacturaFinal, fechaEntregaInicial, fechaEntregaFinal, statusPagos, pagina, registros);
         }
 
-        /// <summary>A new purchase is pending, against a pending order or none; only a pending one changes. Its totals come from its lines.</summary>
+        /// <summary>
+        /// A new purchase is pending, against a pending order or none; only a pending one changes. Its totals come from
+        /// its lines; the supplier's CFDI it names, free or already its own, is assigned to it.
+        /// </summary>
         public static bool GuardarCompra(Compra registro)
         {
             if (registro == null || (registro.IdOrden != 0 && Orden(registro.IdOrden)?.Status != StatusOrdenCompra.Pendiente)) return false;
@@ -235,7 +238,9 @@ namespace Nyx.DataLibrary
                 if (registro.Fecha == DateTime.MinValue) registro.Fecha = DateTime.Now;
             }
             else if (ObtenerCompra(registro.Id)?.Status != StatusCompra.Pendiente) return false;
-            return Db.InTransaction((cn, tx) => Db.Save(registro, "Compra", cn, tx) && cn.Execute(TotalCompra, new { id = registro.Id, c = StatusCompra.Cancelada }, tx) > 0);
+            return Db.InTransaction((cn, tx) => Db.Save(registro, "Compra", cn, tx) && cn.Execute(TotalCompra, new { id = registro.Id, c = StatusCompra.Cancelada }, tx) > 0
+                && (registro.IdComprobante == 0 || cn.Execute("UPDATE ComprobanteProveedor SET IdCompra = @Id WHERE Id = @IdComprobante AND IdProveedor = @IdProveedor "
+                    + "AND IdCompra IN (0, @Id)", new { registro.Id, registro.IdComprobante, registro.IdProveedor }, tx) > 0));
         }
 
         static Compra Bloquear(IDbConnection cn, IDbTransaction tx, uint id)
@@ -453,8 +458,8 @@ namespace Nyx.DataLibrary
 
         /// <summary>
         /// Pays importe of an authorized payment with the method (by cheque when its data is given, or with a credit
-        /// note); a smaller amount leaves the rest as another authorized payment of the same date. Returns the payment
-        /// as it was authorized, or null when it was not paid.
+        /// note, which is assigned to the purchase); a smaller amount leaves the rest as another authorized payment of
+        /// the same date. Returns the payment as it was authorized, or null when it was not paid.
         /// </summary>
         public static PagoProveedor AplicarPagoProveedor(uint idPago, uint idMetodoPago, uint idNota, decimal importe, ChequeProveedor cheque)
         {
@@ -469,7 +474,8 @@ namespace Nyx.DataLibrary
                         + "Importe - @importe, FechaProgramada, Prioridad, Observaciones, Tipo, Status FROM PagoProveedor WHERE Id = @idPago", new { idPago, importe }, tx);
                     cn.Execute("UPDATE PagoProveedor SET Importe = @importe WHERE Id = @idPago", new { idPago, importe }, tx);
                 }
-                return Pagar(cn, tx, pago, idMetodoPago, Cheque(cn, tx, cheque, pago.IdProveedor, importe), idNota);
+                return (idNota == 0 || cn.Execute("UPDATE ComprobanteProveedor SET IdCompra = @IdCompra WHERE Id = @idNota AND IdCompra IN (0, @IdCompra) AND Tipo = @egreso",
+                    new { pago.IdCompra, idNota, egreso = TipoComprobanteProveedor.Egreso }, tx) > 0) && Pagar(cn, tx, pago, idMetodoPago, Cheque(cn, tx, cheque, pago.IdProveedor, importe), idNota);
             }) ? pago : null;
         }
 

@@ -30,6 +30,8 @@ namespace Nyx.Entities
         public uint IdSucursal { get => _idSucursal; set => _idSucursal = value; }
         public uint IdProveedor { get => _idProveedor; set => _idProveedor = value; }
         public uint IdPolitica { get => _idPolitica; set => _idPolitica = value; }
+        /// <summary>The supplier CFDI of its invoice (0: none); saving the purchase assigns it.</summary>
+        public uint IdComprobante { get; set; }
         public string Factura { get => _factura; set => _factura = value; }
         public DateTime Fecha { get => _fecha; set => _fecha = value; }
         public DateTime FechaFactura { get => _fechaFactura; set => _fechaFactura = value; }

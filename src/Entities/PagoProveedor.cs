@@ -27,7 +27,8 @@ namespace Nyx.Entities
 
     /// <summary>
     /// A payment owed to a supplier for a purchase, due on FechaProgramada. It is paid when it has a payment method
-    /// (and FechaPago): by cheque (IdCheque), by transfer or with a credit-note CFDI (IdNota).
+    /// (and FechaPago): by cheque (IdCheque), by transfer, with a credit-note CFDI (IdNota) or by a processed
+    /// credit-note request.
     /// </summary>
     public class PagoProveedor
     {
@@ -41,6 +42,9 @@ namespace Nyx.Entities
         public uint IdMetodoPago { get; set; }
         public uint IdCheque { get; set; }
         public uint IdNota { get; set; }
+        /// <summary>The credit-note request and line whose processing applied it (0: none).</summary>
+        public uint IdSolicitud { get; set; }
+        public uint IdDetalleSolicitud { get; set; }
         /// <summary>Order in which authorized payments are to be paid (lower first).</summary>
         public int Prioridad { get; set; }
         public string Observaciones { get; set; }

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+
+namespace Nyx.Entities
+{
+    /// <summary>Kind of supplier CFDI: an invoice (income) or a credit note (egress); Todos means "any" in a filter.</summary>
+    public enum TipoComprobanteProveedor
+    {
+        Todos = 0,
+        Ingreso = 1,
+        Factura = Ingreso,
+        Egreso = 2,
+        NotaCredito = Egreso
+    }
+
+    /// <summary>
+    /// A CFDI a supplier issued (imported with its XML's data): assigned to a purchase (IdCompra, 0: free) and applied
+    /// to credit-note requests for part of its total (Saldo is what is left to apply).
+    /// </summary>
+    public class ComprobanteProveedor
+    {
+        public uint Id { get; set; }
+        public uint IdCompra { get; set; }
+        public uint IdProveedor { get; set; }
+        /// <summary>The issuer's RFC.</summary>
+        public string Emisor { get; set; }
+        public DateTime Fecha { get; set; }
+        public string Serie { get; set; }
+        public string Folio { get; set; }
+        public string UUID { get; set; }
+        /// <summary>The UUID of the CFDI it relates to.</summary>
+        public string Relacionado { get; set; }
+        public string Moneda { get; set; }
+        public string Version { get; set; }
+        public decimal Total { get; set; }
+        public decimal Saldo { get; set; }
+        public TipoComprobanteProveedor Tipo { get; set; }
+        public Status Status { get; set; }
+    }
+
+    /// <summary>A CFDI with the credit-note requests it is applied to (not a column).</summary>
+    public class ComprobanteProveedorCopySol : ComprobanteProveedor
+    {
+        public SolicitudCFDIS Solicitudes { get; set; }
+    }
+
+    /// <summary>The same, as the search for a CFDI to cancel returns it.</summary>
+    public class ComprobanteProveedorCopySol2 : ComprobanteProveedorCopySol { }
+
+    public class ComprobantesProveedor : List<ComprobanteProveedor>
+    {
+        public ComprobantesProveedor() { }
+
+        public ComprobantesProveedor(int capacity) : base(capacity) { }
+
+        public ComprobantesProveedor(IEnumerable<ComprobanteProveedor> list) : base(list) { }
+    }
+
+    /// <summary>Supplier CFDIs by kind and date.</summary>
+    public class ComprobantesProveedorC : List<ComprobanteProveedor>
+    {
+        public ComprobantesProveedorC() { }
+
+        public ComprobantesProveedorC(int capacity) : base(capacity) { }
+
+        public ComprobantesProveedorC(IEnumerable<ComprobanteProveedor> list) : base(list) { }
+    }
+}
