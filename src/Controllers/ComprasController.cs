@@ -261,8 +261,8 @@ namespace Nyx.Controllers
             Response.AddHeader("Content-Disposition", "attachment; filename=" + fqns + ".pdf");
             Response.ContentType = "application/octet-stream";
             Response.WriteFile(toDownload.FullName);
-            // Response.End aborts the thread with ThreadAbortException. Nothing after this line
-            // runs in the normal path.
+            // Response.End ends the response; in MVC the action still runs on and returns null, which
+            // writes nothing more.
             Response.End();
 
             return null;
@@ -413,11 +413,10 @@ namespace Nyx.Controllers
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
             rutapdf = "PDF";
             var guid = Guid.NewGuid();
-            // sfacturaPdf keeps the value from the last purchase processed, even when that
-            // purchase did not match sendFactura. With no purchases the name becomes "PDF.pdf".
-            string archivopdf1 = rutaxml + "PDF" + sfacturaPdf + ".pdf";
-            string archivopdf1Name = "PDF" + sfacturaPdf + ".pdf";
-            string archivopdf1Local = rutaxml + "PDF" + sfacturaPdf + ".pdf";
+            // The PDF is named after the invoice asked for.
+            string archivopdf1 = rutaxml + "PDF" + sendFactura + ".pdf";
+            string archivopdf1Name = "PDF" + sendFactura + ".pdf";
+            string archivopdf1Local = rutaxml + "PDF" + sendFactura + ".pdf";
 
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
           
@@ -655,8 +654,8 @@ namespace Nyx.Controllers
                                     }
                                     else if (recorrersi == 0)
                                     {
-                                        // On this first-row branch contpagostotales is not reset,
-                                        // so it shows the text set by an earlier movement.
+                                        contpagostotales = "0";
+
                                         dt.Rows.Add(dsFactura, dsFechaEntrega, dsFechaE, dsImporteCompra, devolucionRand, bonificacionRand,
                                             contpagostotales, dsObservacionesTrue,
                                             dsReferenciaPdf, rstitulo, rsresumen, rsnombre, rsempresa, rsdireccion, rstelefono, rstipodesglose,
