@@ -35,9 +35,11 @@ namespace Telnotra.Helpers
 {
     public class ResourceHelper
     {
+        /// <summary>The setting; a path starting with "~/" is under the site's folder.</summary>
         public static object GetAppSetting(string key)
         {
-            return Telnotra.Configuration.ConfigHelper.GetString(key);
+            var valor = Telnotra.Configuration.ConfigHelper.GetString(key);
+            return valor != null && valor.StartsWith("~/") ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, valor.Substring(2)) : valor;
         }
     }
 
