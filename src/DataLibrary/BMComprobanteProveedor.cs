@@ -9,55 +9,55 @@ using Nyx.Entities;
 
 namespace Nyx.DataLibrary
 {
-    /// <summary>
-    /// Supplier CFDIs (assigned to purchases, applied to credit-note requests for part of their total) and the
-    /// credit-note requests: their lines, the CFDIs that settle them, processing (each line becomes a credit-note
-    /// payment of its purchase) and the rows of their reports.
-    /// </summary>
+    /// <summary>Supplier CFDIs and the credit-note requests that they settle.</summary>
     public static class BMComprobanteProveedor
     {
         /// <summary>CFDIs with their balance: the total less what is applied to requests.</summary>
         const string Cfdis = "SELECT c.*, c.Total - COALESCE((SELECT SUM(a.Importe) FROM SolicitudCFDI a WHERE a.IdComprobante = c.Id), 0) AS Saldo FROM ComprobanteProveedor c";
 
-        static List<ComprobanteProveedor> Comprobantes(string condicion, DynamicParameters p, uint pagina = 0, uint registros = 0)
+        static DynamicParameters Args(object args = null)
         {
-            p.AddDynamicParams(new { activo = Status.Activo, egreso = TipoComprobanteProveedor.Egreso });
-            return Db.Query<ComprobanteProveedor>(Cfdis + condicion + " ORDER BY c.Fecha, c.Id", p, pagina, registros);
+            var p = new DynamicParameters(args);
+            p.AddDynamicParams(new { activo = Status.Activo, egreso = TipoComprobanteProveedor.Egreso, pendiente = StatusSolicitudNC.Pendiente, procesada = StatusSolicitudNC.Procesada,
+                cancelada = StatusSolicitudNC.Cancelada, cancelado = StatusPagoProveedor.Cancelado });
+            return p;
+        }
+
+        static ComprobantesProveedor Comprobantes(string condicion, params object[] filtro)
+        {
+            var p = Args();
+            return new ComprobantesProveedor(Db.Query<ComprobanteProveedor>(Cfdis + Db.Filtro(p, filtro) + condicion + " ORDER BY c.Fecha, c.Id", p));
         }
 
         #region Comprobantes
         public static ComprobantesProveedor ObtenerComprobantesProveedorPorCompra(uint idCompra)
         {
-            return new ComprobantesProveedor(Comprobantes(" WHERE c.IdCompra = @idCompra", new DynamicParameters(new { idCompra })));
+            return Comprobantes("", "c.IdCompra = {0}", idCompra);
         }
 
         public static ComprobantesProveedor ObtenerNotasCreditoPorCompra(uint idCompra)
         {
-            return new ComprobantesProveedor(Comprobantes(" WHERE c.IdCompra = @idCompra AND c.Tipo = @egreso", new DynamicParameters(new { idCompra })));
+            return new ComprobantesProveedor(ObtenerComprobantesProveedorPorCompra(idCompra).Where(c => c.Tipo == TipoComprobanteProveedor.Egreso));
         }
 
         public static ComprobantesProveedorC ComprobantesProveedorObtenerportipoyfecha(DateTime fechaInicial, DateTime fechaFinal, TipoComprobanteProveedor tipo)
         {
-            var p = new DynamicParameters();
-            return new ComprobantesProveedorC(Comprobantes(Db.Filtro(p, "c.Fecha >= {0}", fechaInicial, "c.Fecha < {0}", Db.Hasta(fechaFinal), "c.Tipo = {0}", tipo), p));
+            return new ComprobantesProveedorC(Comprobantes("", "c.Fecha >= {0}", fechaInicial, "c.Fecha < {0}", Db.Hasta(fechaFinal), "c.Tipo = {0}", tipo));
         }
 
-        /// <summary>CFDIs by the filters given (0, empty, MinValue: any); the folios are their ids.</summary>
         public static ComprobantesProveedor ObtenerComprobantesProveedor(uint idCompra, string emisor, DateTime fechaInicial, DateTime fechaFinal, string serie, string folio, string uuid,
             string relacionado, string moneda, string version, Status status, TipoComprobanteProveedor tipo, uint folioInicial, uint folioFinal, uint pagina, uint registros)
         {
             var p = new DynamicParameters();
-            return new ComprobantesProveedor(Comprobantes(Db.Filtro(p, "c.IdCompra = {0}", idCompra, "c.Emisor = {0}", emisor, "c.Fecha >= {0}", fechaInicial, "c.Fecha < {0}", Db.Hasta(fechaFinal),
-                "c.Serie = {0}", serie, "c.Folio = {0}", folio, "c.UUID = {0}", uuid, "c.Relacionado = {0}", relacionado, "c.Moneda = {0}", moneda, "c.Version = {0}", version,
-                "c.Status = {0}", status, "c.Tipo = {0}", tipo, "c.Id >= {0}", folioInicial, "c.Id <= {0}", folioFinal), p, pagina, registros));
+            return new ComprobantesProveedor(Db.Query<ComprobanteProveedor>(Cfdis + Db.Filtro(p, "c.IdCompra = {0}", idCompra, "c.Emisor = {0}", emisor, "c.Fecha >= {0}", fechaInicial,
+                "c.Fecha < {0}", Db.Hasta(fechaFinal), "c.Serie = {0}", serie, "c.Folio = {0}", folio, "c.UUID = {0}", uuid, "c.Relacionado = {0}", relacionado, "c.Moneda = {0}", moneda,
+                "c.Version = {0}", version, "c.Status = {0}", status, "c.Tipo = {0}", tipo, "c.Id >= {0}", folioInicial, "c.Id <= {0}", folioFinal) + " ORDER BY c.Fecha, c.Id", p, pagina, registros));
         }
 
         /// <summary>The active CFDIs of the supplier (by id, or by RFC) and kind not assigned to a purchase.</summary>
         public static ComprobantesProveedor ObtenerComprobantesParaAsignar(uint idProveedor, string rfc, TipoComprobanteProveedor tipo)
         {
-            var p = new DynamicParameters();
-            return new ComprobantesProveedor(Comprobantes(Db.Filtro(p, "c.IdProveedor = {0}", idProveedor, "c.Emisor = {0}", rfc, "c.Tipo = {0}", tipo)
-                + " AND c.IdCompra = 0 AND c.Status = @activo", p));
+            return Comprobantes(" AND c.IdCompra = 0 AND c.Status = @activo", "c.IdProveedor = {0}", idProveedor, "c.Emisor = {0}", rfc, "c.Tipo = {0}", tipo);
         }
 
         public static ComprobantesProveedor ObtenerComprobantesParaAsignarDOS(uint idProveedor, string rfc, TipoComprobanteProveedor tipo)
@@ -68,11 +68,9 @@ namespace Nyx.DataLibrary
         /// <summary>The active CFDIs of the kind with a balance still free to apply to requests.</summary>
         public static ComprobantesProveedor ObtenerComprobantesParaAsignarNc(TipoComprobanteProveedor tipo)
         {
-            var p = new DynamicParameters();
-            return new ComprobantesProveedor(Comprobantes(Db.Filtro(p, "c.Tipo = {0}", tipo) + " AND c.Status = @activo HAVING Saldo > 0", p));
+            return Comprobantes(" AND c.Status = @activo HAVING Saldo > 0", "c.Tipo = {0}", tipo);
         }
 
-        /// <summary>The CFDI with the requests it is applied to.</summary>
         public static ComprobanteProveedorCopySol2 CFDIbus(uint idComprobante)
         {
             var c = Db.First<ComprobanteProveedorCopySol2>(Cfdis + " WHERE c.Id = @idComprobante", new { idComprobante });
@@ -82,14 +80,6 @@ namespace Nyx.DataLibrary
         #endregion
 
         #region Solicitudes
-        static DynamicParameters Args(object args = null)
-        {
-            var p = new DynamicParameters(args);
-            p.AddDynamicParams(new { pendiente = StatusSolicitudNC.Pendiente, procesada = StatusSolicitudNC.Procesada, cancelada = StatusSolicitudNC.Cancelada,
-                cancelado = StatusPagoProveedor.Cancelado });
-            return p;
-        }
-
         const string TotalSolicitud = "UPDATE SolicitudNotaCredito SET Importe = (SELECT COALESCE(SUM(Importe), 0) FROM SolicitudNCDetalle WHERE IdSolicitud = @id AND Status <> @cancelada) WHERE Id = @id";
 
         public static SolicitudNotaCredito ObtenerSolicitudNCPorId(uint id)
@@ -104,7 +94,6 @@ namespace Nyx.DataLibrary
             return new SolicitudesNotasCreditokeep(cn.Query<SolicitudNotaCreditoKeep>("SELECT * FROM SolicitudNotaCredito WHERE Id IN @ids ORDER BY Id", new { ids }, tx));
         }
 
-        /// <summary>Requests by the filters given (0, empty, MinValue: any); the folios are their ids.</summary>
         public static SolicitudesNotasCreditokeepPDF ObtenerSolicitudesNC(DateTime fechaInicial, DateTime fechaFinal, DateTime fechaEntregaInicial, DateTime fechaEntregaFinal, uint idOrigen,
             uint idOrden, string factura, string serie, string folio, uint idProveedor, string referencia, string observaciones, decimal porcentajeImpuesto, TipoOrigenFisico origen,
             StatusSolicitudNC status, uint folioInicial, uint folioFinal, uint pagina, uint registros)
@@ -122,16 +111,19 @@ namespace Nyx.DataLibrary
             return cn.ExecuteScalar<int>("SELECT COUNT(*) FROM SolicitudNotaCredito WHERE Id = @id AND Status = @pendiente FOR UPDATE", Args(new { id }), tx) > 0;
         }
 
-        /// <summary>Saves a line of a pending request.</summary>
-        static bool Guardar(IDbConnection cn, IDbTransaction tx, uint idSolicitud, SolicitudNCDetalle d)
+        static bool Guardar(IDbConnection cn, IDbTransaction tx, uint id, IEnumerable<SolicitudNCDetalle> lineas)
         {
-            if (d.Id != 0 && cn.ExecuteScalar<uint>("SELECT IdSolicitud FROM SolicitudNCDetalle WHERE Id = @Id", d, tx) != idSolicitud) return false;
-            d.IdSolicitud = idSolicitud;
-            d.Status = StatusSolicitudNC.Pendiente;
-            return Db.Save(d, "SolicitudNCDetalle", cn, tx);
+            foreach (var d in lineas)
+            {
+                if (d.Id != 0 && cn.ExecuteScalar<uint>("SELECT IdSolicitud FROM SolicitudNCDetalle WHERE Id = @Id", d, tx) != id) return false;
+                d.IdSolicitud = id;
+                d.Status = StatusSolicitudNC.Pendiente;
+                Db.Save(d, "SolicitudNCDetalle", cn, tx);
+            }
+            return cn.Execute(TotalSolicitud, Args(new { id }), tx) > 0;
         }
 
-        /// <summary>A new request is pending; only a pending one changes. Saves it with the lines given; its total comes from its lines.</summary>
+        /// <summary>Only a pending request changes; its total comes from its lines.</summary>
         public static bool GuardarSolicitudNotaCredito(SolicitudNotaCredito registro, SolicitudesNCDetalle detalle)
         {
             return registro != null && Db.InTransaction((cn, tx) =>
@@ -139,28 +131,25 @@ namespace Nyx.DataLibrary
                 if (registro.Id != 0 && !Pendiente(cn, tx, registro.Id)) return false;
                 registro.Status = StatusSolicitudNC.Pendiente;
                 if (registro.Fecha == DateTime.MinValue) registro.Fecha = DateTime.Now;
-                if (!Db.Save(registro, "SolicitudNotaCredito", cn, tx) || !(detalle ?? new SolicitudesNCDetalle()).All(d => Guardar(cn, tx, registro.Id, d))) return false;
-                cn.Execute(TotalSolicitud, Args(new { id = registro.Id }), tx);
+                if (!Db.Save(registro, "SolicitudNotaCredito", cn, tx) || !Guardar(cn, tx, registro.Id, detalle ?? new SolicitudesNCDetalle())) return false;
                 registro.Importe = cn.ExecuteScalar<decimal>("SELECT Importe FROM SolicitudNotaCredito WHERE Id = @Id", registro, tx);
                 return true;
             });
         }
 
-        /// <summary>Saves a line of a pending request (a new request is saved first) and the request's total.</summary>
         public static bool GuardarDetalleSolicitud(SolicitudNotaCredito solicitud, SolicitudNCDetalle detalle)
         {
-            return solicitud != null && detalle != null && (solicitud.Id != 0 || GuardarSolicitudNotaCredito(solicitud, null)) && Db.InTransaction((cn, tx) =>
-                Pendiente(cn, tx, solicitud.Id) && Guardar(cn, tx, solicitud.Id, detalle) && cn.Execute(TotalSolicitud, Args(new { id = solicitud.Id }), tx) > 0);
+            return solicitud != null && detalle != null && (solicitud.Id != 0 || GuardarSolicitudNotaCredito(solicitud, null))
+                && Db.InTransaction((cn, tx) => Pendiente(cn, tx, solicitud.Id) && Guardar(cn, tx, solicitud.Id, new[] { detalle }));
         }
 
         /// <summary>Cancels a pending request; the CFDIs applied to it are free again.</summary>
         public static bool CancelarSolicitud(uint id)
         {
-            return Db.InTransaction((cn, tx) => Pendiente(cn, tx, id) && cn.Execute("DELETE FROM SolicitudCFDI WHERE IdSolicitud = @id; "
-                + "UPDATE SolicitudNotaCredito SET Status = @cancelada WHERE Id = @id", Args(new { id }), tx) > 0);
+            return Db.InTransaction((cn, tx) => Pendiente(cn, tx, id)
+                && cn.Execute("DELETE FROM SolicitudCFDI WHERE IdSolicitud = @id; UPDATE SolicitudNotaCredito SET Status = @cancelada WHERE Id = @id", Args(new { id }), tx) > 0);
         }
 
-        /// <summary>Cancels a line of a pending request, which keeps the total of the others.</summary>
         public static bool CancelarDetalleSolicitud(uint id)
         {
             return Db.InTransaction((cn, tx) =>
@@ -171,36 +160,29 @@ namespace Nyx.DataLibrary
             });
         }
 
-        /// <summary>
-        /// Applies a pending request: each active line becomes a paid credit-note payment (with the method given) of
-        /// its purchase (the request's when it names none), which must be processed; the credit-note CFDIs applied
-        /// to the request are assigned to its purchase.
-        /// </summary>
+        /// <summary>Each line becomes a paid credit-note payment of its processed purchase (else the request's); its CFDIs go to that purchase.</summary>
         public static bool ProcesarSolicitudNC(SolicitudNotaCredito registro, uint idMetodoPago)
         {
             var ok = registro != null && Db.InTransaction((cn, tx) =>
             {
                 var s = cn.QueryFirstOrDefault<SolicitudNotaCredito>("SELECT * FROM SolicitudNotaCredito WHERE Id = @Id AND Status = @pendiente FOR UPDATE", Args(new { registro.Id }), tx);
                 var lineas = cn.Query<SolicitudNCDetalle>("SELECT * FROM SolicitudNCDetalle WHERE IdSolicitud = @Id AND Status <> @cancelada", Args(new { registro.Id }), tx).ToList();
-                if (s == null || lineas.Count == 0) return false;
-                foreach (var d in lineas)
-                    if (cn.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, FechaPago, IdMetodoPago, IdSolicitud, IdDetalleSolicitud, Tipo, Status) "
-                        + "SELECT Id, IdProveedor, @Importe, NOW(), NOW(), @idMetodoPago, @IdSolicitud, @Id, @tipo, @autorizado FROM Compra WHERE Id = @compra AND Status = @procesada",
-                        new { d.Importe, idMetodoPago, d.IdSolicitud, d.Id, compra = d.IdCompra == 0 ? s.IdOrigen : d.IdCompra, tipo = TipoPagoProveedor.NotaCredito,
-                            autorizado = StatusPagoProveedor.Autorizado, procesada = StatusCompra.Procesada }, tx) == 0) return false;
-                cn.Execute("UPDATE ComprobanteProveedor SET IdCompra = @IdOrigen WHERE IdCompra = 0 AND Tipo = @egreso AND Id IN (SELECT IdComprobante FROM SolicitudCFDI WHERE IdSolicitud = @Id)",
-                    new { s.IdOrigen, s.Id, egreso = TipoComprobanteProveedor.Egreso }, tx);
-                return cn.Execute("UPDATE SolicitudNotaCredito SET Status = @procesada WHERE Id = @Id", Args(new { s.Id }), tx) > 0;
+                return s != null && lineas.Count > 0 && lineas.All(d => cn.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, FechaPago, IdMetodoPago, "
+                    + "IdSolicitud, IdDetalleSolicitud, Tipo, Status) SELECT Id, IdProveedor, @Importe, NOW(), NOW(), @idMetodoPago, @IdSolicitud, @Id, @tipo, @autorizado FROM Compra "
+                    + "WHERE Id = @compra AND Status = @comprada", new { d.Importe, idMetodoPago, d.IdSolicitud, d.Id, compra = d.IdCompra == 0 ? s.IdOrigen : d.IdCompra,
+                        tipo = TipoPagoProveedor.NotaCredito, autorizado = StatusPagoProveedor.Autorizado, comprada = StatusCompra.Procesada }, tx) > 0)
+                    && cn.Execute("UPDATE ComprobanteProveedor SET IdCompra = @IdOrigen WHERE IdCompra = 0 AND Tipo = @egreso AND Id IN (SELECT IdComprobante FROM SolicitudCFDI "
+                        + "WHERE IdSolicitud = @Id); UPDATE SolicitudNotaCredito SET Status = @procesada WHERE Id = @Id", Args(new { s.IdOrigen, s.Id }), tx) > 0;
             });
             if (ok) registro.Status = StatusSolicitudNC.Procesada;
             return ok;
         }
 
-        /// <summary>Undoes the processing of the requests: the payments it applied are cancelled and they are pending again.</summary>
+        /// <summary>Cancels the payments that processing the requests applied; they are pending again.</summary>
         public static SolicitudesNotasCreditokeep DesaplicarPagosChequess(uint[] ids, IDbConnection cn, IDbTransaction tx)
         {
-            if (ids == null || ids.Length == 0) return new SolicitudesNotasCreditokeep();
             SolicitudesNotasCreditokeep r = null;
+            if (ids == null || ids.Length == 0) return new SolicitudesNotasCreditokeep();
             if (cn == null)
             {
                 Db.InTransaction((c, t) => (r = DesaplicarPagosChequess(ids, c, t)) != null);
@@ -213,18 +195,17 @@ namespace Nyx.DataLibrary
         }
 
         /// <summary>
-        /// Applies the credit-note CFDIs to the pending requests, in order: each CFDI with its whole balance but the last
-        /// (cfdiultimo), which gives montoaenviardecfdi; together they must give montoasolventar, all of it taken by
-        /// what the requests still lack. Returns the requests, or null when nothing was applied.
+        /// Applies the CFDIs in order to what the pending requests lack: each with its balance, but cfdiultimo with
+        /// montoaenviardecfdi; all of montoasolventar must be taken. The requests, or null.
         /// </summary>
         public static SolicitudesNotasCreditokeep GuardarSolicitudNotaCreditoDOS(uint[] idComprobantes, uint[] idSolicitudes, decimal montodeotrosidscfdi, decimal montoaenviardecfdi,
             decimal montoasolventar, uint cfdiultimo)
         {
             SolicitudesNotasCreditokeep r = null;
-            var ok = idComprobantes?.Length > 0 && idSolicitudes?.Length > 0 && montodeotrosidscfdi + montoaenviardecfdi == montoasolventar && Db.InTransaction((cn, tx) =>
+            return idComprobantes?.Length > 0 && idSolicitudes?.Length > 0 && montodeotrosidscfdi + montoaenviardecfdi == montoasolventar && Db.InTransaction((cn, tx) =>
             {
                 var cfdis = cn.Query<ComprobanteProveedor>(Cfdis + " WHERE c.Id IN @idComprobantes AND c.Status = @activo AND c.Tipo = @egreso ORDER BY c.Id FOR UPDATE",
-                    new { idComprobantes, activo = Status.Activo, egreso = TipoComprobanteProveedor.Egreso }, tx).ToList();
+                    Args(new { idComprobantes }), tx).ToList();
                 var faltan = cn.Query<SolicitudNotaCredito>("SELECT s.Id, s.Importe - COALESCE((SELECT SUM(a.Importe) FROM SolicitudCFDI a WHERE a.IdSolicitud = s.Id), 0) AS Importe "
                     + "FROM SolicitudNotaCredito s WHERE s.Id IN @idSolicitudes AND s.Status = @pendiente ORDER BY s.Id FOR UPDATE", Args(new { idSolicitudes }), tx).ToList();
                 var da = cfdis.Select(c => c.Id == cfdiultimo ? montoaenviardecfdi : c.Saldo).ToArray();
@@ -241,40 +222,38 @@ namespace Nyx.DataLibrary
                     }
                 r = Solicitudes(cn, tx, idSolicitudes);
                 return da.All(x => x == 0);
-            });
-            return ok ? r : null;
+            }) ? r : null;
         }
 
-        /// <summary>Takes the CFDIs off the requests (each pair), which frees their balance; unapplies the requests first when desunir.</summary>
+        /// <summary>Takes the CFDIs off the requests (unapplied first when desunir), which frees their balance.</summary>
         static SolicitudesNotasCreditokeep Quitar(uint[] idSolicitudes, IEnumerable<uint> idComprobantes, bool desunir)
         {
-            SolicitudesNotasCreditokeep r = null;
+            var r = new SolicitudesNotasCreditokeep();
             var ids = idComprobantes.ToArray();
-            if (idSolicitudes == null || idSolicitudes.Length == 0 || ids.Length == 0) return new SolicitudesNotasCreditokeep();
-            Db.InTransaction((cn, tx) =>
-            {
-                if (desunir) DesaplicarPagosChequess(idSolicitudes, cn, tx);
-                cn.Execute("DELETE FROM SolicitudCFDI WHERE IdSolicitud IN @idSolicitudes AND IdComprobante IN @ids", new { idSolicitudes, ids }, tx);
-                r = Solicitudes(cn, tx, idSolicitudes);
-                return true;
-            });
+            if (idSolicitudes?.Length > 0 && ids.Length > 0)
+                Db.InTransaction((cn, tx) =>
+                {
+                    if (desunir) DesaplicarPagosChequess(idSolicitudes, cn, tx);
+                    cn.Execute("DELETE FROM SolicitudCFDI WHERE IdSolicitud IN @idSolicitudes AND IdComprobante IN @ids", new { idSolicitudes, ids }, tx);
+                    r = Solicitudes(cn, tx, idSolicitudes);
+                    return true;
+                });
             return r;
         }
 
-        /// <summary>Takes the CFDI llenarId off the requests ids (the balances come from the applications left).</summary>
+        // The status and balances the screens send are not needed: the balances come from the applications left.
+
         public static SolicitudesNotasCreditokeep BajaCfdiDeSolicitud(uint[] ids, string status, decimal saldo, uint llenarId)
         {
             return Quitar(ids, new[] { llenarId }, false);
         }
 
-        /// <summary>Takes the CFDIs off the requests, all but idcfdifijo (the balances come from the applications left).</summary>
         public static SolicitudesNotasCreditokeep BajaCfdiDeSolicitudnormal(uint[] idSolicitudes, uint[] idComprobantes, uint idcfdifijo, decimal saldonocero, decimal saldosicero,
             string estatus)
         {
             return Quitar(idSolicitudes, (idComprobantes ?? new uint[0]).Where(id => id != idcfdifijo), false);
         }
 
-        /// <summary>As BajaCfdiDeSolicitud, once the requests are unapplied from their invoices.</summary>
         public static SolicitudesNotasCreditokeep BajaCfdiDeSolicitudDESUNIRFACTURAS(uint[] ids, string status, decimal saldo, uint llenarId)
         {
             return Quitar(ids, new[] { llenarId }, true);
@@ -288,49 +267,43 @@ namespace Nyx.DataLibrary
         #endregion
 
         #region Aplicaciones de CFDI
-        /// <summary>The applications that meet condicion, page pagina of registros (every one when either is 0).</summary>
-        static SolicitudCFDIS Aplicaciones(string condicion, DynamicParameters p, uint pagina, uint registros)
+        static SolicitudCFDIS Aplicaciones(string condicion, uint pagina, uint registros, params object[] filtro)
         {
-            return new SolicitudCFDIS(Db.Query<SolicitudCFDI>("SELECT a.* FROM SolicitudCFDI a JOIN SolicitudNotaCredito s ON s.Id = a.IdSolicitud" + condicion + " ORDER BY a.Id",
-                p, pagina, registros));
+            var p = new DynamicParameters();
+            return new SolicitudCFDIS(Db.Query<SolicitudCFDI>("SELECT a.* FROM SolicitudCFDI a JOIN SolicitudNotaCredito s ON s.Id = a.IdSolicitud" + Db.Filtro(p, filtro) + condicion
+                + " ORDER BY a.Id", p, pagina, registros));
         }
 
-        static SolicitudLammarrowsTotal2 Total(string condicion, object args, uint pagina, uint registros)
+        static SolicitudLammarrowsTotal2 Total(uint pagina, uint registros, string columna, uint id)
         {
-            var todas = Aplicaciones(condicion, new DynamicParameters(args), 0, 0);
+            var todas = Aplicaciones("", 0, 0, columna + " = {0}", id);
             return new SolicitudLammarrowsTotal2 { Registros = todas.Count, Total = todas.Sum(a => a.Importe),
                 Filas = pagina > 0 && registros > 0 ? new SolicitudCFDIS(todas.Skip((int)((pagina - 1) * registros)).Take((int)registros)) : todas };
         }
 
-        /// <summary>The CFDIs applied to the request, how many and their total.</summary>
         public static SolicitudLammarrowsTotal2 consultadesolicitud(uint idSolicitud, uint pagina, uint registros)
         {
-            return Total(" WHERE a.IdSolicitud = @idSolicitud", new { idSolicitud }, pagina, registros);
+            return Total(pagina, registros, "a.IdSolicitud", idSolicitud);
         }
 
-        /// <summary>The requests the CFDI is applied to, how many and their total.</summary>
         public static SolicitudLammarrowsTotal2 consultadeltotalrowsCFDI(uint idComprobante, uint pagina, uint registros)
         {
-            return Total(" WHERE a.IdComprobante = @idComprobante", new { idComprobante }, pagina, registros);
+            return Total(pagina, registros, "a.IdComprobante", idComprobante);
         }
 
-        /// <summary>The applications of the request, supplier and CFDI given (0: any).</summary>
         public static SolicitudCFDIS consultaCFDI(uint idSolicitud, uint idProveedor, uint idComprobante, uint pagina, uint registros)
         {
-            var p = new DynamicParameters();
-            return Aplicaciones(Db.Filtro(p, "a.IdSolicitud = {0}", idSolicitud, "s.IdProveedor = {0}", idProveedor, "a.IdComprobante = {0}", idComprobante), p, pagina, registros);
+            return Aplicaciones("", pagina, registros, "a.IdSolicitud = {0}", idSolicitud, "s.IdProveedor = {0}", idProveedor, "a.IdComprobante = {0}", idComprobante);
         }
 
-        /// <summary>The applications of the requests (of the request and supplier given, 0: any) settled by more than one CFDI.</summary>
+        /// <summary>The applications of the requests settled by more than one CFDI.</summary>
         public static SolicitudCFDIS consultasolocitudquetienevariasCFDI(uint idSolicitud, uint idProveedor, uint pagina, uint registros)
         {
-            var p = new DynamicParameters();
-            return Aplicaciones(Db.Filtro(p, "a.IdSolicitud = {0}", idSolicitud, "s.IdProveedor = {0}", idProveedor)
-                + " AND a.IdSolicitud IN (SELECT IdSolicitud FROM SolicitudCFDI GROUP BY IdSolicitud HAVING COUNT(DISTINCT IdComprobante) > 1)", p, pagina, registros);
+            return Aplicaciones(" AND a.IdSolicitud IN (SELECT IdSolicitud FROM SolicitudCFDI GROUP BY IdSolicitud HAVING COUNT(DISTINCT IdComprobante) > 1)", pagina, registros,
+                "a.IdSolicitud = {0}", idSolicitud, "s.IdProveedor = {0}", idProveedor);
         }
         #endregion
 
-        #region Reportes
         public static GenPdf2s GenReportedos(uint id)
         {
             return DAComprobanteProveedor.GenReportedos(id);
@@ -345,6 +318,5 @@ namespace Nyx.DataLibrary
         {
             return DAComprobanteProveedor.GenReportedosidcom(id);
         }
-        #endregion
     }
 }

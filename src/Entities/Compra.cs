@@ -8,15 +8,11 @@ namespace Nyx.Entities
     {
         Todos = 0,
         Pendiente = 1,
-        /// <summary>Received: its stock entered and its payments were planned.</summary>
         Procesada = 2,
         Cancelada = 3
     }
 
-    /// <summary>
-    /// A purchase received from a supplier, against an order or not: Importe is the total of its active lines and
-    /// Impuesto the tax on it. The report copy (CompraInfo) writes the protected fields behind the properties.
-    /// </summary>
+    /// <summary>A purchase from a supplier; the report copy (CompraInfo) writes the protected fields behind the properties.</summary>
     public class Compra
     {
         protected uint _idOrden, _idSucursal, _idProveedor, _idPolitica;
@@ -58,7 +54,6 @@ namespace Nyx.Entities
         public StatusCompra Status { get; set; }
     }
 
-    /// <summary>The cost an article was last bought at: in which purchase, from which supplier and when.</summary>
     public class ArticuloCompra
     {
         public uint IdArticulo { get; set; }

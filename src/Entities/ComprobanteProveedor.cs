@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Nyx.Entities
 {
-    /// <summary>Kind of supplier CFDI: an invoice (income) or a credit note (egress); Todos means "any" in a filter.</summary>
+    /// <summary>Todos means "any" in a filter.</summary>
     public enum TipoComprobanteProveedor
     {
         Todos = 0,
@@ -13,16 +13,12 @@ namespace Nyx.Entities
         NotaCredito = Egreso
     }
 
-    /// <summary>
-    /// A CFDI a supplier issued (imported with its XML's data): assigned to a purchase (IdCompra, 0: free) and applied
-    /// to credit-note requests for part of its total (Saldo is what is left to apply).
-    /// </summary>
+    /// <summary>A supplier's CFDI: its purchase (0: free) and Saldo, what is not applied to requests.</summary>
     public class ComprobanteProveedor
     {
         public uint Id { get; set; }
         public uint IdCompra { get; set; }
         public uint IdProveedor { get; set; }
-        /// <summary>The issuer's RFC.</summary>
         public string Emisor { get; set; }
         public DateTime Fecha { get; set; }
         public string Serie { get; set; }
@@ -44,7 +40,6 @@ namespace Nyx.Entities
         public SolicitudCFDIS Solicitudes { get; set; }
     }
 
-    /// <summary>The same, as the search for a CFDI to cancel returns it.</summary>
     public class ComprobanteProveedorCopySol2 : ComprobanteProveedorCopySol { }
 
     public class ComprobantesProveedor : List<ComprobanteProveedor>
@@ -56,7 +51,6 @@ namespace Nyx.Entities
         public ComprobantesProveedor(IEnumerable<ComprobanteProveedor> list) : base(list) { }
     }
 
-    /// <summary>Supplier CFDIs by kind and date.</summary>
     public class ComprobantesProveedorC : List<ComprobanteProveedor>
     {
         public ComprobantesProveedorC() { }

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 namespace Nyx.Entities
 {
-    /// <summary>
-    /// A row of the purchasing reports (payment requests vs invoices, supplier statement): a purchase, one of its
-    /// payments and, for a credit-note payment, its request and line.
-    /// </summary>
+    /// <summary>A row of the purchasing reports: a purchase, a payment and its credit-note request.</summary>
     public class GenPdf2
     {
         public int IdCompras { get; set; }
@@ -51,7 +48,6 @@ namespace Nyx.Entities
         public GenPdf2s(IEnumerable<GenPdf2> list) : base(list) { }
     }
 
-    /// <summary>The purchases a request names, before it is applied.</summary>
     public class AntesGenPdf2s : List<GenPdf2>
     {
         public AntesGenPdf2s() { }
@@ -70,7 +66,6 @@ namespace Nyx.Entities
         public GenPdf2reporteVfVps(IEnumerable<GenPdf2> list) : base(list) { }
     }
 
-    /// <summary>The supplier statement's purchases and their movements.</summary>
     public class ReporteGasTs : List<GenPdf2>
     {
         public ReporteGasTs() { }

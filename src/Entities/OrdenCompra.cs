@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Nyx.Entities
 {
-    /// <summary>Kind of purchase order: the order itself or a quotation asked of the supplier; Todos means "any".</summary>
+    /// <summary>Todos means "any" in a filter.</summary>
     public enum TipoOrdenCompra
     {
         Todos = 0,
@@ -21,7 +21,6 @@ namespace Nyx.Entities
         Surtida = 3
     }
 
-    /// <summary>A purchase order to a supplier under a purchase policy; Importe is the total of its active lines.</summary>
     public class OrdenCompra
     {
         public uint Id { get; set; }
@@ -41,7 +40,6 @@ namespace Nyx.Entities
         public DetallesOrdenCompra Detalles { get; set; }
     }
 
-    /// <summary>An order as the receiving searches list it, with its supplier's name.</summary>
     public class OrdenCompraDOS : OrdenCompra
     {
         public string NombreProveedor { get; set; }

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 
 namespace Nyx.Entities
 {
-    /// <summary>
-    /// Whether a supplier payment may be paid: planned (pending), authorized or cancelled. Paying it keeps its
-    /// status and records the method and date. Todos means "any" in a filter.
-    /// </summary>
+    /// <summary>Whether a payment may be paid (paying keeps it); Todos means "any" in a filter.</summary>
     public enum StatusPagoProveedor
     {
         Todos = 0,
@@ -19,17 +16,11 @@ namespace Nyx.Entities
     public enum TipoPagoProveedor
     {
         Todos = 0,
-        /// <summary>An instalment planned from the purchase policy's term.</summary>
         Parcialidad = 1,
-        /// <summary>A credit note applied to the purchase.</summary>
         NotaCredito = 2
     }
 
-    /// <summary>
-    /// A payment owed to a supplier for a purchase, due on FechaProgramada. It is paid when it has a payment method
-    /// (and FechaPago): by cheque (IdCheque), by transfer, with a credit-note CFDI (IdNota) or by a processed
-    /// credit-note request.
-    /// </summary>
+    /// <summary>A payment owed to a supplier for a purchase; paid when it has a method (and FechaPago).</summary>
     public class PagoProveedor
     {
         public uint Id { get; set; }
@@ -45,7 +36,6 @@ namespace Nyx.Entities
         /// <summary>The credit-note request and line whose processing applied it (0: none).</summary>
         public uint IdSolicitud { get; set; }
         public uint IdDetalleSolicitud { get; set; }
-        /// <summary>Order in which authorized payments are to be paid (lower first).</summary>
         public int Prioridad { get; set; }
         public string Observaciones { get; set; }
         public TipoPagoProveedor Tipo { get; set; }
@@ -74,7 +64,6 @@ namespace Nyx.Entities
         public PagosProveedor(IEnumerable<PagoProveedor> list) : base(list) { }
     }
 
-    /// <summary>Authorized payments in the order they are to be paid (their Prioridad).</summary>
     public class PagosPrioridad : List<PagoProveedor>
     {
         public PagosPrioridad() { }
@@ -84,7 +73,6 @@ namespace Nyx.Entities
         public PagosPrioridad(IEnumerable<PagoProveedor> list) : base(list) { }
     }
 
-    /// <summary>Supplier cheques to present to the bank.</summary>
     public class ChequeProveedorPresentt : List<ChequeProveedor>
     {
         public ChequeProveedorPresentt() { }

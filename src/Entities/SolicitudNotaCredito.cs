@@ -8,16 +8,11 @@ namespace Nyx.Entities
     {
         Todos = 0,
         Pendiente = 1,
-        /// <summary>Applied to its purchases as credit-note payments.</summary>
         Procesada = 2,
         Cancelada = 3
     }
 
-    /// <summary>
-    /// A request to a supplier for a credit note on a purchase (IdOrigen; its warehouse movements may generate it),
-    /// in lines of a category (return, rebate...) each applied to a purchase. The supplier's credit-note CFDIs settle
-    /// it (SolicitudCFDI); Importe is the total of its active lines.
-    /// </summary>
+    /// <summary>A request to a supplier for a credit note on a purchase, in lines; its CFDIs settle it (SolicitudCFDI).</summary>
     public class SolicitudNotaCredito
     {
         public uint Id { get; set; }
@@ -40,10 +35,9 @@ namespace Nyx.Entities
         public SolicitudesNCDetalle Detalle { get; set; }
     }
 
-    /// <summary>A request as the CFDI screens send and list it.</summary>
     public class SolicitudNotaCreditoKeep : SolicitudNotaCredito { }
 
-    /// <summary>A line of a request: an amount of a category (Desglose, e.g. "Compras / Devoluciones") for a purchase.</summary>
+    /// <summary>An amount of a category (Desglose, e.g. "Compras / Devoluciones") for a purchase.</summary>
     public class SolicitudNCDetalle
     {
         public uint Id { get; set; }
@@ -82,7 +76,6 @@ namespace Nyx.Entities
         public SolicitudesNotasCreditokeep(IEnumerable<SolicitudNotaCreditoKeep> list) : base(list) { }
     }
 
-    /// <summary>Requests as their search (and its report) lists them.</summary>
     public class SolicitudesNotasCreditokeepPDF : List<SolicitudNotaCreditoKeep>
     {
         public SolicitudesNotasCreditokeepPDF() { }

@@ -182,8 +182,8 @@ namespace Nyx.Tests
         public void ComprasPdf_RequestVsInvoices_AndSupplierStatement_WithItsTotals()
         {
             Web.SignIn();
-            var c = PorPagar();
-            api.AplicarPagoProveedor(new PagoCompraModel { IdPago = Pagos(c.Id)[0].Id, IdMetodoPago = Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('Cheque')"), Importe = 1000, Cheque = new ChequeProveedor { Folio = "ch" } });
+            var c = PorPagar(2);
+            api.AplicarPagoProveedor(new PagoCompraModel { IdPago = Pagos(c.Id)[0].Id, IdMetodoPago = Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('Cheque')"), Importe = 580, Cheque = new ChequeProveedor { Folio = "ch" } });
             var s = Solicitud(c, "Otros / Bonificaciones", 60);
             api.GuardarDetalleSolicitud(new SolicitudNCDetalleModel { Solicitud = s, Detalle = new SolicitudNCDetalle { IdCompra = PorPagar().Id, Importe = 5 } });
             api.ProcesarSolicitudNC(s);
@@ -194,8 +194,8 @@ namespace Nyx.Tests
             Pdf(m => m.ProyectoGasparTOld(c.IdProveedor, hoy, hoy, hoy));
             Assert.Equal(1160m, DAComprobanteProveedor.ReporteGasparUno(c.IdProveedor, hoy, hoy).Single().ImporteCompra);
             var movimientos = DAComprobanteProveedor.ReporteGasparDos(c.IdProveedor, c.Id, hoy, hoy);
-            Assert.Equal(new[] { "Cheque|1000", "Nota de Credito|60" }, movimientos.Select(m => m.MetodoPago + "|" + m.Pago.ToString("0")));
-            Assert.Equal(100m, movimientos[1].SaldoActualDes);
+            Assert.Equal(new[] { "Cheque|580", "Nota de Credito|60" }, movimientos.Select(m => m.MetodoPago + "|" + m.Pago.ToString("0")));
+            Assert.Equal(520m, movimientos[1].SaldoActualDes);
             var nota = movimientos[1];
             Assert.Equal(60m, DAComprobanteProveedor.ReporteGasparTres(c.IdProveedor, c.Id, nota.Id, (uint)nota.IdSSol, hoy, hoy).Single().Bonificacion);
             Assert.Empty(DAComprobanteProveedor.ReporteGasparUno(c.IdProveedor, "2026-01-01", "2026-01-02"));

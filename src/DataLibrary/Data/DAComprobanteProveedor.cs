@@ -7,10 +7,7 @@ using Nyx.Entities;
 
 namespace Nyx.DataLibrary.Data
 {
-    /// <summary>
-    /// The rows of the purchasing reports: the paid payments of purchases (with the cheque's bank, and for a credit
-    /// note its request and line), the purchases a credit-note request is applied to, and the supplier statement.
-    /// </summary>
+    /// <summary>The rows of the purchasing reports: purchases with their paid payments.</summary>
     public static class DAComprobanteProveedor
     {
         const string Pagado = "(SELECT COALESCE(SUM(Importe), 0) FROM PagoProveedor WHERE IdCompra = c.Id AND IdMetodoPago <> 0 AND Status <> @cancelado)";
@@ -36,13 +33,11 @@ namespace Nyx.DataLibrary.Data
             return Db.Query<GenPdf2>(sql, p);
         }
 
-        /// <summary>The purchase's rows (only those of the request, when idSolicitud is given).</summary>
         static List<GenPdf2> DeCompra(uint idCompra, uint idSolicitud)
         {
             return Consulta(Filas + " WHERE c.Id = @idCompra AND (@idSolicitud = 0 OR p.IdSolicitud = @idSolicitud) ORDER BY p.FechaPago, p.Id", new { idCompra, idSolicitud });
         }
 
-        /// <summary>The purchases the request was applied to (IdCompras).</summary>
         static List<GenPdf2> Aplicada(uint idSolicitud)
         {
             return Consulta("SELECT DISTINCT IdCompra AS IdCompras FROM PagoProveedor WHERE IdSolicitud = @idSolicitud AND Status <> @cancelado ORDER BY IdCompra", new { idSolicitud });
@@ -53,7 +48,6 @@ namespace Nyx.DataLibrary.Data
             return new GenPdf2reporteVfVps(Aplicada(idSolicitud));
         }
 
-        /// <summary>Every paid payment of the purchase.</summary>
         public static GenPdf2reporteVfVps GenReporteVariasFacturasdelProveedorre(uint idCompra, uint idSolicitud)
         {
             return new GenPdf2reporteVfVps(DeCompra(idCompra, 0));
@@ -78,20 +72,19 @@ namespace Nyx.DataLibrary.Data
                 new { idSolicitud }));
         }
 
-        /// <summary>The purchase's payments that the request applied.</summary>
         public static GenPdf2s GenReportedosidcomprassolosolicitudaplicada(uint idSolicitud, uint idCompra)
         {
             return new GenPdf2s(DeCompra(idCompra, idSolicitud));
         }
 
-        /// <summary>A report date as the screens send it ("yyyy-MM-dd"); MinValue (no bound) when it is not one.</summary>
+        /// <summary>"yyyy-MM-dd"; MinValue (no bound) when it is not a date.</summary>
         static DateTime Fecha(string s)
         {
             DateTime d;
             return DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : DateTime.MinValue;
         }
 
-        /// <summary>The supplier's processed purchases dated between the dates, with their total and the supplier's name.</summary>
+        /// <summary>The supplier's processed purchases dated between the dates.</summary>
         public static ReporteGasTs ReporteGasparUno(uint idProveedor, string fecha1, string fecha2)
         {
             var p = new DynamicParameters(new { idProveedor });
@@ -99,7 +92,6 @@ namespace Nyx.DataLibrary.Data
                 + Db.Filtro(p, "c.Fecha >= {0}", Fecha(fecha1), "c.Fecha < {0}", Db.Hasta(Fecha(fecha2))) + " AND c.IdProveedor = @idProveedor AND c.Status = @procesada ORDER BY c.Fecha, c.Id", p));
         }
 
-        /// <summary>The purchase's payments made between the dates.</summary>
         public static ReporteGasTTs ReporteGasparDos(uint idProveedor, uint idCompra, string fecha1, string fecha2)
         {
             var p = new DynamicParameters(new { idProveedor, idCompra });
@@ -107,7 +99,7 @@ namespace Nyx.DataLibrary.Data
                 + " AND c.Id = @idCompra AND c.IdProveedor = @idProveedor ORDER BY p.FechaPago, p.Id", p));
         }
 
-        /// <summary>The credit-note payment of the request's line on the purchase, made between the dates.</summary>
+        /// <summary>The credit-note payment of the request's line.</summary>
         public static ReporteGasTTs ReporteGasparTres(uint idProveedor, uint idCompra, uint idSolicitud, uint idSSol, string fecha1, string fecha2)
         {
             var p = new DynamicParameters(new { idProveedor, idCompra, idSolicitud, idSSol });
