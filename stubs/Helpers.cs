@@ -1,10 +1,13 @@
-// Stand-in for the Telnotra/Zeion configuration, helper, log and exception pieces: settings come
-// from Web.config appSettings, the log is a text file under App_Data.
+// Stand-in for the Telnotra/Zeion configuration, helper, log, exception and transaction pieces: settings
+// come from Web.config appSettings (folders under the site root), the log is a text file under App_Data.
 using System;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using MySqlConnector;
 
 namespace Telnotra.Configuration
 {
@@ -14,12 +17,31 @@ namespace Telnotra.Configuration
         {
             return ConfigurationManager.AppSettings[key];
         }
+
+        internal static string GetFolder(string key, string defaultPath)
+        {
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, GetString(key) ?? defaultPath);
+            Directory.CreateDirectory(path);
+            return path;
+        }
     }
+
+    public class MVCGlobals
+    {
+        public static string PathTemporal { get { return ConfigHelper.GetFolder("Nyx.Temporal", "App_Data/Temp"); } }
+
+        public static string NombreProyecto { get { return ConfigHelper.GetString("Nyx.AppName"); } }
+    }
+}
+
+namespace Zeion.Configuration
+{
+    public class MVCGlobals : Telnotra.Configuration.MVCGlobals { }
 }
 
 namespace Telnotra.Helpers
 {
-    public static class ResourceHelper
+    public class ResourceHelper
     {
         public static object GetAppSetting(string key)
         {
@@ -34,6 +56,83 @@ namespace Telnotra.Helpers
         {
             if (string.IsNullOrWhiteSpace(s)) return null;
             return s.Split(new[] { ',', ';', '|', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(uint.Parse).ToArray();
+        }
+
+        static readonly string[] Unidades = (" un dos tres cuatro cinco seis siete ocho nueve diez once doce trece catorce quince dieciséis"
+            + " diecisiete dieciocho diecinueve veinte veintiún veintidós veintitrés veinticuatro veinticinco veintiséis veintisiete"
+            + " veintiocho veintinueve").Split(' ');
+        static readonly string[] Decenas = "   treinta cuarenta cincuenta sesenta setenta ochenta noventa".Split(' ');
+        static readonly string[] Centenas = (" ciento doscientos trescientos cuatrocientos quinientos seiscientos setecientos"
+            + " ochocientos novecientos").Split(' ');
+
+        /// <summary>1521.5 gives "mil quinientos veintiún pesos 50/100 M.N.".</summary>
+        public static string ToWords(this decimal importe)
+        {
+            importe = Math.Round(importe, 2);
+            var pesos = (long)Math.Truncate(importe);
+            return string.Format("{0}{1} {2:00}/100 M.N.", Palabras(pesos),
+                pesos == 1 ? " peso" : pesos > 0 && pesos % 1000000 == 0 ? " de pesos" : " pesos", (int)((importe - pesos) * 100));
+        }
+
+        static string Palabras(long n)
+        {
+            long m = n / 1000000, k = n / 1000 % 1000;
+            var s = (m == 0 ? "" : m == 1 ? "un millón " : Palabras(m) + " millones ") + (k == 0 ? "" : k == 1 ? "mil " : Cientos(k) + " mil ");
+            return n == 0 ? "cero" : (s + Cientos(n % 1000)).Trim();
+        }
+
+        static string Cientos(long n)
+        {
+            if (n == 100) return "cien";
+            long r = n % 100;
+            var d = r < 30 ? Unidades[r] : Decenas[r / 10] + (r % 10 > 0 ? " y " + Unidades[r % 10] : "");
+            return (Centenas[n / 100] + " " + d).Trim();
+        }
+    }
+
+    public class AssemblyUtility
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static string GetApplicationVersionNumber()
+        {
+            return Assembly.GetCallingAssembly().GetName().Version.ToString();
+        }
+    }
+}
+
+namespace Zeion.Helpers
+{
+    public class ResourceHelper : Telnotra.Helpers.ResourceHelper { }
+
+    public class AssemblyUtility : Telnotra.Helpers.AssemblyUtility { }
+
+    public static class Utilities
+    {
+        public static uint[] FromStringToUIntArray(this string s) { return Telnotra.Helpers.Utilities.FromStringToUIntArray(s); }
+    }
+}
+
+namespace Zeion.Data.Wrappers
+{
+    /// <summary>A connection and its transaction; disposed uncommitted, it rolls back.</summary>
+    public class TransactionWrapper : IDisposable
+    {
+        public MySqlConnection Connection { get; private set; }
+        public MySqlTransaction Transaction { get; private set; }
+
+        public TransactionWrapper(string connectionString)
+        {
+            Connection = new MySqlConnection(connectionString);
+            Connection.Open();
+            Transaction = Connection.BeginTransaction();
+        }
+
+        public void Commit() { Transaction.Commit(); }
+
+        public void Dispose()
+        {
+            Transaction.Dispose();
+            Connection.Dispose();
         }
     }
 }
@@ -81,6 +180,6 @@ namespace Zeion.Log
 // Namespaces the code imports with nothing of them in use.
 namespace Telnotra.DataLibrary { internal static class Namespace { } }
 namespace Telnotra.Entities.Views { internal static class Namespace { } }
-namespace Telnotra.Mail { internal static class Namespace { } }
 namespace Telnotra.MVC { internal static class Namespace { } }
 namespace WebMatrix.WebData { internal static class Namespace { } }
+namespace Zeion.Extensors { internal static class Namespace { } }

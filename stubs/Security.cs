@@ -21,6 +21,12 @@ namespace Telnotra.Security
         public bool IsValid { get { return Expira > DateTime.Now; } }
     }
 
+    /// <summary>Who queued a background task.</summary>
+    public class TelnotraPrincipal
+    {
+        public TelnotraPassport Passport { get; set; }
+    }
+
     public class TelnotraSecurityException : TelnotraException
     {
         public TelnotraSecurityException(string message) : base(message) { }
@@ -100,11 +106,15 @@ namespace Telnotra.Security
             HttpContext.Current.Response.Cookies.Set(cookie);
         }
 
-        /// <summary>The passport whose cookie the current request carries, or null.</summary>
+        /// <summary>The passport of the background task this thread runs.</summary>
+        [ThreadStatic] internal static TelnotraPassport TaskPassport;
+
+        /// <summary>The passport whose cookie the current request carries (or the task's), or null.</summary>
         public static TelnotraPassport GetCurrentPassport()
         {
             var context = HttpContext.Current;
-            var cookie = context == null ? null : context.Request.Cookies[CookieName];
+            if (context == null) return TaskPassport;
+            var cookie = context.Request.Cookies[CookieName];
             if (cookie == null || string.IsNullOrEmpty(cookie.Value)) return null;
             using (var cn = Open())
             using (var cmd = new MySqlCommand("SELECT Token, UserId, Login, Dias, Expira FROM Passport WHERE Token = @p0", cn))
