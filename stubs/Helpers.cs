@@ -1,5 +1,5 @@
 // Stand-in for the Telnotra/Zeion configuration, helper, log and exception pieces: settings come
-// from Web.config appSettings, the log is a text file under App_Data.
+// from Web.config appSettings, the log is a text file under App_Data, layouts are files of the site.
 using System;
 using System.Configuration;
 using System.IO;
@@ -24,6 +24,16 @@ namespace Telnotra.Helpers
         public static object GetAppSetting(string key)
         {
             return Telnotra.Configuration.ConfigHelper.GetString(key);
+        }
+    }
+
+    public static class LayoutHelper
+    {
+        /// <summary>The text of a layout file of the site (path under the site root); empty when there is none.</summary>
+        public static string GetLayout(string path)
+        {
+            var archivo = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
+            return File.Exists(archivo) ? File.ReadAllText(archivo) : string.Empty;
         }
     }
 

@@ -85,6 +85,11 @@ namespace Nyx.DataLibrary
             return Db.Save(registro, "Direccion");
         }
 
+        public static Direccion ObtenerDireccion(uint id)
+        {
+            return Db.First<Direccion>("SELECT * FROM Direccion WHERE Id = @id", new { id });
+        }
+
         static Lugares LugaresDe(string dueno, uint id, Status status)
         {
             return new Lugares(Db.Query<Lugar>("SELECT d.*, l.Descripcion, l.Status FROM " + dueno + "Lugar l JOIN Direccion d ON d.Id = l.IdDireccion"

@@ -30,6 +30,17 @@ namespace Nyx.DataLibrary
                 + " WHERE (@status = 0 OR s.Status = @status) ORDER BY s.Nombre", new { idSucursal, status }));
         }
 
+        public static Sucursales ObtenerSucursales(Status status)
+        {
+            return ObtenerSucursales(new Sucursal { Status = status });
+        }
+
+        /// <summary>The branch of the payment's sale.</summary>
+        public static Sucursal ObtenerSucursalPorPago(uint idPago)
+        {
+            return Db.First<Sucursal>("SELECT s.* FROM Sucursal s JOIN Venta v ON v.IdSucursal = s.Id JOIN Pago p ON p.IdVenta = v.Id WHERE p.Id = @idPago", new { idPago });
+        }
+
         public static Sucursales ObtenerSucursalesPorCiudad(uint idCiudad, Status status)
         {
             return new Sucursales(Db.Query<Sucursal>("SELECT * FROM Sucursal WHERE IdCiudad = @idCiudad AND (@status = 0 OR Status = @status) ORDER BY Nombre",

@@ -12,7 +12,17 @@ namespace Nyx.Entities
         public uint Grupo { get; set; }
         /// <summary>The branch gives technical service.</summary>
         public bool Servicios { get; set; }
+        /// <summary>What the branch may sell: sales and layaways, or only one of them.</summary>
+        public TipoVentaSucursal TipoVenta { get; set; }
+        public uint IdDireccionFacturacion { get; set; }
         public Status Status { get; set; }
+    }
+
+    public enum TipoVentaSucursal
+    {
+        Ambos = 0,
+        Ventas = 1,
+        Apartados = 2
     }
 
     /// <summary>What branches share in BMSucursales.ObtenerSucursalesPorGrupo.</summary>

@@ -26,5 +26,20 @@ namespace Nyx.Properties
         {
             get { return ResourceManager.GetString("DispositivoNoAcceso", Culture); }
         }
+
+        public static string SucursalNoLocalizada
+        {
+            get { return ResourceManager.GetString("SucursalNoLocalizada", Culture); }
+        }
+
+        public static string SucursalModoVentaNoPermitido
+        {
+            get { return ResourceManager.GetString("SucursalModoVentaNoPermitido", Culture); }
+        }
+
+        public static string TipoVentaNoAceptable
+        {
+            get { return ResourceManager.GetString("TipoVentaNoAceptable", Culture); }
+        }
     }
 }

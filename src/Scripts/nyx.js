@@ -71,12 +71,14 @@ var Nyx = (function () {
       return i.value === '' ? 0 : Number(i.value);
     if (f.type === 'list') return i.value.split(',').filter(function (s) { return s.trim() !== ''; }).map(Number);
     if (f.type === 'date') return i.value || null;
+    if (f.type === 'json') return i.value ? JSON.parse(i.value) : null;
     return i.value;
   }
 
   function write(i, f, v) {
     if (f.type === 'bool') i.checked = !!v;
     else if (f.type === 'date') i.value = v ? String(v).substring(0, 10) : '';
+    else if (f.type === 'json') i.value = v === null || v === undefined ? '' : typeof v === 'string' ? v : JSON.stringify(v);
     else i.value = v === null || v === undefined ? '' : v;
   }
 
@@ -100,7 +102,8 @@ var Nyx = (function () {
   function show(out, v) { out.textContent = typeof v === 'string' ? v : JSON.stringify(v, null, 2); }
 
   // cfg: {title, columns: [names], forms: [{title, action, method, fields, flat}], edit: {get, save, cancel,
-  // cancelMany, cancelManyPost (ids in a POST body), base (what a new record starts from), fields}}. A form
+  // cancelMany, cancelManyPost (ids in a POST body), base (what a new record starts from), fields}, load (an id
+  // to open in the edit form)}. A field of type json holds a JSON value (a list of lines, ...). A form
   // answer that is a list fills the table; any other answer is shown as it is.
   function screen(cfg) {
     var host = document.getElementById('nyx') || document.body;
@@ -145,7 +148,7 @@ var Nyx = (function () {
     if (editForm) {
       var buttons = [
         el('button', { text: 'Nuevo', onclick: function () { current = null; editForm.fill({}); } }),
-        el('button', { text: 'Guardar', onclick: function () {
+        edit.save && el('button', { text: 'Guardar', onclick: function () {
           call('POST', edit.save, editForm.values(current || edit.base)).then(function (r) { if (r) { current = r; editForm.fill(r); } show(out, r === null ? 'No se guardó' : r); }).catch(function (e) { show(out, e.message); });
         } })];
       if (edit.cancel) buttons.push(el('button', { text: 'Cancelar', onclick: function () {
@@ -159,7 +162,10 @@ var Nyx = (function () {
     } }));
     host.appendChild(table);
     host.appendChild(out);
+    if (cfg.load) load(cfg.load);
   }
 
-  return { root: root, call: call, form: form, show: show, screen: screen };
+  function num(name, value) { return { name: name, type: 'number', value: value }; }
+
+  return { root: root, call: call, form: form, show: show, screen: screen, num: num };
 })();

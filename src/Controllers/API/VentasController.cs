@@ -735,7 +735,7 @@ namespace Nyx.Controllers.API
                                 if (comprobante2.Tipo != TipoComprobante.NominaTrabajo)
                                 {
                                     Timbre registrotimbre = Nyx.DataLibrary.Data.DAComprobantes.ObtenerTimbre(comprobante2.Id, null);
-                                    decimal facturatotal_xml = ObtenerTotalfacturaxml(Listacomprobantes[0].Id, Listacomprobantes[0].NombreXML);
+                                    decimal facturatotal_xml = ObtenerTotalfacturaxml(comprobante2.Id, comprobante2.NombreXML);
                                     if (comprobante2.Tipo == TipoComprobante.NotaCredito)
                                     {
                                         // Credit notes are voided with a total of 0 instead of the
