@@ -34,7 +34,8 @@ namespace Nyx.DataLibrary
             return cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @id FOR UPDATE", new { id }, tx);
         }
 
-        static DateTime? Dia(DateTime fecha, int mas = 0)
+        /// <summary>The day of fecha (plus mas days); null for MinValue, the "any" of a date filter.</summary>
+        internal static DateTime? Dia(DateTime fecha, int mas = 0)
         {
             return fecha == DateTime.MinValue ? (DateTime?)null : fecha.Date.AddDays(mas);
         }

@@ -2,7 +2,7 @@ using Nyx.Entities;
 
 namespace Nyx.Models
 {
-    /// <summary>Search filter for installations: dated between the dates, of the installer and status (0 / MinValue / Todos: any), with paging.</summary>
+    /// <summary>Search filter for installations, with paging.</summary>
     public class InstalacionesModel
     {
         public System.DateTime FechaInicial { get; set; }
