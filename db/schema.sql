@@ -531,6 +531,205 @@ CREATE TABLE SolicitudNotaCredito (
 
 -- Sales: sales and their lines, deliveries, cancellations, authorizations, installations.
 
+ALTER TABLE Sucursal
+  ADD TipoVenta INT NOT NULL DEFAULT 0,
+  ADD IdDireccionFacturacion INT UNSIGNED NOT NULL DEFAULT 0;
+
+CREATE TABLE Venta (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Tipo INT NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL,
+  IdCliente INT UNSIGNED NOT NULL DEFAULT 0,
+  NombreCliente VARCHAR(200) NULL,
+  IdRazonSocial INT UNSIGNED NOT NULL DEFAULT 0,
+  IdDireccion INT UNSIGNED NOT NULL DEFAULT 0,
+  IdPolitica INT UNSIGNED NOT NULL,
+  IdVendedor INT UNSIGNED NOT NULL DEFAULT 0,
+  RegimenFiscal INT NOT NULL DEFAULT 0,
+  FechaVenta DATETIME NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Facturada INT NOT NULL DEFAULT 2,
+  Cobrada INT NOT NULL DEFAULT 2,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE DetalleVenta (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Descripcion VARCHAR(250) NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  Precio DECIMAL(14,2) NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL,
+  Cancelados INT UNSIGNED NOT NULL DEFAULT 0,
+  Entregados INT UNSIGNED NOT NULL DEFAULT 0,
+  UNIQUE KEY (IdVenta, IdArticulo)
+);
+
+CREATE TABLE Entrega (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  Fecha DATETIME NOT NULL,
+  IdExistenciaFisica INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (IdVenta)
+);
+
+CREATE TABLE Cancelacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL,
+  Tipo INT NOT NULL DEFAULT 1,
+  Fecha DATETIME NOT NULL,
+  Status INT NOT NULL DEFAULT 1,
+  mensaje VARCHAR(500) NULL
+);
+
+CREATE TABLE DetalleCancelacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdCancelacion INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  Precio_dacion DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (IdCancelacion)
+);
+
+CREATE TABLE Autorizacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Tipo INT NOT NULL,
+  Descripcion VARCHAR(250) NULL,
+  Fecha DATETIME NOT NULL,
+  Status INT NOT NULL DEFAULT 1,
+  AutorizadoPor INT UNSIGNED NOT NULL DEFAULT 0,
+  FechaAutorizacion DATETIME NULL,
+  KEY (IdVenta)
+);
+
+CREATE TABLE Instalacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdProveedor INT UNSIGNED NOT NULL,
+  Factura VARCHAR(50) NOT NULL,
+  Fecha DATETIME NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE DetalleInstalacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdInstalacion INT UNSIGNED NOT NULL,
+  IdVenta INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  Costo DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (IdInstalacion),
+  KEY (IdVenta, IdArticulo)
+);
+
+-- What sales read of later modules (extended by them): payments, vouchers and their stamps,
+-- transport orders and what they carry, the lender's credits and cessions.
+CREATE TABLE Pago (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL,
+  IdMovimiento INT UNSIGNED NOT NULL DEFAULT 0,
+  Tipo INT NOT NULL DEFAULT 1,
+  IdMetodoPago INT UNSIGNED NOT NULL DEFAULT 0,
+  Importe DECIMAL(14,2) NOT NULL,
+  FechaPago DATETIME NOT NULL,
+  FechaProgramada DATETIME NOT NULL,
+  Status INT NOT NULL DEFAULT 1,
+  ModificadoPor INT UNSIGNED NOT NULL DEFAULT 0,
+  KEY (IdVenta)
+);
+
+CREATE TABLE Comprobante (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL DEFAULT 0,
+  IdMovimiento INT UNSIGNED NOT NULL DEFAULT 0,
+  IdRazonSocial INT UNSIGNED NOT NULL DEFAULT 0,
+  IdDireccion INT UNSIGNED NOT NULL DEFAULT 0,
+  Tipo INT NOT NULL,
+  Origen INT NOT NULL DEFAULT 1,
+  Serie VARCHAR(10) NULL,
+  Folio INT UNSIGNED NOT NULL DEFAULT 0,
+  RFC VARCHAR(13) NULL,
+  Fecha DATETIME NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  NombreXML VARCHAR(200) NULL,
+  Status INT NOT NULL DEFAULT 0,
+  KEY (IdVenta)
+);
+
+CREATE TABLE Timbre (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdComprobante INT UNSIGNED NOT NULL UNIQUE,
+  UUID VARCHAR(36) NOT NULL,
+  Fecha DATETIME NOT NULL,
+  Status INT NOT NULL DEFAULT 1,
+  CanceladoPor INT UNSIGNED NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrdenTransporte (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Origen INT NOT NULL,
+  IdOrigen INT UNSIGNED NOT NULL,
+  IdChofer INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE EntregaOrden (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdOrdenTransporte INT UNSIGNED NOT NULL,
+  Origen INT NOT NULL,
+  IdOrigen INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE CesionCliente (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL,
+  Saldo DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE DetalleCesion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdVenta INT UNSIGNED NOT NULL,
+  IdCliente INT UNSIGNED NOT NULL DEFAULT 0,
+  NombreCliente VARCHAR(200) NULL,
+  Operacion VARCHAR(50) NULL
+);
+
+-- Stand-ins (stubs/): the CFDI service's ledger of the UUIDs it stamped, the CrediErp service's prospects.
+CREATE TABLE CfdiTimbre (
+  UUID VARCHAR(36) NOT NULL PRIMARY KEY,
+  Rfc VARCHAR(13) NOT NULL,
+  Total DECIMAL(14,2) NOT NULL,
+  Fecha DATETIME NOT NULL,
+  Cancelado TINYINT(1) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE CrediErpProspecto (
+  nIdProspecto INT AUTO_INCREMENT PRIMARY KEY,
+  sApellidoPaterno VARCHAR(60) NOT NULL,
+  sApellidoMaterno VARCHAR(60) NULL,
+  sPrimerNombre VARCHAR(60) NOT NULL,
+  sSegundoNombre VARCHAR(60) NULL,
+  sCalle VARCHAR(150) NULL,
+  sColonia VARCHAR(100) NULL,
+  sCP VARCHAR(10) NULL,
+  sEstadoLug VARCHAR(60) NULL,
+  sMunicipio VARCHAR(100) NULL,
+  sNroInt VARCHAR(20) NULL,
+  sNroExt VARCHAR(20) NULL,
+  sEstado VARCHAR(60) NULL
+);
+
 -- (end of sales)
 
 -- Cash desk: payment methods, banks, registers, till sessions, payments, balances, cheques, insurance, cash cut, counter-receipts.
@@ -691,15 +890,6 @@ CREATE TABLE SolicitudCFDI (
 -- Technical service and expenses.
 
 -- (end of service and expenses)
-
--- Stand-ins (stubs/): the CFDI service's ledger of the UUIDs it stamped.
-CREATE TABLE CfdiTimbre (
-  UUID VARCHAR(36) NOT NULL PRIMARY KEY,
-  Rfc VARCHAR(13) NOT NULL,
-  Total DECIMAL(14,2) NOT NULL,
-  Fecha DATETIME NOT NULL,
-  Cancelado TINYINT(1) NOT NULL DEFAULT 0
-);
 
 -- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.
 INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);

@@ -3,6 +3,22 @@ using System.Collections.Generic;
 
 namespace Nyx.Entities
 {
+    public enum StatusPagoCredito
+    {
+        Todos = 0,
+        Vigente = 1,
+        Cancelado = 2
+    }
+
+    /// <summary>The lender's credit that pays a sale: its balance.</summary>
+    public class CesionCliente
+    {
+        public uint Id { get; set; }
+        public uint IdVenta { get; set; }
+        public decimal Saldo { get; set; }
+        public StatusPagoCredito Status { get; set; }
+    }
+
     /// <summary>State of a ceded credit (the lender-credit module extends it).</summary>
     public enum StatusCreditoRealCesion
     {
@@ -10,11 +26,15 @@ namespace Nyx.Entities
         ReservaVigente = 1
     }
 
-    /// <summary>A credit of a lender's cession file (the lender-credit module extends it).</summary>
     public class DetalleCesion
     {
-        public string Factura { get; set; }
+        public uint Id { get; set; }
+        public uint IdVenta { get; set; }
+        public uint IdCliente { get; set; }
         public string NombreCliente { get; set; }
+        public string Operacion { get; set; }
+        /// <summary>A credit of a lender's cession file (not columns).</summary>
+        public string Factura { get; set; }
         public string Referencia { get; set; }
         public decimal Cedido { get; set; }
         public decimal IVADiferido { get; set; }
