@@ -563,7 +563,14 @@ CREATE TABLE Entrega (
   Fecha DATETIME NOT NULL,
   IdExistenciaFisica INT UNSIGNED NOT NULL DEFAULT 0,
   Status INT NOT NULL DEFAULT 1,
-  KEY (IdVenta)
+  Origen INT NOT NULL DEFAULT 0,
+  IdOrigen INT UNSIGNED NOT NULL DEFAULT 0,
+  IdSucursal INT UNSIGNED NOT NULL DEFAULT 0,
+  IdSucursalSolicita INT UNSIGNED NOT NULL DEFAULT 0,
+  Tipo INT NOT NULL DEFAULT 0,
+  Descripcion VARCHAR(250) NULL,
+  KEY (IdVenta),
+  KEY (Origen, IdOrigen)
 );
 
 CREATE TABLE Cancelacion (
@@ -663,15 +670,20 @@ CREATE TABLE Timbre (
 
 CREATE TABLE OrdenTransporte (
   Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
-  Origen INT NOT NULL,
-  IdOrigen INT UNSIGNED NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL DEFAULT 0,
+  IdVehiculo INT UNSIGNED NOT NULL DEFAULT 0,
   IdChofer INT UNSIGNED NOT NULL DEFAULT 0,
+  KmInicial INT UNSIGNED NOT NULL DEFAULT 0,
+  KmFinal INT UNSIGNED NOT NULL DEFAULT 0,
+  FechaSalida DATETIME NULL,
+  FechaRetorno DATETIME NULL,
   Status INT NOT NULL DEFAULT 1
 );
 
 CREATE TABLE EntregaOrden (
   Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
   IdOrdenTransporte INT UNSIGNED NOT NULL,
+  IdEntrega INT UNSIGNED NOT NULL DEFAULT 0,
   Origen INT NOT NULL,
   IdOrigen INT UNSIGNED NOT NULL,
   IdArticulo INT UNSIGNED NOT NULL,
@@ -730,6 +742,45 @@ CREATE TABLE CrediErpProspecto (
 -- (end of vouchers)
 
 -- Distribution: postal codes, zones, vehicles, stock requests, transport orders.
+-- (Transport orders, their deliveries and what they carry are in the sales section.)
+CREATE TABLE CodigoPostal (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Codigo INT UNSIGNED NOT NULL,
+  Colonia VARCHAR(100) NULL,
+  IdCiudad INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (Codigo)
+);
+
+CREATE TABLE Zona (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Vehiculo (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Descripcion VARCHAR(100) NOT NULL,
+  Placas VARCHAR(20) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Peticion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdSucursal INT UNSIGNED NOT NULL,
+  FechaSolicitud DATETIME NOT NULL,
+  FechaRequerida DATETIME NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE DetallePeticion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdPeticion INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL,
+  Descripcion VARCHAR(250) NULL,
+  Cantidad INT UNSIGNED NOT NULL,
+  KEY (IdPeticion)
+);
 
 -- (end of distribution)
 

@@ -214,7 +214,7 @@ namespace Nyx.DataLibrary
         }
 
         /// <summary>A processed sale with every unit cancelled is Cancelada; a delivering one follows its units.</summary>
-        static bool Estado(IDbConnection cn, IDbTransaction tx, uint id)
+        internal static bool Estado(IDbConnection cn, IDbTransaction tx, uint id)
         {
             cn.Execute("UPDATE Venta v SET v.Status = CASE WHEN NOT EXISTS (SELECT 1 FROM DetalleVenta d WHERE d.IdVenta = v.Id AND d.Cantidad > d.Cancelados) THEN @Cancelada "
                 + "WHEN v.Status = @Apartado THEN @Apartado WHEN EXISTS (SELECT 1 FROM DetalleVenta d WHERE d.IdVenta = v.Id AND d.Cantidad > d.Cancelados + d.Entregados) "
@@ -441,8 +441,9 @@ namespace Nyx.DataLibrary
 
         public static Cancelacionordenesverificar Obtener_Siestaentrega(uint idVenta, IDbTransaction tx)
         {
-            return new Cancelacionordenesverificar { ordenes = string.Join(",", Db.Query<uint>("SELECT Id FROM OrdenTransporte WHERE Origen = @origen "
-                + "AND IdOrigen = @idVenta AND Status = @Activo ORDER BY Id", Args(new { idVenta, origen = TipoOrigenEntrega.VentaAEntregar }))) };
+            return new Cancelacionordenesverificar { ordenes = string.Join(",", Db.Query<uint>("SELECT DISTINCT o.Id FROM OrdenTransporte o JOIN EntregaOrden e ON e.IdOrdenTransporte = o.Id "
+                + "WHERE e.Origen = @origen AND e.IdOrigen = @idVenta AND e.Status = @Activo AND o.Status IN @abiertas ORDER BY o.Id", Args(new { idVenta, origen = TipoOrigenEntrega.VentaAEntregar,
+                    abiertas = new[] { (int)StatusOrdenTransporte.Pendiente, (int)StatusOrdenTransporte.Procesada } }))) };
         }
 
         public static CancelacionTipodifs ObtenerCancelacion_tipo(uint idCancelacion, uint idVenta, IDbTransaction tx)

@@ -94,6 +94,13 @@ namespace Nyx.Entities
         public DateTime Fecha { get; set; }
         public uint IdExistenciaFisica { get; set; }
         public Status Status { get; set; }
+        /// <summary>Distribution: the document it comes from, the branch the goods leave and the one that asked for them.</summary>
+        public TipoOrigenEntrega Origen { get; set; }
+        public uint IdOrigen { get; set; }
+        public uint IdSucursal { get; set; }
+        public uint IdSucursalSolicita { get; set; }
+        public TipoEntrega Tipo { get; set; }
+        public string Descripcion { get; set; }
     }
 
     public class Entregas : List<Entrega>

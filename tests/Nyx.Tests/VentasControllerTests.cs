@@ -213,9 +213,10 @@ namespace Nyx.Tests
             Assert.Equal(StatusVenta.PorEntregar, api.ObtenerVenta(v.Id).Status);
 
             var resto = linea(1).Cancelacion;
-            var orden = Insertar("INSERT INTO OrdenTransporte (Origen, IdOrigen) VALUES (1, @Id)", v);
+            var orden = Insertar("INSERT INTO OrdenTransporte (Status) VALUES (1)");
+            Db.Execute("INSERT INTO EntregaOrden (IdOrdenTransporte, Origen, IdOrigen, IdArticulo, Cantidad) VALUES (@orden, 1, @Id, 0, 1)", new { orden, v.Id });
             Assert.Throws<TelnotraException>(() => api.ProcesarCancelacion(resto));
-            Db.Execute("UPDATE OrdenTransporte SET Status = 2 WHERE Id = @orden", new { orden });
+            Db.Execute("UPDATE OrdenTransporte SET Status = 4 WHERE Id = @orden", new { orden });
             Db.Execute("UPDATE Timbre SET UUID = 'X' WHERE IdComprobante = @f", new { f });
             var error = Assert.Throws<TelnotraException>(() => api.ProcesarCancelacion(resto));
             Assert.Equal(error.Message, api.ObtenerCancelacion(resto.Id).mensaje);
