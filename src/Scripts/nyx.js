@@ -28,7 +28,7 @@ var Nyx = (function () {
   function call(method, action, data) {
     var url = root + 'api/' + action;
     var opts = { method: method, credentials: 'same-origin', headers: { 'Accept': 'application/json' } };
-    if (method === 'GET') { var q = query(data); if (q) url += '?' + q; }
+    if (method === 'GET') { var q = query(data); if (q) url += (url.indexOf('?') < 0 ? '?' : '&') + q; }
     else { opts.headers['Content-Type'] = 'application/json'; opts.body = JSON.stringify(data === undefined ? null : data); }
     return fetch(url, opts).then(function (r) {
       if (r.status === 401) { location.href = root + 'Login.html?ReturnUrl=' + encodeURIComponent(location.pathname); throw new Error('401'); }

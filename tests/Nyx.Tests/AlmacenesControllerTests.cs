@@ -219,7 +219,7 @@ namespace Nyx.Tests
             var login = Web.NuevoEmpleado();
             Web.SignIn(login);
             var c = new Nyx.Controllers.AlmacenesController();
-            foreach (var result in new[] { c.Entradas(), c.Salidas(), c.PeticionesEspeciales(), c.Ajustes(), c.Seguimiento() })
+            foreach (var result in new[] { c.Entradas(), c.Salidas(), c.PeticionesEspeciales(), c.Ajustes(), c.Seguimiento(), c.Peticiones(), c.AdminPeticiones() })
                 Assert.Equal(login, Assert.IsType<UserProfile>(((ViewResult)result).Model).NickName);
             var entradas = (ViewResult)c.Entradas();
             Assert.Equal("Movimientos", entradas.ViewName);
