@@ -8,12 +8,7 @@ using Nyx.Entities;
 
 namespace Nyx.DataLibrary
 {
-    /// <summary>
-    /// Distribution: postal codes, zones and vehicles; stock requests that branches make of others, with the
-    /// deliveries that supply them; transport orders that carry deliveries of sales and of requests. Dispatching
-    /// an order takes the goods out of their branches; finishing it puts transfers into the branch that asked for
-    /// them and counts a sale's units as delivered.
-    /// </summary>
+    /// <summary>Distribution: postal codes, zones, vehicles, stock requests between branches, transport orders.</summary>
     public static partial class BMDistribucion
     {
         const string Postal = "CodigoPostal", TablaZona = "Zona", TablaVehiculo = "Vehiculo";
@@ -36,7 +31,6 @@ namespace Nyx.DataLibrary
             return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
         }
 
-        /// <summary>The rows of a catalogue with the status (Todos: any) that meet condicion.</summary>
         static List<T> Catalogo<T>(string tabla, string condicion, object args, uint pagina = 0, uint registros = 0)
         {
             return Db.Query<T>("SELECT * FROM " + tabla + " WHERE (@status = 0 OR Status = @status)" + condicion + " ORDER BY Id", args, pagina, registros);
@@ -73,7 +67,6 @@ namespace Nyx.DataLibrary
             return new Zonas(Catalogo<Zona>(TablaZona, "", new { status }, pagina, registros));
         }
 
-        /// <summary>The zones whose name has criterio.</summary>
         public static Zonas BuscarZonas(string criterio, Status status, uint pagina, uint registros)
         {
             return new Zonas(Catalogo<Zona>(TablaZona, " AND Nombre LIKE @like", new { status, like = "%" + criterio + "%" }, pagina, registros));
@@ -107,10 +100,7 @@ namespace Nyx.DataLibrary
                 + "AND (@idSucursal = 0 OR IdSucursal = @idSucursal) ORDER BY Id", Args(new { origen, ids = ids ?? new uint[0], idSucursal })));
         }
 
-        /// <summary>
-        /// What sale idVenta, awaiting delivery, has not yet given to distribution: per article, a new delivery
-        /// (Id 0) from the sale's branch.
-        /// </summary>
+        /// <summary>What sale idVenta, awaiting delivery, has not yet given to distribution: new deliveries (Id 0) from its branch.</summary>
         static List<Entrega> PorEntregar(IDbConnection cn, IDbTransaction tx, uint idVenta)
         {
             return cn.Query<Entrega>("SELECT Origen, IdOrigen, IdSucursal, Tipo, IdArticulo, Descripcion, CAST(Cantidad AS UNSIGNED) AS Cantidad FROM (SELECT @venta AS Origen, "
@@ -156,7 +146,6 @@ namespace Nyx.DataLibrary
                     rd = BMVentas.Dia(requeridaInicial), rh = BMVentas.Dia(requeridaFinal, 1) }), pagina, registros));
         }
 
-        /// <summary>The requests that branch idSucursal (0: any) made.</summary>
         public static Peticiones ObtenerPeticiones(DateTime solicitudInicial, DateTime solicitudFinal, DateTime requeridaInicial, DateTime requeridaFinal,
             uint idSucursal, StatusPeticion status, uint pagina, uint registros)
         {
@@ -164,7 +153,6 @@ namespace Nyx.DataLibrary
                 idSucursal, status, pagina, registros);
         }
 
-        /// <summary>The requests that the branches of idSucursal's group made.</summary>
         public static Peticiones ObtenerPeticionesPorGrupo(DateTime solicitudInicial, DateTime solicitudFinal, DateTime requeridaInicial, DateTime requeridaFinal,
             uint idSucursal, StatusPeticion status, uint pagina, uint registros)
         {
@@ -202,7 +190,7 @@ namespace Nyx.DataLibrary
             return Entregas(TipoOrigenEntrega.TrasladoSinCosto, ids);
         }
 
-        /// <summary>A new request is Pendiente; a stored one changes only while it is. Its lines are stored with it.</summary>
+        /// <summary>A request changes only while Pendiente; its lines are stored with it.</summary>
         static bool Guardar(IDbConnection cn, IDbTransaction tx, Peticion p)
         {
             if (p.Id != 0 && !Pendiente(cn, tx, p.Id)) return false;
@@ -276,10 +264,7 @@ namespace Nyx.DataLibrary
                 && cn.Execute("UPDATE Entrega SET Status = @Cancelado WHERE Origen = @traslado AND IdOrigen = @IdPeticion AND IdArticulo = @IdArticulo", Args(d), tx) >= 0);
         }
 
-        /// <summary>
-        /// Adds the line to the request (stored first when new) and, when idSucursal is given, a delivery of it from
-        /// that branch; returns the request's deliveries, or null when nothing was stored.
-        /// </summary>
+        /// <summary>Adds the line (and a delivery of it from branch idSucursal) to the request, stored first when new.</summary>
         public static Entregas AgregarDetallePeticion(uint idSucursal, Peticion peticion, ref DetallePeticion det)
         {
             var d = det;
@@ -294,7 +279,7 @@ namespace Nyx.DataLibrary
             return ObtenerEntregasPorPeticiones(new[] { peticion.Id });
         }
 
-        /// <summary>The deliveries sent replace those of the pending request; returns them, or null when nothing changed.</summary>
+        /// <summary>The deliveries sent replace those of the pending request.</summary>
         public static Entregas CambiarEntregasPeticion(uint idPeticion, Entregas entregas)
         {
             return Db.InTransaction((cn, tx) => Pendiente(cn, tx, idPeticion)
@@ -315,6 +300,13 @@ namespace Nyx.DataLibrary
                 + "AND l.Status = @Activo ORDER BY e.Id", Args(new { id })));
         }
 
+        static bool Actual(OrdenTransporte registro)
+        {
+            var orden = ObtenerOrdenTransporte(registro.Id);
+            foreach (var p in typeof(OrdenTransporte).GetProperties()) p.SetValue(registro, p.GetValue(orden));
+            return true;
+        }
+
         public static OrdenTransporte ObtenerOrdenTransporte(uint id)
         {
             var orden = Uno<OrdenTransporte>("OrdenTransporte", id);
@@ -322,7 +314,7 @@ namespace Nyx.DataLibrary
             return orden;
         }
 
-        /// <summary>The orders that meet the filters (0 / MinValue / Todos: any; the kilometres are the least at leaving and the most at return).</summary>
+        /// <summary>0 / MinValue / Todos: any; the kilometres are the least at leaving and the most at return.</summary>
         public static OrdenesTransporte ObtenerOrdenesTransporte(uint idSucursal, uint idVehiculo, uint idChofer, uint kmInicial, uint kmFinal, DateTime salidaInicial,
             DateTime salidaFinal, DateTime retornoInicial, DateTime retornoFinal, StatusOrdenTransporte status, uint pagina, uint registros)
         {
@@ -333,7 +325,6 @@ namespace Nyx.DataLibrary
                     sh = BMVentas.Dia(salidaFinal, 1), rd = BMVentas.Dia(retornoInicial), rh = BMVentas.Dia(retornoFinal, 1) }, pagina, registros));
         }
 
-        /// <summary>A new order is Pendiente; a stored one changes only while it is.</summary>
         static bool Guardar(IDbConnection cn, IDbTransaction tx, OrdenTransporte o)
         {
             if (o.Id != 0 && Estado(cn, tx, o.Id) != StatusOrdenTransporte.Pendiente) return false;
@@ -353,10 +344,7 @@ namespace Nyx.DataLibrary
                 && cn.Execute("UPDATE EntregaOrden SET Status = @Cancelado WHERE IdOrdenTransporte = @id", Args(new { id }), tx) >= 0);
         }
 
-        /// <summary>
-        /// Puts a delivery on the order: one of a processed request or of a sale awaiting delivery that no order
-        /// carries, or a new one (Id 0) of what a sale has not yet given to distribution.
-        /// </summary>
+        /// <summary>A delivery no order carries, of a processed request or a sale to deliver; or a new one (Id 0) of a sale.</summary>
         static bool Asignar(IDbConnection cn, IDbTransaction tx, uint idOrden, Entrega e)
         {
             if (e.Id == 0)
@@ -385,11 +373,9 @@ namespace Nyx.DataLibrary
             if (orden == null || entregas == null || entregas.Count == 0 || !Db.InTransaction((cn, tx) =>
                 (orden.Id == 0 ? Guardar(cn, tx, orden) : Estado(cn, tx, orden.Id) == StatusOrdenTransporte.Pendiente) && entregas.All(e => Asignar(cn, tx, orden.Id, e))))
                 return false;
-            orden.Entregas = EntregasDeOrden(orden.Id);
-            return true;
+            return Actual(orden);
         }
 
-        /// <summary>Takes the deliveries off a pending order; they stay ready for another.</summary>
         public static bool DesasignarEntregasOrdenTransporte(uint idOrden, Entregas entregas)
         {
             var ids = (entregas ?? new Entregas()).Select(e => e.Id).ToArray();
@@ -397,10 +383,7 @@ namespace Nyx.DataLibrary
                 + "WHERE IdOrdenTransporte = @idOrden AND IdEntrega IN @ids AND Status = @Activo", Args(new { idOrden, ids }), tx) > 0);
         }
 
-        /// <summary>
-        /// Delivery idEntrega of the pending order is taken instead from the branches of entregas (their units add up
-        /// to its own); returns the order's deliveries, or null when nothing changed.
-        /// </summary>
+        /// <summary>Delivery idEntrega of the pending order is taken instead from the branches of entregas (same units in all).</summary>
         public static EntregasOrigen CambiarOrigenEntregasPorOrdenTransporte(uint idOrden, uint idEntrega, Entregas entregas)
         {
             return entregas != null && Db.InTransaction((cn, tx) =>
@@ -419,10 +402,7 @@ namespace Nyx.DataLibrary
             }) ? EntregasDeOrden(idOrden) : null;
         }
 
-        /// <summary>
-        /// Moves a delivery's goods into or out of a branch: a physical movement, applied (an exit beyond the stock
-        /// stays pending for the warehouse), and for a transfer its available one too. Returns the physical one's Id.
-        /// </summary>
+        /// <summary>An applied physical movement of the delivery's goods (and for a transfer its available one); its Id.</summary>
         static uint Mover(Entrega e, uint idSucursal, uint idReferencia, TipoMovimiento movimiento)
         {
             var traslado = e.Origen == TipoOrigenEntrega.TrasladoSinCosto;
@@ -437,10 +417,7 @@ namespace Nyx.DataLibrary
             return fisica.Id;
         }
 
-        /// <summary>
-        /// Dispatches a pending order that carries deliveries, when their branches have the physical stock: the goods
-        /// leave them (a sale's units were already taken from the available stock when it was processed).
-        /// </summary>
+        /// <summary>The goods leave their branches, which must have them (a sale took its available units when processed).</summary>
         public static bool ProcesarOrdenTransporte(OrdenTransporte registro)
         {
             var orden = registro == null ? null : ObtenerOrdenTransporte(registro.Id);
@@ -453,15 +430,10 @@ namespace Nyx.DataLibrary
                 return false;
             foreach (var e in orden.Entregas)
                 Db.Execute("UPDATE Entrega SET IdExistenciaFisica = @salida WHERE Id = @Id", new { salida = Mover(e, e.IdSucursal, e.IdSucursalSolicita, TipoMovimiento.Salida), e.Id });
-            registro.Status = StatusOrdenTransporte.Procesada;
-            registro.Entregas = EntregasDeOrden(registro.Id);
-            return true;
+            return Actual(registro);
         }
 
-        /// <summary>
-        /// Finishes a dispatched order: its deliveries are dated delivered; a sale's units count as delivered (the
-        /// delivery becomes the sale's) and transfers enter the branch that asked for them.
-        /// </summary>
+        /// <summary>The deliveries are dated: a sale's become its delivered units, transfers enter the branch that asked.</summary>
         public static bool FinalizarOrdenTransporte(OrdenTransporte registro)
         {
             var orden = registro == null ? null : ObtenerOrdenTransporte(registro.Id);
@@ -477,9 +449,7 @@ namespace Nyx.DataLibrary
                 return false;
             foreach (var e in orden.Entregas.Where(e => e.Origen == TipoOrigenEntrega.TrasladoSinCosto))
                 Mover(e, e.IdSucursalSolicita, e.IdSucursal, TipoMovimiento.Entrada);
-            registro.Status = StatusOrdenTransporte.Finalizada;
-            registro.Entregas = EntregasDeOrden(registro.Id);
-            return true;
+            return Actual(registro);
         }
         #endregion
     }

@@ -267,9 +267,10 @@ namespace Nyx.DataLibrary
         #endregion
 
         #region Entregas
+        /// <summary>A sale's deliveries (one that distribution carries belongs to the sale once its order finishes).</summary>
         static Entregas Entregas(string condicion, object args)
         {
-            return new Entregas(Db.Query<Entrega>("SELECT * FROM Entrega WHERE " + condicion + " ORDER BY Id", args));
+            return new Entregas(Db.Query<Entrega>("SELECT * FROM Entrega WHERE IdVenta <> 0 AND " + condicion + " ORDER BY Id", args));
         }
 
         public static Entrega ObtenerEntrega(uint id)
