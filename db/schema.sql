@@ -889,6 +889,140 @@ CREATE TABLE SolicitudCFDI (
 
 -- Technical service and expenses.
 
+CREATE TABLE Taller (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE OrdenServicio (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Fecha DATETIME NOT NULL,
+  Origen INT NOT NULL DEFAULT 1,
+  IdSucursal INT UNSIGNED NOT NULL DEFAULT 0,
+  IdAlmacen INT UNSIGNED NOT NULL DEFAULT 0,
+  IdTaller INT UNSIGNED NOT NULL DEFAULT 0,
+  IdVenta INT UNSIGNED NOT NULL DEFAULT 0,
+  IdArticulo INT UNSIGNED NOT NULL DEFAULT 0,
+  DescripcionArticulo VARCHAR(250) NULL,
+  Serie VARCHAR(100) NULL,
+  Componentes VARCHAR(250) NULL,
+  Sintoma VARCHAR(500) NULL,
+  Gravedad VARCHAR(50) NULL,
+  Observaciones VARCHAR(500) NULL,
+  Reporta VARCHAR(100) NULL,
+  Cliente INT UNSIGNED NOT NULL DEFAULT 0,
+  NombreCliente VARCHAR(200) NULL,
+  TipoComprobante INT NOT NULL DEFAULT 0,
+  SerieComprobante VARCHAR(25) NULL,
+  FolioComprobante INT UNSIGNED NOT NULL DEFAULT 0,
+  OrdenServtaller VARCHAR(50) NULL,
+  Foldevolucion VARCHAR(50) NULL,
+  PedidoNegativo TINYINT(1) NOT NULL DEFAULT 0,
+  CartaCambio TINYINT(1) NOT NULL DEFAULT 0,
+  IdSucursalEntrega INT UNSIGNED NOT NULL DEFAULT 0,
+  FechaFinalizacion DATETIME NULL,
+  CreadoPor INT UNSIGNED NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (Fecha)
+);
+
+CREATE TABLE SeguimientoServicio (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdOrden INT UNSIGNED NOT NULL,
+  Fecha DATETIME NOT NULL,
+  Caso VARCHAR(1000) NULL,
+  CreadoPor INT UNSIGNED NOT NULL DEFAULT 0,
+  KEY (IdOrden)
+);
+
+CREATE TABLE CartaCambio (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdServicio INT UNSIGNED NOT NULL,
+  IdProveedor INT UNSIGNED NOT NULL,
+  Autorizacion VARCHAR(100) NULL,
+  Fecha DATETIME NOT NULL,
+  KEY (IdServicio)
+);
+
+-- The supplier credit notes that settle a service order.
+CREATE TABLE OrdenServicioNotacredito (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdServicio INT UNSIGNED NOT NULL,
+  IdComprobante INT UNSIGNED NOT NULL UNIQUE
+);
+
+CREATE TABLE Gasto (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdPersonal INT UNSIGNED NOT NULL DEFAULT 0,
+  IdAutoriza INT UNSIGNED NOT NULL DEFAULT 0,
+  IdSede INT UNSIGNED NOT NULL DEFAULT 0,
+  IdCentroCosto INT UNSIGNED NOT NULL DEFAULT 0,
+  Descripcion VARCHAR(250) NULL,
+  FechaInicio DATETIME NOT NULL,
+  FechaFin DATETIME NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Comprobado DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Origen INT NOT NULL DEFAULT 1,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- The supplier invoices and installations of an expense.
+ALTER TABLE ComprobanteProveedor ADD IdGasto INT UNSIGNED NOT NULL DEFAULT 0;
+ALTER TABLE Instalacion ADD IdGasto INT UNSIGNED NOT NULL DEFAULT 0;
+
+CREATE TABLE Comprobacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdGasto INT UNSIGNED NOT NULL,
+  IdFactura INT UNSIGNED NOT NULL DEFAULT 0,
+  Fecha DATETIME NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  KEY (IdGasto)
+);
+
+CREATE TABLE ConceptoComprobacion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdComprobacion INT UNSIGNED NOT NULL,
+  Descripcion VARCHAR(250) NULL,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Comprobable TINYINT(1) NOT NULL DEFAULT 1,
+  KEY (IdComprobacion)
+);
+
+CREATE TABLE Prorrateo (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdConcepto INT UNSIGNED NOT NULL,
+  IdSucursal INT UNSIGNED NOT NULL,
+  Porcentaje DECIMAL(7,2) NOT NULL DEFAULT 0,
+  Importe DECIMAL(14,2) NOT NULL DEFAULT 0,
+  KEY (IdConcepto)
+);
+
+CREATE TABLE Devolucion (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdGasto INT UNSIGNED NOT NULL,
+  Fecha DATETIME NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL,
+  IdMetodo INT UNSIGNED NOT NULL DEFAULT 0,
+  Cheque VARCHAR(50) NULL,
+  FechaAplicacion DATETIME NULL,
+  Status INT NOT NULL DEFAULT 1,
+  KEY (IdGasto)
+);
+
+CREATE TABLE CentroCosto (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  Nombre VARCHAR(100) NOT NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+-- The cost centres given to each employee.
+CREATE TABLE CentroCostoPersonal (
+  IdCentroCosto INT UNSIGNED NOT NULL,
+  IdPersonal INT UNSIGNED NOT NULL,
+  PRIMARY KEY (IdPersonal, IdCentroCosto)
+);
+
 -- (end of service and expenses)
 
 -- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.

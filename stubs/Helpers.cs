@@ -194,5 +194,6 @@ namespace Zeion.Log
 namespace Telnotra.DataLibrary { internal static class Namespace { } }
 namespace Telnotra.Entities.Views { internal static class Namespace { } }
 namespace Telnotra.MVC { internal static class Namespace { } }
+namespace Telnotra.Web.Helpers { internal static class Namespace { } }
 namespace WebMatrix.WebData { internal static class Namespace { } }
 namespace Zeion.Extensors { internal static class Namespace { } }

@@ -229,7 +229,7 @@ namespace Nyx.DataLibrary
             if (registro.Fecha == DateTime.MinValue) registro.Fecha = DateTime.Now;
             return Db.InTransaction((cn, tx) => Db.Save(registro, "Compra", cn, tx) && cn.Execute(TotalCompra, Args(new { id = registro.Id }), tx) > 0
                 && (registro.IdComprobante == 0 || cn.Execute("UPDATE ComprobanteProveedor SET IdCompra = @Id WHERE Id = @IdComprobante AND IdProveedor = @IdProveedor "
-                    + "AND IdCompra IN (0, @Id)", new { registro.Id, registro.IdComprobante, registro.IdProveedor }, tx) > 0));
+                    + "AND IdCompra IN (0, @Id) AND IdGasto = 0", new { registro.Id, registro.IdComprobante, registro.IdProveedor }, tx) > 0));
         }
 
         static bool Mover(IDbConnection cn, IDbTransaction tx, Compra c, TipoMovimiento movimiento)

@@ -57,7 +57,7 @@ namespace Nyx.DataLibrary
         /// <summary>The active CFDIs of the supplier (by id, or by RFC) and kind not assigned to a purchase.</summary>
         public static ComprobantesProveedor ObtenerComprobantesParaAsignar(uint idProveedor, string rfc, TipoComprobanteProveedor tipo)
         {
-            return Comprobantes(" AND c.IdCompra = 0 AND c.Status = @activo", "c.IdProveedor = {0}", idProveedor, "c.Emisor = {0}", rfc, "c.Tipo = {0}", tipo);
+            return Comprobantes(" AND c.IdCompra = 0 AND c.IdGasto = 0 AND c.Status = @activo", "c.IdProveedor = {0}", idProveedor, "c.Emisor = {0}", rfc, "c.Tipo = {0}", tipo);
         }
 
         public static ComprobantesProveedor ObtenerComprobantesParaAsignarDOS(uint idProveedor, string rfc, TipoComprobanteProveedor tipo)

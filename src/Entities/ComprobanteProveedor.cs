@@ -13,11 +13,12 @@ namespace Nyx.Entities
         NotaCredito = Egreso
     }
 
-    /// <summary>A supplier's CFDI: its purchase (0: free) and Saldo, what is not applied to requests.</summary>
+    /// <summary>A supplier's CFDI: its purchase or expense (0: free) and Saldo, what is not applied to requests.</summary>
     public class ComprobanteProveedor
     {
         public uint Id { get; set; }
         public uint IdCompra { get; set; }
+        public uint IdGasto { get; set; }
         public uint IdProveedor { get; set; }
         public string Emisor { get; set; }
         public DateTime Fecha { get; set; }

@@ -9,6 +9,8 @@ namespace Nyx.Entities
         public uint IdProveedor { get; set; }
         public string Factura { get; set; }
         public DateTime Fecha { get; set; }
+        /// <summary>The expense that pays it (0: none).</summary>
+        public uint IdGasto { get; set; }
         public Status Status { get; set; }
         public DetallesInstalacion Detalles { get; set; }
     }

@@ -101,7 +101,8 @@ var Nyx = (function () {
 
   function show(out, v) { out.textContent = typeof v === 'string' ? v : JSON.stringify(v, null, 2); }
 
-  // cfg: {title, columns: [names], forms: [{title, action, method, fields, flat}], edit: {get, save, cancel,
+  // cfg: {title, columns: [names], forms: [{title, action, method, fields, body (the field sent as the body), path (the field
+  // added to the action's path)}], edit: {get, save, more ([text, action]: other buttons posting the record), cancel,
   // cancelMany, cancelManyPost (ids in a POST body), base (what a new record starts from), fields}, load (an id
   // to open in the edit form)}. A field of type json holds a JSON value (a list of lines, ...). A form
   // answer that is a list fills the table; any other answer is shown as it is.
@@ -114,6 +115,13 @@ var Nyx = (function () {
 
     function load(id) {
       call('GET', edit.get, { id: id }).then(function (o) { current = o; editForm.fill(o); show(out, o); }).catch(function (e) { show(out, e.message); });
+    }
+
+    // Posts the edit form (over the record it shows) to action and shows the answer there.
+    function post(action) {
+      return function () {
+        call('POST', action, editForm.values(current || edit.base)).then(function (r) { if (r) { current = r; editForm.fill(r); } show(out, r === null ? 'No se guardó' : r); }).catch(function (e) { show(out, e.message); });
+      };
     }
 
     function fillTable(list) {
@@ -137,7 +145,7 @@ var Nyx = (function () {
       host.appendChild(el('fieldset', {}, [el('legend', { text: fc.title || fc.action }), f.node,
         el('button', { text: fc.button || 'Ejecutar', onclick: function () {
           var data = f.values();
-          call(fc.method || 'GET', fc.action, fc.body ? getPath(data, fc.body) : data).then(function (r) {
+          call(fc.method || 'GET', fc.action + (fc.path ? '/' + data[fc.path] : ''), fc.body ? getPath(data, fc.body) : data).then(function (r) {
             var keys = r && typeof r === 'object' ? Object.keys(r) : [];
             var list = Array.isArray(r) ? r : keys.length === 1 && Array.isArray(r[keys[0]]) ? r[keys[0]] : null; // a list, or a DataSet of one table
             if (list) fillTable(list);
@@ -148,9 +156,8 @@ var Nyx = (function () {
     if (editForm) {
       var buttons = [
         el('button', { text: 'Nuevo', onclick: function () { current = null; editForm.fill({}); } }),
-        edit.save && el('button', { text: 'Guardar', onclick: function () {
-          call('POST', edit.save, editForm.values(current || edit.base)).then(function (r) { if (r) { current = r; editForm.fill(r); } show(out, r === null ? 'No se guardó' : r); }).catch(function (e) { show(out, e.message); });
-        } })];
+        edit.save && el('button', { text: 'Guardar', onclick: post(edit.save) })];
+      (edit.more || []).forEach(function (m) { buttons.push(el('button', { text: m[0], onclick: post(m[1]) })); });
       if (edit.cancel) buttons.push(el('button', { text: 'Cancelar', onclick: function () {
         call('GET', edit.cancel, { id: current ? current.Id : 0 }).then(function (r) { show(out, r); }).catch(function (e) { show(out, e.message); });
       } }));

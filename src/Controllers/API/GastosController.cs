@@ -4,10 +4,10 @@ using Nyx.Models;
 using System;
 using System.Web;
 using System.Web.Http;
-using DataLibrary = Nyx.DataLibrary.BMGastos;
 
 namespace Nyx.Controllers.API
 {
+	using DataLibrary = Nyx.DataLibrary.BMGastos;
 	/// <summary>
 	/// Every expense action requires the class-level authorization attribute.
 	/// </summary>
