@@ -15,6 +15,7 @@ namespace Nyx.Entities
     public enum StatusComprobante
     {
         Ninguno = 0,
+        NoEspecificado = Ninguno,
         Timbrado = 1,
         TIMBRADO = Timbrado,
         Cancelado = 2,
@@ -24,6 +25,7 @@ namespace Nyx.Entities
     public enum OrigenComprobante
     {
         Ninguno = 0,
+        NoEspecificado = Ninguno,
         Sistema = 1,
         Ventas = Sistema,
         UltraCredito = 2
@@ -45,6 +47,7 @@ namespace Nyx.Entities
         public decimal Importe { get; set; }
         public string NombreXML { get; set; }
         public StatusComprobante Status { get; set; }
+        public Lugar Direccion { get; set; }
     }
 
     public class Comprobantes : List<Comprobante>

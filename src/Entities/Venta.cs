@@ -12,7 +12,8 @@ namespace Nyx.Entities
         MAYOREO = Mayoreo,
         Apartado = 3,
         APARTADO = Apartado,
-        Cotizacion = 4
+        Cotizacion = 4,
+        Pedido = 5
     }
 
     /// <summary>
