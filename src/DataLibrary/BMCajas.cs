@@ -545,7 +545,7 @@ namespace Nyx.DataLibrary
         /// <summary>The lines a journal takes from its payments: a cargo per row of the query, an abono of their total.</summary>
         static string Generadas(string cargos, string cuenta, string concepto)
         {
-            return "SELECT * FROM (" + cargos + ") c UNION ALL SELECT 0, " + cuenta + ", '', '" + concepto + "', 'Abono', SUM(Importe) FROM (" + cargos + ") c HAVING COUNT(*) > 0 UNION ALL ";
+            return "SELECT * FROM (" + cargos + ") c UNION ALL SELECT CAST(0 AS UNSIGNED), " + cuenta + ", '', '" + concepto + "', 'Abono', SUM(Importe) FROM (" + cargos + ") c HAVING COUNT(*) > 0 UNION ALL ";
         }
 
         const string PagosProveedor = ", 'Cargo' AS TipoAsiento, pp.Importe FROM PagoProveedor pp JOIN Proveedor pr ON pr.Id = pp.IdProveedor LEFT JOIN ChequeProveedor ch "
@@ -554,11 +554,11 @@ namespace Nyx.DataLibrary
         static readonly string[] Lineas =
         {
             "",
-            Generadas("SELECT 0 AS Id, mp.Cuenta, '' AS Referencia, mp.Nombre AS Concepto, 'Cargo' AS TipoAsiento, SUM(p.Importe) AS Importe" + PagosDelDia
+            Generadas("SELECT CAST(0 AS UNSIGNED) AS Id, mp.Cuenta, '' AS Referencia, COALESCE(mp.Nombre, 'Saldo a favor') AS Concepto, 'Cargo' AS TipoAsiento, SUM(p.Importe) AS Importe" + PagosDelDia
                 + " GROUP BY p.IdMetodoPago, mp.Cuenta, mp.Nombre", "''", "Cobranza del día"),
-            Generadas("SELECT 0 AS Id, pr.Rfc AS Cuenta, COALESCE(ch.Folio, '') AS Referencia, pr.Nombre AS Concepto" + PagosProveedor + "pp.Tipo = @parcialidad AND pp.FechaPago >= @Fecha "
+            Generadas("SELECT CAST(0 AS UNSIGNED) AS Id, pr.Rfc AS Cuenta, COALESCE(ch.Folio, '') AS Referencia, pr.Nombre AS Concepto" + PagosProveedor + "pp.Tipo = @parcialidad AND pp.FechaPago >= @Fecha "
                 + "AND pp.FechaPago < @Fecha + INTERVAL 1 DAY AND (@Cuenta = '' OR ch.Cuenta = @Cuenta) AND (@Referencia = '' OR ch.Folio = @Referencia)", "@Cuenta", "Bancos"),
-            Generadas("SELECT 0 AS Id, pr.Rfc AS Cuenta, '' AS Referencia, pr.Nombre AS Concepto" + PagosProveedor + "pp.IdSolicitud = @IdSolicitud", "''", "Notas de crédito")
+            Generadas("SELECT CAST(0 AS UNSIGNED) AS Id, pr.Rfc AS Cuenta, '' AS Referencia, pr.Nombre AS Concepto" + PagosProveedor + "pp.IdSolicitud = @IdSolicitud", "''", "Notas de crédito")
         };
 
         static Poliza Corte(int idsucursal, DateTime fecha)
@@ -891,7 +891,7 @@ namespace Nyx.DataLibrary
 
         /// <summary>
         /// The lender's instalments checked against the invoices (Serie-Folio) they are of: those found are valid, with the invoice and,
-        /// when the instalment is already kept (same credit and reference), its id and what is paid on it.
+        /// when the instalment is already kept (same credit and reference), its id and what is paid on it; Importe: the standing ones' total.
         /// </summary>
         public static InfoPagoCredito ValidarPagosCreditos(PagosCreditos pagos)
         {
@@ -904,10 +904,10 @@ namespace Nyx.DataLibrary
                 var previo = Db.First<PagoCredito>("SELECT * FROM PagoCredito WHERE ReferenciaCredito = @ReferenciaCredito AND Referencia = @Referencia", pc);
                 pc.Id = previo?.Id ?? 0;
                 pc.Monto = previo?.Monto ?? 0;
-                pc.Status = previo?.Status ?? StatusPagoCredito.Vigente;
+                pc.Status = pc.TipoCredito == TipoPagoCredito.Cancelado ? StatusPagoCredito.Cancelado : previo?.Status ?? StatusPagoCredito.Vigente;
                 (pc.Comprobante == null ? info.Invalidos : info.Validos).Add(pc);
             }
-            info.Importe = info.Validos.Sum(p => p.Parcialidad);
+            info.Importe = info.Validos.Where(p => p.Status == StatusPagoCredito.Vigente).Sum(p => p.Parcialidad);
             return info;
         }
 

@@ -136,8 +136,8 @@ var Nyx = (function () {
       var f = form(fc.fields || []);
       host.appendChild(el('fieldset', {}, [el('legend', { text: fc.title || fc.action }), f.node,
         el('button', { text: fc.button || 'Ejecutar', onclick: function () {
-          var data = f.values();
-          call(fc.method || 'GET', fc.action, fc.body ? getPath(data, fc.body) : data).then(function (r) {
+          var data = f.values(); // fc.query: a POST whose fields go in the query string
+          call(fc.method || 'GET', fc.query ? fc.action + '?' + query(data) : fc.action, fc.query ? null : fc.body ? getPath(data, fc.body) : data).then(function (r) {
             var keys = r && typeof r === 'object' ? Object.keys(r) : [];
             var list = Array.isArray(r) ? r : keys.length === 1 && Array.isArray(r[keys[0]]) ? r[keys[0]] : null; // a list, or a DataSet of one table
             if (list) fillTable(list);
