@@ -16,7 +16,7 @@ namespace Nyx.Tests
             var c = new CatalogosController();
             foreach (var result in new[] { c.Paises(), c.Estados(), c.Ciudades(), c.Regiones(), c.Sucursales(), c.Departamentos(),
                 c.Puestos(), c.Personal(), c.Marcas(), c.Caracteristicas(), c.Lineas(), c.Extensiones(), c.Articulos(), c.Precios(),
-                c.Fletes(), c.Exportar(), c.RazonesSociales(), c.Clientes(), c.Proveedores(), c.Plazos(), c.Periodos(), c.FormasCredito(), c.Descuentos() })
+                c.Fletes(), c.Exportar(), c.RazonesSociales(), c.Clientes(), c.Proveedores(), c.Plazos(), c.Periodos(), c.FormasCredito(), c.Descuentos(), c.MetodosPago(), c.Bancos() })
                 Assert.Equal(login, Assert.IsType<UserProfile>(((ViewResult)result).Model).NickName);
         }
 
