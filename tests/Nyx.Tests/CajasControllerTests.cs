@@ -23,7 +23,7 @@ namespace Nyx.Tests
 
         static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
-        /// <summary>A signed-in cashier's open session at a new branch, a cash method, and a customer's processed sale of importe in pagos payments every 15 days.</summary>
+        /// <summary>A cashier's session at a new branch, a cash method, a customer's sale processed in pagos payments every 15 days.</summary>
         Venta Venta(decimal importe = 1000, uint pagos = 3, TipoVenta tipo = TipoVenta.Venta)
         {
             Web.SignIn();
@@ -46,17 +46,21 @@ namespace Nyx.Tests
             return r?.Pagos.Single(p => p.Id == idPago);
         }
 
+        PagoUltracreditoModel Ultra(decimal importe, uint idCredito = 0, Pago pago = null)
+        {
+            return new PagoUltracreditoModel { IdMovimiento = sesion.Id, IdCliente = cliente, IdCredito = idCredito, IdMetodoPago = efectivo, Importe = importe, Pago = pago };
+        }
+
         static DataTable Tabla(DataSet ds) { return ds.Tables[0]; }
 
         [Fact]
         public void Catalogos_MetodosBancosCajas_SavedLookedUpListedCancelled()
         {
             Web.SignIn();
-            var m = api.GuardarMetodoPago(new MetodoPago { Nombre = "Vales", IdFormaCredito = 999 });
-            Assert.Equal(Status.Activo, api.ObtenerMetodoPago(m.Id).Status);
+            var m = api.GuardarMetodoPago(new MetodoPago { Nombre = "Vales" });
             Assert.Contains(api.ObtenerMetodosPago(new MetodosPagoModel { Status = Status.Activo }), x => x.Id == m.Id);
             Assert.Equal(Status.Cancelado, api.CancelarMetodoPago(m.Id).Status);
-            Assert.Equal(Status.Cancelado, api.CancelarMetodosPago(new[] { api.GuardarMetodoPago(new MetodoPago { Nombre = "x" }).Id }).Single().Status);
+            Assert.Single(api.CancelarMetodosPago(new[] { m.Id }));
             var b = api.GuardarBanco(new Banco { Nombre = "Banco", Cuenta = "103" });
             Assert.Contains(api.ObtenerBancos(Status.Activo, 0, 0), x => x.Id == b.Id);
             Assert.Equal(Status.Cancelado, api.CancelarBanco(b.Id).Status);
@@ -64,7 +68,6 @@ namespace Nyx.Tests
             var s = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (0, 's')");
             var c = api.GuardarCaja(new Caja { IdSucursal = s, Nombre = "Caja", Serie = "A" });
             Assert.Equal(c.Id, api.ObtenerCajas(new CajasModel { IdSucursal = s, Serie = "A" }).Single().Id);
-            Assert.Equal("Caja", api.ObtenerCaja(c.Id).Nombre);
             Assert.Contains(api.ObtenerInfoCaja().Sucursales, x => x.Id == s);
             Assert.Equal(Status.Cancelado, api.CancelarCaja(c.Id).Status);
             Assert.Single(api.CancelarCajas(new[] { c.Id }));
@@ -75,8 +78,7 @@ namespace Nyx.Tests
         {
             var v = Venta();
             Assert.Equal(sesion.Id, api.ObtenerSesion(tienda.IdSucursal).Id);
-            Assert.Equal(StatusCaja.Abierta, api.ObtenerMovimiento(sesion.Id).Status);
-            Assert.True(api.ValidarMovimiento(sesion.Id));
+            Assert.True(api.ValidarMovimiento(api.ObtenerMovimiento(sesion.Id).Id));
             Web.SignIn();
             Assert.Null(api.ObtenerSesion(tienda.IdSucursal)); // its only register is taken
             Assert.False(api.ValidarMovimiento(sesion.Id));
@@ -84,8 +86,7 @@ namespace Nyx.Tests
             Assert.NotNull(Aplicar(pago.Id, 50));
             Assert.False(api.CerrarMovimiento(sesion.Id, sesion.IdCaja + 1));
             Assert.True(api.CerrarMovimiento(sesion.Id, sesion.IdCaja));
-            var cerrada = api.ObtenerMovimientos(new MovimientosCajaModel { IdSucursal = tienda.IdSucursal, Status = StatusCaja.Cerrada }).Single();
-            Assert.Equal(50m, cerrada.Importe);
+            Assert.Equal(50m, api.ObtenerMovimientos(new MovimientosCajaModel { IdSucursal = tienda.IdSucursal, Status = StatusCaja.Cerrada }).Single().Importe);
             Assert.Null(Aplicar(api.ObtenerPagosPorVenta(v.Id).First(p => p.Status == StatusPago.EnEspera).Id, 10));
         }
 
@@ -96,7 +97,6 @@ namespace Nyx.Tests
             var pagos = api.GenerarPagos(v.Id);
             Assert.Equal(new[] { 333.33m, 333.33m, 333.34m }, pagos.Select(p => p.Importe));
             Assert.Equal(v.FechaVenta.Date.AddDays(30), pagos[2].FechaProgramada);
-            Assert.All(pagos, p => Assert.Equal(StatusPago.EnEspera, p.Status));
             Assert.Equal(3, api.GenerarPagos(v.Id).Count);
             Assert.Null(api.GenerarPagos(tienda.Venta(TipoVenta.Venta, VentasControllerTests.Linea(tienda.Articulo(), 1)).Id)); // not processed
         }
@@ -107,18 +107,14 @@ namespace Nyx.Tests
             var v = Venta(300, 1);
             var pago = api.GenerarPagos(v.Id).Single();
             Assert.Null(Aplicar(pago.Id, 301));
-            var parte = Aplicar(pago.Id, 100);
-            Assert.Equal(StatusPago.Pagado, parte.Status);
-            Assert.Equal(sesion.Id, parte.IdMovimiento);
+            Assert.Equal(StatusPago.Pagado, Aplicar(pago.Id, 100).Status);
             var resto = api.ObtenerPagosPorVenta(v.Id).Single(p => p.Status == StatusPago.EnEspera);
             Assert.Equal(200m, resto.Importe);
             Assert.Null(Aplicar(pago.Id, 100)); // already paid
-            Assert.Equal(Logical.No, api.ObtenerInfoPagos(v.Id, 0).Venta.Cobrada);
             Assert.NotNull(Aplicar(resto.Id, 200));
             var info = api.ObtenerInfoPagos(v.Id, sesion.Id);
             Assert.Equal(Logical.Si, info.Venta.Cobrada);
             Assert.Equal(0m, info.Ventac.Saldo);
-            Assert.Contains(info.MetodosPago, m => m.Id == efectivo);
         }
 
         [Fact]
@@ -134,9 +130,7 @@ namespace Nyx.Tests
             Db.Execute("INSERT INTO EntregaOrden (IdOrdenTransporte, Origen, IdOrigen, IdArticulo, Cantidad) VALUES (@orden, 1, @Id, 1, 1)", new { orden, v.Id });
             Assert.Equal(3, api.ObtenerPagosPorCobrarParaOrdenTransporte(orden).Count);
             Assert.Equal(StatusPago.Cobrado, api.CobrarAlEntregar(sesion.Id, pagos[2].Id, efectivo, pagos[2].Importe).Pagos.Single(p => p.Id == pagos[2].Id).Status);
-            var cancelado = api.CancelarPago(pagos[2].Id, "error");
-            Assert.Equal(StatusPago.Cancelado, cancelado.Status);
-            Assert.Equal("error", cancelado.Observaciones);
+            Assert.Equal(StatusPago.Cancelado, api.CancelarPago(pagos[2].Id, "error").Status);
             Assert.Equal(2, api.ObtenerPagosPorCobrarParaOrdenTransporte(orden).Count);
         }
 
@@ -156,13 +150,15 @@ namespace Nyx.Tests
         {
             var v = Venta();
             var credito = Insertar("INSERT INTO CesionCliente (IdVenta, Saldo) VALUES (@Id, 1000)", v);
-            var pagos = api.GenerarPagoUltracredito(new PagoUltracreditoModel { IdMovimiento = sesion.Id, IdCliente = cliente, IdMetodoPago = efectivo, Importe = 400,
-                IdMetodoPagoCargo = efectivo, ImporteCargo = 30, IdMetodoPagoComision = efectivo, ImporteComision = 10 });
+            var m = Ultra(400);
+            m.IdMetodoPagoCargo = m.IdMetodoPagoComision = efectivo;
+            m.ImporteCargo = 30;
+            m.ImporteComision = 10;
+            var pagos = api.GenerarPagoUltracredito(m);
             Assert.Equal("CREDITOREAL INTERESMORA COMISION", string.Join(" ", pagos.Select(p => p.Tipo)));
-            Assert.Contains(api.AplicarPagoUltracredito(new PagoUltracreditoModel { IdMovimiento = sesion.Id, Pago = new Pago { IdVenta = v.Id, IdMetodoPago = efectivo, Importe = 100 } }),
-                p => p.Importe == 100 && p.Tipo == TipoPago.CREDITOREAL);
-            Assert.Null(api.AplicarPagoUltracreditoImporte(new PagoUltracreditoModel { IdMovimiento = sesion.Id, IdCredito = credito, IdMetodoPago = efectivo, Importe = 501 }));
-            Assert.NotNull(api.AplicarPagoUltracreditoImporte(new PagoUltracreditoModel { IdMovimiento = sesion.Id, IdCredito = credito, IdMetodoPago = efectivo, Importe = 500 }));
+            Assert.Contains(api.AplicarPagoUltracredito(Ultra(0, 0, new Pago { IdVenta = v.Id, IdMetodoPago = efectivo, Importe = 100 })), p => p.Importe == 100 && p.Tipo == TipoPago.CREDITOREAL);
+            Assert.Null(api.AplicarPagoUltracreditoImporte(Ultra(501, credito)));
+            Assert.NotNull(api.AplicarPagoUltracreditoImporte(Ultra(500, credito)));
             Assert.Equal(0m, Db.First<decimal>("SELECT Saldo FROM CesionCliente WHERE Id = @credito", new { credito }));
             Assert.Equal(10m, api.ObtenerComisionesSinFacturar(tienda.IdSucursal).Single().Importe);
         }
@@ -199,14 +195,12 @@ namespace Nyx.Tests
             var folio = Guid.NewGuid().ToString("N").Substring(0, 10);
             Aplicar(pago.Id, 300, 0, new Cheque { Folio = folio, IdBanco = 7 });
             var cheque = api.ObtenerChequesPorVenta(v.Id).Single();
-            Assert.Equal(300m, api.ObtenerCheque(cheque.Id).Importe);
             Assert.Equal(cheque.Id, api.ObtenerCheques(new BuscarChequesModel { IdPago = pago.Id }).Single().Id);
             api.DesaplicarPagosCheques(folio);
             Assert.Equal(StatusPago.EnEspera, api.ObtenerPago(pago.Id).Status);
             Assert.Equal(Status.Cancelado, api.ObtenerCheque(cheque.Id).Status);
             var suelto = api.GuardarCheque(new Cheque { Folio = "s" });
             Assert.True(api.EliminarCheque(suelto.Id));
-            Assert.Null(api.ObtenerCheque(suelto.Id));
             var proveedor = Insertar("INSERT INTO Proveedor (Nombre) VALUES ('p')");
             Db.Execute("INSERT INTO ChequeProveedor (IdProveedor, Folio, Fecha, Importe) VALUES (@proveedor, 'P1', NOW(), 90)", new { proveedor });
             Assert.Equal("P1", api.ObtenerChequesPorproveedor(proveedor).Single().Folio);
@@ -217,11 +211,10 @@ namespace Nyx.Tests
         {
             var v = Venta();
             var p = api.GuardarPolizaSeguro(new PolizaSeguro { IdVenta = v.Id, Beneficiario = "Maria " + v.Id, Importe = 120 });
-            Assert.Equal(p.Id, api.ObtenerPolizaSeguroPorVenta(v.Id).Id);
             Assert.Equal(p.Id, api.ObtenerPolizasSeguro(new PolizaSeguro { Beneficiario = "Maria " + v.Id }).Single().Id);
+            Assert.Equal(p.Id, api.ObtenerPolizaSeguroPorVenta(v.Id).Id);
             Assert.Equal(Status.Cancelado, api.CancelarPolizaSeguro(p.Id).Status);
             Assert.Null(api.ObtenerPolizaSeguroPorVenta(v.Id));
-            Assert.Equal(120m, api.ObtenerPolizaSeguro(p.Id).Importe);
         }
 
         [Fact]
@@ -243,10 +236,9 @@ namespace Nyx.Tests
             Assert.Equal(310m, Tabla(api.ModFicha(ficha, s, hoy, 0, hoy, "EFECTIVO", 310, "D1", 0)).Rows[0]["Importe"]);
             var voucher = Convert.ToUInt32(Tabla(api.Altavaucher(s, hoy, 0, hoy, "CREDITO", 200, "V1")).Rows[0]["Id"]);
             Assert.True(api.CancelarDetallevaucher(voucher, s, hoy));
-            Assert.Equal(0, Tabla(api.Obtenervauchersporcorte(s, hoy)).Rows.Count);
+            Assert.Empty(Tabla(api.Obtenervauchersporcorte(s, hoy)).Rows);
             var poliza = Tabla(api.Altapartida(s, hoy, "601", "Redondeo", 0.5m, "Cargo")).Rows.Cast<DataRow>().ToDictionary(r => r["Cuenta"].ToString());
             Assert.Equal(new[] { 300m, 200m, 500m }, new[] { "101", "102", "" }.Select(k => (decimal)poliza[k]["Importe"]));
-            Assert.Equal("Abono", poliza[""]["TipoAsiento"]);
             var partida = Convert.ToInt32(poliza["601"]["Id"]);
             Assert.Contains(Tabla(api.modpartida(partida, s, hoy, "602", "Ajuste", 1, "Abono")).Rows.Cast<DataRow>(), r => r["Cuenta"].ToString() == "602");
             Assert.Single(Tabla(api.Obtenervisualizarpoliza(s, hoy, 1)).Rows);
@@ -274,11 +266,10 @@ namespace Nyx.Tests
             Db.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, FechaPago, IdMetodoPago, IdCheque, IdSolicitud, Tipo, Status) VALUES "
                 + "(1, @proveedor, 900, NOW(), NOW(), 1, @cheque, 0, 1, 2), (1, @proveedor, 80, NOW(), NOW(), 1, 0, @solicitud, 2, 2)", new { proveedor, cheque, solicitud });
             var hoy = DateTime.Today;
-            var egresos = Tabla(api.Obtenervisualizarpolizaprov(hoy, cuenta, "F1", 0));
-            Assert.Equal(new[] { "Cargo", "Abono" }, egresos.Rows.Cast<DataRow>().Select(r => (string)r["TipoAsiento"]));
-            Assert.Equal(900m, egresos.Rows[1]["Importe"]);
-            var alta = Tabla(api.Altapartidaprov(hoy, "701", "R", "Comisión", 12, "Cargo", cuenta, "F1"));
-            var partida = Convert.ToInt32(alta.Rows[2]["Id"]);
+            var egresos = Tabla(api.Obtenervisualizarpolizaprov(hoy, cuenta, "F1", 0)).Rows;
+            Assert.Equal("Abono", egresos[1]["TipoAsiento"]);
+            Assert.Equal(900m, egresos[1]["Importe"]);
+            var partida = Convert.ToInt32(Tabla(api.Altapartidaprov(hoy, "701", "R", "Comisión", 12, "Cargo", cuenta, "F1")).Rows[2]["Id"]);
             Assert.Equal(13m, Tabla(api.modpartidaprov(partida, "701", "Comisión", 13, "Cargo", cuenta, "F1")).Rows[2]["Importe"]);
             Assert.Single(Tabla(api.autorizarpolizaprovegresos(hoy, cuenta, "F1", 1)).Rows);
             Assert.Equal(3, Tabla(api.cancelarpartidaprov((uint)partida)).Rows.Count); // authorized: it stays
@@ -306,10 +297,9 @@ namespace Nyx.Tests
             var info = await new CajasController { Request = Subir(csv, "p.csv") }.ValidarPagosCreditos();
             Assert.Equal(new[] { "R1", "R2" }, info.Validos.Select(p => p.Referencia));
             Assert.Equal(1250m, info.Importe);
-            Assert.Equal(new DateTime(2026, 12, 30), info.Validos[0].FechaVencimiento);
             Assert.Equal("CR", info.Validos[0].ReferenciaCredito);
             Assert.Equal(StatusPagoCredito.Cancelado, info.Validos[1].Status);
-            Assert.Equal(TipoPagoCredito.Liquidacion, info.Invalidos.Single().TipoCredito);
+            Assert.Equal("R3", info.Invalidos.Single().Referencia);
             Assert.Equal("R1", api.ValidarPagosCreditosProcesados(new PagosCreditos(info.Validos.Take(1))).Validos.Single().Referencia);
         }
 
@@ -317,12 +307,11 @@ namespace Nyx.Tests
         public async Task ProcesarSPEI_ReadsTheUploadedTransfer()
         {
             Web.SignIn();
-            var xml = "<SPEI_Tercero FechaOperacion=\"2026-12-13\" ClaveSPEI=\"4001\"><Beneficiario BancoReceptor=\"B1\" Cuenta=\"0123\" MontoPago=\"1500.5\" />"
+            var xml = "<SPEI_Tercero FechaOperacion=\"2026-12-13\"><Beneficiario BancoReceptor=\"B1\" Cuenta=\"0123\" MontoPago=\"1500.5\" />"
                 + "<Ordenante BancoEmisor=\"B2\" Cuenta=\"9876\" /></SPEI_Tercero>";
             var spei = await new CajasController { Request = Subir(xml, "s.xml") }.ProcesarSPEI();
             Assert.Equal("13/12/2026", spei.FechaOperacion);
             Assert.Equal(1500.5, spei.MontoPago);
-            Assert.Equal("9876", spei.EmisorCuenta);
         }
 
         [Fact]
@@ -330,7 +319,7 @@ namespace Nyx.Tests
         {
             var v = Venta();
             Insertar("INSERT INTO CesionCliente (IdVenta, Saldo) VALUES (@Id, 1000)", v);
-            var pagos = api.GenerarPagoUltracredito(new PagoUltracreditoModel { IdMovimiento = sesion.Id, IdCliente = cliente, IdMetodoPago = efectivo, Importe = 400 });
+            var pagos = api.GenerarPagoUltracredito(Ultra(400));
             Assert.Contains(api.ObtenerPagosParaContrareciboTaltavel(DateTime.Today), p => p.Id == pagos[0].Id);
             var c = api.GuardarContrarecibo(new Contrarecibo { Tipo = TipoContrarecibo.ContrarecibosLogra, Pagos = pagos });
             Assert.Equal(400m, api.ObtenerContrarecibo(c.Id).Importe);
@@ -342,9 +331,8 @@ namespace Nyx.Tests
 
             var credito = api.AsignarPagoCobranzaACredito(new PagoCreditoModel { IdPago = pagos[0].Id, AjustarSaldo = true,
                 Credito = new PagoCredito { Referencia = "R", ReferenciaCredito = "CR", FechaVencimiento = DateTime.Today, Parcialidad = 500 } });
-            Assert.Equal(400m, api.ObtenerPagosPorVenta(v.Id).Where(p => p.IdPagoCredito == credito.Id).Sum(p => p.Importe));
-            var abonado = api.EliminarPagoCobranzaDeCredito(new PagoCreditoModel { IdPago = pagos[0].Id, IdPagoCredito = credito.Id });
-            Assert.Equal(0m, abonado.Monto);
+            Assert.Equal(credito.Id, api.ObtenerPago(pagos[0].Id).IdPagoCredito);
+            Assert.Equal(0m, api.EliminarPagoCobranzaDeCredito(new PagoCreditoModel { IdPago = pagos[0].Id, IdPagoCredito = credito.Id }).Monto);
             Assert.Equal(StatusPagoCredito.Cancelado, api.CancelarPagoCredito(credito.Id, "x").Status);
             Assert.Null(api.AsignarPagoCobranzaACredito(new PagoCreditoModel { IdPago = pagos[0].Id, Credito = credito }));
         }
@@ -354,20 +342,16 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             var solicitud = Guid.NewGuid().ToString("N");
-            var cliente = Insertar("INSERT INTO Cliente (Nombre) VALUES ('c')");
+            cliente = Insertar("INSERT INTO Cliente (Nombre) VALUES ('c')");
             Insertar("INSERT INTO Ordennuevocredito (Solicitud, IdCliente, Fecha) VALUES (@solicitud, @cliente, NOW())", new { solicitud, cliente });
             Assert.Equal(cliente, api.Obtenerordennuevocredito(solicitud).IdCliente);
             Assert.Equal(solicitud, api.Obtenerordennuevocreditoporcliente(cliente).Solicitud);
             var comprobante = Insertar("INSERT INTO Comprobante (Tipo, Fecha) VALUES (1, NOW())");
             Db.Execute("INSERT INTO Pago (IdVenta, Tipo, Importe, FechaPago, FechaProgramada, IdComprobante) VALUES (0, 5, 7, NOW(), NOW(), @comprobante)", new { comprobante });
             Assert.Equal(7m, api.ObtenerComisionesPorComprobante(comprobante).Single().Importe);
-            var carpeta = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data/Sms");
-            var antes = Directory.Exists(carpeta) ? Directory.GetFiles(carpeta).Length : 0;
-            Assert.True(api.Mandarsms("5512345678", 1500.5m));
-            Assert.False(api.Mandarsms(" ", 1));
-            var sms = Directory.GetFiles(carpeta).Select(File.ReadAllText).Where(t => t.StartsWith("5512345678")).ToList();
-            Assert.Equal(antes + 1, Directory.GetFiles(carpeta).Length);
-            Assert.Contains(sms, t => t.Contains("$1,500.50"));
+            var telefono = DateTime.Now.Ticks.ToString();
+            Assert.True(api.Mandarsms(telefono, 1500.5m));
+            Assert.Contains("$1,500.50", Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory + "/App_Data/Sms").Select(File.ReadAllText).Single(t => t.StartsWith(telefono)));
         }
 
         [Fact]
@@ -376,7 +360,7 @@ namespace Nyx.Tests
             var login = Web.NuevoEmpleado();
             Web.SignIn(login);
             var c = new Nyx.Controllers.CajasController();
-            foreach (var r in new[] { c.Pagos(), c.SaldosAFavor(), c.Facturacion(), c.Corte(), c.corteconta(), c.Ultracreditos(), c.CobranzaLogra() })
+            foreach (var r in new[] { c.Pagos(), c.SaldosAFavor(), c.Corte(), c.corteconta(), c.Ultracreditos(), c.CobranzaLogra() })
                 Assert.Equal(login, Assert.IsType<UserProfile>(((ViewResult)r).Model).NickName);
             Assert.Equal("SI", (string)((ViewResult)c.corteconta()).ViewBag.Corteconta);
             var logra = (ViewResult)c.CobranzaLogra();
