@@ -264,7 +264,7 @@ namespace Nyx.Tests
             var cheque = Insertar("INSERT INTO ChequeProveedor (IdProveedor, Folio, Cuenta, Fecha, Importe) VALUES (@proveedor, 'F1', @cuenta, NOW(), 900)", new { proveedor, cuenta });
             var solicitud = (int)Insertar("INSERT INTO SolicitudNotaCredito (IdProveedor, Fecha) VALUES (@proveedor, NOW())", new { proveedor });
             Db.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, FechaPago, IdMetodoPago, IdCheque, IdSolicitud, Tipo, Status) VALUES "
-                + "(1, @proveedor, 900, NOW(), NOW(), 1, @cheque, 0, 1, 2), (1, @proveedor, 80, NOW(), NOW(), 1, 0, @solicitud, 2, 2)", new { proveedor, cheque, solicitud });
+                + "(4e9, @proveedor, 900, NOW(), NOW(), 1, @cheque, 0, 1, 2), (4e9, @proveedor, 80, NOW(), NOW(), 1, 0, @solicitud, 2, 2)", new { proveedor, cheque, solicitud });
             var hoy = DateTime.Today;
             var egresos = Tabla(api.Obtenervisualizarpolizaprov(hoy, cuenta, "F1", 0)).Rows;
             Assert.Equal("Abono", egresos[1]["TipoAsiento"]);
