@@ -126,7 +126,7 @@ namespace Nyx.Tests
             Assert.Null(api.DesaplicarPago(pagos[0].Id, sesion.Id + 1));
             Assert.Equal(StatusPago.EnEspera, api.DesaplicarPago(pagos[0].Id, sesion.Id).Pagos.Single(p => p.Id == pagos[0].Id).Status);
             Assert.Equal(pagos[1].FechaProgramada, api.IntercambiarPago(pagos[0].Id, pagos[1].Id).Single(p => p.Id == pagos[0].Id).FechaProgramada);
-            var orden = Insertar("INSERT INTO OrdenTransporte (Origen, IdOrigen) VALUES (1, @Id)", v);
+            var orden = Insertar("INSERT INTO OrdenTransporte (Status) VALUES (1)");
             Db.Execute("INSERT INTO EntregaOrden (IdOrdenTransporte, Origen, IdOrigen, IdArticulo, Cantidad) VALUES (@orden, 1, @Id, 1, 1)", new { orden, v.Id });
             Assert.Equal(3, api.ObtenerPagosPorCobrarParaOrdenTransporte(orden).Count);
             Assert.Equal(StatusPago.Cobrado, api.CobrarAlEntregar(sesion.Id, pagos[2].Id, efectivo, pagos[2].Importe).Pagos.Single(p => p.Id == pagos[2].Id).Status);
