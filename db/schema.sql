@@ -895,6 +895,17 @@ CREATE TABLE FichaCorte (
 
 -- Customer vouchers (CFDI): vouchers, their lines and stamps.
 
+CREATE TABLE Concepto (
+  Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdComprobante INT UNSIGNED NOT NULL,
+  IdArticulo INT UNSIGNED NOT NULL DEFAULT 0,
+  Descripcion VARCHAR(250) NULL,
+  Cantidad DECIMAL(14,4) NOT NULL,
+  Precio DECIMAL(14,2) NOT NULL,
+  Importe DECIMAL(14,2) NOT NULL,
+  KEY (IdComprobante)
+);
+
 -- (end of vouchers)
 
 -- Distribution: postal codes, zones, vehicles, stock requests, transport orders.

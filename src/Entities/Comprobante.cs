@@ -9,26 +9,32 @@ namespace Nyx.Entities
         Factura = 1,
         NotaCredito = 2,
         NominaTrabajo = 3,
-        TICKET = 4
+        TICKET = 4,
+        TrasladoCosto = 5
     }
 
+    /// <summary>Ninguno means "any" in a filter; a voucher not yet stamped is Pendiente.</summary>
     public enum StatusComprobante
     {
         Ninguno = 0,
         NoEspecificado = Ninguno,
+        NoDefinido = Ninguno,
         Timbrado = 1,
         TIMBRADO = Timbrado,
         Cancelado = 2,
-        CANCELADO = Cancelado
+        CANCELADO = Cancelado,
+        Pendiente = 3
     }
 
     public enum OrigenComprobante
     {
         Ninguno = 0,
         NoEspecificado = Ninguno,
+        NoDefinido = Ninguno,
         Sistema = 1,
         Ventas = Sistema,
-        UltraCredito = 2
+        UltraCredito = 2,
+        Distribucion = 3
     }
 
     public class Comprobante
@@ -48,6 +54,29 @@ namespace Nyx.Entities
         public string NombreXML { get; set; }
         public StatusComprobante Status { get; set; }
         public Lugar Direccion { get; set; }
+        public Conceptos Conceptos { get; set; }
+        public Timbre Timbre { get; set; }
+    }
+
+    /// <summary>A line of a voucher (IdArticulo 0: not an article).</summary>
+    public class Concepto
+    {
+        public uint Id { get; set; }
+        public uint IdComprobante { get; set; }
+        public uint IdArticulo { get; set; }
+        public string Descripcion { get; set; }
+        public decimal Cantidad { get; set; }
+        public decimal Precio { get; set; }
+        public decimal Importe { get; set; }
+    }
+
+    public class Conceptos : List<Concepto>
+    {
+        public Conceptos() { }
+
+        public Conceptos(int capacity) : base(capacity) { }
+
+        public Conceptos(IEnumerable<Concepto> list) : base(list) { }
     }
 
     public class Comprobantes : List<Comprobante>

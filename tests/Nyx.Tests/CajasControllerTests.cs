@@ -360,7 +360,7 @@ namespace Nyx.Tests
             var login = Web.NuevoEmpleado();
             Web.SignIn(login);
             var c = new Nyx.Controllers.CajasController();
-            foreach (var r in new[] { c.Pagos(), c.SaldosAFavor(), c.Corte(), c.corteconta(), c.Ultracreditos(), c.CobranzaLogra() })
+            foreach (var r in new[] { c.Pagos(), c.SaldosAFavor(), c.Facturacion(), c.Corte(), c.corteconta(), c.Ultracreditos(), c.CobranzaLogra() })
                 Assert.Equal(login, Assert.IsType<UserProfile>(((ViewResult)r).Model).NickName);
             Assert.Equal("SI", (string)((ViewResult)c.corteconta()).ViewBag.Corteconta);
             var logra = (ViewResult)c.CobranzaLogra();
