@@ -33,7 +33,7 @@ namespace Nyx.Tests
             return v;
         }
 
-        static Conceptos Linea(decimal precio, uint articulo = 0) { return new Conceptos { new Concepto { IdArticulo = articulo, Descripcion = "x", Cantidad = 2, Precio = precio } }; }
+        static Conceptos Linea(decimal precio, uint articulo = 0) { return new Conceptos { new Concepto { IdArticulo = articulo, Cantidad = 2, Precio = precio } }; }
 
         [Fact]
         public void Generar_ForASale_LenderPartApart_LookUps()

@@ -41,7 +41,7 @@ namespace Nyx.Tests
         static string Emitido()
         {
             var c = new ComprobantesController().EmitirComprobante(new EmitirComprobanteModel { comprobante = new Comprobante { Conceptos = new Conceptos {
-                new Concepto { Descripcion = "x", Cantidad = 1, Precio = 9 } } } });
+                new Concepto { Cantidad = 1, Precio = 9 } } } });
             return c.Serie + c.Folio;
         }
 
