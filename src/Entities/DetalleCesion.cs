@@ -10,30 +10,63 @@ namespace Nyx.Entities
         Cancelado = 2
     }
 
-    /// <summary>The lender's credit that pays a sale: its balance.</summary>
+    /// <summary>The lender's credit that pays a sale, opened when the lender takes it in a cession: its request, customer and balance.</summary>
     public class CesionCliente
     {
         public uint Id { get; set; }
         public uint IdVenta { get; set; }
+        public string Solicitud { get; set; }
+        public string NombreCliente { get; set; }
+        public uint IdProspecto { get; set; }
         public decimal Saldo { get; set; }
         public StatusPagoCredito Status { get; set; }
     }
 
-    /// <summary>State of a ceded credit (the lender-credit module extends it).</summary>
+    public class CesionClientes : List<CesionCliente>
+    {
+        public CesionClientes() { }
+
+        public CesionClientes(int capacity) : base(capacity) { }
+
+        public CesionClientes(IEnumerable<CesionCliente> list) : base(list) { }
+    }
+
+    /// <summary>State of a ceded credit: a new one stands with its reserve in force.</summary>
     public enum StatusCreditoRealCesion
     {
         Todos = 0,
-        ReservaVigente = 1
+        ReservaVigente = 1,
+        Activo = ReservaVigente
     }
 
+    /// <summary>The lender's cession: the credits it takes, one operation each, read from its file.</summary>
+    public class Cesion
+    {
+        public uint Id { get; set; }
+        public DateTime Fecha { get; set; }
+        public uint CreadoPor { get; set; }
+        /// <summary>Not a column.</summary>
+        public DetallesCesion Detalles { get; set; }
+    }
+
+    public class Cesiones : List<Cesion>
+    {
+        public Cesiones() { }
+
+        public Cesiones(int capacity) : base(capacity) { }
+
+        public Cesiones(IEnumerable<Cesion> list) : base(list) { }
+    }
+
+    /// <summary>A credit of a cession: the sale and customer it is found to be, and what the lender cedes and pays of it.</summary>
     public class DetalleCesion
     {
         public uint Id { get; set; }
+        public uint IdCesion { get; set; }
         public uint IdVenta { get; set; }
         public uint IdCliente { get; set; }
         public string NombreCliente { get; set; }
         public string Operacion { get; set; }
-        /// <summary>A credit of a lender's cession file (not columns).</summary>
         public string Factura { get; set; }
         public string Referencia { get; set; }
         public decimal Cedido { get; set; }

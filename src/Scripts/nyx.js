@@ -29,7 +29,10 @@ var Nyx = (function () {
     var url = root + 'api/' + action;
     var opts = { method: method, credentials: 'same-origin', headers: { 'Accept': 'application/json' } };
     if (method === 'GET') { var q = query(data); if (q) url += (url.indexOf('?') < 0 ? '?' : '&') + q; }
-    else { opts.headers['Content-Type'] = 'application/json'; opts.body = JSON.stringify(data === undefined ? null : data); }
+    else if (data && Object.keys(data).some(function (k) { return data[k] instanceof File; })) { // an upload: multipart form data
+      opts.body = new FormData();
+      Object.keys(data).forEach(function (k) { opts.body.append(k, data[k]); });
+    } else { opts.headers['Content-Type'] = 'application/json'; opts.body = JSON.stringify(data === undefined ? null : data); }
     return fetch(url, opts).then(function (r) {
       if (r.status === 401) { location.href = root + 'Login.html?ReturnUrl=' + encodeURIComponent(location.pathname); throw new Error('401'); }
       return r.text().then(function (t) {
@@ -52,14 +55,14 @@ var Nyx = (function () {
 
   var STATUS = [[0, 'Todos'], [1, 'Activo'], [2, 'Cancelado']];
 
-  // field: {name, label, type: text|number|date|bool|status|select|list, options: [[value, text]], value}
+  // field: {name, label, type: text|number|date|bool|status|select|list|file, options: [[value, text]], value}
   function input(f) {
     var i;
     if (f.type === 'status' || f.type === 'select') {
       i = el('select', { name: f.name });
       (f.options || STATUS).forEach(function (o) { i.appendChild(el('option', { value: o[0], text: o[1] })); });
     } else if (f.type === 'bool') i = el('input', { name: f.name, type: 'checkbox' });
-    else i = el('input', { name: f.name, type: f.type === 'number' ? 'number' : f.type === 'date' ? 'date' : 'text' });
+    else i = el('input', { name: f.name, type: f.type === 'number' || f.type === 'date' || f.type === 'file' ? f.type : 'text' });
     if (f.readonly) i.readOnly = true;
     if (f.value !== undefined) write(i, f, f.value);
     return i;
@@ -67,6 +70,7 @@ var Nyx = (function () {
 
   function read(i, f) {
     if (f.type === 'bool') return i.checked;
+    if (f.type === 'file') return i.files[0] || null;
     if (f.type === 'number' || f.type === 'status' || (f.type === 'select' && !isNaN(Number(i.value)) && i.value !== ''))
       return i.value === '' ? 0 : Number(i.value);
     if (f.type === 'list') return i.value.split(',').filter(function (s) { return s.trim() !== ''; }).map(Number);

@@ -296,8 +296,7 @@ namespace Nyx.Controllers.API
 
         /// <summary>
         /// Parses a lender transfer spreadsheet saved as comma-delimited text. Each data row needs
-        /// at least 10 fields, indexes 0 to 10 are read as amounts and a missing field 10 throws
-        /// IndexOutOfRangeException, which aborts the whole import; field 11, the reference, is
+        /// at least 11 fields, indexes 0 to 10 (amounts among them); field 11, the reference, is
         /// optional and defaults to an empty string.
         /// </summary>
         private static DetallesCesion ProcesarArchivoCesion(string filename, uint idUsuario)
@@ -320,8 +319,8 @@ namespace Nyx.Controllers.API
                     string[] fields = tfp.ReadFields();
                     // The first line is always skipped as the header, even if it holds data;
                     // rows++ runs before the length test, so short rows still advance the counter.
-                    // Rows with fewer than 10 fields are dropped silently rather than reported.
-                    if (rows++ == 0 || fields.Length < 10)
+                    // Rows with fewer than 11 fields are dropped silently rather than reported.
+                    if (rows++ == 0 || fields.Length < 11)
                         continue;
                     var referencia = fields.Length > 11 ? fields[11] : string.Empty;
                     cesiones.Add(new DetalleCesion()
