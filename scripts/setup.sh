@@ -35,5 +35,4 @@ GRANT ALL ON \`nyx%\`.* TO 'nyx'@'localhost';
 SQL
 mariadb --socket="$SOCK" -u root "$DB" < db/schema.sql
 
-mkdir -p /tmp/nyx-mail
 dotnet build src/Nyx.csproj -nologo -v q

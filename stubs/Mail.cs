@@ -48,7 +48,9 @@ namespace Telnotra.Mail
                     if (smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
                     {
                         client.DeliveryMethod = smtp.DeliveryMethod;
-                        client.PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                        var carpeta = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation; // "~/": under the site's folder
+                        client.PickupDirectoryLocation = carpeta.StartsWith("~/") ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, carpeta.Substring(2)) : carpeta;
+                        Directory.CreateDirectory(client.PickupDirectoryLocation);
                     }
                     client.Send(Message);
                 }
