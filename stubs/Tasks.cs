@@ -127,6 +127,9 @@ namespace Telnotra.Controllers.API
 {
     public abstract class BaseReportsController : ApiController
     {
+        /// <summary>The price types (Precio ids) the reports read prices by; Nyx.Entities.Precios is the list of price types.</summary>
+        public enum Precios { PrecioBase = 1, PrecioOferta = 2 }
+
         /// <summary>State, FileID when done, Error when failed; null for an unknown id.</summary>
         [HttpGet, ActionName("Estado")]
         public TaskDetail Estado(string id)

@@ -12,7 +12,7 @@ namespace Nyx.DataLibrary
     /// Articles and their catalogues: brands, lines, extensions, characteristics, price types, prices per
     /// region, price changes, freight rates and web-store data.
     /// </summary>
-    public static class BMArticulos
+    public static partial class BMArticulos
     {
         static bool Existe(string tabla, uint id)
         {

@@ -11,7 +11,13 @@ namespace Nyx.Entities
         public uint IdProveedor { get; set; }
         public string Modelo { get; set; }
         public string Descripcion { get; set; }
+        public string Resumen { get; set; }
         public decimal Costo { get; set; }
+        public Logical Descontinuado { get; set; }
+        public Logical Liquidacion { get; set; }
+        /// <summary>The characteristic the web store shows it by, and its value.</summary>
+        public uint IdCaracteristica { get; set; }
+        public string Caracteristica { get; set; }
         public Status Status { get; set; }
         /// <summary>Its characteristics with their values (not a column).</summary>
         public Caracteristicas Caracteristicas { get; set; }

@@ -7,6 +7,8 @@ namespace Nyx.Entities
         public uint Id { get; set; }
         public TipoCliente Tipo { get; set; }
         public string Nombre { get; set; }
+        /// <summary>The name documents address the customer by (not a column).</summary>
+        public string RazonSocial { get { return Nombre; } }
         public string Rfc { get; set; }
         public string Telefono { get; set; }
         public string Email { get; set; }

@@ -5,6 +5,7 @@ namespace Nyx.Entities
     public class Extension
     {
         public uint Id { get; set; }
+        public uint IdLinea { get; set; }
         public string Nombre { get; set; }
         public Status Status { get; set; }
         /// <summary>The characteristics the articles of this extension describe (not a column).</summary>

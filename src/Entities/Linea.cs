@@ -2,6 +2,13 @@ using System.Collections.Generic;
 
 namespace Nyx.Entities
 {
+    /// <summary>Kind of the articles of a line; Todos means "any" in a filter.</summary>
+    public enum TipoArticulo
+    {
+        Todos = 0,
+        Almacenable = 1
+    }
+
     public class Linea
     {
         public uint Id { get; set; }

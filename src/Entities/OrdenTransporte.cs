@@ -15,12 +15,13 @@ namespace Nyx.Entities
         TrasladoSinCosto = 2
     }
 
-    /// <summary>A delivery to a customer, or a transfer to the branch that asked for the goods.</summary>
+    /// <summary>A delivery to a customer, or a transfer to the branch that asked for the goods; Almacenable: goods kept in stock.</summary>
     public enum TipoEntrega
     {
         Ninguno = 0,
         Venta = 1,
-        Traspaso = 2
+        Traspaso = 2,
+        Almacenable = 3
     }
 
     /// <summary>

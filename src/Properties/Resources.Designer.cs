@@ -27,6 +27,16 @@ namespace Nyx.Properties
             get { return ResourceManager.GetString("DispositivoNoAcceso", Culture); }
         }
 
+        public static string ContrareciboNoLocalizado
+        {
+            get { return ResourceManager.GetString("ContrareciboNoLocalizado", Culture); }
+        }
+
+        public static string CRCesionNoLocalizada
+        {
+            get { return ResourceManager.GetString("CRCesionNoLocalizada", Culture); }
+        }
+
         public static string SucursalNoLocalizada
         {
             get { return ResourceManager.GetString("SucursalNoLocalizada", Culture); }
