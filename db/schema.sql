@@ -1345,3 +1345,5 @@ CREATE TABLE CentroCostoPersonal (
 INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);
 INSERT INTO Dispositivo (Clave, Descripcion, Status) VALUES ('NYX-DEV-0001', 'Equipo de oficina', 1);
 INSERT INTO Usuario (Login, Password) VALUES ('admin', 'AAECAwQFBgcICQoLDA0ODw==:3vboZnuCiqRzIkXhiinncdfi7I045whYu6Y4DNIyDh4=');
+-- The price types the reports read by id: the base price and the offer price.
+INSERT INTO Precio (Id, Nombre, Tipo) VALUES (1, 'Precio base', 1), (2, 'Precio oferta', 1);
