@@ -1,15 +1,13 @@
 // Stand-in for the electronic-invoice (CFDI) service, the customer vouchers' part: issuing stamps a voucher (Timbrar, see
 // stubs/Cfdi.cs), writes cfdi<Rfc><Serie><Folio>.xml under the APL.XMLPath setting and its PDF (printed from the XML as
-// the WELRIFEN stand-in prints one) under APL.PDFPath, and mails the PDF when given an e-mail address.
+// the WELRIFEN stand-in prints one) under APL.PDFPath, and mails the PDF when given an e-mail address (Correo, stubs/Cfdi.Reportes.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Net.Mail;
 using System.Xml.Linq;
 using Telnotra.Configuration;
 using Telnotra.Helpers;
-using Telnotra.Mail;
 
 namespace ApalachesFacturas.generacionfactura
 {
@@ -54,11 +52,11 @@ namespace ApalachesFacturas.generacionfactura
 
         /// <summary>
         /// Writes the voucher's XML (with its stamp when it has a UUID) under APL.XMLPath and its PDF under APL.PDFPath, both named
-        /// cfdi&lt;Rfc&gt;&lt;Serie&gt;&lt;Folio&gt;; returns that name.
+        /// prefijo + cfdi&lt;Rfc&gt;&lt;Serie&gt;&lt;Folio&gt;; returns that name.
         /// </summary>
-        public static string EscribirCfdi(DatosCfdi d)
+        public static string EscribirCfdi(DatosCfdi d, string prefijo = "")
         {
-            var nombre = "cfdi" + d.Rfc + d.Serie + d.Folio;
+            var nombre = prefijo + "cfdi" + d.Rfc + d.Serie + d.Folio;
             var xml = Ruta("APL.XMLPath", nombre + ".xml");
             new XDocument(new XElement(Sat + "Comprobante", new XAttribute(XNamespace.Xmlns + "cfdi", Sat), new XAttribute(XNamespace.Xmlns + "tfd", Tfd),
                 Attr("Version", "3.3"), Attr("Serie", d.Serie), Attr("Folio", d.Folio), Attr("Fecha", d.Fecha.ToString("s")), Attr("TipoDeComprobante", d.Tipo),
@@ -83,16 +81,7 @@ namespace ApalachesFacturas.generacionfactura
             d.Fecha = fecha;
             var nombre = EscribirCfdi(d);
             if (!string.IsNullOrWhiteSpace(email))
-                try
-                {
-                    using (var msg = new MailMessage { Subject = "CFDI " + d.Serie + d.Folio, Body = "Se adjunta el comprobante " + d.Serie + d.Folio + "." })
-                    {
-                        foreach (var to in email.Split(MailManager._emailSeparator, StringSplitOptions.RemoveEmptyEntries)) msg.To.Add(to.Trim());
-                        msg.Attachments.Add(new Attachment(Ruta("APL.PDFPath", nombre + ".pdf"), "application/pdf"));
-                        new MailItem { Message = msg }.Send();
-                    }
-                }
-                catch (FormatException ex) { Telnotra.Log.LogManager.Log(ex); }
+                Correo(email, "CFDI " + d.Serie + d.Folio, "Se adjunta el comprobante " + d.Serie + d.Folio + ".", Ruta("APL.PDFPath", nombre + ".pdf"));
             return nombre;
         }
     }

@@ -639,16 +639,19 @@ namespace Nyx.Controllers
                         Response.WriteFile(pdfFile.FullName);
                         Response.End();
                     }
+                    else // the first stamping gave no UUID: once more, with this attempt's stamp and files
+                    {
                     EmisionComprobante datosComprobanteFactura2 = ApalachesFacturas.generacionfactura.clscfd.FACTURAdatos(resutd, false, false, orden, "0");                   
                     Timbre datosComprobantefactura2 = datosComprobanteFactura2.Timbre;
 
-                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, datosComprobantefactura.Fecha, datosComprobantefactura.UUID, datosComprobanteFactura2.NombreXML, datosComprobanteFactura2.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
-                    string pathPDFFile2 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + resutd.NombrePDF;
+                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, datosComprobantefactura2.Fecha, datosComprobantefactura2.UUID, datosComprobanteFactura2.NombreXML, datosComprobanteFactura2.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
+                    string pathPDFFile2 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + datosComprobanteFactura2.NombrePDF;
                     System.IO.FileInfo pdfFile2 = new System.IO.FileInfo(pathPDFFile2);
-                    Response.AddHeader("Content-Disposition", "attachment; filename=" + resutd.NombrePDF + ".pdf");
+                    Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura2.NombrePDF + ".pdf");
                     Response.ContentType = "application/octet-stream";
                     Response.WriteFile(pdfFile2.FullName);
                     Response.End();
+                    }
                 }
             }
             else
@@ -1293,21 +1296,13 @@ namespace Nyx.Controllers
             }
             else
             {
+                // Issued: the copy with cost that the service prints ("Rep" + its PDF's name) is sent; not issued yet: nothing to send.
                 if (resutd.NombrePDF != "")
                 {
                     EmisionComprobante datosComprobanteFactura = ApalachesFacturas.generacionfactura.clscfd.FACTURAdatos(resutd, false, true, orden, "0");
-                    string pathPDFFile3 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + resutd.NombrePDF;
+                    string pathPDFFile3 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + datosComprobanteFactura.NombrePDF;
                     System.IO.FileInfo pdfFile3 = new System.IO.FileInfo(pathPDFFile3);
-                    Response.AddHeader("Content-Disposition", "attachment; filename=" + resutd.NombrePDF + ".pdf");
-                    Response.ContentType = "application/octet-stream";
-                    Response.WriteFile(pdfFile3.FullName);
-                    Response.End();
-                }
-                else
-                {
-                    string pathPDFFile3 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + "Rep" + resutd.NombrePDF;
-                    System.IO.FileInfo pdfFile3 = new System.IO.FileInfo(pathPDFFile3);
-                    Response.AddHeader("Content-Disposition", "attachment; filename=Rep" + resutd.NombrePDF + ".pdf");
+                    Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura.NombrePDF + ".pdf");
                     Response.ContentType = "application/octet-stream";
                     Response.WriteFile(pdfFile3.FullName);
                     Response.End();

@@ -67,7 +67,7 @@ namespace Nyx.DataLibrary
         /// Stores a voucher pending, made out to its company name's RFC (without one, the general public's); a new one takes the next
         /// folio of its kind and series. Lines, when it has them, replace those it had.
         /// </summary>
-        static bool Guardar(IDbConnection cn, IDbTransaction tx, Comprobante c)
+        internal static bool Guardar(IDbConnection cn, IDbTransaction tx, Comprobante c)
         {
             c.Status = StatusComprobante.Pendiente;
             c.RFC = (c.IdRazonSocial > 0 ? cn.ExecuteScalar<string>("SELECT Rfc FROM RazonSocial WHERE Id = @IdRazonSocial", c, tx) : null) ?? RfcPublico;

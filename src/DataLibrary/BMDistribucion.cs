@@ -124,6 +124,13 @@ namespace Nyx.DataLibrary
         {
             return ObtenerEntregasPorOrigenes(origen, new[] { idOrigen });
         }
+
+        /// <summary>The customer of the sale the delivery comes from; null for a transfer.</summary>
+        public static Cliente ObtenerClientePorEntrega(uint idEntrega)
+        {
+            return Db.First<Cliente>("SELECT c.* FROM Entrega e JOIN Venta v ON v.Id = e.IdOrigen JOIN Cliente c ON c.Id = v.IdCliente WHERE e.Id = @idEntrega "
+                + "AND e.Origen = @venta", Args(new { idEntrega }));
+        }
         #endregion
 
         #region Peticiones

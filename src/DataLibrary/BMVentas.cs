@@ -129,6 +129,7 @@ namespace Nyx.DataLibrary
             detalle.Id = cn.ExecuteScalar<uint>("SELECT Id FROM DetalleVenta WHERE IdVenta = @IdVenta AND IdArticulo = @IdArticulo", detalle, tx);
             detalle.Descripcion = articulo.Descripcion;
             if (detalle.Precio == 0) detalle.Precio = articulo.Precio;
+            detalle.CostoUnitario = articulo.Costo;
             detalle.Importe = detalle.Cantidad * detalle.Precio;
             detalle.Cancelados = detalle.Entregados = 0;
             return Db.Save(detalle, "DetalleVenta", cn, tx);

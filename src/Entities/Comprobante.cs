@@ -50,12 +50,27 @@ namespace Nyx.Entities
         public uint Folio { get; set; }
         public string RFC { get; set; }
         public DateTime Fecha { get; set; }
+        public decimal Subtotal { get; set; }
+        public decimal PorcentajeImpuesto { get; set; }
+        public decimal Impuesto { get; set; }
+        public decimal PorcentajeInteres { get; set; }
+        public decimal Intereses { get; set; }
+        public decimal PrimerPago { get; set; }
         public decimal Importe { get; set; }
+        public string Observaciones { get; set; }
         public string NombreXML { get; set; }
         public StatusComprobante Status { get; set; }
+        public uint CreadoPor { get; set; }
+        public uint ModificadoPor { get; set; }
         public Lugar Direccion { get; set; }
         public Conceptos Conceptos { get; set; }
         public Timbre Timbre { get; set; }
+    }
+
+    /// <summary>A voucher as the CFDI service issues it: with its stamp and the name of its PDF (empty until issued).</summary>
+    public class EmisionComprobante : Comprobante
+    {
+        public string NombrePDF { get; set; }
     }
 
     /// <summary>A line of a voucher (IdArticulo 0: not an article).</summary>

@@ -75,6 +75,8 @@ namespace Nyx.Entities
         public decimal Importe { get; set; }
         public uint Cancelados { get; set; }
         public uint Entregados { get; set; }
+        /// <summary>The article's cost when sold.</summary>
+        public decimal CostoUnitario { get; set; }
     }
 
     public class DetallesVenta : List<DetalleVenta>

@@ -41,5 +41,15 @@ namespace Nyx.Properties
         {
             get { return ResourceManager.GetString("TipoVentaNoAceptable", Culture); }
         }
+
+        public static string NoLocalizada
+        {
+            get { return ResourceManager.GetString("NoLocalizada", Culture); }
+        }
+
+        public static string OrdenCompraNoLocalizada
+        {
+            get { return ResourceManager.GetString("OrdenCompraNoLocalizada", Culture); }
+        }
     }
 }
