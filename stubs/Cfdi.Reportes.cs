@@ -1,5 +1,5 @@
 // Stand-in for the electronic-invoice (CFDI) service, the reports' part: the transfer voucher of a transport order
-// (stamped once, its XML and PDF written as EscribirCfdi writes them), the credit-note request mailed through
+// (stamped once, its XML and PDF written as EscribirCfdi writes them), the purchase order and the credit-note request mailed through
 // Web.config's mail settings, and the cash-cut and supplier journals printed as PDFs under APL.PDFPath.
 using System;
 using System.Collections.Generic;
@@ -71,6 +71,12 @@ namespace ApalachesFacturas.generacionfactura
                 Telnotra.Log.LogManager.Log(ex);
                 return false;
             }
+        }
+
+        /// <summary>Mails the purchase order's PDF (archivo: the HASH of its download file) to para; the SMTP arguments give way to Web.config's.</summary>
+        public static bool MandarCorreoOrdenCompra(string de, string para, string servidor, string usuario, string clave, string archivo)
+        {
+            return Correo(para, "Orden de compra", "Se adjunta la orden de compra.", Telnotra.Helpers.DownloadManager.GetFile(archivo).Filepath);
         }
 
         /// <summary>Mails the credit-note request's PDF (archivo, under APL.PDFPath) to para; the SMTP arguments give way to Web.config's.</summary>

@@ -526,7 +526,7 @@ namespace Nyx.Controllers
             reportSource.ReportDocument = reporte;
             Telerik.Reporting.Processing.RenderingResult reportResult = reportPrs.RenderReport("PDF", reportSource, null);
             string gtrogu = fileInfo.FileID;
-            string fName = @"D:\Logs\Nyx\" +  gtrogu+".pdf";
+            string fName = fileInfo.Filepath; // named after gtrogu, the FileID (== HASH, by which the order's mail finds it)
 
             using (FileStream fstream = new FileStream(fName, FileMode.Create))
             {

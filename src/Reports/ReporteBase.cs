@@ -12,6 +12,9 @@ namespace Nyx.Reports
         /// <summary>The parameters that AgregarParametrosGenericos sets.</summary>
         protected const string Genericos = "SucursalActiva Version Usuario Puesto ";
 
+        /// <summary>The parameters that AgregarParametrosGenericos adds with agregarAppInfo.</summary>
+        protected const string AppInfo = "Empresa Direccion Telefonos Aplicacion ";
+
         protected ReporteBase(string parametros = "")
         {
             foreach (var p in parametros.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries))
