@@ -152,6 +152,7 @@ CREATE TABLE Linea (
 
 CREATE TABLE Extension (
   Id INT UNSIGNED AUTO_INCREMENT PRIMARY KEY,
+  IdLinea INT UNSIGNED NOT NULL DEFAULT 0,
   Nombre VARCHAR(100) NOT NULL,
   Status INT NOT NULL DEFAULT 1
 );
@@ -176,7 +177,12 @@ CREATE TABLE Articulo (
   IdProveedor INT UNSIGNED NOT NULL DEFAULT 0,
   Modelo VARCHAR(100) NULL,
   Descripcion VARCHAR(250) NOT NULL,
+  Resumen VARCHAR(500) NULL,
   Costo DECIMAL(14,2) NOT NULL DEFAULT 0,
+  Descontinuado INT NOT NULL DEFAULT 0,
+  Liquidacion INT NOT NULL DEFAULT 0,
+  IdCaracteristica INT UNSIGNED NOT NULL DEFAULT 0,
+  Caracteristica VARCHAR(250) NULL,
   Status INT NOT NULL DEFAULT 1
 );
 
@@ -1350,3 +1356,5 @@ CREATE TABLE CentroCostoPersonal (
 INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);
 INSERT INTO Dispositivo (Clave, Descripcion, Status) VALUES ('NYX-DEV-0001', 'Equipo de oficina', 1);
 INSERT INTO Usuario (Login, Password) VALUES ('admin', 'AAECAwQFBgcICQoLDA0ODw==:3vboZnuCiqRzIkXhiinncdfi7I045whYu6Y4DNIyDh4=');
+-- The price types the reports read by id: the base price and the offer price.
+INSERT INTO Precio (Id, Nombre, Tipo) VALUES (1, 'Precio base', 1), (2, 'Precio oferta', 1);
