@@ -130,7 +130,7 @@ namespace Nyx.Tests
             Entrar();
             var e = Empleado();
             var c = Insertar("INSERT INTO CreditoRealContrarecibo (Fecha, Importe, CreadoPor) VALUES (NOW(), 500, @e)", new { e });
-            var s = Insertar("INSERT INTO CreditoRealSobre (IdCaja, Nombre, CreadoPor) VALUES (1, 'caja', @e)", new { e });
+            var s = Insertar("INSERT INTO CreditoRealSobre (IdCaja, Nombre, CreadoPor) VALUES (0, 'caja', @e)", new { e });
             var credito = Insertar("INSERT INTO CreditoRealVenta (IdVenta, Referencia, Importe, IdContrarecibo, IdSobre) VALUES (1, 'R', 500, @c, @s)", new { c, s });
             var cesion = Insertar("INSERT INTO Cesion (Fecha, CreadoPor) VALUES (NOW(), @e); INSERT INTO DetalleCesion (IdCesion, IdVenta) VALUES (LAST_INSERT_ID(), 1); "
                 + "SELECT IdCesion FROM DetalleCesion WHERE Id = LAST_INSERT_ID()", new { e });
