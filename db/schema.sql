@@ -1353,7 +1353,9 @@ CREATE TABLE CentroCostoPersonal (
 -- (end of service and expenses)
 
 -- Seed: the administrator (login admin, password nyx-admin), allowed from device NYX-DEV-0001.
-INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, Status) VALUES (1, 'Administrador', 'admin', 0, 1);
+-- Its position, which the printed reports show.
+INSERT INTO Puesto (Id, Nombre) VALUES (1, 'Administrador');
+INSERT INTO Empleado (Id, Nombre, Login, ExternalAccess, IdPuesto, Status) VALUES (1, 'Administrador', 'admin', 0, 1, 1);
 INSERT INTO Dispositivo (Clave, Descripcion, Status) VALUES ('NYX-DEV-0001', 'Equipo de oficina', 1);
 INSERT INTO Usuario (Login, Password) VALUES ('admin', 'AAECAwQFBgcICQoLDA0ODw==:3vboZnuCiqRzIkXhiinncdfi7I045whYu6Y4DNIyDh4=');
 -- The price types the reports read by id: the base price and the offer price.
