@@ -177,6 +177,7 @@ var Nyx = (function () {
   }
 
   function num(name, value) { return { name: name, type: 'number', value: value }; }
+  function date(name) { return { name: name, type: 'date' }; }
 
-  return { root: root, call: call, form: form, show: show, screen: screen, num: num };
+  return { root: root, call: call, form: form, show: show, screen: screen, num: num, date: date };
 })();
