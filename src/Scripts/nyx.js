@@ -115,7 +115,6 @@ var Nyx = (function () {
     var out = el('pre', { 'class': 'nyx-out' });
     var table = el('table', { 'class': 'nyx-table', border: '1' });
     var edit = cfg.edit, editForm = edit && edit.fields ? form(edit.fields) : null, current = null;
-    var rows = [];
 
     function load(id) {
       call('GET', edit.get, { id: id }).then(function (o) { current = o; editForm.fill(o); show(out, o); }).catch(function (e) { show(out, e.message); });
@@ -129,7 +128,6 @@ var Nyx = (function () {
     }
 
     function fillTable(list) {
-      rows = list;
       table.innerHTML = '';
       var cols = cfg.columns || Object.keys(list[0] || {});
       table.appendChild(el('tr', {}, [el('th', { text: '' })].concat(cols.map(function (c) { return el('th', { text: c }); }))));
