@@ -59,11 +59,11 @@ namespace ApalachesFacturas.generacionfactura
         {
             try
             {
-                using (var msg = new MailMessage { Subject = asunto, Body = cuerpo })
+                var correo = new MailItem(asunto, cuerpo, para);
+                using (correo.Message)
                 {
-                    foreach (var to in para.Split(MailManager._emailSeparator, StringSplitOptions.RemoveEmptyEntries)) msg.To.Add(to.Trim());
-                    msg.Attachments.Add(new Attachment(archivo, "application/pdf"));
-                    return new MailItem { Message = msg }.Send();
+                    correo.Message.Attachments.Add(new Attachment(archivo, "application/pdf"));
+                    return correo.Send();
                 }
             }
             catch (FormatException ex)

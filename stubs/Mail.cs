@@ -20,16 +20,21 @@ namespace Telnotra.Mail
         {
             var body = File.ReadAllText(Path.Combine(ConfigHelper.GetFolder("Nyx.Plantillas", "Templates"), template + ".txt"));
             foreach (var kv in p) body = body.Replace(kv.Key, kv.Value);
-            var msg = new MailMessage { Subject = subject, Body = body };
-            foreach (var to in recipients.Split(_emailSeparator, StringSplitOptions.RemoveEmptyEntries))
-                msg.To.Add(to.Trim());
-            return new MailItem { Message = msg };
+            return new MailItem(subject, body, recipients);
         }
     }
 
     public class MailItem
     {
         internal MailMessage Message;
+
+        /// <summary>A message to the addresses of recipients (separated by ; or ,).</summary>
+        internal MailItem(string subject, string body, string recipients)
+        {
+            Message = new MailMessage { Subject = subject, Body = body };
+            foreach (var to in recipients.Split(MailManager._emailSeparator, StringSplitOptions.RemoveEmptyEntries))
+                Message.To.Add(to.Trim());
+        }
 
         public void AttachFile(Stream s, string fileName, string mimeType)
         {
