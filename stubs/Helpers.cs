@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using MySqlConnector;
+using Telnotra.Configuration;
 
 namespace Telnotra.Configuration
 {
@@ -24,6 +25,12 @@ namespace Telnotra.Configuration
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, GetString(key) ?? defaultPath);
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        /// <summary>The path, a leading "~/" standing for the site's folder.</summary>
+        internal static string RutaDelSitio(string ruta)
+        {
+            return ruta != null && ruta.StartsWith("~/") ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ruta.Substring(2)) : ruta;
         }
     }
 
@@ -47,8 +54,7 @@ namespace Telnotra.Helpers
         /// <summary>The setting; a path starting with "~/" is under the site's folder.</summary>
         public static object GetAppSetting(string key)
         {
-            var valor = Telnotra.Configuration.ConfigHelper.GetString(key);
-            return valor != null && valor.StartsWith("~/") ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, valor.Substring(2)) : valor;
+            return ConfigHelper.RutaDelSitio(ConfigHelper.GetString(key));
         }
     }
 

@@ -53,8 +53,7 @@ namespace Telnotra.Mail
                     if (smtp.DeliveryMethod == SmtpDeliveryMethod.SpecifiedPickupDirectory)
                     {
                         client.DeliveryMethod = smtp.DeliveryMethod;
-                        var carpeta = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation; // "~/": under the site's folder
-                        client.PickupDirectoryLocation = carpeta.StartsWith("~/") ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, carpeta.Substring(2)) : carpeta;
+                        client.PickupDirectoryLocation = ConfigHelper.RutaDelSitio(smtp.SpecifiedPickupDirectory.PickupDirectoryLocation);
                         Directory.CreateDirectory(client.PickupDirectoryLocation);
                     }
                     client.Send(Message);
