@@ -2,6 +2,7 @@
 // of the stamps the service gave and voided (table CfdiTimbre, see stubs/Cfdi.cs).
 using System;
 using System.Globalization;
+using static Telnotra.Connect.ZConnectGlobals;
 
 namespace ApalachesFacturas.generacionfactura
 {

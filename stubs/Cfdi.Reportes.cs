@@ -9,6 +9,7 @@ using System.Net.Mail;
 using Nyx.Stubs;
 using Telnotra.Configuration;
 using Telnotra.Mail;
+using static Telnotra.Connect.ZConnectGlobals;
 
 namespace ApalachesFacturas.generacionfactura
 {

@@ -3,27 +3,12 @@
 // UUID and date, kept in its own ledger, table CfdiTimbre) and voids only what it stamped.
 using System;
 using System.Collections.Generic;
-using MySqlConnector;
-using Telnotra.Connect;
+using static Telnotra.Connect.ZConnectGlobals;
 
 namespace ApalachesFacturas.generacionfactura
 {
     public partial class clscfd
     {
-        static MySqlCommand Comando(MySqlConnection cn, string sql, params object[] args)
-        {
-            var cmd = new MySqlCommand(sql, cn);
-            for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
-            return cmd;
-        }
-
-        static MySqlConnection Abrir()
-        {
-            var cn = new MySqlConnection(ZConnectGlobals.ConnectionString);
-            cn.Open();
-            return cn;
-        }
-
         /// <summary>Stamps a voucher for total made out to rfc: a new UUID, dated now, kept in the ledger.</summary>
         public static string Timbrar(string rfc, decimal total, out DateTime fecha)
         {

@@ -1,7 +1,6 @@
 // Stand-in for the CrediErp prospect web service (TorrevelFacturas.WebserviceCrediErp): it finds a
 // prospect by name in its own table, CrediErpProspecto, whose columns are named as the answer's fields.
-using MySqlConnector;
-using Telnotra.Connect;
+using static Telnotra.Connect.ZConnectGlobals;
 
 namespace TorrevelFacturas.WebserviceCrediErp
 {
@@ -46,19 +45,14 @@ namespace TorrevelFacturas.WebserviceCrediErp
         public WSInformacion wsInformacionOriginacion(AuthHeader auth, InformacionOriginacion input)
         {
             var r = new WSInformacion();
-            using (var cn = new MySqlConnection(ZConnectGlobals.ConnectionString))
+            using (var cn = Abrir())
+            using (var leer = Comando(cn, "SELECT * FROM CrediErpProspecto WHERE sApellidoPaterno = @p0 AND sPrimerNombre = @p1"
+                + " AND @p2 IN ('', sApellidoMaterno) AND @p3 IN ('', sSegundoNombre) ORDER BY nIdProspecto LIMIT 1",
+                input.sApellidoPaterno ?? "", input.sPrimerNombre ?? "", input.sApellidoMaterno ?? "", input.sSegundoNombre ?? "").ExecuteReader())
             {
-                cn.Open();
-                var cmd = new MySqlCommand("SELECT * FROM CrediErpProspecto WHERE sApellidoPaterno = @p0 AND sPrimerNombre = @p1"
-                    + " AND @p2 IN ('', sApellidoMaterno) AND @p3 IN ('', sSegundoNombre) ORDER BY nIdProspecto LIMIT 1", cn);
-                var nombres = new[] { input.sApellidoPaterno, input.sPrimerNombre, input.sApellidoMaterno, input.sSegundoNombre };
-                for (int i = 0; i < 4; i++) cmd.Parameters.AddWithValue("@p" + i, nombres[i] ?? "");
-                using (var leer = cmd.ExecuteReader())
-                {
-                    if (!leer.Read()) return r;
-                    foreach (var p in typeof(WSInformacion).GetProperties())
-                        p.SetValue(r, leer[p.Name] is System.DBNull ? null : leer[p.Name]);
-                }
+                if (!leer.Read()) return r;
+                foreach (var p in typeof(WSInformacion).GetProperties())
+                    p.SetValue(r, leer[p.Name] is System.DBNull ? null : leer[p.Name]);
             }
             return r;
         }

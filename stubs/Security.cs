@@ -5,8 +5,8 @@ using System;
 using System.Security.Cryptography;
 using System.Web;
 using MySqlConnector;
-using Telnotra.Connect;
 using Telnotra.Exceptions;
+using static Telnotra.Connect.ZConnectGlobals;
 
 namespace Telnotra.Security
 {
@@ -38,21 +38,10 @@ namespace Telnotra.Security
         /// <summary>Sliding timeout of a passport that lasts for the browser session.</summary>
         public const int SessionMinutes = 30;
 
-        static MySqlConnection Open()
-        {
-            var cn = new MySqlConnection(ZConnectGlobals.ConnectionString);
-            cn.Open();
-            return cn;
-        }
-
         static int Execute(MySqlConnection cn, string sql, params object[] args)
         {
-            using (var cmd = new MySqlCommand(sql, cn))
-            {
-                for (int i = 0; i < args.Length; i++)
-                    cmd.Parameters.AddWithValue("@p" + i, args[i]);
+            using (var cmd = Comando(cn, sql, args))
                 return cmd.ExecuteNonQuery();
-            }
         }
 
         static DateTime Expiry(int days)
@@ -85,7 +74,7 @@ namespace Telnotra.Security
         /// <summary>Checks the password and, when it is right, stores a passport for userId and sets its cookie.</summary>
         public static TelnotraPassport SignIn(string userName, string password, int days, uint userId)
         {
-            using (var cn = Open())
+            using (var cn = Abrir())
             {
                 if (!VerifyPassword(cn, userName, password)) return null;
                 var p = new Zeion.Connect.ZConnectPassport
@@ -116,7 +105,7 @@ namespace Telnotra.Security
             if (context == null) return TaskPassport;
             var cookie = context.Request.Cookies[CookieName];
             if (cookie == null || string.IsNullOrEmpty(cookie.Value)) return null;
-            using (var cn = Open())
+            using (var cn = Abrir())
             using (var cmd = new MySqlCommand("SELECT Token, UserId, Login, Dias, Expira FROM Passport WHERE Token = @p0", cn))
             {
                 cmd.Parameters.AddWithValue("@p0", cookie.Value);
@@ -137,7 +126,7 @@ namespace Telnotra.Security
             var p = GetCurrentPassport();
             if (p == null || !p.IsValid) return false;
             p.Expira = Expiry(p.Dias);
-            using (var cn = Open())
+            using (var cn = Abrir())
                 Execute(cn, "UPDATE Passport SET Expira = @p0 WHERE Token = @p1", p.Expira, p.Token);
             SetCookie(p);
             return true;
@@ -147,14 +136,14 @@ namespace Telnotra.Security
         {
             var p = GetCurrentPassport();
             if (p != null)
-                using (var cn = Open())
+                using (var cn = Abrir())
                     Execute(cn, "DELETE FROM Passport WHERE Token = @p0", p.Token);
             HttpContext.Current.Response.Cookies.Set(new HttpCookie(CookieName, "") { Path = "/", Expires = DateTime.Now.AddDays(-1) });
         }
 
         public static bool ChangePassword(TelnotraPassport passport, string oldPassword, string newPassword)
         {
-            using (var cn = Open())
+            using (var cn = Abrir())
             {
                 if (passport == null || !VerifyPassword(cn, passport.Login, oldPassword)) return false;
                 return Execute(cn, "UPDATE Usuario SET Password = @p0 WHERE Login = @p1", HashPassword(newPassword), passport.Login) > 0;
@@ -164,7 +153,7 @@ namespace Telnotra.Security
         /// <summary>Sets a user's password without the old one, creating the user when it is new.</summary>
         public static bool SetPassword(string login, string password)
         {
-            using (var cn = Open())
+            using (var cn = Abrir())
                 return Execute(cn, "INSERT INTO Usuario (Login, Password) VALUES (@p0, @p1) ON DUPLICATE KEY UPDATE Password = @p1",
                     login, HashPassword(password)) > 0;
         }
@@ -243,6 +232,21 @@ namespace Telnotra.Connect
             var cs = System.Configuration.ConfigurationManager.ConnectionStrings["Nyx"];
             if (cs == null) throw new InvalidOperationException("Connection string 'Nyx' is missing.");
             _connectionString = cs.ConnectionString;
+        }
+
+        internal static MySqlConnection Abrir()
+        {
+            var cn = new MySqlConnection(ConnectionString);
+            cn.Open();
+            return cn;
+        }
+
+        /// <summary>A command on cn whose parameters @p0, @p1... are args.</summary>
+        internal static MySqlCommand Comando(MySqlConnection cn, string sql, params object[] args)
+        {
+            var cmd = new MySqlCommand(sql, cn);
+            for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
+            return cmd;
         }
     }
 }
