@@ -50,12 +50,6 @@ namespace Telerik.Reporting
     {
         public Report Report { get; set; }
 
-        public ReportSource ReportSource
-        {
-            get { return Report == null ? null : new InstanceReportSource { ReportDocument = Report }; }
-            set { Report = (value as InstanceReportSource)?.ReportDocument; }
-        }
-
         public object DataSource
         {
             get { return Report?.DataSource; }
