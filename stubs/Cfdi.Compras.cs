@@ -2,7 +2,6 @@
 // of the stamps the service gave and voided (table CfdiTimbre, see stubs/Cfdi.cs).
 using System;
 using System.Globalization;
-using static Telnotra.Connect.ZConnectGlobals;
 
 namespace ApalachesFacturas.generacionfactura
 {
@@ -15,14 +14,12 @@ namespace ApalachesFacturas.generacionfactura
         public static timbrecancelado CANCELARTIMBREconsulta(string uuid, string rfc, string total)
         {
             var r = new timbrecancelado { idcomprobante = uuid };
+            var a = BuscarAsiento(uuid, r);
             decimal importe;
-            using (var cn = Abrir())
-            using (var leer = Comando(cn, "SELECT Rfc, Total, Cancelado FROM CfdiTimbre WHERE UUID = @p0", uuid ?? "").ExecuteReader())
-                if (!leer.Read()) { r.codigo = "NoEncontrado"; r.mensaje = "El UUID no fue timbrado por este servicio."; }
-                else if (!string.Equals(leer.GetString(0), rfc, StringComparison.OrdinalIgnoreCase)
-                    || !decimal.TryParse(total, NumberStyles.Number, CultureInfo.InvariantCulture, out importe) || leer.GetDecimal(1) != Math.Round(importe, 2))
-                    { r.codigo = "Rechazado"; r.mensaje = "El RFC o el total no corresponden al CFDI."; }
-                else r.codigo = r.mensaje = leer.GetBoolean(2) ? "Cancelado" : "Vigente";
+            if (a == null) return r;
+            if (!string.Equals(a.Rfc, rfc, StringComparison.OrdinalIgnoreCase)
+                || !decimal.TryParse(total, NumberStyles.Number, CultureInfo.InvariantCulture, out importe) || a.Total != Math.Round(importe, 2)) Rechazar(r);
+            else r.codigo = r.mensaje = a.Cancelado ? "Cancelado" : "Vigente";
             return r;
         }
     }

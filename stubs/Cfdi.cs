@@ -27,18 +27,34 @@ namespace ApalachesFacturas.generacionfactura
         public static timbrecancelado CANCELARTIMBRENuevo(string uuid, string rfc, decimal total, string motivo, string folioSustitucion)
         {
             var r = new timbrecancelado { idcomprobante = uuid };
-            using (var cn = Abrir())
+            var a = BuscarAsiento(uuid, r);
+            if (a == null) return r;
+            if (a.Cancelado) { r.codigo = "CanceladoPreviamente"; r.mensaje = "El CFDI ya estaba cancelado."; }
+            else if (!string.Equals(a.Rfc, rfc, StringComparison.OrdinalIgnoreCase) || total != 0 && a.Total != Math.Round(total, 2)) Rechazar(r);
+            else
             {
-                using (var leer = Comando(cn, "SELECT Rfc, Total, Cancelado FROM CfdiTimbre WHERE UUID = @p0", uuid ?? "").ExecuteReader())
-                    if (!leer.Read()) { r.codigo = "NoEncontrado"; r.mensaje = "El UUID no fue timbrado por este servicio."; }
-                    else if (leer.GetBoolean(2)) { r.codigo = "CanceladoPreviamente"; r.mensaje = "El CFDI ya estaba cancelado."; }
-                    else if (!string.Equals(leer.GetString(0), rfc, StringComparison.OrdinalIgnoreCase) || total != 0 && leer.GetDecimal(1) != Math.Round(total, 2))
-                        { r.codigo = "Rechazado"; r.mensaje = "El RFC o el total no corresponden al CFDI."; }
-                    else r.codigo = r.mensaje = "Cancelado";
-                if (r.codigo == "Cancelado") Comando(cn, "UPDATE CfdiTimbre SET Cancelado = 1 WHERE UUID = @p0", uuid).ExecuteNonQuery();
+                r.codigo = r.mensaje = "Cancelado";
+                using (var cn = Abrir())
+                    Comando(cn, "UPDATE CfdiTimbre SET Cancelado = 1 WHERE UUID = @p0", uuid).ExecuteNonQuery();
             }
             return r;
         }
+
+        class Asiento { public string Rfc; public decimal Total; public bool Cancelado; }
+
+        /// <summary>The UUID's entry in the ledger; null, with r saying so, when the service did not stamp it.</summary>
+        static Asiento BuscarAsiento(string uuid, timbrecancelado r)
+        {
+            using (var cn = Abrir())
+            using (var leer = Comando(cn, "SELECT Rfc, Total, Cancelado FROM CfdiTimbre WHERE UUID = @p0", uuid ?? "").ExecuteReader())
+            {
+                if (leer.Read()) return new Asiento { Rfc = leer.GetString(0), Total = leer.GetDecimal(1), Cancelado = leer.GetBoolean(2) };
+                r.codigo = "NoEncontrado"; r.mensaje = "El UUID no fue timbrado por este servicio.";
+                return null;
+            }
+        }
+
+        static void Rechazar(timbrecancelado r) { r.codigo = "Rechazado"; r.mensaje = "El RFC o el total no corresponden al CFDI."; }
     }
 }
 
