@@ -36,7 +36,7 @@ namespace Telnotra.Configuration
 
     public class MVCGlobals
     {
-        public static string PathTemporal { get { return ConfigHelper.GetFolder("Nyx.Temporal", "App_Data/Temp"); } }
+        public static string PathTemporal { get { return ConfigHelper.GetFolder("Nyx.Temp", "App_Data/Temp"); } }
 
         public static string NombreProyecto { get { return ConfigHelper.GetString("Nyx.AppName"); } }
     }
