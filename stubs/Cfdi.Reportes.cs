@@ -9,6 +9,7 @@ using System.Net.Mail;
 using Nyx.Stubs;
 using Telnotra.Configuration;
 using Telnotra.Mail;
+using static Telnotra.Connect.ZConnectGlobals;
 
 namespace ApalachesFacturas.generacionfactura
 {
@@ -59,11 +60,11 @@ namespace ApalachesFacturas.generacionfactura
         {
             try
             {
-                using (var msg = new MailMessage { Subject = asunto, Body = cuerpo })
+                var correo = new MailItem(asunto, cuerpo, para);
+                using (correo.Message)
                 {
-                    foreach (var to in para.Split(MailManager._emailSeparator, StringSplitOptions.RemoveEmptyEntries)) msg.To.Add(to.Trim());
-                    msg.Attachments.Add(new Attachment(archivo, "application/pdf"));
-                    return new MailItem { Message = msg }.Send();
+                    correo.Message.Attachments.Add(new Attachment(archivo, "application/pdf"));
+                    return correo.Send();
                 }
             }
             catch (FormatException ex)

@@ -115,7 +115,6 @@ var Nyx = (function () {
     var out = el('pre', { 'class': 'nyx-out' });
     var table = el('table', { 'class': 'nyx-table', border: '1' });
     var edit = cfg.edit, editForm = edit && edit.fields ? form(edit.fields) : null, current = null;
-    var rows = [];
 
     function load(id) {
       call('GET', edit.get, { id: id }).then(function (o) { current = o; editForm.fill(o); show(out, o); }).catch(function (e) { show(out, e.message); });
@@ -129,7 +128,6 @@ var Nyx = (function () {
     }
 
     function fillTable(list) {
-      rows = list;
       table.innerHTML = '';
       var cols = cfg.columns || Object.keys(list[0] || {});
       table.appendChild(el('tr', {}, [el('th', { text: '' })].concat(cols.map(function (c) { return el('th', { text: c }); }))));
@@ -177,6 +175,7 @@ var Nyx = (function () {
   }
 
   function num(name, value) { return { name: name, type: 'number', value: value }; }
+  function date(name) { return { name: name, type: 'date' }; }
 
-  return { root: root, call: call, form: form, show: show, screen: screen, num: num };
+  return { root: root, call: call, form: form, show: show, screen: screen, num: num, date: date };
 })();
