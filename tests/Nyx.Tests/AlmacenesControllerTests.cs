@@ -9,6 +9,7 @@ using Nyx.Models;
 using Xunit;
 using static Nyx.Entities.TipoMovimiento;
 using static Nyx.Entities.StatusMovimientoFisico;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
@@ -19,8 +20,6 @@ namespace Nyx.Tests
         static string Unico() { return Guid.NewGuid().ToString("N"); }
 
         static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(1000, int.MaxValue); }
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         static uint Sucursal(uint grupo = 0) { return Insertar("INSERT INTO Sucursal (IdRegion, Nombre, Grupo) VALUES (0, 's', @grupo)", new { grupo }); }
 

@@ -5,6 +5,7 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
@@ -15,8 +16,6 @@ namespace Nyx.Tests
         static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
 
         static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue); }
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         /// <summary>A new branch in a new region.</summary>
         static Sucursal NuevaSucursal()

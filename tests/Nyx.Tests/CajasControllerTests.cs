@@ -10,6 +10,7 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 using Tienda = Nyx.Tests.VentasControllerTests.Tienda;
 
 namespace Nyx.Tests
@@ -20,8 +21,6 @@ namespace Nyx.Tests
         Tienda tienda;
         MovimientoCaja sesion;
         uint efectivo, cliente;
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         /// <summary>A cashier's session at a new branch, a cash method, a customer's sale processed in pagos payments every 15 days.</summary>
         Venta Venta(decimal importe = 1000, uint pagos = 3, TipoVenta tipo = TipoVenta.Venta)

@@ -23,7 +23,7 @@ namespace Nyx.Tests
         /// <summary>A free CFDI of the supplier, dated 2026-03-05.</summary>
         static uint Cfdi(uint proveedor, TipoComprobanteProveedor tipo, decimal total, string emisor = null)
         {
-            return Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Emisor, Fecha, UUID, Total, Tipo) VALUES (@proveedor, @emisor, '2026-03-05', UUID(), @total, @tipo)",
+            return Web.Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Emisor, Fecha, UUID, Total, Tipo) VALUES (@proveedor, @emisor, '2026-03-05', UUID(), @total, @tipo)",
                 new { proveedor, emisor, total, tipo });
         }
 
@@ -183,7 +183,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             var c = PorPagar(2);
-            api.AplicarPagoProveedor(new PagoCompraModel { IdPago = Pagos(c.Id)[0].Id, IdMetodoPago = Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('Cheque')"), Importe = 580, Cheque = new ChequeProveedor { Folio = "ch" } });
+            api.AplicarPagoProveedor(new PagoCompraModel { IdPago = Pagos(c.Id)[0].Id, IdMetodoPago = Web.Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('Cheque')"), Importe = 580, Cheque = new ChequeProveedor { Folio = "ch" } });
             var s = Solicitud(c, "Otros / Bonificaciones", 60);
             api.GuardarDetalleSolicitud(new SolicitudNCDetalleModel { Solicitud = s, Detalle = new SolicitudNCDetalle { IdCompra = PorPagar().Id, Importe = 5 } });
             api.ProcesarSolicitudNC(s);

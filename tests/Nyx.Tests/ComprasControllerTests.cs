@@ -6,6 +6,7 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 using Mvc = Nyx.Controllers;
 
 namespace Nyx.Tests
@@ -16,8 +17,6 @@ namespace Nyx.Tests
         readonly ComprasController api = new ComprasController();
 
         static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         static uint Proveedor() { return Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @rfc)", new { rfc = Unico() }); }
 

@@ -17,8 +17,6 @@ namespace Nyx.Tests
         MovimientoCaja sesion;
         uint cliente, razon;
 
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
         /// <summary>A sale of 100 to a customer's company name; a session at a register of its own series.</summary>
         Venta Venta()
         {
@@ -27,8 +25,8 @@ namespace Nyx.Tests
             cajas.GuardarCaja(new Caja { IdSucursal = tienda.IdSucursal, Nombre = "c", Serie = "S" + tienda.IdSucursal });
             sesion = cajas.ObtenerSesion(tienda.IdSucursal);
             var v = tienda.Procesada(VentasControllerTests.Linea(tienda.Articulo(), 1));
-            cliente = Insertar("INSERT INTO Cliente (Nombre) VALUES ('c')");
-            razon = Insertar("INSERT INTO RazonSocial (Nombre, Rfc) VALUES ('Razón', 'AAA010101AAA')");
+            cliente = Web.Insertar("INSERT INTO Cliente (Nombre) VALUES ('c')");
+            razon = Web.Insertar("INSERT INTO RazonSocial (Nombre, Rfc) VALUES ('Razón', 'AAA010101AAA')");
             Db.Execute("INSERT INTO ClienteRazonSocial VALUES (@cliente, @razon); UPDATE Venta SET IdCliente = @cliente, IdRazonSocial = @razon WHERE Id = @Id", new { cliente, razon, v.Id });
             return v;
         }
@@ -74,7 +72,7 @@ namespace Nyx.Tests
         public void Comisiones_InvoicedOnce_Linked()
         {
             Venta();
-            var p = Insertar("INSERT INTO Pago (IdVenta, IdMovimiento, Tipo, Importe, FechaPago, FechaProgramada) VALUES (0, @Id, 5, 20, NOW(), NOW())", sesion);
+            var p = Web.Insertar("INSERT INTO Pago (IdVenta, IdMovimiento, Tipo, Importe, FechaPago, FechaProgramada) VALUES (0, @Id, 5, 20, NOW(), NOW())", sesion);
             var m = new ComprobanteComisionesModel { IdMovimiento = sesion.Id, IdSucursal = tienda.IdSucursal, Comisiones = new Pagos { new Pago { Id = p } } };
             var c = api.GenerarComprobantePorComisiones(m);
             Assert.Equal(20m, c.Importe);

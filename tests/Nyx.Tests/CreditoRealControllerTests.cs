@@ -9,14 +9,13 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
     public class CreditoRealControllerTests
     {
         readonly CreditoRealController api = new CreditoRealController();
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         /// <summary>A customer's sale with one scheduled payment and its lender credit: invoice CR-n, branch and policy n, reference Rn (n: the sale's id).</summary>
         CreditoRealVenta Credito(decimal importe = 1000)

@@ -7,14 +7,13 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
     public class DistribucionControllerTests
     {
         readonly DistribucionController api = new DistribucionController();
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         static uint Unico() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(1000, int.MaxValue); }
 

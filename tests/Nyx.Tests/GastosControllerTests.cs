@@ -14,9 +14,7 @@ namespace Nyx.Tests
     {
         readonly GastosController api = new GastosController();
 
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
-        static uint Factura(decimal total) { return Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Fecha, Total, Tipo) VALUES (4, NOW(), @total, 1)", new { total }); }
+        static uint Factura(decimal total) { return Web.Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Fecha, Total, Tipo) VALUES (4, NOW(), @total, 1)", new { total }); }
 
         static ConceptoComprobacion Concepto(decimal importe, bool comprobable = true) { return new ConceptoComprobacion { Descripcion = "c", Importe = importe, Comprobable = comprobable }; }
 
@@ -33,7 +31,7 @@ namespace Nyx.Tests
         public void Gasto_RecordedWithInstallations_Authorized_ProvenWithInvoices_Processed_Proven_Refund()
         {
             Web.SignIn();
-            var instalacion = Insertar("INSERT INTO Instalacion (IdProveedor, Factura, Fecha) VALUES (4, 'f', NOW())");
+            var instalacion = Web.Insertar("INSERT INTO Instalacion (IdProveedor, Factura, Fecha) VALUES (4, 'f', NOW())");
             var g = api.GuardarGasto(new GastoModel { Gasto = new Gasto { Importe = 1000, Origen = OrigenGasto.Instalacion }, Instalaciones = new Instalaciones { new Instalacion { Id = instalacion } } });
             Assert.Equal(BMPersonal.ObtenerIdEmpleadoEnSesion(), api.ObtenerGasto(g.Id).IdPersonal);
             var ejemplo = new Gasto { Id = g.Id };
@@ -74,7 +72,7 @@ namespace Nyx.Tests
             var d = api.ObtenerDevolucionesPorGasto(g.Id).Single();
             Assert.True(d.Importe == 100 && api.ObtenerGastosPorProcesoStatus(filtro).Single().Id == g.Id);
 
-            var metodo = Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('cheque')");
+            var metodo = Web.Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('cheque')");
             Assert.Null(api.AplicarDevolucion(new AplicarDevolucionModel { IdDevolucion = d.Id, IdMetodo = metodo, Importe = 99 }));
             Assert.Null(api.AplicarDevolucion(new AplicarDevolucionModel { IdDevolucion = d.Id, IdMetodo = 0, Importe = 100 }));
             var r = api.AplicarDevolucion(new AplicarDevolucionModel { IdDevolucion = d.Id, IdMetodo = metodo, Importe = 100, Cheque = "123" }).Devoluciones.Single();
@@ -113,7 +111,7 @@ namespace Nyx.Tests
             Assert.Empty(api.ObtenerInfoGasto(g.Id).Facturas);
             Assert.Null(api.GuardarComprobacionGasto(new GastosComprobacionModel { Gasto = g, Comprobacion = c }));
 
-            var centro = Insertar("INSERT INTO CentroCosto (Nombre) VALUES ('ventas')");
+            var centro = Web.Insertar("INSERT INTO CentroCosto (Nombre) VALUES ('ventas')");
             Db.Execute("INSERT INTO CentroCostoPersonal VALUES (@centro, @yo)", new { centro, yo = BMPersonal.ObtenerIdEmpleadoEnSesion() });
             Assert.Equal(centro, api.CCPorUsuario().Centros.Single().Id);
         }

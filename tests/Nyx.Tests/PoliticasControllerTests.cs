@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Nyx.Controllers.API;
 using Nyx.DataLibrary;
-using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
@@ -105,7 +104,7 @@ namespace Nyx.Tests
         public void ClientesYEmpleados_LinkListUnlink()
         {
             var politica = NuevaPolitica();
-            var idCliente = Db.First<uint>("INSERT INTO Cliente (Nombre) VALUES ('c'); SELECT LAST_INSERT_ID()");
+            var idCliente = Web.Insertar("INSERT INTO Cliente (Nombre) VALUES ('c')");
             Assert.Equal(idCliente, api.AsociarPoliticaConCliente(politica.Id, idCliente).Id);
             Assert.Equal(idCliente, api.ObtenerClientesPorPolitica(politica.Id).Single().Id);
             Assert.True(api.BorrarClientePorPolitica(politica.Id, idCliente));

@@ -10,6 +10,7 @@ using Nyx.Entities;
 using Nyx.Models;
 using OfficeOpenXml;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {

@@ -14,6 +14,7 @@ using Nyx.Models;
 using Telerik.Reporting;
 using Telerik.Reporting.Processing;
 using Xunit;
+using static Nyx.Tests.Web;
 using Mvc = Nyx.Controllers;
 using Tienda = Nyx.Tests.VentasControllerTests.Tienda;
 
@@ -22,8 +23,6 @@ namespace Nyx.Tests
     /// <summary>The report screens (MVC ReportesController): the viewer's reports, transfer CFDIs, request PDFs, journals.</summary>
     public partial class ReportesControllerTests
     {
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
         static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 10); }
 
         class Descarga : HttpResponseWrapper

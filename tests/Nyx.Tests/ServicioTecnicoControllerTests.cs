@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Web;
 using Nyx.Controllers.API;
-using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
@@ -14,9 +13,7 @@ namespace Nyx.Tests
     {
         readonly ServicioTecnicoController api = new ServicioTecnicoController();
 
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
-        readonly uint taller = Insertar("INSERT INTO Taller (Nombre) VALUES (@n)", new { n = Guid.NewGuid().ToString("N") });
+        readonly uint taller = Web.Insertar("INSERT INTO Taller (Nombre) VALUES (@n)", new { n = Guid.NewGuid().ToString("N") });
 
         /// <summary>A customer's order sent to the new workshop.</summary>
         OrdenServicio EnTaller()
@@ -83,7 +80,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             var folio = Guid.NewGuid().ToString("N").Substring(0, 12);
-            var nc = Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Fecha, Serie, Folio, Total, Tipo) VALUES (4, NOW(), 'NC', @folio, 300, 2)", new { folio });
+            var nc = Web.Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Fecha, Serie, Folio, Total, Tipo) VALUES (4, NOW(), 'NC', @folio, 300, 2)", new { folio });
             var nota = api.obtenernotasdecredito(new obtenernotasdecreditoModel { numserie = "NC", numfolio = folio }).Single();
             Assert.Equal(nc, nota.Id);
             var o = EnTaller();

@@ -16,14 +16,13 @@ using Nyx.Properties;
 using Telnotra.Exceptions;
 using Telnotra.Helpers;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
     public class VentasControllerTests
     {
         readonly VentasController api = new VentasController();
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         /// <summary>A branch of a new region, with a policy of the kind at a new price type.</summary>
         internal class Tienda

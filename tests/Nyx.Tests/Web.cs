@@ -51,6 +51,9 @@ namespace Nyx.Tests
             return HttpContext.Current;
         }
 
+        /// <summary>Runs the INSERT; the new row's id.</summary>
+        public static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
+
         /// <summary>A new employee with a login and password; returns the login (the password is "secreto").</summary>
         public static string NuevoEmpleado(bool externalAccess = false)
         {
