@@ -17,10 +17,6 @@ namespace Nyx.Tests
     {
         readonly AlmacenesController api = new AlmacenesController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N"); }
-
-        static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(1000, int.MaxValue); }
-
         static uint Sucursal(uint grupo = 0) { return Insertar("INSERT INTO Sucursal (IdRegion, Nombre, Grupo) VALUES (0, 's', @grupo)", new { grupo }); }
 
         static uint Articulo(string d, uint p = 0) { return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor, IdLinea) VALUES (@d, @p, 7)", new { d, p }); }

@@ -13,10 +13,6 @@ namespace Nyx.Tests
     {
         readonly ArticulosController api = new ArticulosController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
-
-        static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue); }
-
         /// <summary>A new branch in a new region.</summary>
         static Sucursal NuevaSucursal()
         {

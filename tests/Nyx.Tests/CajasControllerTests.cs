@@ -259,7 +259,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             var proveedor = Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', 'PRO010101AAA')");
-            var cuenta = Guid.NewGuid().ToString("N").Substring(0, 12);
+            var cuenta = Unico();
             var cheque = Insertar("INSERT INTO ChequeProveedor (IdProveedor, Folio, Cuenta, Fecha, Importe) VALUES (@proveedor, 'F1', @cuenta, NOW(), 900)", new { proveedor, cuenta });
             var solicitud = (int)Insertar("INSERT INTO SolicitudNotaCredito (IdProveedor, Fecha) VALUES (@proveedor, NOW())", new { proveedor });
             Db.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, FechaPago, IdMetodoPago, IdCheque, IdSolicitud, Tipo, Status) VALUES "

@@ -1,21 +1,16 @@
-using System;
 using System.Linq;
 using System.Net;
 using Nyx.Controllers.API;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
     public class ClientesControllerTests
     {
         readonly ClientesController api = new ClientesController();
-
-        static string Unico()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
 
         RazonSocial Razon(string nombre = null)
         {

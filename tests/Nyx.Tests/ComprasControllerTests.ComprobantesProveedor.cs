@@ -48,7 +48,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             uint prov = Proveedor(), otro = Proveedor();
-            var rfc = Unico();
+            var rfc = Web.Unico();
             uint factura = Cfdi(prov, Ingreso, 1160, rfc), nota = Cfdi(prov, Egreso, 100, rfc);
             Assert.Equal(new[] { factura, nota }, api.ObtenerComprobantes(new ComprobanteProveedorModel { Comprobante = new ComprobanteProveedor { Emisor = rfc } }).Select(x => x.Id));
             var dia = new DateTime(2026, 3, 5);

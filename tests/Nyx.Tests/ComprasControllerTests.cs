@@ -16,8 +16,6 @@ namespace Nyx.Tests
     {
         readonly ComprasController api = new ComprasController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
-
         static uint Proveedor() { return Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @rfc)", new { rfc = Unico() }); }
 
         static uint Articulo(uint proveedor = 0) { return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor) VALUES ('a', @proveedor)", new { proveedor }); }

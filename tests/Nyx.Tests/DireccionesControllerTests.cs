@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Nyx.Controllers.API;
 using Nyx.Entities;
@@ -8,13 +7,11 @@ namespace Nyx.Tests
 {
     public class DireccionesControllerTests
     {
-        static string Nombre() { return "t" + Guid.NewGuid().ToString("N").Substring(0, 12); }
+        internal static Pais NuevoPais() { return new DireccionesController().GuardarPais(new Pais { Nombre = Web.Unico() }); }
 
-        internal static Pais NuevoPais() { return new DireccionesController().GuardarPais(new Pais { Nombre = Nombre() }); }
+        internal static Estado NuevoEstado(uint idPais) { return new DireccionesController().GuardarEstado(new Estado { IdPais = idPais, Nombre = Web.Unico() }); }
 
-        internal static Estado NuevoEstado(uint idPais) { return new DireccionesController().GuardarEstado(new Estado { IdPais = idPais, Nombre = Nombre() }); }
-
-        internal static Ciudad NuevaCiudad(uint idEstado) { return new DireccionesController().GuardarCiudad(new Ciudad { IdEstado = idEstado, Nombre = Nombre() }); }
+        internal static Ciudad NuevaCiudad(uint idEstado) { return new DireccionesController().GuardarCiudad(new Ciudad { IdEstado = idEstado, Nombre = Web.Unico() }); }
 
         [Fact]
         public void Paises_SaveLookUpListAndCancel()
@@ -64,7 +61,7 @@ namespace Nyx.Tests
             var estado = NuevoEstado(pais.Id);
             var ciudad = NuevaCiudad(estado.Id);
             var otra = NuevaCiudad(estado.Id);
-            new SucursalesController().Guardar(new Sucursal { Nombre = Nombre(), IdCiudad = ciudad.Id });
+            new SucursalesController().Guardar(new Sucursal { Nombre = Web.Unico(), IdCiudad = ciudad.Id });
 
             Assert.Equal(ciudad.Nombre, api.ObtenerCiudad(ciudad.Id).Nombre);
             Assert.Equal(2, api.ObtenerCiudades(pais.Id, 0, Status.Activo).Count);

@@ -15,8 +15,6 @@ namespace Nyx.Tests
     {
         readonly DistribucionController api = new DistribucionController();
 
-        static uint Unico() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(1000, int.MaxValue); }
-
         static uint Sucursal(uint grupo = 0) { return Insertar("INSERT INTO Sucursal (IdRegion, Nombre, Grupo) VALUES (0, 's', @grupo)", new { grupo }); }
 
         /// <summary>Physical and available stock that enters the branch.</summary>
@@ -47,7 +45,7 @@ namespace Nyx.Tests
         public void PostalCodesZonesVehicles_SaveLookUpCancel()
         {
             Web.SignIn();
-            uint ciudad = Insertar("INSERT INTO Ciudad (IdEstado, Nombre) VALUES (0, 'c')"), codigo = Unico();
+            uint ciudad = Insertar("INSERT INTO Ciudad (IdEstado, Nombre) VALUES (0, 'c')"), codigo = Aleatorio();
             var cp = api.GuardarCodigoPostal(new CodigoPostal { Codigo = codigo, Colonia = "Centro", IdCiudad = ciudad });
             var otro = api.GuardarCodigoPostal(new CodigoPostal { Codigo = codigo + 1, IdCiudad = ciudad });
             Assert.Equal("Centro", api.ObtenerCodigoPostalPorCodigo(codigo).Colonia);
@@ -57,7 +55,7 @@ namespace Nyx.Tests
             Assert.Contains(api.ObtenerCodigosPostales(Status.Activo), c => c.Id == cp.Id);
             Assert.Equal(Status.Cancelado, api.CancelarCodigosPostales(new[] { cp.Id }).Single().Status);
 
-            var nombre = "z" + Unico();
+            var nombre = "z" + Aleatorio();
             var zona = api.GuardarZona(new Zona { Nombre = nombre });
             Assert.Equal(zona.Id, api.ObtenerZonasPorCiudad(nombre.Substring(2), Status.Activo, 1, 10).Single().Id);
             Assert.Contains(api.ObtenerZonas(Status.Todos, 0, 0), z => z.Id == zona.Id);
@@ -76,7 +74,7 @@ namespace Nyx.Tests
         public void Peticion_LinesSuppliedByBranches_ChangeProcessCancel()
         {
             Web.SignIn();
-            var g = Unico();
+            var g = Aleatorio();
             uint pide = Sucursal(g), surte = Sucursal(g), otra = Sucursal(g), a = Articulo(surte, 5), b = Articulo(otra, 5);
             var r = Pedir(surte, new Peticion { IdSucursal = pide, FechaRequerida = DateTime.Today }, a, 2);
             var p = r.Peticion;
@@ -114,7 +112,7 @@ namespace Nyx.Tests
         public void OrdenTransporte_Transfer_DispatchTakesTheStockOut_FinishPutsItIn()
         {
             Web.SignIn();
-            var g = Unico();
+            var g = Aleatorio();
             uint pide = Sucursal(g), surte = Sucursal(g), art = Articulo(surte, 5), chofer = Insertar("INSERT INTO Empleado (Nombre) VALUES ('chofer')");
             Db.Execute("INSERT INTO SucursalPersonal (IdSucursal, IdPersonal) VALUES (@surte, @chofer)", new { surte, chofer });
             var vehiculo = api.GuardarVehiculo(new Vehiculo { Descripcion = "v" });

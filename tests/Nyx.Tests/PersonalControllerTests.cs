@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Web;
 using Nyx.Controllers.API;
@@ -6,27 +5,26 @@ using Nyx.DataLibrary;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
     public class PersonalControllerTests
     {
-        static string Nombre() { return "p" + Guid.NewGuid().ToString("N").Substring(0, 12); }
-
         [Fact]
         public void Empleados_SaveLookUpFilterAndCancel()
         {
             Web.Request();
             var api = new PersonalController();
             var puesto = RecursosHumanosControllerTests.NuevoPuesto();
-            var empleado = api.GuardarEmpleado(new Empleado { Nombre = Nombre(), Login = Nombre(), IdPuesto = puesto.Id });
+            var empleado = api.GuardarEmpleado(new Empleado { Nombre = Unico(), Login = Unico(), IdPuesto = puesto.Id });
             Assert.Equal(puesto.Nombre, api.Obtener(empleado.Id).Puesto.Nombre);
             Assert.Equal(new[] { empleado.Id }, api.ObtenerEmpleados(new Empleado { Nombre = empleado.Nombre, Status = Status.Activo }).Select(e => e.Id));
             Assert.Equal(new[] { empleado.Id }, api.ObtenerEmpleados(new Empleado { IdPuesto = puesto.Id }).Select(e => e.Id));
 
             Assert.Equal(Status.Cancelado, api.CancelarEmpleado(empleado.Id).Status);
             Assert.Empty(api.ObtenerEmpleados(new Empleado { Nombre = empleado.Nombre, Status = Status.Activo }));
-            var otro = api.GuardarEmpleado(new Empleado { Nombre = Nombre() });
+            var otro = api.GuardarEmpleado(new Empleado { Nombre = Unico() });
             Assert.Equal(Status.Cancelado, api.CancelarEmpleados(new[] { otro.Id }).Single().Status);
         }
 
@@ -36,9 +34,9 @@ namespace Nyx.Tests
             Web.Request();
             var api = new PersonalController();
             var sucursal = SucursalesControllerTests.NuevaSucursal();
-            var a = api.GuardarEmpleado(new Empleado { Nombre = Nombre() });
-            var b = api.GuardarEmpleado(new Empleado { Nombre = Nombre() });
-            api.GuardarEmpleado(new Empleado { Nombre = Nombre() });
+            var a = api.GuardarEmpleado(new Empleado { Nombre = Unico() });
+            var b = api.GuardarEmpleado(new Empleado { Nombre = Unico() });
+            api.GuardarEmpleado(new Empleado { Nombre = Unico() });
             new SucursalesController().AsignarSucursalesAPersonal(new[] { sucursal.Id }, a.Id);
             new SucursalesController().AsignarSucursalesAPersonal(new[] { sucursal.Id }, b.Id);
             Assert.Equal(2, api.ObtenerPorSucursal(sucursal.Id).Count);
@@ -51,9 +49,9 @@ namespace Nyx.Tests
         {
             Web.Request();
             var api = new PersonalController();
-            var autoriza = api.GuardarEmpleado(new Empleado { Nombre = Nombre(), AutorizaGasto = true });
-            var no = api.GuardarEmpleado(new Empleado { Nombre = Nombre() });
-            var cancelado = api.GuardarEmpleado(new Empleado { Nombre = Nombre(), AutorizaGasto = true });
+            var autoriza = api.GuardarEmpleado(new Empleado { Nombre = Unico(), AutorizaGasto = true });
+            var no = api.GuardarEmpleado(new Empleado { Nombre = Unico() });
+            var cancelado = api.GuardarEmpleado(new Empleado { Nombre = Unico(), AutorizaGasto = true });
             api.CancelarEmpleado(cancelado.Id);
             var lista = api.ObtenerPersonalAutorizaGasto();
             Assert.Contains(lista, e => e.Id == autoriza.Id);

@@ -12,17 +12,15 @@ namespace Nyx.Tests
     {
         readonly PoliticasController api = new PoliticasController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
-
         internal static PoliticaCredito NuevaPolitica(TipoPolitica tipo = TipoPolitica.Credito, uint idFormaCredito = 0)
         {
-            return new PoliticasController().GuardarPoliticaCredito(new PoliticaCredito { Nombre = Unico(), Tipo = tipo, IdFormaCredito = idFormaCredito });
+            return new PoliticasController().GuardarPoliticaCredito(new PoliticaCredito { Nombre = Web.Unico(), Tipo = tipo, IdFormaCredito = idFormaCredito });
         }
 
         [Fact]
         public void PlazosPeriodosYFormas_SaveLookUpListCancel()
         {
-            var nombre = Unico();
+            var nombre = Web.Unico();
             var plazo = api.GuardarPlazo(new Plazo { Nombre = nombre, Pagos = 12 });
             Assert.Equal(12u, api.ObtenerPlazo(plazo.Id).Pagos);
             Assert.Equal(plazo.Id, api.ObtenerPlazos(new PlazoModel { Plazo = new Plazo { Nombre = nombre } }).Single().Id);
@@ -46,7 +44,7 @@ namespace Nyx.Tests
             var plazo = api.GuardarPlazo(new Plazo { Nombre = "p" });
             var periodo = api.GuardarPeriodo(new Periodo { Nombre = "p" });
             var forma = api.GuardarFormaCredito(new FormaCredito { Nombre = "f" });
-            var nombre = Unico();
+            var nombre = Web.Unico();
             var politica = api.GuardarPoliticaCredito(new PoliticaCredito { Nombre = nombre, Clase = "P", IdPlazo = plazo.Id, IdPeriodo = periodo.Id, IdFormaCredito = forma.Id });
             Assert.Equal(DateTime.Today, api.ObtenerPoliticaCredito(politica.Id).Fecha.Date);
             var info = api.ObtenerInfoPoliticaCredito(politica.Id);

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Web.Mvc;
 using Nyx.Controllers.API;
@@ -11,11 +10,9 @@ namespace Nyx.Tests
 {
     public class RecursosHumanosControllerTests
     {
-        static string Nombre() { return "h" + Guid.NewGuid().ToString("N").Substring(0, 12); }
+        internal static Departamento NuevoDepartamento() { return new RecursosHumanosController().GuardarDepartamento(new Departamento { Nombre = Web.Unico() }); }
 
-        internal static Departamento NuevoDepartamento() { return new RecursosHumanosController().GuardarDepartamento(new Departamento { Nombre = Nombre() }); }
-
-        internal static Puesto NuevoPuesto() { return new RecursosHumanosController().GuardarPuesto(new Puesto { Nombre = Nombre() }); }
+        internal static Puesto NuevoPuesto() { return new RecursosHumanosController().GuardarPuesto(new Puesto { Nombre = Web.Unico() }); }
 
         [Fact]
         public void Departamentos_SaveLookUpListAndCancel()
@@ -53,7 +50,7 @@ namespace Nyx.Tests
             var d = NuevoDepartamento();
             var p = NuevoPuesto();
             var libre = NuevoDepartamento();
-            var empleado = new PersonalController().GuardarEmpleado(new Empleado { Nombre = Nombre(), IdDepartamento = d.Id, IdPuesto = p.Id });
+            var empleado = new PersonalController().GuardarEmpleado(new Empleado { Nombre = Web.Unico(), IdDepartamento = d.Id, IdPuesto = p.Id });
             Assert.Equal(d.Id, api.ObtenerDepartamentosPorPersonal(empleado.Id).Single().Id);
             Assert.Equal(p.Id, api.ObtenerPuestosPorPersonal(empleado.Id).Single().Id);
 

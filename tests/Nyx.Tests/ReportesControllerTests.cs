@@ -23,8 +23,6 @@ namespace Nyx.Tests
     /// <summary>The report screens (MVC ReportesController): the viewer's reports, transfer CFDIs, request PDFs, journals.</summary>
     public partial class ReportesControllerTests
     {
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 10); }
-
         class Descarga : HttpResponseWrapper
         {
             public string Archivo, Encabezado;

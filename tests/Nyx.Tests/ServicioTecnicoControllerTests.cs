@@ -79,7 +79,7 @@ namespace Nyx.Tests
         public void FinalizarTotal_WithCreditNotesThatSettleNoOtherOrder()
         {
             Web.SignIn();
-            var folio = Guid.NewGuid().ToString("N").Substring(0, 12);
+            var folio = Web.Unico();
             var nc = Web.Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Fecha, Serie, Folio, Total, Tipo) VALUES (4, NOW(), 'NC', @folio, 300, 2)", new { folio });
             var nota = api.obtenernotasdecredito(new obtenernotasdecreditoModel { numserie = "NC", numfolio = folio }).Single();
             Assert.Equal(nc, nota.Id);

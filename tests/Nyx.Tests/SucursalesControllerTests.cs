@@ -14,7 +14,7 @@ namespace Nyx.Tests
         {
             return new SucursalesController().Guardar(new Sucursal
             {
-                Nombre = "s" + Guid.NewGuid().ToString("N").Substring(0, 12), IdCiudad = idCiudad, Grupo = grupo, IdRegion = idRegion, Servicios = servicios
+                Nombre = "s" + Web.Unico(), IdCiudad = idCiudad, Grupo = grupo, IdRegion = idRegion, Servicios = servicios
             });
         }
 
@@ -43,7 +43,7 @@ namespace Nyx.Tests
         public void ObtenerPorGrupo_BranchesOfTheSameGroupOrRegion()
         {
             Web.Request();
-            var grupo = (uint)new Random().Next(100000, int.MaxValue);
+            var grupo = Web.Aleatorio();
             var a = NuevaSucursal(grupo: grupo, idRegion: grupo);
             var b = NuevaSucursal(grupo: grupo);
             var api = new SucursalesController();

@@ -54,10 +54,16 @@ namespace Nyx.Tests
         /// <summary>Runs the INSERT; the new row's id.</summary>
         public static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
+        /// <summary>12 random hex characters, for a name or code no other row has.</summary>
+        public static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
+
+        /// <summary>A random number from 100000 on, for a group or id no other row has.</summary>
+        public static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue); }
+
         /// <summary>A new employee with a login and password; returns the login (the password is "secreto").</summary>
         public static string NuevoEmpleado(bool externalAccess = false)
         {
-            var login = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var login = "u" + Unico();
             Db.Execute("INSERT INTO Empleado (Nombre, Login, ExternalAccess, Status) VALUES (@login, @login, @externalAccess, 1)",
                 new { login, externalAccess });
             TelnotraMembershipManager.SetPassword(login, "secreto");
