@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Mvc;
 using Nyx.Controllers.API;
@@ -278,11 +277,6 @@ namespace Nyx.Tests
             Assert.Equal("802", Tabla(api.modpartidaprovnc(nc, "802", "IVA", 11, "Cargo")).Rows[2]["Cuenta"]);
             Assert.Equal(2, Tabla(api.cancelarpartidaprovnc((uint)nc)).Rows.Count);
             Assert.Equal(2, Tabla(api.autorizarpolizaprovegresosnc(solicitud, 0)).Rows.Count);
-        }
-
-        static HttpRequestMessage Subir(string contenido, string nombre)
-        {
-            return new HttpRequestMessage { Content = new MultipartFormDataContent { { new StringContent(contenido), "archivo", "\"" + nombre + "\"" } } };
         }
 
         [Fact]

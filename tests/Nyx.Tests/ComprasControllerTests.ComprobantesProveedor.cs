@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Mvc;
@@ -72,7 +71,7 @@ namespace Nyx.Tests
         public async Task ComprobantesProveedor_UploadKeepsTheDocument()
         {
             Web.SignIn();
-            var api = new ComprasController { Request = new HttpRequestMessage { Content = new MultipartFormDataContent { { new StringContent("<cfdi/>"), "archivo", "\"f.xml\"" } } } };
+            var api = new ComprasController { Request = Web.Subir("<cfdi/>", "f.xml") };
             Assert.Equal("<cfdi/>", File.ReadAllText(await api.CargarComprobante()));
         }
 

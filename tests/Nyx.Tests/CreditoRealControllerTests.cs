@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Mvc;
 using Nyx.Controllers.API;
@@ -30,11 +29,6 @@ namespace Nyx.Tests
         static uint Factura(CreditoRealVenta c)
         {
             return Insertar("INSERT INTO Comprobante (IdVenta, Tipo, Serie, Folio, Fecha, Status) VALUES (@IdVenta, 1, 'CR', @Folio, NOW(), 1)", c);
-        }
-
-        static HttpRequestMessage Subir(string contenido)
-        {
-            return new HttpRequestMessage { Content = new MultipartFormDataContent { { new StringContent(contenido), "archivo", "\"a.csv\"" } } };
         }
 
         [Fact]
@@ -107,7 +101,7 @@ namespace Nyx.Tests
             var c = Credito();
             var csv = "No, Cliente, Factura, Cedido, Plazo, IVA, Intereses, Descuento, Reserva, PagoTienda, Pagado, Referencia\n1, Corta, X-1, 1, 1, 1, 1, 1, 1, 1\n"
                 + $"2, Ana {c.Id}, CR-{c.Folio}, \"1,000.00\", 12, 16, 100, 50, 80, 870, 870\n3, Luis, ZZ-0, 500, 12, 8, 50, 25, 40, 435, 435, R0\n";
-            var filas = await new CreditoRealController { Request = Subir(csv) }.CargarCesiones();
+            var filas = await new CreditoRealController { Request = Subir(csv, "a.csv") }.CargarCesiones();
             Assert.Equal(new[] { "Ana " + c.Id, "Luis" }, filas.Select(f => f.NombreCliente));
             Assert.Equal(1000m, filas[0].Cedido);
             Assert.Equal(c.IdVenta + " " + c.Referencia, filas[0].IdVenta + " " + filas[0].Operacion);
@@ -131,7 +125,7 @@ namespace Nyx.Tests
             Factura(c);
             var csv = "id, folioParcial, Serie, FolioFactura, fechaCobro, vencimiento, RefCredito, monto, Parcialidad, TipoPago\n"
                 + $"C1, 6, CR, {c.Folio}, 13/12/2026, 30/12/2026, {c.Referencia}, 500.00, 250.00, PARCIALIDAD\n";
-            var info = await new CreditoRealController { Request = Subir(csv) }.CargarParcialidades();
+            var info = await new CreditoRealController { Request = Subir(csv, "a.csv") }.CargarParcialidades();
             Assert.Equal(c.Referencia + " C1", info.Validos.Single().Referencia + " " + info.Validos[0].ReferenciaCredito);
             Assert.Equal(250m, info.Importe);
         }

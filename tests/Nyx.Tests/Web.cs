@@ -60,6 +60,12 @@ namespace Nyx.Tests
         /// <summary>A random number from 100000 on, for a group or id no other row has.</summary>
         public static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue); }
 
+        /// <summary>A request uploading contenido as the file nombre.</summary>
+        public static HttpRequestMessage Subir(string contenido, string nombre)
+        {
+            return new HttpRequestMessage { Content = new MultipartFormDataContent { { new StringContent(contenido), "archivo", "\"" + nombre + "\"" } } };
+        }
+
         /// <summary>A new employee with a login and password; returns the login (the password is "secreto").</summary>
         public static string NuevoEmpleado(bool externalAccess = false)
         {
