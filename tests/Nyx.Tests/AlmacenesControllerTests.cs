@@ -17,7 +17,7 @@ namespace Nyx.Tests
     {
         readonly AlmacenesController api = new AlmacenesController();
 
-        static uint Sucursal(uint grupo = 0) { return Insertar("INSERT INTO Sucursal (IdRegion, Nombre, Grupo) VALUES (0, 's', @grupo)", new { grupo }); }
+        static uint Sucursal(uint grupo = 0) { return SucursalesControllerTests.NuevaSucursal(grupo: grupo).Id; }
 
         static uint Articulo(string d, uint p = 0) { return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor, IdLinea) VALUES (@d, @p, 7)", new { d, p }); }
 

@@ -14,11 +14,7 @@ namespace Nyx.Tests
         readonly ArticulosController api = new ArticulosController();
 
         /// <summary>A new branch in a new region.</summary>
-        static Sucursal NuevaSucursal()
-        {
-            var idRegion = Insertar("INSERT INTO Region (Nombre) VALUES ('r')");
-            return new Sucursal { Id = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (@idRegion, 's')", new { idRegion }), IdRegion = idRegion };
-        }
+        static Sucursal NuevaSucursal() { return SucursalesControllerTests.NuevaSucursal(idRegion: Insertar("INSERT INTO Region (Nombre) VALUES ('r')")); }
 
         Articulo NuevoArticulo(string descripcion, uint idProveedor = 0)
         {

@@ -15,7 +15,7 @@ namespace Nyx.Tests
     {
         readonly DistribucionController api = new DistribucionController();
 
-        static uint Sucursal(uint grupo = 0) { return Insertar("INSERT INTO Sucursal (IdRegion, Nombre, Grupo) VALUES (0, 's', @grupo)", new { grupo }); }
+        static uint Sucursal(uint grupo = 0) { return SucursalesControllerTests.NuevaSucursal(grupo: grupo).Id; }
 
         /// <summary>Physical and available stock that enters the branch.</summary>
         static void Existencia(uint suc, uint art, uint cantidad)
