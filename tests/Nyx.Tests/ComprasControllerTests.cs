@@ -16,12 +16,12 @@ namespace Nyx.Tests
     {
         readonly ComprasController api = new ComprasController();
 
-        static uint Proveedor() { return Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @rfc)", new { rfc = Unico() }); }
+        internal static uint Proveedor() { return Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @rfc)", new { rfc = Unico() }); }
 
         static uint Articulo(uint proveedor = 0) { return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor) VALUES ('a', @proveedor)", new { proveedor }); }
 
         /// <summary>A purchase policy of pagos payments, dias apart.</summary>
-        static uint Politica(uint pagos, uint dias)
+        internal static uint Politica(uint pagos, uint dias)
         {
             return Insertar("INSERT INTO PoliticaCredito (Nombre, Clase, IdPlazo, IdPeriodo) VALUES ('p', 'P', @plazo, @periodo)",
                 new { plazo = Insertar("INSERT INTO Plazo (Nombre, Pagos) VALUES ('p', @pagos)", new { pagos }), periodo = Insertar("INSERT INTO Periodo (Nombre, Dias) VALUES ('p', @dias)", new { dias }) });

@@ -80,10 +80,8 @@ namespace Nyx.Tests
         static Compra Compra(string articulo)
         {
             var compras = new ComprasController();
-            var politica = Insertar("INSERT INTO PoliticaCredito (Nombre, Clase, IdPlazo, IdPeriodo) VALUES ('p', 'P', @plazo, @periodo)",
-                new { plazo = Insertar("INSERT INTO Plazo (Nombre, Pagos) VALUES ('p', 3)"), periodo = Insertar("INSERT INTO Periodo (Nombre, Dias) VALUES ('p', 30)") });
-            var c = compras.GuardarCompra(new Compra { IdSucursal = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (0, 's')"), IdPolitica = politica,
-                IdProveedor = Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @r)", new { r = Unico() }), Factura = Unico(), FechaFactura = DateTime.Today });
+            var c = compras.GuardarCompra(new Compra { IdSucursal = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (0, 's')"),
+                IdPolitica = ComprasControllerTests.Politica(3, 30), IdProveedor = ComprasControllerTests.Proveedor(), Factura = Unico(), FechaFactura = DateTime.Today });
             compras.GuardarDetalleCompra(new CompraModel { Compra = c, Detalle = new DetalleCompra { Cantidad = 2, Costo = 100,
                 IdArticulo = Insertar("INSERT INTO Articulo (Descripcion, Costo) VALUES (@articulo, 100)", new { articulo }) } });
             return compras.ProcesarCompra(c);
