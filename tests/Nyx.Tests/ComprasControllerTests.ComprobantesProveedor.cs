@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Nyx.Controllers.API;
@@ -151,26 +150,11 @@ namespace Nyx.Tests
             Assert.True(api.CANCELARTIMBREconsultaR());
         }
 
-        class Descarga : HttpResponseBase
-        {
-            public string Archivo, Encabezado;
-            public override string ContentType { get; set; }
-            public override void AddHeader(string name, string value) { Encabezado = value; }
-            public override void WriteFile(string filename) { Archivo = filename; }
-            public override void End() { }
-        }
-
-        class Contexto : HttpContextBase
-        {
-            public readonly Descarga Descarga = new Descarga();
-            public override HttpResponseBase Response { get { return Descarga; } }
-        }
-
         /// <summary>Runs a PDF action; the download's header, once its file is seen to be a PDF.</summary>
         static string Pdf(Func<Mvc.ComprasController, ActionResult> accion)
         {
             var mvc = new Mvc.ComprasController();
-            var contexto = new Contexto();
+            var contexto = new Web.Sitio();
             mvc.ControllerContext = new ControllerContext(contexto, new RouteData(), mvc);
             Assert.Null(accion(mvc));
             Assert.StartsWith("%PDF", File.ReadAllText(contexto.Descarga.Archivo));

@@ -15,25 +15,14 @@ namespace Nyx.Tests
         static readonly string Raiz = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/"));
 
         /// <summary>The current request, mapping ~/ to the site folder and keeping what is written.</summary>
-        class Sitio : HttpContextWrapper
+        class Sitio : Web.Sitio
         {
-            readonly Respuesta respuesta = new Respuesta();
-            public Sitio() : base(HttpContext.Current) { }
             public override HttpServerUtilityBase Server { get { return new Servidor(); } }
-            public override HttpResponseBase Response { get { return respuesta; } }
         }
 
         class Servidor : HttpServerUtilityBase
         {
             public override string MapPath(string path) { return Raiz + path.TrimStart('~', '/'); }
-        }
-
-        class Respuesta : HttpResponseBase
-        {
-            readonly MemoryStream salida = new MemoryStream();
-            public override string ContentType { get; set; }
-            public override Stream OutputStream { get { return salida; } }
-            public override void Clear() { salida.SetLength(0); }
         }
 
         static ImagesController Controller()

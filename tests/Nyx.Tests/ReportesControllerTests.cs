@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Nyx.Controllers.API;
@@ -23,30 +22,13 @@ namespace Nyx.Tests
     /// <summary>The report screens (MVC ReportesController): the viewer's reports, transfer CFDIs, request PDFs, journals.</summary>
     public partial class ReportesControllerTests
     {
-        class Descarga : HttpResponseWrapper
-        {
-            public string Archivo, Encabezado;
-            public Descarga() : base(HttpContext.Current.Response) { }
-            public override string ContentType { get; set; }
-            public override void AddHeader(string name, string value) { Encabezado = value; }
-            public override void WriteFile(string filename) { Archivo = filename; }
-            public override void End() { }
-        }
-
-        class Contexto : HttpContextWrapper
-        {
-            public readonly Descarga Descarga = new Descarga();
-            public Contexto() : base(HttpContext.Current) { }
-            public override HttpResponseBase Response { get { return Descarga; } }
-        }
-
         Descarga descarga;
 
         /// <summary>The controller on the current request; its downloads go to descarga.</summary>
         Mvc.ReportesController Mvc()
         {
             var c = new Mvc.ReportesController();
-            var contexto = new Contexto();
+            var contexto = new Sitio();
             descarga = contexto.Descarga;
             c.ControllerContext = new ControllerContext(contexto, new RouteData(), c);
             return c;

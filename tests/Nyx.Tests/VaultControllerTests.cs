@@ -15,25 +15,15 @@ namespace Nyx.Tests
 {
     public class VaultControllerTests
     {
-        class Respuesta : HttpResponseBase
-        {
-            public readonly MemoryStream Salida = new MemoryStream();
-            public string Archivo;
-            public override string ContentType { get; set; }
-            public override Stream OutputStream { get { return Salida; } }
-            public override void AddHeader(string name, string value) { }
-            public override void WriteFile(string filename) { Archivo = filename; }
-            public override void End() { }
-        }
-
+        /// <summary>Not a Web.Sitio: the test class is made before there is a current request.</summary>
         class Contexto : HttpContextBase
         {
-            public Respuesta R;
+            public Web.Descarga R;
             public override HttpResponseBase Response { get { return R; } }
         }
 
         readonly VaultController vault = new VaultController();
-        readonly Respuesta salida = new Respuesta();
+        readonly Web.Descarga salida = new Web.Descarga();
 
         public VaultControllerTests() { vault.ControllerContext = new ControllerContext(new Contexto { R = salida }, new RouteData(), vault); }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using ApalachesFacturas.generacionfactura;
@@ -250,23 +249,6 @@ namespace Nyx.Tests
             Assert.Equal(0, api.ObtenerClientescredierp(new ClientesCrediErp { Paterno = paterno, Materno = "X", Nombre = "Ana" }).nidprospecto);
         }
 
-        class Sitio : HttpContextWrapper
-        {
-            readonly Respuesta respuesta = new Respuesta();
-            public Sitio() : base(HttpContext.Current) { }
-            public override HttpResponseBase Response { get { return respuesta; } }
-        }
-
-        class Respuesta : HttpResponseBase
-        {
-            public readonly MemoryStream Salida = new MemoryStream();
-            public override string ContentType { get; set; }
-            public override Stream OutputStream { get { return Salida; } }
-            public override void AddHeader(string name, string value) { }
-            public override void Clear() { }
-            public override void End() { }
-        }
-
         [Fact]
         public void Tickets_OfAPayment_FilledFromItsSale()
         {
@@ -283,7 +265,7 @@ namespace Nyx.Tests
             {
                 var contexto = new ControllerContext(new Sitio(), new RouteData(), c);
                 r.ExecuteResult(contexto);
-                return Encoding.UTF8.GetString(((Respuesta)contexto.HttpContext.Response).Salida.ToArray());
+                return Encoding.UTF8.GetString(((Descarga)contexto.HttpContext.Response).Salida.ToArray());
             };
             var venta = ticket(c.Ticket(pago));
             Assert.Contains("Venta " + v.Id.ToString().PadRight(12), venta);

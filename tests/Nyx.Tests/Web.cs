@@ -87,6 +87,27 @@ namespace Nyx.Tests
             return token;
         }
 
+        /// <summary>A response that keeps what is written to it, the file it sends and its last header's value.</summary>
+        public class Descarga : HttpResponseBase
+        {
+            public readonly MemoryStream Salida = new MemoryStream();
+            public string Archivo, Encabezado;
+            public override string ContentType { get; set; }
+            public override Stream OutputStream { get { return Salida; } }
+            public override void AddHeader(string name, string value) { Encabezado = value; }
+            public override void WriteFile(string filename) { Archivo = filename; }
+            public override void Clear() { Salida.SetLength(0); }
+            public override void End() { }
+        }
+
+        /// <summary>The current request, answered by a Descarga.</summary>
+        public class Sitio : HttpContextWrapper
+        {
+            public readonly Descarga Descarga = new Descarga();
+            public Sitio() : base(HttpContext.Current) { }
+            public override HttpResponseBase Response { get { return Descarga; } }
+        }
+
         /// <summary>Runs the Web API authorize attribute of the action as the pipeline does; the response it sets, or null.</summary>
         public static HttpResponseMessage Authorize<TController>(string method)
         {
