@@ -9,6 +9,7 @@ using Nyx.Models;
 using Xunit;
 using static Nyx.Entities.TipoMovimiento;
 using static Nyx.Entities.StatusMovimientoFisico;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
@@ -16,13 +17,7 @@ namespace Nyx.Tests
     {
         readonly AlmacenesController api = new AlmacenesController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N"); }
-
-        static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(1000, int.MaxValue); }
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
-        static uint Sucursal(uint grupo = 0) { return Insertar("INSERT INTO Sucursal (IdRegion, Nombre, Grupo) VALUES (0, 's', @grupo)", new { grupo }); }
+        static uint Sucursal(uint grupo = 0) { return SucursalesControllerTests.NuevaSucursal(grupo: grupo).Id; }
 
         static uint Articulo(string d, uint p = 0) { return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor, IdLinea) VALUES (@d, @p, 7)", new { d, p }); }
 

@@ -5,6 +5,7 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 
 namespace Nyx.Tests
 {
@@ -12,18 +13,8 @@ namespace Nyx.Tests
     {
         readonly ArticulosController api = new ArticulosController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
-
-        static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue); }
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
         /// <summary>A new branch in a new region.</summary>
-        static Sucursal NuevaSucursal()
-        {
-            var idRegion = Insertar("INSERT INTO Region (Nombre) VALUES ('r')");
-            return new Sucursal { Id = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (@idRegion, 's')", new { idRegion }), IdRegion = idRegion };
-        }
+        static Sucursal NuevaSucursal() { return SucursalesControllerTests.NuevaSucursal(idRegion: Insertar("INSERT INTO Region (Nombre) VALUES ('r')")); }
 
         Articulo NuevoArticulo(string descripcion, uint idProveedor = 0)
         {

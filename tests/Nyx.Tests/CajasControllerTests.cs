@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Mvc;
 using Nyx.Controllers.API;
@@ -10,6 +9,7 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 using Tienda = Nyx.Tests.VentasControllerTests.Tienda;
 
 namespace Nyx.Tests
@@ -20,8 +20,6 @@ namespace Nyx.Tests
         Tienda tienda;
         MovimientoCaja sesion;
         uint efectivo, cliente;
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
 
         /// <summary>A cashier's session at a new branch, a cash method, a customer's sale processed in pagos payments every 15 days.</summary>
         Venta Venta(decimal importe = 1000, uint pagos = 3, TipoVenta tipo = TipoVenta.Venta)
@@ -260,7 +258,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             var proveedor = Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', 'PRO010101AAA')");
-            var cuenta = Guid.NewGuid().ToString("N").Substring(0, 12);
+            var cuenta = Unico();
             var cheque = Insertar("INSERT INTO ChequeProveedor (IdProveedor, Folio, Cuenta, Fecha, Importe) VALUES (@proveedor, 'F1', @cuenta, NOW(), 900)", new { proveedor, cuenta });
             var solicitud = (int)Insertar("INSERT INTO SolicitudNotaCredito (IdProveedor, Fecha) VALUES (@proveedor, NOW())", new { proveedor });
             Db.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, FechaPago, IdMetodoPago, IdCheque, IdSolicitud, Tipo, Status) VALUES "
@@ -279,11 +277,6 @@ namespace Nyx.Tests
             Assert.Equal("802", Tabla(api.modpartidaprovnc(nc, "802", "IVA", 11, "Cargo")).Rows[2]["Cuenta"]);
             Assert.Equal(2, Tabla(api.cancelarpartidaprovnc((uint)nc)).Rows.Count);
             Assert.Equal(2, Tabla(api.autorizarpolizaprovegresosnc(solicitud, 0)).Rows.Count);
-        }
-
-        static HttpRequestMessage Subir(string contenido, string nombre)
-        {
-            return new HttpRequestMessage { Content = new MultipartFormDataContent { { new StringContent(contenido), "archivo", "\"" + nombre + "\"" } } };
         }
 
         [Fact]

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Nyx.Controllers.API;
@@ -23,7 +21,7 @@ namespace Nyx.Tests
         /// <summary>A free CFDI of the supplier, dated 2026-03-05.</summary>
         static uint Cfdi(uint proveedor, TipoComprobanteProveedor tipo, decimal total, string emisor = null)
         {
-            return Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Emisor, Fecha, UUID, Total, Tipo) VALUES (@proveedor, @emisor, '2026-03-05', UUID(), @total, @tipo)",
+            return Web.Insertar("INSERT INTO ComprobanteProveedor (IdProveedor, Emisor, Fecha, UUID, Total, Tipo) VALUES (@proveedor, @emisor, '2026-03-05', UUID(), @total, @tipo)",
                 new { proveedor, emisor, total, tipo });
         }
 
@@ -48,7 +46,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             uint prov = Proveedor(), otro = Proveedor();
-            var rfc = Unico();
+            var rfc = Web.Unico();
             uint factura = Cfdi(prov, Ingreso, 1160, rfc), nota = Cfdi(prov, Egreso, 100, rfc);
             Assert.Equal(new[] { factura, nota }, api.ObtenerComprobantes(new ComprobanteProveedorModel { Comprobante = new ComprobanteProveedor { Emisor = rfc } }).Select(x => x.Id));
             var dia = new DateTime(2026, 3, 5);
@@ -72,7 +70,7 @@ namespace Nyx.Tests
         public async Task ComprobantesProveedor_UploadKeepsTheDocument()
         {
             Web.SignIn();
-            var api = new ComprasController { Request = new HttpRequestMessage { Content = new MultipartFormDataContent { { new StringContent("<cfdi/>"), "archivo", "\"f.xml\"" } } } };
+            var api = new ComprasController { Request = Web.Subir("<cfdi/>", "f.xml") };
             Assert.Equal("<cfdi/>", File.ReadAllText(await api.CargarComprobante()));
         }
 
@@ -152,26 +150,11 @@ namespace Nyx.Tests
             Assert.True(api.CANCELARTIMBREconsultaR());
         }
 
-        class Descarga : HttpResponseBase
-        {
-            public string Archivo, Encabezado;
-            public override string ContentType { get; set; }
-            public override void AddHeader(string name, string value) { Encabezado = value; }
-            public override void WriteFile(string filename) { Archivo = filename; }
-            public override void End() { }
-        }
-
-        class Contexto : HttpContextBase
-        {
-            public readonly Descarga Descarga = new Descarga();
-            public override HttpResponseBase Response { get { return Descarga; } }
-        }
-
         /// <summary>Runs a PDF action; the download's header, once its file is seen to be a PDF.</summary>
         static string Pdf(Func<Mvc.ComprasController, ActionResult> accion)
         {
             var mvc = new Mvc.ComprasController();
-            var contexto = new Contexto();
+            var contexto = new Web.Sitio();
             mvc.ControllerContext = new ControllerContext(contexto, new RouteData(), mvc);
             Assert.Null(accion(mvc));
             Assert.StartsWith("%PDF", File.ReadAllText(contexto.Descarga.Archivo));
@@ -183,7 +166,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             var c = PorPagar(2);
-            api.AplicarPagoProveedor(new PagoCompraModel { IdPago = Pagos(c.Id)[0].Id, IdMetodoPago = Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('Cheque')"), Importe = 580, Cheque = new ChequeProveedor { Folio = "ch" } });
+            api.AplicarPagoProveedor(new PagoCompraModel { IdPago = Pagos(c.Id)[0].Id, IdMetodoPago = Web.Insertar("INSERT INTO MetodoPago (Nombre) VALUES ('Cheque')"), Importe = 580, Cheque = new ChequeProveedor { Folio = "ch" } });
             var s = Solicitud(c, "Otros / Bonificaciones", 60);
             api.GuardarDetalleSolicitud(new SolicitudNCDetalleModel { Solicitud = s, Detalle = new SolicitudNCDetalle { IdCompra = PorPagar().Id, Importe = 5 } });
             api.ProcesarSolicitudNC(s);

@@ -6,6 +6,7 @@ using Nyx.DataLibrary.Common;
 using Nyx.Entities;
 using Nyx.Models;
 using Xunit;
+using static Nyx.Tests.Web;
 using Mvc = Nyx.Controllers;
 
 namespace Nyx.Tests
@@ -15,16 +16,12 @@ namespace Nyx.Tests
     {
         readonly ComprasController api = new ComprasController();
 
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
-
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
-        static uint Proveedor() { return Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @rfc)", new { rfc = Unico() }); }
+        internal static uint Proveedor() { return Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @rfc)", new { rfc = Unico() }); }
 
         static uint Articulo(uint proveedor = 0) { return Insertar("INSERT INTO Articulo (Descripcion, IdProveedor) VALUES ('a', @proveedor)", new { proveedor }); }
 
         /// <summary>A purchase policy of pagos payments, dias apart.</summary>
-        static uint Politica(uint pagos, uint dias)
+        internal static uint Politica(uint pagos, uint dias)
         {
             return Insertar("INSERT INTO PoliticaCredito (Nombre, Clase, IdPlazo, IdPeriodo) VALUES ('p', 'P', @plazo, @periodo)",
                 new { plazo = Insertar("INSERT INTO Plazo (Nombre, Pagos) VALUES ('p', @pagos)", new { pagos }), periodo = Insertar("INSERT INTO Periodo (Nombre, Dias) VALUES ('p', @dias)", new { dias }) });

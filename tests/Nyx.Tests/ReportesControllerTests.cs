@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Nyx.Controllers.API;
@@ -14,6 +13,7 @@ using Nyx.Models;
 using Telerik.Reporting;
 using Telerik.Reporting.Processing;
 using Xunit;
+using static Nyx.Tests.Web;
 using Mvc = Nyx.Controllers;
 using Tienda = Nyx.Tests.VentasControllerTests.Tienda;
 
@@ -22,34 +22,13 @@ namespace Nyx.Tests
     /// <summary>The report screens (MVC ReportesController): the viewer's reports, transfer CFDIs, request PDFs, journals.</summary>
     public partial class ReportesControllerTests
     {
-        static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
-
-        static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 10); }
-
-        class Descarga : HttpResponseWrapper
-        {
-            public string Archivo, Encabezado;
-            public Descarga() : base(HttpContext.Current.Response) { }
-            public override string ContentType { get; set; }
-            public override void AddHeader(string name, string value) { Encabezado = value; }
-            public override void WriteFile(string filename) { Archivo = filename; }
-            public override void End() { }
-        }
-
-        class Contexto : HttpContextWrapper
-        {
-            public readonly Descarga Descarga = new Descarga();
-            public Contexto() : base(HttpContext.Current) { }
-            public override HttpResponseBase Response { get { return Descarga; } }
-        }
-
         Descarga descarga;
 
         /// <summary>The controller on the current request; its downloads go to descarga.</summary>
         Mvc.ReportesController Mvc()
         {
             var c = new Mvc.ReportesController();
-            var contexto = new Contexto();
+            var contexto = new Sitio();
             descarga = contexto.Descarga;
             c.ControllerContext = new ControllerContext(contexto, new RouteData(), c);
             return c;
@@ -83,10 +62,8 @@ namespace Nyx.Tests
         static Compra Compra(string articulo)
         {
             var compras = new ComprasController();
-            var politica = Insertar("INSERT INTO PoliticaCredito (Nombre, Clase, IdPlazo, IdPeriodo) VALUES ('p', 'P', @plazo, @periodo)",
-                new { plazo = Insertar("INSERT INTO Plazo (Nombre, Pagos) VALUES ('p', 3)"), periodo = Insertar("INSERT INTO Periodo (Nombre, Dias) VALUES ('p', 30)") });
-            var c = compras.GuardarCompra(new Compra { IdSucursal = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (0, 's')"), IdPolitica = politica,
-                IdProveedor = Insertar("INSERT INTO Proveedor (Nombre, Rfc) VALUES ('p', @r)", new { r = Unico() }), Factura = Unico(), FechaFactura = DateTime.Today });
+            var c = compras.GuardarCompra(new Compra { IdSucursal = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (0, 's')"),
+                IdPolitica = ComprasControllerTests.Politica(3, 30), IdProveedor = ComprasControllerTests.Proveedor(), Factura = Unico(), FechaFactura = DateTime.Today });
             compras.GuardarDetalleCompra(new CompraModel { Compra = c, Detalle = new DetalleCompra { Cantidad = 2, Costo = 100,
                 IdArticulo = Insertar("INSERT INTO Articulo (Descripcion, Costo) VALUES (@articulo, 100)", new { articulo }) } });
             return compras.ProcesarCompra(c);

@@ -51,10 +51,25 @@ namespace Nyx.Tests
             return HttpContext.Current;
         }
 
+        /// <summary>Runs the INSERT; the new row's id.</summary>
+        public static uint Insertar(string sql, object args = null) { return Db.First<uint>(sql + "; SELECT LAST_INSERT_ID()", args); }
+
+        /// <summary>12 random hex characters, for a name or code no other row has.</summary>
+        public static string Unico() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
+
+        /// <summary>A random number from 100000 on, for a group or id no other row has.</summary>
+        public static uint Aleatorio() { return (uint)new Random(Guid.NewGuid().GetHashCode()).Next(100000, int.MaxValue); }
+
+        /// <summary>A request uploading contenido as the file nombre.</summary>
+        public static HttpRequestMessage Subir(string contenido, string nombre)
+        {
+            return new HttpRequestMessage { Content = new MultipartFormDataContent { { new StringContent(contenido), "archivo", "\"" + nombre + "\"" } } };
+        }
+
         /// <summary>A new employee with a login and password; returns the login (the password is "secreto").</summary>
         public static string NuevoEmpleado(bool externalAccess = false)
         {
-            var login = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var login = "u" + Unico();
             Db.Execute("INSERT INTO Empleado (Nombre, Login, ExternalAccess, Status) VALUES (@login, @login, @externalAccess, 1)",
                 new { login, externalAccess });
             TelnotraMembershipManager.SetPassword(login, "secreto");
@@ -70,6 +85,27 @@ namespace Nyx.Tests
             var token = HttpContext.Current.Response.Cookies[TelnotraMembershipManager.CookieName].Value;
             Request("http://localhost/", token);
             return token;
+        }
+
+        /// <summary>A response that keeps what is written to it, the file it sends and its last header's value.</summary>
+        public class Descarga : HttpResponseBase
+        {
+            public readonly MemoryStream Salida = new MemoryStream();
+            public string Archivo, Encabezado;
+            public override string ContentType { get; set; }
+            public override Stream OutputStream { get { return Salida; } }
+            public override void AddHeader(string name, string value) { Encabezado = value; }
+            public override void WriteFile(string filename) { Archivo = filename; }
+            public override void Clear() { Salida.SetLength(0); }
+            public override void End() { }
+        }
+
+        /// <summary>The current request, answered by a Descarga.</summary>
+        public class Sitio : HttpContextWrapper
+        {
+            public readonly Descarga Descarga = new Descarga();
+            public Sitio() : base(HttpContext.Current) { }
+            public override HttpResponseBase Response { get { return Descarga; } }
         }
 
         /// <summary>Runs the Web API authorize attribute of the action as the pipeline does; the response it sets, or null.</summary>
