@@ -16,14 +16,15 @@ namespace Nyx.Tests
     {
         readonly CreditoRealController api = new CreditoRealController();
 
-        /// <summary>A customer's sale with one scheduled payment and its lender credit: invoice CR-n, branch and policy n, reference Rn (n: the sale's id).</summary>
+        /// <summary>A customer's sale with one scheduled payment and its lender credit, in a new branch and policy: invoice CR-n, reference Rn (n: the sale's id).</summary>
         CreditoRealVenta Credito(decimal importe = 1000)
         {
+            uint s = Insertar("INSERT INTO Sucursal (IdRegion, Nombre) VALUES (0, 'cr')"), p = Insertar("INSERT INTO PoliticaCredito (Nombre) VALUES ('cr')");
             var v = Insertar("INSERT INTO Cliente (Nombre) VALUES ('c'); INSERT INTO Venta (Tipo, IdSucursal, IdCliente, IdPolitica, FechaVenta, Importe, Status) "
-                + "VALUES (1, 0, LAST_INSERT_ID(), 0, NOW(), @importe, 4)", new { importe });
-            return api.ObtenerCredito(Insertar("UPDATE Venta SET IdSucursal = Id, IdPolitica = Id WHERE Id = @v; INSERT INTO Pago (IdVenta, Importe, FechaPago, FechaProgramada, "
-                + "Status) VALUES (@v, @importe, NOW(), NOW(), 3); INSERT INTO CreditoRealVenta (IdVenta, IdSucursal, IdPolitica, Serie, Folio, Referencia, Importe) "
-                + "VALUES (@v, @v, @v, 'CR', @v, CONCAT('R', @v), @importe)", new { v, importe }));
+                + "VALUES (1, @s, LAST_INSERT_ID(), @p, NOW(), @importe, 4)", new { s, p, importe });
+            return api.ObtenerCredito(Insertar("INSERT INTO Pago (IdVenta, Importe, FechaPago, FechaProgramada, Status) VALUES (@v, @importe, NOW(), NOW(), 3); "
+                + "INSERT INTO CreditoRealVenta (IdVenta, IdSucursal, IdPolitica, Serie, Folio, Referencia, Importe) VALUES (@v, @s, @p, 'CR', @v, CONCAT('R', @v), @importe)",
+                new { v, s, p, importe }));
         }
 
         static uint Factura(CreditoRealVenta c)
