@@ -159,7 +159,7 @@ namespace Nyx.DataLibrary
         #region Kardex fisico
         public static ExistenciaFisica ObtenerExistenciaFisicaPorId(uint id)
         {
-            return Db.First<ExistenciaFisica>("SELECT * FROM ExistenciaFisica WHERE Id = @id", new { id });
+            return Db.PorId<ExistenciaFisica>("ExistenciaFisica", id);
         }
 
         public static SeriesArticulos ObtenerSeriesArticulos(uint idExistenciaFisica)
@@ -328,7 +328,7 @@ namespace Nyx.DataLibrary
         #region Kardex disponible y fiscal
         public static ExistenciaDisponible ObtenerExistenciaDisponiblePorId(uint id)
         {
-            return Db.First<ExistenciaDisponible>("SELECT * FROM ExistenciaDisponible WHERE Id = @id", new { id });
+            return Db.PorId<ExistenciaDisponible>("ExistenciaDisponible", id);
         }
 
         public static ExistenciasDisponibles ObtenerExistenciaDisponible(ExistenciaDisponible filtro, uint pagina, uint registros)
@@ -349,7 +349,7 @@ namespace Nyx.DataLibrary
 
         public static ExistenciaFiscal ObtenerExistenciaFiscalPorId(uint id)
         {
-            return Db.First<ExistenciaFiscal>("SELECT * FROM ExistenciaFiscal WHERE Id = @id", new { id });
+            return Db.PorId<ExistenciaFiscal>("ExistenciaFiscal", id);
         }
 
         public static ExistenciasFiscales ObtenerExistenciaFiscal(ExistenciaFiscal filtro, uint pagina, uint registros)

@@ -42,7 +42,7 @@ namespace Nyx.DataLibrary
         #region Marcas
         public static Marca ObtenerMarca(uint id)
         {
-            return Db.First<Marca>("SELECT * FROM Marca WHERE Id = @id", new { id });
+            return Db.PorId<Marca>("Marca", id);
         }
 
         public static Marcas ObtenerMarcas(Status status, uint pagina, uint registros)
@@ -71,7 +71,7 @@ namespace Nyx.DataLibrary
         /// <summary>The line with its characteristics.</summary>
         public static Linea ObtenerLinea(uint id)
         {
-            var linea = Db.First<Linea>("SELECT * FROM Linea WHERE Id = @id", new { id });
+            var linea = Db.PorId<Linea>("Linea", id);
             if (linea != null) linea.Caracteristicas = CaracteristicasDe("Linea", id);
             return linea;
         }
@@ -115,7 +115,7 @@ namespace Nyx.DataLibrary
         /// <summary>The extension with its characteristics.</summary>
         public static Extension ObtenerExtension(uint id)
         {
-            var extension = Db.First<Extension>("SELECT * FROM Extension WHERE Id = @id", new { id });
+            var extension = Db.PorId<Extension>("Extension", id);
             if (extension != null) extension.Caracteristicas = CaracteristicasDe("Extension", id);
             return extension;
         }
@@ -158,7 +158,7 @@ namespace Nyx.DataLibrary
         #region Caracteristicas
         public static Caracteristica ObtenerCaracteristica(uint id)
         {
-            return Db.First<Caracteristica>("SELECT * FROM Caracteristica WHERE Id = @id", new { id });
+            return Db.PorId<Caracteristica>("Caracteristica", id);
         }
 
         public static Caracteristicas ObtenerCaracteristicas(Status status, uint pagina, uint registros)
@@ -203,7 +203,7 @@ namespace Nyx.DataLibrary
         /// <summary>The article with its characteristics and their values.</summary>
         public static Articulo ObtenerArticulo(uint id)
         {
-            var articulo = Db.First<Articulo>("SELECT * FROM Articulo WHERE Id = @id", new { id });
+            var articulo = Db.PorId<Articulo>("Articulo", id);
             if (articulo != null) articulo.Caracteristicas = ObtenerCaracteristicasPorArticulo(id, Status.Todos, 0, 0);
             return articulo;
         }
@@ -339,7 +339,7 @@ namespace Nyx.DataLibrary
         #region Precios
         public static Precio ObtenerPrecio(uint id)
         {
-            return Db.First<Precio>("SELECT * FROM Precio WHERE Id = @id", new { id });
+            return Db.PorId<Precio>("Precio", id);
         }
 
         /// <summary>Price types of tipo and status (Todos: any).</summary>
@@ -393,7 +393,7 @@ namespace Nyx.DataLibrary
         #region Cambios de precio
         public static CambioPrecio ObtenerCambioPrecio(uint id)
         {
-            return Db.First<CambioPrecio>("SELECT * FROM CambioPrecio WHERE Id = @id", new { id });
+            return Db.PorId<CambioPrecio>("CambioPrecio", id);
         }
 
         /// <summary>The article's price changes in region idRegion (0: any) with status (Todos: any), newest first.</summary>
@@ -484,7 +484,7 @@ namespace Nyx.DataLibrary
         #region Fletes
         public static Flete ObtenerFlete(uint id)
         {
-            return Db.First<Flete>("SELECT * FROM Flete WHERE Id = @id", new { id });
+            return Db.PorId<Flete>("Flete", id);
         }
 
         /// <summary>The active freight rate from branch idOrigen to branch idDestino.</summary>
@@ -532,7 +532,7 @@ namespace Nyx.DataLibrary
         /// <summary>The article's web-store data; null when none was saved.</summary>
         public static ArticuloWeb ObtenerParaWeb(uint id)
         {
-            return Db.First<ArticuloWeb>("SELECT * FROM ArticuloWeb WHERE Id = @id", new { id });
+            return Db.PorId<ArticuloWeb>("ArticuloWeb", id);
         }
 
         public static bool GuardarParaWeb(ArticuloWeb registro)

@@ -22,7 +22,7 @@ namespace Nyx.DataLibrary
 
         public static Autorizacion Obtener(uint id)
         {
-            return Db.First<Autorizacion>("SELECT * FROM Autorizacion WHERE Id = @id", new { id });
+            return Db.PorId<Autorizacion>("Autorizacion", id);
         }
 
         public static Autorizaciones Obtener(StatusAutorizacion status, uint pagina, uint registros)

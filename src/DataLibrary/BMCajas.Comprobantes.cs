@@ -29,7 +29,7 @@ namespace Nyx.DataLibrary
 
         public static Comprobante ObtenerComprobante(uint id)
         {
-            return Completo(Uno<Comprobante>("Comprobante", id));
+            return Completo(Db.PorId<Comprobante>("Comprobante", id));
         }
 
         public static Comprobante ObtenerComprobantePorFolio(TipoComprobante tipo, string serie, uint folio)
@@ -238,7 +238,7 @@ namespace Nyx.DataLibrary
         /// <summary>Cancels a voucher, a stamped one once the CFDI service voids its stamp; its payments are no longer linked to it. Null when not cancelled.</summary>
         public static Comprobante CancelarComprobante(uint id)
         {
-            var c = Uno<Comprobante>("Comprobante", id);
+            var c = Db.PorId<Comprobante>("Comprobante", id);
             if (c == null || c.Status == StatusComprobante.Cancelado || c.Status == StatusComprobante.Timbrado
                 && clscfd.CANCELARTIMBRENuevo(DAComprobantes.ObtenerTimbre(id, null)?.UUID, c.RFC, c.Importe, "", "").codigo != "Cancelado") return null;
             DAComprobantes.CancelarTimbre(id, BMPersonal.ObtenerIdEmpleadoEnSesion(), null, null);
@@ -256,7 +256,7 @@ namespace Nyx.DataLibrary
         #region Conceptos
         public static Concepto ObtenerConcepto(uint id)
         {
-            return Uno<Concepto>("Concepto", id);
+            return Db.PorId<Concepto>("Concepto", id);
         }
 
         public static Concepto ObtenerConceptoPorArticulo(uint idComprobante, uint idArticulo)

@@ -10,7 +10,7 @@ namespace Nyx.DataLibrary
     {
         public static Pago ObtenerPago(uint id)
         {
-            return Db.First<Pago>("SELECT * FROM Pago WHERE Id = @id", new { id });
+            return Db.PorId<Pago>("Pago", id);
         }
 
         public static Pagos ObtenerPagosPorVenta(uint idVenta)

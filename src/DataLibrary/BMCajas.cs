@@ -15,11 +15,6 @@ namespace Nyx.DataLibrary
     /// </summary>
     public static partial class BMCajas
     {
-        static T Uno<T>(string tabla, uint id)
-        {
-            return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
-        }
-
         /// <summary>The args with the states the queries name.</summary>
         static DynamicParameters Args(object args = null)
         {
@@ -44,7 +39,7 @@ namespace Nyx.DataLibrary
         #region Catálogos
         public static MetodoPago ObtenerMetodoPago(uint id)
         {
-            return Uno<MetodoPago>("MetodoPago", id);
+            return Db.PorId<MetodoPago>("MetodoPago", id);
         }
 
         /// <summary>The methods offered for the credit form: its own and those of every form.</summary>
@@ -72,7 +67,7 @@ namespace Nyx.DataLibrary
 
         public static Banco ObtenerBanco(uint id)
         {
-            return Uno<Banco>("Banco", id);
+            return Db.PorId<Banco>("Banco", id);
         }
 
         public static Bancos ObtenerBancos(Status status, uint pagina, uint registros)
@@ -97,7 +92,7 @@ namespace Nyx.DataLibrary
 
         public static Caja ObtenerCaja(uint id)
         {
-            return Uno<Caja>("Caja", id);
+            return Db.PorId<Caja>("Caja", id);
         }
 
         public static Cajas ObtenerCajas(uint idSucursal, string serie, Status status, uint pagina, uint registros)
@@ -125,7 +120,7 @@ namespace Nyx.DataLibrary
 
         public static PolizaSeguro ObtenerPolizaSeguro(uint id)
         {
-            return Uno<PolizaSeguro>("PolizaSeguro", id);
+            return Db.PorId<PolizaSeguro>("PolizaSeguro", id);
         }
 
         public static PolizaSeguro ObtenerPolizaSeguroPorVenta(uint idVenta)
@@ -184,7 +179,7 @@ namespace Nyx.DataLibrary
 
         public static MovimientoCaja ObtenerMovimiento(uint id)
         {
-            return Uno<MovimientoCaja>("MovimientoCaja", id);
+            return Db.PorId<MovimientoCaja>("MovimientoCaja", id);
         }
 
         public static MovimientosCaja ObtenerMovimientos(DateTime fechaInicial, DateTime fechaFinal, uint idCaja, uint idSucursal, StatusCaja status, uint pagina, uint registros)
@@ -450,7 +445,7 @@ namespace Nyx.DataLibrary
         #region Saldos a favor
         public static SaldoAFavor ObtenerSaldoAFavor(uint id)
         {
-            return Uno<SaldoAFavor>("SaldoAFavor", id);
+            return Db.PorId<SaldoAFavor>("SaldoAFavor", id);
         }
 
         public static SaldosAFavor ObtenerSaldosAFavor(Status status, uint pagina, uint registros)
@@ -503,7 +498,7 @@ namespace Nyx.DataLibrary
         #region Cheques
         public static Cheque ObtenerCheque(uint id)
         {
-            return Uno<Cheque>("Cheque", id);
+            return Db.PorId<Cheque>("Cheque", id);
         }
 
         public static Cheques ObtenerChequesPorVenta(uint idVenta)
@@ -834,7 +829,7 @@ namespace Nyx.DataLibrary
 
         public static Contrarecibo ObtenerContrarecibo(uint id)
         {
-            return Uno<Contrarecibo>("Contrarecibo", id);
+            return Db.PorId<Contrarecibo>("Contrarecibo", id);
         }
 
         public static Contrarecibos ObtenerContrarecibos(DateTime fechaInicial, DateTime fechaFinal, TipoContrarecibo tipo, Status status, uint pagina, uint registros)
@@ -884,8 +879,8 @@ namespace Nyx.DataLibrary
 
         public static PagoCredito ObtenerCredito(uint id)
         {
-            var c = Uno<PagoCredito>("PagoCredito", id);
-            if (c != null) c.Comprobante = Uno<Comprobante>("Comprobante", c.IdComprobante);
+            var c = Db.PorId<PagoCredito>("PagoCredito", id);
+            if (c != null) c.Comprobante = Db.PorId<Comprobante>("Comprobante", c.IdComprobante);
             return c;
         }
 

@@ -25,7 +25,7 @@ namespace Nyx.DataLibrary
 
         public static RazonSocial ObtenerRazonSocial(uint id)
         {
-            return Db.First<RazonSocial>("SELECT * FROM RazonSocial WHERE Id = @id", new { id });
+            return Db.PorId<RazonSocial>("RazonSocial", id);
         }
 
         public static RazonesSociales ObtenerRazonesSociales(Status status, uint pagina, uint registros)
@@ -87,7 +87,7 @@ namespace Nyx.DataLibrary
 
         public static Direccion ObtenerDireccion(uint id)
         {
-            return Db.First<Direccion>("SELECT * FROM Direccion WHERE Id = @id", new { id });
+            return Db.PorId<Direccion>("Direccion", id);
         }
 
         static Lugares LugaresDe(string dueno, uint id, Status status)
@@ -152,7 +152,7 @@ namespace Nyx.DataLibrary
         /// <summary>The customer with its added columns (the mobile phone).</summary>
         public static ClienteAddColumns Obtenerclientecel(uint id)
         {
-            return Db.First<ClienteAddColumns>("SELECT * FROM Cliente WHERE Id = @id", new { id });
+            return Db.PorId<ClienteAddColumns>("Cliente", id);
         }
 
         /// <summary>A wholesale customer or prospect; null for a customer with no wholesale data.</summary>

@@ -9,7 +9,7 @@ namespace Nyx.DataLibrary
         #region Paises
         public static Pais ObtenerPais(uint id)
         {
-            return Db.First<Pais>("SELECT * FROM Pais WHERE Id = @id", new { id });
+            return Db.PorId<Pais>("Pais", id);
         }
 
         public static Paises ObtenerPaises(Status status)
@@ -37,7 +37,7 @@ namespace Nyx.DataLibrary
         #region Estados
         public static Estado ObtenerEstado(uint id)
         {
-            return Db.First<Estado>("SELECT * FROM Estado WHERE Id = @id", new { id });
+            return Db.PorId<Estado>("Estado", id);
         }
 
         public static Estados ObtenerEstados(Status status)
@@ -71,7 +71,7 @@ namespace Nyx.DataLibrary
         #region Ciudades
         public static Ciudad ObtenerCiudad(uint id)
         {
-            return Db.First<Ciudad>("SELECT * FROM Ciudad WHERE Id = @id", new { id });
+            return Db.PorId<Ciudad>("Ciudad", id);
         }
 
         public static Ciudades ObtenerCiudades(Status status)

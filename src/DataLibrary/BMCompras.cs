@@ -13,7 +13,7 @@ namespace Nyx.DataLibrary
         #region Proveedores
         public static Proveedor ObtenerProveedor(uint id)
         {
-            return Db.First<Proveedor>("SELECT * FROM Proveedor WHERE Id = @id", new { id });
+            return Db.PorId<Proveedor>("Proveedor", id);
         }
 
         /// <summary>Suppliers whose name and RFC contain the filter's, with its status (empty / Todos: any).</summary>
@@ -59,17 +59,12 @@ namespace Nyx.DataLibrary
             return p;
         }
 
-        static T Por<T>(string tabla, uint id)
-        {
-            return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
-        }
-
         #region Ordenes
         const string TotalOrden = "UPDATE OrdenCompra SET Importe = (SELECT COALESCE(SUM(Cantidad * Costo), 0) FROM DetalleOrdenCompra WHERE IdOrden = @id AND Status <> @oCancelada) WHERE Id = @id";
 
         public static OrdenCompra ObtenerOrden(uint id)
         {
-            var orden = Por<OrdenCompra>("OrdenCompra", id);
+            var orden = Db.PorId<OrdenCompra>("OrdenCompra", id);
             if (orden != null) orden.Detalles = ObtenerDetallesPorOrden(id);
             return orden;
         }
@@ -105,7 +100,7 @@ namespace Nyx.DataLibrary
 
         static bool Pendiente(uint idOrden)
         {
-            return Por<OrdenCompra>("OrdenCompra", idOrden)?.Status == StatusOrdenCompra.Pendiente;
+            return Db.PorId<OrdenCompra>("OrdenCompra", idOrden)?.Status == StatusOrdenCompra.Pendiente;
         }
 
         /// <summary>Only a pending order changes; its total comes from its lines.</summary>
@@ -126,7 +121,7 @@ namespace Nyx.DataLibrary
 
         public static DetalleOrdenCompra ObtenerDetalleOrden(uint id)
         {
-            return Por<DetalleOrdenCompra>("DetalleOrdenCompra", id);
+            return Db.PorId<DetalleOrdenCompra>("DetalleOrdenCompra", id);
         }
 
         public static DetalleOrdenCompra ObtenerDetalleOrdenPorArticulo(uint idOrden, uint idArticulo)
@@ -275,7 +270,7 @@ namespace Nyx.DataLibrary
 
         public static DetalleCompra ObtenerDetalleCompra(uint id)
         {
-            return Por<DetalleCompra>("DetalleCompra", id);
+            return Db.PorId<DetalleCompra>("DetalleCompra", id);
         }
 
         public static DetalleCompra ObtenerDetalleCompraPorArticulo(uint idCompra, uint idArticulo)

@@ -84,7 +84,7 @@ namespace Nyx.DataLibrary
 
         public static SolicitudNotaCredito ObtenerSolicitudNCPorId(uint id)
         {
-            var s = Db.First<SolicitudNotaCredito>("SELECT * FROM SolicitudNotaCredito WHERE Id = @id", new { id });
+            var s = Db.PorId<SolicitudNotaCredito>("SolicitudNotaCredito", id);
             if (s != null) s.Detalle = new SolicitudesNCDetalle(Db.Query<SolicitudNCDetalle>("SELECT * FROM SolicitudNCDetalle WHERE IdSolicitud = @id ORDER BY Id", new { id }));
             return s;
         }

@@ -26,11 +26,6 @@ namespace Nyx.DataLibrary
             return p;
         }
 
-        static T Uno<T>(string tabla, uint id)
-        {
-            return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
-        }
-
         static string Like(string texto)
         {
             return string.IsNullOrEmpty(texto) ? null : "%" + texto + "%";
@@ -42,7 +37,7 @@ namespace Nyx.DataLibrary
         }
 
         #region Créditos
-        public static CreditoRealVenta ObtenerCredito(uint id) { return Uno<CreditoRealVenta>(TCredito, id); }
+        public static CreditoRealVenta ObtenerCredito(uint id) { return Db.PorId<CreditoRealVenta>(TCredito, id); }
 
         public static CreditoRealVenta ObtenerCreditoPorFactura(string serie, uint folio)
         {
@@ -110,7 +105,7 @@ namespace Nyx.DataLibrary
         #region Contrarecibos
         public static CreditoRealContrarecibo ObtenerContrarecibo(uint id)
         {
-            var c = Uno<CreditoRealContrarecibo>(TContrarecibo, id);
+            var c = Db.PorId<CreditoRealContrarecibo>(TContrarecibo, id);
             if (c != null) c.Creditos = Creditos("IdContrarecibo = @id", new { id });
             return c;
         }
@@ -178,7 +173,7 @@ namespace Nyx.DataLibrary
 
         public static Cesion ObtenerCesion(uint id, bool detalles)
         {
-            var c = Uno<Cesion>("Cesion", id);
+            var c = Db.PorId<Cesion>("Cesion", id);
             if (c != null && detalles) c.Detalles = new DetallesCesion(Db.Query<DetalleCesion>("SELECT * FROM DetalleCesion WHERE IdCesion = @id ORDER BY Id", new { id }));
             return c;
         }
@@ -214,7 +209,7 @@ namespace Nyx.DataLibrary
         #endregion
 
         #region Saldos a favor
-        public static CreditoRealSaldoAFavor ObtenerCreditoRealSaldoAFavor(uint id) { return Uno<CreditoRealSaldoAFavor>(TSaldo, id); }
+        public static CreditoRealSaldoAFavor ObtenerCreditoRealSaldoAFavor(uint id) { return Db.PorId<CreditoRealSaldoAFavor>(TSaldo, id); }
 
         public static CreditoRealSaldosAFavor ObtenerCreditoRealSaldosAFavor(CreditoRealOrigenSaldoAFavor origen, string razonSocial, DateTime fechaInicial, DateTime fechaFinal,
             StatusCreditoRealSaldoAFavor status, uint pagina, uint registros)
@@ -275,7 +270,7 @@ namespace Nyx.DataLibrary
                 p, pagina, registros);
         }
 
-        public static CreditoRealAlmacen ObtenerAlmacen(uint id) { return Uno<CreditoRealAlmacen>(TAlmacen, id); }
+        public static CreditoRealAlmacen ObtenerAlmacen(uint id) { return Db.PorId<CreditoRealAlmacen>(TAlmacen, id); }
 
         public static CreditoRealAlmacenes ObtenerAlmacenes(string nombre, Status status, uint pagina, uint registros)
         {
@@ -288,7 +283,7 @@ namespace Nyx.DataLibrary
 
         public static CreditoRealAlmacenes CancelarAlmacenes(uint[] ids) { return new CreditoRealAlmacenes(Db.Cancel<CreditoRealAlmacen>(TAlmacen, ids)); }
 
-        public static CreditoRealAnaquel ObtenerAnaquel(uint id) { return Uno<CreditoRealAnaquel>(TAnaquel, id); }
+        public static CreditoRealAnaquel ObtenerAnaquel(uint id) { return Db.PorId<CreditoRealAnaquel>(TAnaquel, id); }
 
         public static CreditoRealAnaqueles ObtenerAnaqueles(uint idAlmacen, string nombre, Status status, uint pagina, uint registros)
         {
@@ -301,7 +296,7 @@ namespace Nyx.DataLibrary
 
         public static CreditoRealAnaqueles CancelarAnaqueles(uint[] ids) { return new CreditoRealAnaqueles(Db.Cancel<CreditoRealAnaquel>(TAnaquel, ids)); }
 
-        public static CreditoRealCaja ObtenerCaja(uint id) { return Uno<CreditoRealCaja>(TCaja, id); }
+        public static CreditoRealCaja ObtenerCaja(uint id) { return Db.PorId<CreditoRealCaja>(TCaja, id); }
 
         public static CreditoRealCajas ObtenerCajas(uint idAnaquel, string nombre, Status status, uint pagina, uint registros)
         {
@@ -316,7 +311,7 @@ namespace Nyx.DataLibrary
 
         public static CreditoRealSobre ObtenerSobre(uint id)
         {
-            var s = Uno<CreditoRealSobre>(TSobre, id);
+            var s = Db.PorId<CreditoRealSobre>(TSobre, id);
             if (s != null) s.Documentos = Creditos("IdSobre = @id", new { id });
             return s;
         }

@@ -26,18 +26,13 @@ namespace Nyx.DataLibrary
             return p;
         }
 
-        static T Uno<T>(string tabla, uint id)
-        {
-            return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
-        }
-
         static List<T> Catalogo<T>(string tabla, string condicion, object args, uint pagina = 0, uint registros = 0)
         {
             return Db.Query<T>("SELECT * FROM " + tabla + " WHERE (@status = 0 OR Status = @status)" + condicion + " ORDER BY Id", args, pagina, registros);
         }
 
         #region Codigos postales, zonas y vehiculos
-        public static CodigoPostal ObtenerCodigoPostal(uint id) { return Uno<CodigoPostal>(Postal, id); }
+        public static CodigoPostal ObtenerCodigoPostal(uint id) { return Db.PorId<CodigoPostal>(Postal, id); }
 
         public static CodigosPostales ObtenerCodigosPostales(Status status, uint pagina, uint registros)
         {
@@ -60,7 +55,7 @@ namespace Nyx.DataLibrary
 
         public static CodigosPostales CancelarCodigosPostales(uint[] ids) { return new CodigosPostales(Db.Cancel<CodigoPostal>(Postal, ids)); }
 
-        public static Zona ObtenerZona(uint id) { return Uno<Zona>(TablaZona, id); }
+        public static Zona ObtenerZona(uint id) { return Db.PorId<Zona>(TablaZona, id); }
 
         public static Zonas ObtenerZonas(Status status, uint pagina, uint registros)
         {
@@ -78,7 +73,7 @@ namespace Nyx.DataLibrary
 
         public static Zonas CancelarZonas(uint[] ids) { return new Zonas(Db.Cancel<Zona>(TablaZona, ids)); }
 
-        public static Vehiculo ObtenerVehiculo(uint id) { return Uno<Vehiculo>(TablaVehiculo, id); }
+        public static Vehiculo ObtenerVehiculo(uint id) { return Db.PorId<Vehiculo>(TablaVehiculo, id); }
 
         public static Vehiculos ObtenerVehiculos(Status status, uint pagina, uint registros)
         {
@@ -179,7 +174,7 @@ namespace Nyx.DataLibrary
 
         public static Peticion ObtenerPeticion(uint id)
         {
-            var p = Uno<Peticion>("Peticion", id);
+            var p = Db.PorId<Peticion>("Peticion", id);
             if (p != null) p.Detalle = ObtenerDetallesPeticionPorPeticion(id);
             return p;
         }
@@ -251,7 +246,7 @@ namespace Nyx.DataLibrary
                 && cn.Execute("UPDATE Entrega SET Status = @Cancelado WHERE Origen = @traslado AND IdOrigen = @id", Args(new { id }), tx) >= 0);
         }
 
-        public static DetallePeticion ObtenerDetallePeticion(uint id) { return Uno<DetallePeticion>("DetallePeticion", id); }
+        public static DetallePeticion ObtenerDetallePeticion(uint id) { return Db.PorId<DetallePeticion>("DetallePeticion", id); }
 
         public static DetallesPeticion ObtenerDetallesPeticionPorPeticion(uint idPeticion)
         {
@@ -316,7 +311,7 @@ namespace Nyx.DataLibrary
 
         public static OrdenTransporte ObtenerOrdenTransporte(uint id)
         {
-            var orden = Uno<OrdenTransporte>("OrdenTransporte", id);
+            var orden = Db.PorId<OrdenTransporte>("OrdenTransporte", id);
             if (orden != null) orden.Entregas = EntregasDeOrden(id);
             return orden;
         }

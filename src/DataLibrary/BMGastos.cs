@@ -26,7 +26,7 @@ namespace Nyx.DataLibrary
 
         public static Gasto ObtenerGastoPorId(uint id)
         {
-            return Db.First<Gasto>("SELECT * FROM Gasto WHERE Id = @id", new { id });
+            return Db.PorId<Gasto>("Gasto", id);
         }
 
         /// <summary>Fills registro with its expense and proofs.</summary>
@@ -251,7 +251,7 @@ namespace Nyx.DataLibrary
 
         static Devolucion Devolucion(uint id)
         {
-            return Db.First<Devolucion>("SELECT * FROM Devolucion WHERE Id = @id", new { id });
+            return Db.PorId<Devolucion>("Devolucion", id);
         }
 
         /// <summary>Pays a refund whole with a payment method.</summary>

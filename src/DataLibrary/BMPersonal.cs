@@ -9,7 +9,7 @@ namespace Nyx.DataLibrary
         /// <summary>The employee with its Puesto, or null.</summary>
         public static Empleado ObtenerEmpleado(uint id)
         {
-            var empleado = Db.First<Empleado>("SELECT * FROM Empleado WHERE Id = @id", new { id });
+            var empleado = Db.PorId<Empleado>("Empleado", id);
             if (empleado != null && empleado.IdPuesto != 0) empleado.Puesto = BMRecursosHumanos.ObtenerPuesto(empleado.IdPuesto);
             return empleado;
         }

@@ -35,7 +35,7 @@ namespace Nyx.DataLibrary
         #region Plazos
         public static Plazo ObtenerPlazo(uint id)
         {
-            return Db.First<Plazo>("SELECT * FROM Plazo WHERE Id = @id", new { id });
+            return Db.PorId<Plazo>("Plazo", id);
         }
 
         /// <summary>Terms whose name contains the filter's, with its status (empty / Todos: any).</summary>
@@ -64,7 +64,7 @@ namespace Nyx.DataLibrary
         #region Periodos
         public static Periodo ObtenerPeriodo(uint id)
         {
-            return Db.First<Periodo>("SELECT * FROM Periodo WHERE Id = @id", new { id });
+            return Db.PorId<Periodo>("Periodo", id);
         }
 
         /// <summary>Periods whose name contains the filter's, with its status (empty / Todos: any).</summary>
@@ -93,7 +93,7 @@ namespace Nyx.DataLibrary
         #region Formas de crédito
         public static FormaCredito ObtenerFormaCredito(uint id)
         {
-            return Db.First<FormaCredito>("SELECT * FROM FormaCredito WHERE Id = @id", new { id });
+            return Db.PorId<FormaCredito>("FormaCredito", id);
         }
 
         /// <summary>Credit forms matching the filter (see the other overload).</summary>
@@ -134,7 +134,7 @@ namespace Nyx.DataLibrary
         #region Políticas de crédito
         public static PoliticaCredito ObtenerPoliticaCredito(uint id)
         {
-            return Db.First<PoliticaCredito>("SELECT * FROM PoliticaCredito WHERE Id = @id", new { id });
+            return Db.PorId<PoliticaCredito>("PoliticaCredito", id);
         }
 
         /// <summary>Policies matching the filter's term, period, form, price type, kind, set (Clase), name and status (0 / empty / Todos: any).</summary>

@@ -12,7 +12,7 @@ namespace Nyx.DataLibrary
         #region Departamentos
         public static Departamento ObtenerDepartamento(uint id)
         {
-            return Db.First<Departamento>("SELECT * FROM Departamento WHERE Id = @id", new { id });
+            return Db.PorId<Departamento>("Departamento", id);
         }
 
         public static Departamentos ObtenerDepartamentos(Status status)
@@ -49,7 +49,7 @@ namespace Nyx.DataLibrary
         #region Puestos
         public static Puesto ObtenerPuesto(uint id)
         {
-            return Db.First<Puesto>("SELECT * FROM Puesto WHERE Id = @id", new { id });
+            return Db.PorId<Puesto>("Puesto", id);
         }
 
         public static Puestos ObtenerPuestos(Status status)

@@ -19,7 +19,7 @@ namespace Nyx.DataLibrary
 
         public static Taller ObtenerTaller(uint id)
         {
-            return Db.First<Taller>("SELECT * FROM Taller WHERE Id = @id", new { id });
+            return Db.PorId<Taller>("Taller", id);
         }
 
         public static Talleres ObtenerTalleres(Status status, uint pagina, uint registros)
@@ -30,7 +30,7 @@ namespace Nyx.DataLibrary
 
         public static OrdenServicio ObtenerOrdenServicio(uint id)
         {
-            return Db.First<OrdenServicio>("SELECT * FROM OrdenServicio WHERE Id = @id", new { id });
+            return Db.PorId<OrdenServicio>("OrdenServicio", id);
         }
 
         static OrdenesServicio Ordenes(string condicion, DateTime fechaInicial, DateTime fechaFinal, OrigenServicio origen, uint idSucursal, uint idAlmacen, uint idTaller,
@@ -121,7 +121,7 @@ namespace Nyx.DataLibrary
 
         public static SeguimientoServicio ObtenerSeguimiento(uint id)
         {
-            return Db.First<SeguimientoServicio>("SELECT * FROM SeguimientoServicio WHERE Id = @id", new { id });
+            return Db.PorId<SeguimientoServicio>("SeguimientoServicio", id);
         }
 
         public static SeguimientosServicio ObtenerSeguimientos(uint idOrden, DateTime fechaInicial, DateTime fechaFinal, uint pagina, uint registros)

@@ -9,7 +9,7 @@ namespace Nyx.DataLibrary
         #region Sucursales
         public static Sucursal ObtenerSucursal(uint id)
         {
-            return Db.First<Sucursal>("SELECT * FROM Sucursal WHERE Id = @id", new { id });
+            return Db.PorId<Sucursal>("Sucursal", id);
         }
 
         /// <summary>Branches matching the criteria: Status, IdRegion, IdCiudad and part of Nombre (0 / empty = any).</summary>
@@ -147,7 +147,7 @@ namespace Nyx.DataLibrary
         #region Regiones
         public static Region ObtenerRegion(uint id)
         {
-            return Db.First<Region>("SELECT * FROM Region WHERE Id = @id", new { id });
+            return Db.PorId<Region>("Region", id);
         }
 
         public static Regiones ObtenerRegiones(Status status)

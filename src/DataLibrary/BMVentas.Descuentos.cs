@@ -32,7 +32,7 @@ namespace Nyx.DataLibrary
         #region Descuentos
         public static Descuento ObtenerDescuento(uint id)
         {
-            return Db.First<Descuento>("SELECT * FROM Descuento WHERE Id = @id", new { id });
+            return Db.PorId<Descuento>("Descuento", id);
         }
 
         /// <summary>

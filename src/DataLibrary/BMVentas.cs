@@ -227,7 +227,7 @@ namespace Nyx.DataLibrary
         #region Detalles
         public static DetalleVenta ObtenerDetalleVenta(uint id)
         {
-            return Db.First<DetalleVenta>("SELECT * FROM DetalleVenta WHERE Id = @id", new { id });
+            return Db.PorId<DetalleVenta>("DetalleVenta", id);
         }
 
         public static DetalleVenta ObtenerDetalleVentaPorArticulo(uint idVenta, uint idArticulo)
@@ -426,7 +426,7 @@ namespace Nyx.DataLibrary
 
         public static DetalleCancelacion ObtenerDetalleCancelacion(uint id)
         {
-            return Db.First<DetalleCancelacion>("SELECT * FROM DetalleCancelacion WHERE Id = @id", new { id });
+            return Db.PorId<DetalleCancelacion>("DetalleCancelacion", id);
         }
 
         public static DetallesCancelacion ObtenerDetallesCancelacion(uint id)

@@ -50,6 +50,12 @@ namespace Nyx.DataLibrary.Common
             using (var cn = Open()) return cn.QueryFirstOrDefault<T>(sql, args);
         }
 
+        /// <summary>The row of the table with the id, or null.</summary>
+        public static T PorId<T>(string tabla, uint id)
+        {
+            return First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
+        }
+
         public static int Execute(string sql, object args = null)
         {
             using (var cn = Open()) return cn.Execute(sql, args);
