@@ -14,11 +14,6 @@ namespace Nyx.DataLibrary
     /// </summary>
     public static partial class BMArticulos
     {
-        static bool Existe(string tabla, uint id)
-        {
-            return Db.First<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }) > 0;
-        }
-
         /// <summary>Links two records in the table named after both (e.g. LineaCaracteristica); true when both exist.</summary>
         static bool Vincular(string tabla1, uint id1, string tabla2, uint id2)
         {
@@ -276,7 +271,7 @@ namespace Nyx.DataLibrary
         public static Caracteristica AgregarCaracteristicaPorArticulo(uint idArticulo, uint idCaracteristica, string valor)
         {
             var caracteristica = ObtenerCaracteristica(idCaracteristica);
-            if (caracteristica == null || !Existe("Articulo", idArticulo)) return null;
+            if (caracteristica == null || !Db.Existe("Articulo", idArticulo)) return null;
             Db.Execute("INSERT INTO ArticuloCaracteristica (IdArticulo, IdCaracteristica, Valor) VALUES (@idArticulo, @idCaracteristica, @valor) "
                 + "ON DUPLICATE KEY UPDATE Valor = @valor", new { idArticulo, idCaracteristica, valor });
             caracteristica.Valor = valor;
@@ -537,7 +532,7 @@ namespace Nyx.DataLibrary
 
         public static bool GuardarParaWeb(ArticuloWeb registro)
         {
-            if (registro == null || !Existe("Articulo", registro.Id)) return false;
+            if (registro == null || !Db.Existe("Articulo", registro.Id)) return false;
             Db.Execute("INSERT INTO ArticuloWeb (Id, Descripcion, Resumen) VALUES (@Id, @Descripcion, @Resumen) "
                 + "ON DUPLICATE KEY UPDATE Descripcion = @Descripcion, Resumen = @Resumen", registro);
             return true;

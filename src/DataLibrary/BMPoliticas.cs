@@ -27,11 +27,6 @@ namespace Nyx.DataLibrary
                 new { nombre, status }, pagina, registros);
         }
 
-        static bool Existe(string tabla, uint id)
-        {
-            return Db.First<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }) > 0;
-        }
-
         #region Plazos
         public static Plazo ObtenerPlazo(uint id)
         {
@@ -326,14 +321,14 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the classification (Id written back); false when its policy is unknown.</summary>
         public static bool AsociarPoliticaConArticulo(Clasificacion registro)
         {
-            return registro != null && Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Clasificacion");
+            return registro != null && Db.Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Clasificacion");
         }
 
         /// <summary>Stores every classification or, when one can't be stored, none.</summary>
         public static bool AsociarPoliticaConArticulos(Clasificaciones registros)
         {
             return registros != null && Db.InTransaction((cn, tx) => registros.All(r => r != null
-                && cn.ExecuteScalar<int>("SELECT COUNT(*) FROM PoliticaCredito WHERE Id = @IdPolitica", r, tx) > 0 && Db.Save(r, "Clasificacion", cn, tx)));
+                && Db.Existe("PoliticaCredito", r.IdPolitica, cn, tx) && Db.Save(r, "Clasificacion", cn, tx)));
         }
 
         public static bool BorrarArticuloPorPolitica(uint idClasificacion)
@@ -357,7 +352,7 @@ namespace Nyx.DataLibrary
         /// <summary>Adds the tier, or updates the policy's tier with the same lower limit; false when the policy is unknown.</summary>
         public static bool AsociarPoliticaConMonedero(Tabulador registro)
         {
-            if (registro == null || !Existe("PoliticaCredito", registro.IdPolitica)) return false;
+            if (registro == null || !Db.Existe("PoliticaCredito", registro.IdPolitica)) return false;
             Db.Execute("INSERT INTO Tabulador (IdPolitica, LimiteInferior, LimiteSuperior, Porcentaje) VALUES (@IdPolitica, @LimiteInferior, @LimiteSuperior, @Porcentaje)"
                 + " ON DUPLICATE KEY UPDATE LimiteSuperior = @LimiteSuperior, Porcentaje = @Porcentaje", registro);
             return true;
@@ -384,7 +379,7 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the promotion (active unless sent with a status); false when its policy is unknown.</summary>
         public static bool AsociarPoliticaConPromocion(Promocion registro)
         {
-            return registro != null && Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Promocion");
+            return registro != null && Db.Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Promocion");
         }
 
         /// <summary>Gives the promotions of ids the status; the promotions as they then stand.</summary>

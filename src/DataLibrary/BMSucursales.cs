@@ -118,7 +118,7 @@ namespace Nyx.DataLibrary
         /// <summary>Assigns the branch to the employee (or updates the assignment); a default branch replaces the previous default.</summary>
         public static bool AsignarSucursalAPersonal(uint idSucursal, uint idPersonal, bool predeterminada)
         {
-            if (ObtenerSucursal(idSucursal) == null || BMPersonal.ObtenerEmpleado(idPersonal) == null) return false;
+            if (!Db.Existe("Sucursal", idSucursal) || !Db.Existe("Empleado", idPersonal)) return false;
             return Db.InTransaction((cn, tx) =>
             {
                 if (predeterminada)
@@ -132,7 +132,7 @@ namespace Nyx.DataLibrary
         /// <summary>Adds the existing branches of ids to the employee's (those already assigned stay as they are).</summary>
         public static bool AsignarSucursalesAPersonal(uint[] ids, uint idPersonal)
         {
-            if (ids == null || ids.Length == 0 || BMPersonal.ObtenerEmpleado(idPersonal) == null) return false;
+            if (ids == null || ids.Length == 0 || !Db.Existe("Empleado", idPersonal)) return false;
             Db.Execute("INSERT IGNORE INTO SucursalPersonal (IdSucursal, IdPersonal) SELECT Id, @idPersonal FROM Sucursal WHERE Id IN @ids",
                 new { ids, idPersonal });
             return true;

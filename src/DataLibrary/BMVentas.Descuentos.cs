@@ -24,11 +24,6 @@ namespace Nyx.DataLibrary
 
         const string Orden = " ORDER BY d.FechaInicio, d.Id";
 
-        static bool ExisteDescuento(uint id)
-        {
-            return Db.First<int>("SELECT COUNT(*) FROM Descuento WHERE Id = @id", new { id }) > 0;
-        }
-
         #region Descuentos
         public static Descuento ObtenerDescuento(uint id)
         {
@@ -139,14 +134,14 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the classification (Id written back); false when its discount is unknown.</summary>
         public static bool AsociarDescuentoConArticulo(Clasificacion registro)
         {
-            return registro != null && ExisteDescuento(registro.IdDescuento) && Db.Save(registro, "Clasificacion");
+            return registro != null && Db.Existe("Descuento", registro.IdDescuento) && Db.Save(registro, "Clasificacion");
         }
 
         /// <summary>Stores every classification or, when one can't be stored, none.</summary>
         public static bool AsociarDescuentoConArticulos(Clasificaciones registros)
         {
             return registros != null && Db.InTransaction((cn, tx) => registros.All(r => r != null
-                && cn.ExecuteScalar<int>("SELECT COUNT(*) FROM Descuento WHERE Id = @IdDescuento", r, tx) > 0 && Db.Save(r, "Clasificacion", cn, tx)));
+                && Db.Existe("Descuento", r.IdDescuento, cn, tx) && Db.Save(r, "Clasificacion", cn, tx)));
         }
 
         public static bool BorrarArticuloPorDescuento(uint idClasificacion)
@@ -170,14 +165,14 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the placement (Id written back); false when its discount is unknown.</summary>
         public static bool AsociarDescuentoConPolitica(ClasificacionPolitica registro)
         {
-            return registro != null && ExisteDescuento(registro.IdDescuento) && Db.Save(registro, "ClasificacionPolitica");
+            return registro != null && Db.Existe("Descuento", registro.IdDescuento) && Db.Save(registro, "ClasificacionPolitica");
         }
 
         /// <summary>Stores every placement or, when one can't be stored, none.</summary>
         public static bool AsociarDescuentoConPoliticas(ClasificacionesPolitica registros)
         {
             return registros != null && Db.InTransaction((cn, tx) => registros.All(r => r != null
-                && cn.ExecuteScalar<int>("SELECT COUNT(*) FROM Descuento WHERE Id = @IdDescuento", r, tx) > 0 && Db.Save(r, "ClasificacionPolitica", cn, tx)));
+                && Db.Existe("Descuento", r.IdDescuento, cn, tx) && Db.Save(r, "ClasificacionPolitica", cn, tx)));
         }
 
         public static bool BorrarPoliticaPorDescuento(uint idClasificacionPolitica)

@@ -56,6 +56,13 @@ namespace Nyx.DataLibrary.Common
             return First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
         }
 
+        /// <summary>Whether the table has a row with the id (read through cn and tx when given).</summary>
+        public static bool Existe(string tabla, uint id, IDbConnection cn = null, IDbTransaction tx = null)
+        {
+            using (var propia = cn == null ? Open() : null)
+                return (cn ?? propia).ExecuteScalar<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }, tx) > 0;
+        }
+
         public static int Execute(string sql, object args = null)
         {
             using (var cn = Open()) return cn.Execute(sql, args);
