@@ -217,11 +217,6 @@ namespace Nyx.DataLibrary
                 new { id, autorizado = StatusMovimientoFisico.Autorizado, pendiente = StatusMovimientoFisico.Pendiente }) > 0;
         }
 
-        static ExistenciaFisica Bloquear(IDbConnection cn, IDbTransaction tx, uint id)
-        {
-            return cn.QueryFirstOrDefault<ExistenciaFisica>("SELECT * FROM ExistenciaFisica WHERE Id = @id FOR UPDATE", new { id }, tx);
-        }
-
         static uint Existencia(IDbConnection cn, IDbTransaction tx, ExistenciaFisica e)
         {
             return Existencia(cn, tx, Fisica, PorArticulo, new { idSucursal = e.IdSucursal, idArticulo = e.IdArticulo });
@@ -233,7 +228,7 @@ namespace Nyx.DataLibrary
         /// </summary>
         static bool Aplicar(IDbConnection cn, IDbTransaction tx, uint id, IEnumerable<SerieArticulo> series)
         {
-            var e = Bloquear(cn, tx, id);
+            var e = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
             if (e == null || !Abierto(e)) return false;
             long anterior = Existencia(cn, tx, e);
             var posterior = e.Movimiento == TipoMovimiento.Entrada ? anterior + e.Cantidad : anterior - e.Cantidad;
@@ -279,7 +274,7 @@ namespace Nyx.DataLibrary
         {
             Db.InTransaction((cn, tx) =>
             {
-                var e = Bloquear(cn, tx, id);
+                var e = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
                 return e != null && e.Status == StatusMovimientoFisico.Aplicado && Deshacer(cn, tx, e);
             });
             return ObtenerExistenciaFisicaPorId(id);
@@ -294,7 +289,7 @@ namespace Nyx.DataLibrary
             ExistenciaFisica parte = null;
             var ok = Db.InTransaction((cn, tx) =>
             {
-                parte = Bloquear(cn, tx, id);
+                parte = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
                 if (parte == null || !Abierto(parte) || cantidad == 0 || cantidad >= parte.Cantidad) return false;
                 cn.Execute("UPDATE ExistenciaFisica SET Cantidad = Cantidad - @cantidad WHERE Id = @id", new { cantidad, id }, tx);
                 parte.Id = 0;
@@ -310,7 +305,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var e = Bloquear(cn, tx, id);
+                var e = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
                 if (e == null || e.Status == StatusMovimientoFisico.Cancelado) return false;
                 if (e.Status == StatusMovimientoFisico.Aplicado && (revertir != Logical.Si || !Deshacer(cn, tx, e))) return false;
                 return cn.Execute("UPDATE ExistenciaFisica SET Status = @cancelado, Observaciones = @observaciones WHERE Id = @id",

@@ -427,7 +427,7 @@ namespace Nyx.DataLibrary
         /// <summary>A pending change writes its amount to the article's active price (a new one when it has none) and is applied.</summary>
         static void AplicarCambioPrecio(uint id, IDbConnection cn, IDbTransaction tx)
         {
-            var cambio = cn.QueryFirstOrDefault<CambioPrecio>("SELECT * FROM CambioPrecio WHERE Id = @id FOR UPDATE", new { id }, tx);
+            var cambio = Db.Bloquear<CambioPrecio>(cn, tx, "CambioPrecio", id);
             if (cambio == null || cambio.Status != StatusCambioPrecio.Pendiente) return;
             var args = new { cambio.IdArticulo, cambio.IdRegion, cambio.IdPrecio, cambio.Importe, Status.Activo };
             if (cn.Execute("UPDATE ArticuloPrecio SET Importe = @Importe WHERE IdArticulo = @IdArticulo AND IdRegion = @IdRegion AND IdPrecio = @IdPrecio AND Status = @Activo", args, tx) == 0)

@@ -97,7 +97,7 @@ namespace Nyx.DataLibrary
         {
             return c != null && Db.InTransaction((cn, tx) =>
             {
-                var previo = cn.QueryFirstOrDefault<Comprobante>("SELECT * FROM Comprobante WHERE Id = @Id FOR UPDATE", c, tx);
+                var previo = Db.Bloquear<Comprobante>(cn, tx, "Comprobante", c.Id);
                 if (c.Id > 0 && previo?.Status != StatusComprobante.Pendiente || c.IdRazonSocial > 0 && idCliente > 0 && cn.ExecuteScalar<int>("SELECT COUNT(*) FROM "
                     + "ClienteRazonSocial WHERE IdCliente = @idCliente AND IdRazonSocial = @IdRazonSocial", new { idCliente, c.IdRazonSocial }, tx) == 0) return false;
                 if (idMovimiento > 0) c.IdMovimiento = idMovimiento;
@@ -119,7 +119,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var v = cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @idVenta FOR UPDATE", new { idVenta }, tx);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", idVenta);
                 if (v == null || v.Status == StatusVenta.Pendiente || v.Status == StatusVenta.PorAutorizar || v.Status == StatusVenta.Cancelada) return false;
                 var args = Args(new { idVenta, anulado = StatusComprobante.Cancelado, factura = TipoComprobante.Factura, ticket = TipoComprobante.TICKET });
                 var credito = cn.ExecuteScalar<decimal>("SELECT COALESCE(SUM(Importe), 0) FROM Pago WHERE IdVenta = @idVenta AND Tipo = @creditoreal AND Status <> @pCancelado", args, tx);
@@ -168,7 +168,7 @@ namespace Nyx.DataLibrary
             var id = comprobante.Id;
             return Db.InTransaction((cn, tx) =>
             {
-                var c = cn.QueryFirstOrDefault<Comprobante>("SELECT * FROM Comprobante WHERE Id = @id FOR UPDATE", new { id }, tx);
+                var c = Db.Bloquear<Comprobante>(cn, tx, "Comprobante", id);
                 if (c?.Status != StatusComprobante.Pendiente || c.Importe <= 0) return false;
                 var d = new DatosCfdi { Tipo = c.Tipo == TipoComprobante.NotaCredito ? "E" : "I", Serie = c.Serie, Folio = c.Folio, Rfc = c.RFC, Total = c.Importe, UsoCFDI = usoCfdi,
                     FormaPago = formaPago, MetodoPago = metodoPago, Nombre = cn.ExecuteScalar<string>("SELECT Nombre FROM RazonSocial WHERE Id = @IdRazonSocial", c, tx) ?? "Público en general" };

@@ -44,7 +44,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var c = cn.QueryFirstOrDefault<CesionCliente>("SELECT * FROM CesionCliente WHERE Id = @idCredito FOR UPDATE", new { idCredito }, tx);
+                var c = Db.Bloquear<CesionCliente>(cn, tx, "CesionCliente", idCredito);
                 if (c?.Status != StatusPagoCredito.Vigente || importe <= 0 || importe > c.Saldo) return false;
                 cn.Execute("UPDATE CesionCliente SET Saldo = Saldo - @importe WHERE Id = @idCredito", new { importe, idCredito }, tx);
                 return Db.Save(new Pago { IdVenta = c.IdVenta, IdMovimiento = idMovimiento, Tipo = TipoPago.CREDITOREAL, Importe = importe, FechaPago = DateTime.Now,

@@ -233,11 +233,6 @@ namespace Nyx.DataLibrary
             return new Pagos(Db.Query<Pago>("SELECT * FROM Pago WHERE IdComprobante = @idComprobante AND Tipo = @comision ORDER BY Id", Args(new { idComprobante })));
         }
 
-        static Pago Bloquear(IDbConnection cn, IDbTransaction tx, uint id)
-        {
-            return cn.QueryFirstOrDefault<Pago>("SELECT * FROM Pago WHERE Id = @id FOR UPDATE", new { id }, tx);
-        }
-
         /// <summary>Marks the sale collected when its settled payments cover it, not collected otherwise.</summary>
         static bool Cobrada(IDbConnection cn, IDbTransaction tx, uint idVenta)
         {
@@ -288,7 +283,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var v = cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @idVenta FOR UPDATE", new { idVenta }, tx);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", idVenta);
                 if (v == null || (v.Status != StatusVenta.PorEntregar && v.Status != StatusVenta.Entregada)) return false;
                 var args = Args(new { idVenta });
                 if (cn.ExecuteScalar<int>("SELECT COUNT(*) FROM Pago WHERE IdVenta = @idVenta AND Status = @espera", args, tx) > 0) return true;
@@ -313,7 +308,7 @@ namespace Nyx.DataLibrary
             Pago p = null;
             return Db.InTransaction((cn, tx) =>
             {
-                if (!Liquidar(cn, tx, p = Bloquear(cn, tx, idPago), idMovimiento, idMetodoPago, cheque?.IdBanco ?? 0, idSaldoFavor, importe)) return false;
+                if (!Liquidar(cn, tx, p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago), idMovimiento, idMetodoPago, cheque?.IdBanco ?? 0, idSaldoFavor, importe)) return false;
                 if (string.IsNullOrEmpty(cheque?.Folio)) return true;
                 cheque.Id = 0;
                 cheque.IdPago = idPago;
@@ -327,7 +322,7 @@ namespace Nyx.DataLibrary
         public static Pago DesaplicarPago(uint idPago, uint idMovimiento)
         {
             Pago p = null;
-            return Db.InTransaction((cn, tx) => (p = Bloquear(cn, tx, idPago))?.Status == StatusPago.Pagado && p.IdMovimiento == idMovimiento
+            return Db.InTransaction((cn, tx) => (p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago))?.Status == StatusPago.Pagado && p.IdMovimiento == idMovimiento
                 && Abierta(cn, tx, idMovimiento) && Desaplicar(cn, tx, p)) ? p : null;
         }
 
@@ -351,7 +346,7 @@ namespace Nyx.DataLibrary
         public static Pagos Intercambiar(uint idPagoOrigen, uint idPagoDestino)
         {
             Pago o = null, d = null;
-            return Db.InTransaction((cn, tx) => (o = Bloquear(cn, tx, idPagoOrigen)) != null && (d = Bloquear(cn, tx, idPagoDestino)) != null && o.Id != d.Id
+            return Db.InTransaction((cn, tx) => (o = Db.Bloquear<Pago>(cn, tx, "Pago", idPagoOrigen)) != null && (d = Db.Bloquear<Pago>(cn, tx, "Pago", idPagoDestino)) != null && o.Id != d.Id
                 && o.IdVenta == d.IdVenta && o.Status != StatusPago.Cancelado && d.Status != StatusPago.Cancelado
                 && cn.Execute("UPDATE Pago SET FechaProgramada = @fecha WHERE Id = @Id", new[] { new { o.Id, fecha = d.FechaProgramada }, new { d.Id, fecha = o.FechaProgramada } }, tx) == 2)
                 ? ObtenerPagosPorVenta(o.IdVenta) : null;
@@ -361,14 +356,14 @@ namespace Nyx.DataLibrary
         public static Pago CobrarAlEntregar(uint idMovimiento, uint idPago, uint idMetodoPago, decimal importe)
         {
             Pago p = null;
-            return Db.InTransaction((cn, tx) => Liquidar(cn, tx, p = Bloquear(cn, tx, idPago), idMovimiento, idMetodoPago, 0, 0, importe)) ? p : null;
+            return Db.InTransaction((cn, tx) => Liquidar(cn, tx, p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago), idMovimiento, idMetodoPago, 0, 0, importe)) ? p : null;
         }
 
         public static Pago CancelarPago(uint id, string observaciones)
         {
             Db.InTransaction((cn, tx) =>
             {
-                var p = Bloquear(cn, tx, id);
+                var p = Db.Bloquear<Pago>(cn, tx, "Pago", id);
                 if (p == null || p.Status == StatusPago.Cancelado || (p.Status == StatusPago.Pagado && !Desaplicar(cn, tx, p))) return false;
                 return cn.Execute("UPDATE Pago SET Status = @pCancelado, Observaciones = @observaciones WHERE Id = @id", Args(new { id, observaciones }), tx) > 0
                     && Cobrada(cn, tx, p.IdVenta);
@@ -381,7 +376,7 @@ namespace Nyx.DataLibrary
         {
             return pago != null && Db.InTransaction((cn, tx) =>
             {
-                var v = cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @IdVenta FOR UPDATE", pago, tx);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", pago.IdVenta);
                 if (v?.Status != StatusVenta.Apartado || pago.Importe > v.Importe - cn.ExecuteScalar<decimal>("SELECT COALESCE(SUM(Importe), 0) FROM Pago WHERE IdVenta = @IdVenta "
                     + "AND Status = @pagado", Args(new { pago.IdVenta }), tx)) return false;
                 pago.Id = 0;

@@ -259,7 +259,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var c = cn.QueryFirstOrDefault<Compra>("SELECT * FROM Compra WHERE Id = @id FOR UPDATE", new { id }, tx);
+                var c = Db.Bloquear<Compra>(cn, tx, "Compra", id);
                 if (c == null || c.Status == StatusCompra.Cancelada || (c.Status == StatusCompra.Procesada && (cn.ExecuteScalar<int>("SELECT COUNT(*) FROM PagoProveedor "
                     + "WHERE IdCompra = @id AND IdMetodoPago <> 0 AND Status <> @pCancelado", Args(new { id }), tx) > 0 || !Mover(cn, tx, c, TipoMovimiento.Salida)))) return false;
                 return cn.Execute("UPDATE PagoProveedor SET Status = @pCancelado, FechaCancelacion = NOW() WHERE IdCompra = @id AND Status <> @pCancelado; "

@@ -60,7 +60,7 @@ namespace Nyx.DataLibrary
         {
             return registro != null && Db.InTransaction((cn, tx) =>
             {
-                var actual = cn.QueryFirstOrDefault<OrdenServicio>("SELECT * FROM OrdenServicio WHERE Id = @Id FOR UPDATE", registro, tx);
+                var actual = Db.Bloquear<OrdenServicio>(cn, tx, "OrdenServicio", registro.Id);
                 if (registro.Id != 0 && actual?.Status != StatusOrdenServicio.Pendiente) return false;
                 registro.CreadoPor = actual?.CreadoPor ?? BMPersonal.ObtenerIdEmpleadoEnSesion();
                 if (registro.Fecha == DateTime.MinValue) registro.Fecha = actual?.Fecha ?? DateTime.Now;

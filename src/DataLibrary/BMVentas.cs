@@ -29,11 +29,6 @@ namespace Nyx.DataLibrary
             return new Ventas(Db.Query<Venta>(SqlVentas + condicion + " ORDER BY v.Id", Args(args), pagina, registros));
         }
 
-        static Venta Bloquear(IDbConnection cn, IDbTransaction tx, uint id)
-        {
-            return cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @id FOR UPDATE", new { id }, tx);
-        }
-
         /// <summary>The day of fecha (plus mas days); null for MinValue, the "any" of a date filter.</summary>
         internal static DateTime? Dia(DateTime fecha, int mas = 0)
         {
@@ -111,7 +106,7 @@ namespace Nyx.DataLibrary
             return Db.InTransaction((cn, tx) =>
             {
                 var actual = registro.Id == 0 ? new Venta { Status = StatusVenta.Pendiente, FechaVenta = DateTime.Now, Facturada = Logical.No, Cobrada = Logical.No }
-                    : Bloquear(cn, tx, registro.Id);
+                    : Db.Bloquear<Venta>(cn, tx, "Venta", registro.Id);
                 if (actual?.Status != StatusVenta.Pendiente) return false;
                 registro.Status = actual.Status;
                 registro.FechaVenta = actual.FechaVenta;
@@ -151,7 +146,7 @@ namespace Nyx.DataLibrary
             var lineas = new List<DetalleVenta>();
             var ok = Db.InTransaction((cn, tx) =>
             {
-                venta = Bloquear(cn, tx, id);
+                venta = Db.Bloquear<Venta>(cn, tx, "Venta", id);
                 if (venta == null || venta.Status != StatusVenta.Pendiente && venta.Status != StatusVenta.PorAutorizar) return false;
                 lineas = cn.Query<DetalleVenta>("SELECT * FROM DetalleVenta WHERE IdVenta = @id", new { id }, tx).ToList();
                 var faltan = 0;
@@ -193,7 +188,7 @@ namespace Nyx.DataLibrary
             var politica = BMPoliticas.ObtenerPoliticaCredito(idPolitica);
             if (politica == null || !Db.InTransaction((cn, tx) =>
             {
-                var v = Bloquear(cn, tx, idVenta);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", idVenta);
                 if (v?.Status != StatusVenta.Pendiente) return false;
                 v.IdPolitica = idPolitica;
                 v.RegimenFiscal = regimenfiscal;
@@ -246,7 +241,7 @@ namespace Nyx.DataLibrary
             if (venta == null || detalle == null || venta.Id == 0 && !GuardarVenta(venta, venta.RegimenFiscal)) return false;
             return Db.InTransaction((cn, tx) =>
             {
-                var v = Bloquear(cn, tx, venta.Id);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", venta.Id);
                 if (v?.Status != StatusVenta.Pendiente || !GuardarLinea(cn, tx, v, detalle) || !Totalizar(cn, tx, v)) return false;
                 venta.Importe = v.Importe;
                 return true;
@@ -258,7 +253,7 @@ namespace Nyx.DataLibrary
             return Db.InTransaction((cn, tx) =>
             {
                 var d = cn.QueryFirstOrDefault<DetalleVenta>("SELECT * FROM DetalleVenta WHERE Id = @id", new { id }, tx);
-                var v = d == null ? null : Bloquear(cn, tx, d.IdVenta);
+                var v = d == null ? null : Db.Bloquear<Venta>(cn, tx, "Venta", d.IdVenta);
                 if (v?.Status != StatusVenta.Pendiente || cantidad == 0 || cantidad > d.Cantidad) return false;
                 cn.Execute(cantidad == d.Cantidad ? "DELETE FROM DetalleVenta WHERE Id = @id"
                     : "UPDATE DetalleVenta SET Cantidad = Cantidad - @cantidad, Importe = Cantidad * Precio WHERE Id = @id", new { id, cantidad }, tx);
@@ -299,7 +294,7 @@ namespace Nyx.DataLibrary
         {
             if (venta == null || entregas == null || entregas.Count == 0 || !Db.InTransaction((cn, tx) =>
             {
-                var v = Bloquear(cn, tx, venta.Id);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", venta.Id);
                 if (v?.Status != StatusVenta.PorEntregar) return false;
                 if (idSucursal == 0) idSucursal = v.IdSucursal;
                 foreach (var e in entregas)
@@ -463,7 +458,7 @@ namespace Nyx.DataLibrary
             return Db.InTransaction((cn, tx) =>
             {
                 var c = Abierta(cn, tx, id, tipo);
-                venta = c == null ? null : Bloquear(cn, tx, c.IdVenta);
+                venta = c == null ? null : Db.Bloquear<Venta>(cn, tx, "Venta", c.IdVenta);
                 if (venta == null) return false;
                 var lineas = ObtenerDetallesCancelacion(id);
                 foreach (var d in lineas)

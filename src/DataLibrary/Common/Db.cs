@@ -56,6 +56,12 @@ namespace Nyx.DataLibrary.Common
             return First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
         }
 
+        /// <summary>The row of the table with the id, locked until the transaction ends; null when there is none.</summary>
+        public static T Bloquear<T>(IDbConnection cn, IDbTransaction tx, string tabla, uint id)
+        {
+            return cn.QueryFirstOrDefault<T>("SELECT * FROM " + tabla + " WHERE Id = @id FOR UPDATE", new { id }, tx);
+        }
+
         /// <summary>Whether the table has a row with the id (read through cn and tx when given).</summary>
         public static bool Existe(string tabla, uint id, IDbConnection cn = null, IDbTransaction tx = null)
         {
