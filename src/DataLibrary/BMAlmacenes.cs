@@ -171,8 +171,8 @@ namespace Nyx.DataLibrary
         static ExistenciasFisicas Movimientos(ExistenciaFisica filtro, DateTime fechaInicial, DateTime fechaFinal, uint pagina, uint registros, string condicion)
         {
             var p = new DynamicParameters(filtro ?? new ExistenciaFisica());
-            p.Add("desde", fechaInicial == DateTime.MinValue ? (DateTime?)null : fechaInicial.Date);
-            p.Add("hasta", fechaFinal == DateTime.MinValue ? (DateTime?)null : fechaFinal.Date.AddDays(1));
+            p.Add("desde", Db.Dia(fechaInicial));
+            p.Add("hasta", Db.Dia(fechaFinal, 1));
             return new ExistenciasFisicas(Db.Query<ExistenciaFisica>("SELECT * FROM ExistenciaFisica" + FiltroFisico
                 + " AND (@desde IS NULL OR Creado >= @desde) AND (@hasta IS NULL OR Creado < @hasta)" + condicion + " ORDER BY Id", p, pagina, registros));
         }

@@ -31,7 +31,7 @@ namespace Nyx.DataLibrary
                 + "AND (@idVenta = 0 OR IdVenta = @idVenta) AND (@idRazonSocial = 0 OR IdRazonSocial = @idRazonSocial) AND (@idDireccion = 0 OR IdDireccion = @idDireccion) "
                 + "AND (@serie IN ('', '0') OR Serie = @serie) AND (@folio = 0 OR Folio = @folio) AND (@desde IS NULL OR Fecha >= @desde) AND (@hasta IS NULL OR Fecha < @hasta) "
                 + "AND (@origen = 0 OR Origen = @origen) AND (@status = 0 OR Status = @status) ORDER BY Id", new { tipo, idMovimiento, idVenta, idRazonSocial, idDireccion,
-                    serie = serie ?? "", folio, origen, status, desde = BMVentas.Dia(fechaInicial), hasta = BMVentas.Dia(fechaFinal, 1) }, pagina, registros));
+                    serie = serie ?? "", folio, origen, status, desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1) }, pagina, registros));
         }
 
         public static CesionCliente ObtenerCreditosrealPorVenta(uint idVenta, StatusPagoCredito status)

@@ -144,8 +144,8 @@ namespace Nyx.DataLibrary
         {
             return new Peticiones(Db.Query<Peticion>("SELECT * FROM Peticion p WHERE (@status = 0 OR p.Status = @status) AND (@sd IS NULL OR p.FechaSolicitud >= @sd) "
                 + "AND (@sh IS NULL OR p.FechaSolicitud < @sh) AND (@rd IS NULL OR p.FechaRequerida >= @rd) AND (@rh IS NULL OR p.FechaRequerida < @rh)" + condicion
-                + " ORDER BY p.Id", Args(new { idSucursal, status, sd = BMVentas.Dia(solicitudInicial), sh = BMVentas.Dia(solicitudFinal, 1),
-                    rd = BMVentas.Dia(requeridaInicial), rh = BMVentas.Dia(requeridaFinal, 1) }), pagina, registros));
+                + " ORDER BY p.Id", Args(new { idSucursal, status, sd = Db.Dia(solicitudInicial), sh = Db.Dia(solicitudFinal, 1),
+                    rd = Db.Dia(requeridaInicial), rh = Db.Dia(requeridaFinal, 1) }), pagina, registros));
         }
 
         public static Peticiones ObtenerPeticiones(DateTime solicitudInicial, DateTime solicitudFinal, DateTime requeridaInicial, DateTime requeridaFinal,
@@ -323,8 +323,8 @@ namespace Nyx.DataLibrary
             return new OrdenesTransporte(Db.Query<OrdenTransporte>("SELECT * FROM OrdenTransporte WHERE (@idSucursal = 0 OR IdSucursal = @idSucursal) "
                 + "AND (@idVehiculo = 0 OR IdVehiculo = @idVehiculo) AND (@idChofer = 0 OR IdChofer = @idChofer) AND KmInicial >= @kmInicial AND (@kmFinal = 0 OR KmFinal <= @kmFinal) "
                 + "AND (@sd IS NULL OR FechaSalida >= @sd) AND (@sh IS NULL OR FechaSalida < @sh) AND (@rd IS NULL OR FechaRetorno >= @rd) AND (@rh IS NULL OR FechaRetorno < @rh) "
-                + "AND (@status = 0 OR Status = @status) ORDER BY Id", new { idSucursal, idVehiculo, idChofer, kmInicial, kmFinal, status, sd = BMVentas.Dia(salidaInicial),
-                    sh = BMVentas.Dia(salidaFinal, 1), rd = BMVentas.Dia(retornoInicial), rh = BMVentas.Dia(retornoFinal, 1) }, pagina, registros));
+                + "AND (@status = 0 OR Status = @status) ORDER BY Id", new { idSucursal, idVehiculo, idChofer, kmInicial, kmFinal, status, sd = Db.Dia(salidaInicial),
+                    sh = Db.Dia(salidaFinal, 1), rd = Db.Dia(retornoInicial), rh = Db.Dia(retornoFinal, 1) }, pagina, registros));
         }
 
         static bool Guardar(IDbConnection cn, IDbTransaction tx, OrdenTransporte o)

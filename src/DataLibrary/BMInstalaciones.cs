@@ -44,7 +44,7 @@ namespace Nyx.DataLibrary
         public static Instalaciones ObtenerInstalaciones(DateTime fechaInicial, DateTime fechaFinal, uint idProveedor, Status status, uint pagina, uint registros)
         {
             return Instalaciones("(@desde IS NULL OR Fecha >= @desde) AND (@hasta IS NULL OR Fecha < @hasta) AND (@idProveedor = 0 OR IdProveedor = @idProveedor) "
-                + "AND (@status = 0 OR Status = @status)", new { desde = BMVentas.Dia(fechaInicial), hasta = BMVentas.Dia(fechaFinal, 1), idProveedor, status }, pagina, registros);
+                + "AND (@status = 0 OR Status = @status)", new { desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1), idProveedor, status }, pagina, registros);
         }
 
         public static DetallesInstalacion ObtenerReporteInstalacion(uint id)

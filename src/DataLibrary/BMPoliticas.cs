@@ -149,14 +149,13 @@ namespace Nyx.DataLibrary
         static PoliticasCredito Buscar(uint idPlazo, uint idPeriodo, uint idFormaCredito, uint idPrecio, TipoPolitica tipo, string clase, string nombre,
             DateTime fechaInicial, DateTime fechaFinal, Status status, uint pagina, uint registros)
         {
-            DateTime? desde = fechaInicial == DateTime.MinValue ? (DateTime?)null : fechaInicial.Date;
-            DateTime? hasta = fechaFinal == DateTime.MinValue ? (DateTime?)null : fechaFinal.Date.AddDays(1);
             return new PoliticasCredito(Db.Query<PoliticaCredito>("SELECT * FROM PoliticaCredito WHERE (@idPlazo = 0 OR IdPlazo = @idPlazo)"
                 + " AND (@idPeriodo = 0 OR IdPeriodo = @idPeriodo) AND (@idFormaCredito = 0 OR IdFormaCredito = @idFormaCredito)"
                 + " AND (@idPrecio = 0 OR IdPrecio = @idPrecio) AND (@tipo = 0 OR Tipo = @tipo) AND (@clase = '' OR Clase = @clase)"
                 + " AND (@nombre = '' OR Nombre LIKE CONCAT('%', @nombre, '%')) AND (@desde IS NULL OR Fecha >= @desde) AND (@hasta IS NULL OR Fecha < @hasta)"
                 + " AND (@status = 0 OR Status = @status) ORDER BY Nombre, Id",
-                new { idPlazo, idPeriodo, idFormaCredito, idPrecio, tipo, clase = clase ?? "", nombre = Texto(nombre), desde, hasta, status }, pagina, registros));
+                new { idPlazo, idPeriodo, idFormaCredito, idPrecio, tipo, clase = clase ?? "", nombre = Texto(nombre), desde = Db.Dia(fechaInicial),
+                    hasta = Db.Dia(fechaFinal, 1), status }, pagina, registros));
         }
 
         /// <summary>The policies linked to the supplier, with status (Todos: any).</summary>

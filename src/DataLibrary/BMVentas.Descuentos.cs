@@ -37,14 +37,13 @@ namespace Nyx.DataLibrary
         public static Descuentos ObtenerDescuentos(uint idPrecio, string descripcion, DateTime fechaInicioInicial, DateTime fechaInicioFinal,
             DateTime fechaFinalInicial, DateTime fechaFinalFinal, TipoDescuento tipo, ModalidadDescuento modalidad, StatusDescuento status, uint pagina, uint registros)
         {
-            Func<DateTime, DateTime?> fecha = f => f == DateTime.MinValue ? (DateTime?)null : f.Date;
             return new Descuentos(Db.Query<Descuento>("SELECT * FROM Descuento WHERE (@idPrecio = 0 OR IdPrecio = @idPrecio)"
                 + " AND (@descripcion = '' OR Descripcion LIKE CONCAT('%', @descripcion, '%'))"
                 + " AND (@inicioDesde IS NULL OR DATE(FechaInicio) >= @inicioDesde) AND (@inicioHasta IS NULL OR DATE(FechaInicio) <= @inicioHasta)"
                 + " AND (@finalDesde IS NULL OR DATE(FechaFinal) >= @finalDesde) AND (@finalHasta IS NULL OR DATE(FechaFinal) <= @finalHasta)"
                 + " AND (@tipo = 0 OR Tipo = @tipo) AND (@modalidad = 0 OR Modalidad = @modalidad) AND (@status = 0 OR Status = @status) ORDER BY FechaInicio, Id",
-                new { idPrecio, descripcion = descripcion ?? "", inicioDesde = fecha(fechaInicioInicial), inicioHasta = fecha(fechaInicioFinal),
-                    finalDesde = fecha(fechaFinalInicial), finalHasta = fecha(fechaFinalFinal), tipo, modalidad, status }, pagina, registros));
+                new { idPrecio, descripcion = descripcion ?? "", inicioDesde = Db.Dia(fechaInicioInicial), inicioHasta = Db.Dia(fechaInicioFinal),
+                    finalDesde = Db.Dia(fechaFinalInicial), finalHasta = Db.Dia(fechaFinalFinal), tipo, modalidad, status }, pagina, registros));
         }
 
         public static Descuentos ObtenerDescuentosActivos(uint pagina, uint registros)

@@ -29,12 +29,6 @@ namespace Nyx.DataLibrary
             return new Ventas(Db.Query<Venta>(SqlVentas + condicion + " ORDER BY v.Id", Args(args), pagina, registros));
         }
 
-        /// <summary>The day of fecha (plus mas days); null for MinValue, the "any" of a date filter.</summary>
-        internal static DateTime? Dia(DateTime fecha, int mas = 0)
-        {
-            return fecha == DateTime.MinValue ? (DateTime?)null : fecha.Date.AddDays(mas);
-        }
-
         #region Ventas
         public static Venta ObtenerVenta(uint id)
         {
@@ -66,7 +60,7 @@ namespace Nyx.DataLibrary
             return Consultar(string.Join(" AND ", columnas.Select(c => "(@" + c + " = 0 OR v." + c + " = @" + c + ")"))
                 + " AND (@folioInicial = 0 OR v.Id >= @folioInicial) AND (@folioFinal = 0 OR v.Id <= @folioFinal) AND (@desde IS NULL OR v.FechaVenta >= @desde)"
                 + " AND (@hasta IS NULL OR v.FechaVenta < @hasta) AND (@conSaldo = 0 OR (v.Saldo > 0) = (@conSaldo = 1))" + condicion,
-                new { folioInicial, folioFinal, idCliente, idRazonSocial, idDireccion, idPolitica, desde = Dia(fechaInicial), hasta = Dia(fechaFinal, 1),
+                new { folioInicial, folioFinal, idCliente, idRazonSocial, idDireccion, idPolitica, desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1),
                     idSucursal, idVendedor, facturada, cobrada, conSaldo, tipo, status }, pagina, registros);
         }
 
@@ -352,7 +346,7 @@ namespace Nyx.DataLibrary
             bool conDetalles, TipoCancelacion tipo = TipoCancelacion.Normal)
         {
             return Cancelaciones("Tipo = @tipo AND (@idVenta = 0 OR IdVenta = @idVenta) AND (@desde IS NULL OR Fecha >= @desde) AND (@hasta IS NULL OR Fecha < @hasta) "
-                + "AND (@status = 0 OR Status = @status)", new { tipo, idVenta, desde = Dia(fechaInicial), hasta = Dia(fechaFinal, 1), status }, pagina, registros, conDetalles);
+                + "AND (@status = 0 OR Status = @status)", new { tipo, idVenta, desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1), status }, pagina, registros, conDetalles);
         }
 
         public static Cancelaciones ObtenerCancelacionesDacion(uint idVenta, DateTime fechaInicial, DateTime fechaFinal, StatusCancelacion status, uint pagina,

@@ -109,6 +109,12 @@ namespace Nyx.DataLibrary.Common
             return fecha == DateTime.MinValue ? fecha : fecha.Date.AddDays(1);
         }
 
+        /// <summary>The day of fecha (plus mas days); null for MinValue, the "any" of a date filter.</summary>
+        public static DateTime? Dia(DateTime fecha, int mas = 0)
+        {
+            return fecha == DateTime.MinValue ? (DateTime?)null : fecha.Date.AddDays(mas);
+        }
+
         static string[] Columnas(IDbConnection cn, IDbTransaction tx, string tabla)
         {
             return _columnas.GetOrAdd(tabla, t => cn.Query<string>(
