@@ -27,6 +27,12 @@ namespace Nyx.DataLibrary.Common
             return cn;
         }
 
+        /// <summary>Runs f on the caller's connection cn or, when it is null, on one opened for it.</summary>
+        public static T Con<T>(IDbConnection cn, Func<IDbConnection, T> f)
+        {
+            using (var propia = cn == null ? Open() : null) return f(cn ?? propia);
+        }
+
         public static List<T> Query<T>(string sql, object args = null)
         {
             using (var cn = Open()) return cn.Query<T>(sql, args).ToList();
@@ -65,8 +71,7 @@ namespace Nyx.DataLibrary.Common
         /// <summary>Whether the table has a row with the id (read through cn and tx when given).</summary>
         public static bool Existe(string tabla, uint id, IDbConnection cn = null, IDbTransaction tx = null)
         {
-            using (var propia = cn == null ? Open() : null)
-                return (cn ?? propia).ExecuteScalar<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }, tx) > 0;
+            return Con(cn, c => c.ExecuteScalar<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }, tx)) > 0;
         }
 
         public static int Execute(string sql, object args = null)

@@ -10,8 +10,7 @@ namespace Nyx.DataLibrary.Data
         /// <summary>Keeps on the cancellation what the tax service said (mensaje); cn and tx, when given, are used.</summary>
         public static bool Guardarestatussat(Cancelacion registro, IDbConnection cn, IDbTransaction tx)
         {
-            using (var propia = cn == null ? Db.Open() : null)
-                return (cn ?? propia).Execute("UPDATE Cancelacion SET mensaje = @mensaje WHERE Id = @Id", registro, tx) > 0;
+            return Db.Con(cn, c => c.Execute("UPDATE Cancelacion SET mensaje = @mensaje WHERE Id = @Id", registro, tx) > 0);
         }
     }
 }

@@ -11,17 +11,15 @@ namespace Nyx.DataLibrary.Data
     {
         public static Timbre ObtenerTimbre(uint idComprobante, IDbConnection cn)
         {
-            using (var propia = cn == null ? Db.Open() : null)
-                return (cn ?? propia).QueryFirstOrDefault<Timbre>("SELECT * FROM Timbre WHERE IdComprobante = @idComprobante", new { idComprobante });
+            return Db.Con(cn, c => c.QueryFirstOrDefault<Timbre>("SELECT * FROM Timbre WHERE IdComprobante = @idComprobante", new { idComprobante }));
         }
 
         /// <summary>Marks the voucher and its stamp cancelled by employee idEmpleado.</summary>
         public static bool CancelarTimbre(uint idComprobante, uint idEmpleado, IDbConnection cn, IDbTransaction tx)
         {
-            using (var propia = cn == null ? Db.Open() : null)
-                return (cn ?? propia).Execute("UPDATE Timbre SET Status = @Cancelado, CanceladoPor = @idEmpleado WHERE IdComprobante = @idComprobante; "
-                    + "UPDATE Comprobante SET Status = @anulado WHERE Id = @idComprobante", new { idComprobante, idEmpleado, Status.Cancelado,
-                    anulado = StatusComprobante.Cancelado }, tx) > 0;
+            return Db.Con(cn, c => c.Execute("UPDATE Timbre SET Status = @Cancelado, CanceladoPor = @idEmpleado WHERE IdComprobante = @idComprobante; "
+                + "UPDATE Comprobante SET Status = @anulado WHERE Id = @idComprobante", new { idComprobante, idEmpleado, Status.Cancelado,
+                anulado = StatusComprobante.Cancelado }, tx) > 0);
         }
 
         /// <summary>The transfer voucher of the transport order (not cancelled) with its stamp; null when it has none.</summary>

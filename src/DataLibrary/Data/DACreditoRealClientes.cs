@@ -10,8 +10,7 @@ namespace Nyx.DataLibrary.Data
         /// <summary>The lender's latest credit of sale idVenta (its request), or null; cn, when given, is used.</summary>
         public static CesionCliente ObtenerPorVenta(uint idVenta, IDbConnection cn)
         {
-            using (var propia = cn == null ? Db.Open() : null)
-                return (cn ?? propia).QueryFirstOrDefault<CesionCliente>("SELECT * FROM CesionCliente WHERE IdVenta = @idVenta ORDER BY Id DESC", new { idVenta });
+            return Db.Con(cn, c => c.QueryFirstOrDefault<CesionCliente>("SELECT * FROM CesionCliente WHERE IdVenta = @idVenta ORDER BY Id DESC", new { idVenta }));
         }
     }
 }

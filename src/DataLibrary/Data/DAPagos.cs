@@ -10,8 +10,7 @@ namespace Nyx.DataLibrary.Data
         /// <summary>The lender instalment that collection payment idPago pays, or null; cn, when given, is used.</summary>
         public static PagoCredito ObtenerCreditoPorCobranza(uint idPago, IDbConnection cn)
         {
-            using (var propia = cn == null ? Db.Open() : null)
-                return (cn ?? propia).QueryFirstOrDefault<PagoCredito>("SELECT c.* FROM PagoCredito c JOIN Pago p ON p.IdPagoCredito = c.Id WHERE p.Id = @idPago", new { idPago });
+            return Db.Con(cn, c => c.QueryFirstOrDefault<PagoCredito>("SELECT c.* FROM PagoCredito c JOIN Pago p ON p.IdPagoCredito = c.Id WHERE p.Id = @idPago", new { idPago }));
         }
     }
 }
