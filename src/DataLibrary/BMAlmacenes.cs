@@ -368,24 +368,7 @@ namespace Nyx.DataLibrary
         /// <summary>The query as table nombre of a DataSet, page pagina of registros rows (every row when either is 0).</summary>
         static DataSet Tabla(string nombre, string sql, object args, int pagina, int registros)
         {
-            var p = Args(args);
-            if (pagina > 0 && registros > 0)
-            {
-                sql += " LIMIT @pRegistros OFFSET @pDesde";
-                p.Add("pRegistros", registros);
-                p.Add("pDesde", (pagina - 1) * registros);
-            }
-            var ds = new DataSet();
-            var tabla = ds.Tables.Add(nombre);
-            using (var cn = Db.Open())
-            using (var r = cn.ExecuteReader(sql, p))
-            {
-                // Row by row: DataTable.Load would merge the rows that share an article's key.
-                for (var i = 0; i < r.FieldCount; i++) tabla.Columns.Add(r.GetName(i), r.GetFieldType(i));
-                var valores = new object[r.FieldCount];
-                while (r.Read()) { r.GetValues(valores); tabla.Rows.Add(valores); }
-            }
-            return ds;
+            return Db.Tabla(nombre, sql, Args(args), Pagina(pagina), Pagina(registros));
         }
 
         /// <summary>Available stock (above 0) of the active articles of a line (0: any) whose model or description has the text.</summary>

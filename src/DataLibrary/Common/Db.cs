@@ -38,17 +38,39 @@ namespace Nyx.DataLibrary.Common
             using (var cn = Open()) return cn.Query<T>(sql, args).ToList();
         }
 
+        /// <summary>The query limited to page pagina (1-based) of registros rows, or every row when either is 0; the args go into p.</summary>
+        static string Pagina(string sql, DynamicParameters p, uint pagina, uint registros)
+        {
+            if (pagina == 0 || registros == 0) return sql;
+            p.Add("pRegistros", registros);
+            p.Add("pDesde", (pagina - 1) * registros);
+            return sql + " LIMIT @pRegistros OFFSET @pDesde";
+        }
+
         /// <summary>Page pagina (1-based) of registros rows of the query, or every row when either is 0.</summary>
         public static List<T> Query<T>(string sql, object args, uint pagina, uint registros)
         {
             var p = new DynamicParameters(args);
-            if (pagina > 0 && registros > 0)
+            return Query<T>(Pagina(sql, p, pagina, registros), p);
+        }
+
+        /// <summary>
+        /// The query (paged as Query) as table nombre of a DataSet, row by row: DataTable.Load would merge the rows that share a key.
+        /// </summary>
+        public static DataSet Tabla(string nombre, string sql, object args, uint pagina = 0, uint registros = 0)
+        {
+            var p = new DynamicParameters(args);
+            sql = Pagina(sql, p, pagina, registros);
+            var ds = new DataSet();
+            var tabla = ds.Tables.Add(nombre);
+            using (var cn = Open())
+            using (var r = cn.ExecuteReader(sql, p))
             {
-                sql += " LIMIT @pRegistros OFFSET @pDesde";
-                p.Add("pRegistros", registros);
-                p.Add("pDesde", (pagina - 1) * registros);
+                for (var i = 0; i < r.FieldCount; i++) tabla.Columns.Add(r.GetName(i), r.GetFieldType(i));
+                var valores = new object[r.FieldCount];
+                while (r.Read()) { r.GetValues(valores); tabla.Rows.Add(valores); }
             }
-            return Query<T>(sql, p);
+            return ds;
         }
 
         public static T First<T>(string sql, object args = null)
