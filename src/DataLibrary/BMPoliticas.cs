@@ -381,14 +381,6 @@ namespace Nyx.DataLibrary
             return registro != null && Db.Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Promocion");
         }
 
-        /// <summary>Gives the promotions of ids the status; the promotions as they then stand.</summary>
-        static Promociones CambiarStatus(uint[] ids, Status status)
-        {
-            if (ids == null || ids.Length == 0) return new Promociones();
-            Db.Execute("UPDATE Promocion SET Status = @status WHERE Id IN @ids", new { ids, status });
-            return new Promociones(Db.Query<Promocion>("SELECT * FROM Promocion WHERE Id IN @ids ORDER BY Id", new { ids }));
-        }
-
         static bool CambiarStatusPorPolitica(uint idPolitica, Status status)
         {
             Db.Execute("UPDATE Promocion SET Status = @status WHERE IdPolitica = @idPolitica", new { idPolitica, status });
@@ -397,12 +389,12 @@ namespace Nyx.DataLibrary
 
         public static bool CancelarPromocionPorId(uint idPromocion)
         {
-            return CambiarStatus(new[] { idPromocion }, Status.Cancelado).Count > 0;
+            return Db.CambiarStatus<Promocion>("Promocion", new[] { idPromocion }, Status.Cancelado).Count > 0;
         }
 
         public static Promociones CancelarPromociones(uint[] ids)
         {
-            return CambiarStatus(ids, Status.Cancelado);
+            return new Promociones(Db.CambiarStatus<Promocion>("Promocion", ids, Status.Cancelado));
         }
 
         public static bool CancelarPromocionesPorPolitica(uint idPolitica)
@@ -412,12 +404,12 @@ namespace Nyx.DataLibrary
 
         public static bool ActivarPromocionPorId(uint idPromocion)
         {
-            return CambiarStatus(new[] { idPromocion }, Status.Activo).Count > 0;
+            return Db.CambiarStatus<Promocion>("Promocion", new[] { idPromocion }, Status.Activo).Count > 0;
         }
 
         public static Promociones ActivarPromociones(uint[] ids)
         {
-            return CambiarStatus(ids, Status.Activo);
+            return new Promociones(Db.CambiarStatus<Promocion>("Promocion", ids, Status.Activo));
         }
 
         public static bool ActivarPromocionesPorPolitica(uint idPolitica)

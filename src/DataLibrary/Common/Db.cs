@@ -15,9 +15,6 @@ namespace Nyx.DataLibrary.Common
     /// </summary>
     public static class Db
     {
-        /// <summary>Status value of a cancelled record (Nyx.Entities.Status.Cancelado).</summary>
-        const int Cancelado = 2;
-
         static readonly ConcurrentDictionary<string, string[]> _columnas = new ConcurrentDictionary<string, string[]>();
 
         public static IDbConnection Open()
@@ -179,20 +176,21 @@ namespace Nyx.DataLibrary.Common
         /// <summary>Marks the row cancelled.</summary>
         public static bool Cancel(string tabla, uint id)
         {
-            return Execute("UPDATE " + tabla + " SET Status = @Cancelado WHERE Id = @id", new { Cancelado, id }) > 0;
+            return Execute("UPDATE " + tabla + " SET Status = @Cancelado WHERE Id = @id", new { Status.Cancelado, id }) > 0;
         }
 
-        /// <summary>Marks the rows cancelled in one transaction and returns them as they now stand.</summary>
-        public static List<T> Cancel<T>(string tabla, uint[] ids)
+        /// <summary>Gives the rows of ids the status and returns them as they now stand, by Id.</summary>
+        public static List<T> CambiarStatus<T>(string tabla, uint[] ids, Status status)
         {
             if (ids == null || ids.Length == 0) return new List<T>();
-            using (var cn = Open())
-            using (var tx = cn.BeginTransaction())
-            {
-                cn.Execute("UPDATE " + tabla + " SET Status = @Cancelado WHERE Id IN @ids", new { Cancelado, ids }, tx);
-                tx.Commit();
-                return cn.Query<T>("SELECT * FROM " + tabla + " WHERE Id IN @ids", new { ids }).ToList();
-            }
+            Execute("UPDATE " + tabla + " SET Status = @status WHERE Id IN @ids", new { ids, status });
+            return Query<T>("SELECT * FROM " + tabla + " WHERE Id IN @ids ORDER BY Id", new { ids });
+        }
+
+        /// <summary>Marks the rows cancelled and returns them as they now stand.</summary>
+        public static List<T> Cancel<T>(string tabla, uint[] ids)
+        {
+            return CambiarStatus<T>(tabla, ids, Status.Cancelado);
         }
     }
 }
