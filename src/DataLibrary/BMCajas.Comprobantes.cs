@@ -226,12 +226,7 @@ namespace Nyx.DataLibrary
                     if (!Db.Save(p, "Pago", cn, tx)) return false;
                     cn.Execute("UPDATE Cheque SET Status = @Cancelado WHERE IdPago = @Id", Args(new { p.Id }), tx);
                 }
-                if (string.IsNullOrEmpty(cheque?.Folio)) return true;
-                cheque.Id = 0;
-                cheque.IdPago = p.Id;
-                cheque.Importe = p.Importe;
-                cheque.Fecha = cheque.Fecha == DateTime.MinValue ? DateTime.Now : cheque.Fecha;
-                return Db.Save(cheque, "Cheque", cn, tx);
+                return GuardarCheque(cn, tx, cheque, p.Id, p.Importe);
             }) ? p : null;
         }
 

@@ -170,10 +170,11 @@ namespace Nyx.DataLibrary
         {
             const string actual = "SELECT * FROM MovimientoCaja WHERE IdSucursal = @idSucursal AND IdEmpleado = @idEmpleado AND Status = @abierta ORDER BY Id DESC";
             var args = Args(new { idSucursal, idEmpleado = BMPersonal.ObtenerIdEmpleadoEnSesion() });
-            if (Db.First<MovimientoCaja>(actual, args) == null)
-                Db.Execute("INSERT INTO MovimientoCaja (IdCaja, IdSucursal, IdEmpleado, FechaApertura, Status) SELECT c.Id, c.IdSucursal, @idEmpleado, NOW(), @abierta FROM Caja c "
-                    + "WHERE c.IdSucursal = @idSucursal AND c.Status = @Activo AND @idEmpleado > 0 AND NOT EXISTS (SELECT 1 FROM MovimientoCaja m WHERE m.IdCaja = c.Id "
-                    + "AND m.Status = @abierta) ORDER BY c.Id LIMIT 1", args);
+            var sesion = Db.First<MovimientoCaja>(actual, args);
+            if (sesion != null) return sesion;
+            Db.Execute("INSERT INTO MovimientoCaja (IdCaja, IdSucursal, IdEmpleado, FechaApertura, Status) SELECT c.Id, c.IdSucursal, @idEmpleado, NOW(), @abierta FROM Caja c "
+                + "WHERE c.IdSucursal = @idSucursal AND c.Status = @Activo AND @idEmpleado > 0 AND NOT EXISTS (SELECT 1 FROM MovimientoCaja m WHERE m.IdCaja = c.Id "
+                + "AND m.Status = @abierta) ORDER BY c.Id LIMIT 1", args);
             return Db.First<MovimientoCaja>(actual, args);
         }
 
@@ -306,16 +307,19 @@ namespace Nyx.DataLibrary
         public static Pago AplicarPago(uint idMovimiento, uint idPago, uint idMetodoPago, uint idSaldoFavor, decimal importe, Cheque cheque)
         {
             Pago p = null;
-            return Db.InTransaction((cn, tx) =>
-            {
-                if (!Liquidar(cn, tx, p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago), idMovimiento, idMetodoPago, cheque?.IdBanco ?? 0, idSaldoFavor, importe)) return false;
-                if (string.IsNullOrEmpty(cheque?.Folio)) return true;
-                cheque.Id = 0;
-                cheque.IdPago = idPago;
-                cheque.Importe = importe;
-                cheque.Fecha = cheque.Fecha == DateTime.MinValue ? DateTime.Now : cheque.Fecha;
-                return Db.Save(cheque, "Cheque", cn, tx);
-            }) ? p : null;
+            return Db.InTransaction((cn, tx) => Liquidar(cn, tx, p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago), idMovimiento, idMetodoPago, cheque?.IdBanco ?? 0, idSaldoFavor,
+                importe) && GuardarCheque(cn, tx, cheque, idPago, importe)) ? p : null;
+        }
+
+        /// <summary>Keeps the cheque, when it has a folio, as what paid importe of payment idPago.</summary>
+        static bool GuardarCheque(IDbConnection cn, IDbTransaction tx, Cheque cheque, uint idPago, decimal importe)
+        {
+            if (string.IsNullOrEmpty(cheque?.Folio)) return true;
+            cheque.Id = 0;
+            cheque.IdPago = idPago;
+            cheque.Importe = importe;
+            cheque.Fecha = cheque.Fecha == DateTime.MinValue ? DateTime.Now : cheque.Fecha;
+            return Db.Save(cheque, "Cheque", cn, tx);
         }
 
         /// <summary>Unapplies a payment settled in the session, while the session is open.</summary>
