@@ -289,16 +289,10 @@ namespace Nyx.DataLibrary
                 var args = Args(new { idVenta });
                 if (cn.ExecuteScalar<int>("SELECT COUNT(*) FROM Pago WHERE IdVenta = @idVenta AND Status = @espera", args, tx) > 0) return true;
                 var saldo = v.Importe - cn.ExecuteScalar<decimal>("SELECT COALESCE(SUM(Importe), 0) FROM Pago WHERE IdVenta = @idVenta AND Status = @pagado", args, tx);
-                var politica = BMPoliticas.ObtenerPoliticaCredito(v.IdPolitica);
-                var n = Math.Max(1, BMPoliticas.ObtenerPlazo(politica?.IdPlazo ?? 0)?.Pagos ?? 1);
-                var dias = BMPoliticas.ObtenerPeriodo(politica?.IdPeriodo ?? 0)?.Dias ?? 0;
-                var parte = Math.Round(saldo / n, 2);
-                for (var i = 0; i < n && saldo > 0; i++)
-                {
-                    var fecha = v.FechaVenta.Date.AddDays(dias * i);
-                    Db.Save(new Pago { IdVenta = idVenta, IdCliente = v.IdCliente, Tipo = TipoPago.ABONO_CUENTA, Importe = i < n - 1 ? parte : saldo - parte * (n - 1),
-                        FechaPago = fecha, FechaProgramada = fecha, Status = StatusPago.EnEspera, ModificadoPor = BMPersonal.ObtenerIdEmpleadoEnSesion() }, "Pago", cn, tx);
-                }
+                if (saldo > 0)
+                    foreach (var (fecha, importe) in BMPoliticas.Calendario(v.IdPolitica, saldo, v.FechaVenta.Date, 0))
+                        Db.Save(new Pago { IdVenta = idVenta, IdCliente = v.IdCliente, Tipo = TipoPago.ABONO_CUENTA, Importe = importe, FechaPago = fecha, FechaProgramada = fecha,
+                            Status = StatusPago.EnEspera, ModificadoPor = BMPersonal.ObtenerIdEmpleadoEnSesion() }, "Pago", cn, tx);
                 return true;
             }) ? ObtenerPagosPorVenta(idVenta) : null;
         }

@@ -240,14 +240,10 @@ namespace Nyx.DataLibrary
             {
                 var c = cn.QueryFirstOrDefault<Compra>("SELECT * FROM Compra WHERE Id = @Id AND Status = @cPendiente FOR UPDATE", Args(new { registro.Id }), tx);
                 if (c == null || c.Importe == 0 || !Mover(cn, tx, c, TipoMovimiento.Entrada)) return false;
-                var politica = BMPoliticas.ObtenerPoliticaCredito(c.IdPolitica);
-                var n = (int)Math.Max(1, politica == null ? 0 : BMPoliticas.ObtenerPlazo(politica.IdPlazo)?.Pagos ?? 0);
-                var dias = politica == null ? 0 : BMPoliticas.ObtenerPeriodo(politica.IdPeriodo)?.Dias ?? 0;
-                decimal total = c.Importe + c.Impuesto, parte = Math.Round(total / n, 2);
                 var desde = (c.FechaFactura == DateTime.MinValue ? c.Fecha : c.FechaFactura).Date;
-                for (var i = 1; i <= n; i++)
+                foreach (var (fecha, importe) in BMPoliticas.Calendario(c.IdPolitica, c.Importe + c.Impuesto, desde, 1))
                     cn.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, Tipo, Status) VALUES (@Id, @IdProveedor, @importe, @fecha, @tipo, @pPendiente)",
-                        Args(new { c.Id, c.IdProveedor, importe = i < n ? parte : total - parte * (n - 1), fecha = desde.AddDays(dias * i), tipo = TipoPagoProveedor.Parcialidad }), tx);
+                        Args(new { c.Id, c.IdProveedor, importe, fecha, tipo = TipoPagoProveedor.Parcialidad }), tx);
                 return cn.Execute("UPDATE OrdenCompra SET Status = @oSurtida WHERE Id = @IdOrden; UPDATE Compra SET Status = @cProcesada WHERE Id = @Id", Args(new { c.Id, c.IdOrden }), tx) > 0;
             });
             if (ok) registro.Status = StatusCompra.Procesada;

@@ -132,6 +132,19 @@ namespace Nyx.DataLibrary
             return Db.PorId<PoliticaCredito>("PoliticaCredito", id);
         }
 
+        /// <summary>
+        /// The instalments of total under the policy: its term's number of payments (1 at least), one every period's days from desde (the
+        /// first after primero periods), each the total's share rounded to cents, the last one taking the cents left.
+        /// </summary>
+        internal static List<(DateTime Fecha, decimal Importe)> Calendario(uint idPolitica, decimal total, DateTime desde, int primero)
+        {
+            var politica = ObtenerPoliticaCredito(idPolitica);
+            var n = Math.Max(1, politica == null ? 0 : ObtenerPlazo(politica.IdPlazo)?.Pagos ?? 0);
+            var dias = politica == null ? 0 : ObtenerPeriodo(politica.IdPeriodo)?.Dias ?? 0;
+            var parte = Math.Round(total / n, 2);
+            return Enumerable.Range(0, (int)n).Select(i => (desde.AddDays(dias * (i + primero)), i < n - 1 ? parte : total - parte * (n - 1))).ToList();
+        }
+
         /// <summary>Policies matching the filter's term, period, form, price type, kind, set (Clase), name and status (0 / empty / Todos: any).</summary>
         public static PoliticasCredito ObtenerPoliticasCredito(PoliticaCredito filtro, uint pagina, uint registros)
         {
