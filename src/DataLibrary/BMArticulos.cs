@@ -14,20 +14,6 @@ namespace Nyx.DataLibrary
     /// </summary>
     public static partial class BMArticulos
     {
-        /// <summary>Links two records in the table named after both (e.g. LineaCaracteristica); true when both exist.</summary>
-        static bool Vincular(string tabla1, uint id1, string tabla2, uint id2)
-        {
-            var args = new { id1, id2 };
-            Db.Execute("INSERT IGNORE INTO " + tabla1 + tabla2 + " (Id" + tabla1 + ", Id" + tabla2 + ") SELECT x.Id, y.Id FROM "
-                + tabla1 + " x JOIN " + tabla2 + " y ON y.Id = @id2 WHERE x.Id = @id1", args);
-            return Db.First<int>("SELECT COUNT(*) FROM " + tabla1 + tabla2 + " WHERE Id" + tabla1 + " = @id1 AND Id" + tabla2 + " = @id2", args) > 0;
-        }
-
-        static bool Desvincular(string tabla1, uint id1, string tabla2, uint id2)
-        {
-            return Db.Execute("DELETE FROM " + tabla1 + tabla2 + " WHERE Id" + tabla1 + " = @id1 AND Id" + tabla2 + " = @id2", new { id1, id2 }) > 0;
-        }
-
         static Caracteristicas CaracteristicasDe(string tabla, uint id)
         {
             return new Caracteristicas(Db.Query<Caracteristica>("SELECT c.* FROM Caracteristica c JOIN " + tabla + "Caracteristica x ON x.IdCaracteristica = c.Id WHERE x.Id"
@@ -97,12 +83,12 @@ namespace Nyx.DataLibrary
 
         public static bool AgregarCaracteristicaPorLinea(uint idLinea, uint idCaracteristica)
         {
-            return Vincular("Linea", idLinea, "Caracteristica", idCaracteristica);
+            return Db.Vincular("Linea", idLinea, "Caracteristica", idCaracteristica);
         }
 
         public static bool RemoverCaracteristicaPorLinea(uint idLinea, uint idCaracteristica)
         {
-            return Desvincular("Linea", idLinea, "Caracteristica", idCaracteristica);
+            return Db.Desvincular("Linea", idLinea, "Caracteristica", idCaracteristica);
         }
         #endregion
 
@@ -141,12 +127,12 @@ namespace Nyx.DataLibrary
 
         public static bool AgregarCaracteristicaPorExtension(uint idExtension, uint idCaracteristica)
         {
-            return Vincular("Extension", idExtension, "Caracteristica", idCaracteristica);
+            return Db.Vincular("Extension", idExtension, "Caracteristica", idCaracteristica);
         }
 
         public static bool RemoverCaracteristicaPorExtension(uint idExtension, uint idCaracteristica)
         {
-            return Desvincular("Extension", idExtension, "Caracteristica", idCaracteristica);
+            return Db.Desvincular("Extension", idExtension, "Caracteristica", idCaracteristica);
         }
         #endregion
 
@@ -280,7 +266,7 @@ namespace Nyx.DataLibrary
 
         public static bool RemoverCaracteristicaPorArticulo(uint idArticulo, uint idCaracteristica)
         {
-            return Desvincular("Articulo", idArticulo, "Caracteristica", idCaracteristica);
+            return Db.Desvincular("Articulo", idArticulo, "Caracteristica", idCaracteristica);
         }
 
         /// <summary>The article's cost; 0 for an unknown article.</summary>
@@ -315,12 +301,12 @@ namespace Nyx.DataLibrary
         /// <summary>The branch carries the article from now on; false when either is unknown.</summary>
         public static bool AsociarArticuloConSucursal(uint idArticulo, uint idSucursal)
         {
-            return Vincular("Articulo", idArticulo, "Sucursal", idSucursal);
+            return Db.Vincular("Articulo", idArticulo, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalPorArticulo(uint idArticulo, uint idSucursal)
         {
-            return Desvincular("Articulo", idArticulo, "Sucursal", idSucursal);
+            return Db.Desvincular("Articulo", idArticulo, "Sucursal", idSucursal);
         }
 
         /// <summary>No branch carries the article any more.</summary>

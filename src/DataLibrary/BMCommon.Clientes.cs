@@ -65,16 +65,12 @@ namespace Nyx.DataLibrary
         /// <summary>Links the company name to the customer; false when either does not exist.</summary>
         public static bool AsignarRazonSocialCliente(uint idCliente, uint idRazonSocial)
         {
-            var args = new { idCliente, idRazonSocial };
-            Db.Execute("INSERT IGNORE INTO ClienteRazonSocial (IdCliente, IdRazonSocial) SELECT c.Id, r.Id FROM Cliente c"
-                + " JOIN RazonSocial r ON r.Id = @idRazonSocial WHERE c.Id = @idCliente", args);
-            return Db.First<int>("SELECT COUNT(*) FROM ClienteRazonSocial WHERE IdCliente = @idCliente AND IdRazonSocial = @idRazonSocial", args) > 0;
+            return Db.Vincular("Cliente", idCliente, "RazonSocial", idRazonSocial);
         }
 
         public static bool EliminarRazonSocialCliente(uint idCliente, uint idRazonSocial)
         {
-            return Db.Execute("DELETE FROM ClienteRazonSocial WHERE IdCliente = @idCliente AND IdRazonSocial = @idRazonSocial",
-                new { idCliente, idRazonSocial }) > 0;
+            return Db.Desvincular("Cliente", idCliente, "RazonSocial", idRazonSocial);
         }
 
         // Addresses: a Direccion row, linked to its owner (Cliente or RazonSocial) in table <owner>Lugar.

@@ -218,20 +218,6 @@ namespace Nyx.DataLibrary
                 new { idPolitica });
         }
 
-        /// <summary>Links the policy with the row of table; true when both exist.</summary>
-        static bool Vincular(string tabla, uint idPolitica, uint id)
-        {
-            var args = new { idPolitica, id };
-            Db.Execute("INSERT IGNORE INTO Politica" + tabla + " (IdPolitica, Id" + tabla + ") SELECT p.Id, t.Id FROM PoliticaCredito p JOIN " + tabla
-                + " t ON t.Id = @id WHERE p.Id = @idPolitica", args);
-            return Db.First<int>("SELECT COUNT(*) FROM Politica" + tabla + " WHERE IdPolitica = @idPolitica AND Id" + tabla + " = @id", args) > 0;
-        }
-
-        static bool Desvincular(string tabla, uint idPolitica, uint id)
-        {
-            return Db.Execute("DELETE FROM Politica" + tabla + " WHERE IdPolitica = @idPolitica AND Id" + tabla + " = @id", new { idPolitica, id }) > 0;
-        }
-
         static bool DesvincularTodos(string tabla, uint idPolitica)
         {
             Db.Execute("DELETE FROM Politica" + tabla + " WHERE IdPolitica = @idPolitica", new { idPolitica });
@@ -250,12 +236,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConProveedor(uint idPolitica, uint idProveedor)
         {
-            return Vincular("Proveedor", idPolitica, idProveedor);
+            return Db.Vincular("Politica", idPolitica, "Proveedor", idProveedor, "PoliticaCredito");
         }
 
         public static bool BorrarProveedorPorPolitica(uint idPolitica, uint idProveedor)
         {
-            return Desvincular("Proveedor", idPolitica, idProveedor);
+            return Db.Desvincular("Politica", idPolitica, "Proveedor", idProveedor);
         }
 
         public static bool BorrarProveedoresPorPolitica(uint idPolitica)
@@ -270,12 +256,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConSucursal(uint idPolitica, uint idSucursal)
         {
-            return Vincular("Sucursal", idPolitica, idSucursal);
+            return Db.Vincular("Politica", idPolitica, "Sucursal", idSucursal, "PoliticaCredito");
         }
 
         public static bool BorrarSucursalPorPolitica(uint idPolitica, uint idSucursal)
         {
-            return Desvincular("Sucursal", idPolitica, idSucursal);
+            return Db.Desvincular("Politica", idPolitica, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalesPorPolitica(uint idPolitica)
@@ -290,12 +276,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConCliente(uint idPolitica, uint idCliente)
         {
-            return Vincular("Cliente", idPolitica, idCliente);
+            return Db.Vincular("Politica", idPolitica, "Cliente", idCliente, "PoliticaCredito");
         }
 
         public static bool BorrarClientePorPolitica(uint idPolitica, uint idCliente)
         {
-            return Desvincular("Cliente", idPolitica, idCliente);
+            return Db.Desvincular("Politica", idPolitica, "Cliente", idCliente);
         }
 
         public static bool BorrarClientesPorPolitica(uint idPolitica)
@@ -310,12 +296,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConEmpleado(uint idPolitica, uint idEmpleado)
         {
-            return Vincular("Empleado", idPolitica, idEmpleado);
+            return Db.Vincular("Politica", idPolitica, "Empleado", idEmpleado, "PoliticaCredito");
         }
 
         public static bool BorrarEmpleadoPorPolitica(uint idPolitica, uint idEmpleado)
         {
-            return Desvincular("Empleado", idPolitica, idEmpleado);
+            return Db.Desvincular("Politica", idPolitica, "Empleado", idEmpleado);
         }
 
         public static bool BorrarEmpleadosPorPolitica(uint idPolitica)

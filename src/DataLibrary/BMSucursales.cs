@@ -140,7 +140,7 @@ namespace Nyx.DataLibrary
 
         public static bool EliminarSucursalDePersonal(uint idSucursal, uint idPersonal)
         {
-            return Db.Execute("DELETE FROM SucursalPersonal WHERE IdSucursal = @idSucursal AND IdPersonal = @idPersonal", new { idSucursal, idPersonal }) > 0;
+            return Db.Desvincular("Sucursal", idSucursal, "Personal", idPersonal);
         }
         #endregion
 

@@ -107,14 +107,12 @@ namespace Nyx.DataLibrary
         /// <summary>The discount applies in the branch from now on; false when either is unknown.</summary>
         public static bool AsociarDescuentoConSucursal(uint idDescuento, uint idSucursal)
         {
-            var args = new { idDescuento, idSucursal };
-            Db.Execute("INSERT IGNORE INTO DescuentoSucursal (IdDescuento, IdSucursal) SELECT d.Id, s.Id FROM Descuento d JOIN Sucursal s ON s.Id = @idSucursal WHERE d.Id = @idDescuento", args);
-            return Db.First<int>("SELECT COUNT(*) FROM DescuentoSucursal WHERE IdDescuento = @idDescuento AND IdSucursal = @idSucursal", args) > 0;
+            return Db.Vincular("Descuento", idDescuento, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalPorDescuento(uint idDescuento, uint idSucursal)
         {
-            return Db.Execute("DELETE FROM DescuentoSucursal WHERE IdDescuento = @idDescuento AND IdSucursal = @idSucursal", new { idDescuento, idSucursal }) > 0;
+            return Db.Desvincular("Descuento", idDescuento, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalesPorDescuento(uint idDescuento)

@@ -87,6 +87,24 @@ namespace Nyx.DataLibrary.Common
             return cn.QueryFirstOrDefault<T>("SELECT * FROM " + tabla + " WHERE Id = @id FOR UPDATE", new { id }, tx);
         }
 
+        /// <summary>
+        /// Links row id1 of table uno (of tabla1, when the rows are not in a table of that name) with row id2 of table dos in table uno + dos
+        /// (columns Id{uno}, Id{dos}); true when they are linked, which needs both rows.
+        /// </summary>
+        public static bool Vincular(string uno, uint id1, string dos, uint id2, string tabla1 = null)
+        {
+            var args = new { id1, id2 };
+            Execute("INSERT IGNORE INTO " + uno + dos + " (Id" + uno + ", Id" + dos + ") SELECT x.Id, y.Id FROM " + (tabla1 ?? uno) + " x JOIN " + dos
+                + " y ON y.Id = @id2 WHERE x.Id = @id1", args);
+            return First<int>("SELECT COUNT(*) FROM " + uno + dos + " WHERE Id" + uno + " = @id1 AND Id" + dos + " = @id2", args) > 0;
+        }
+
+        /// <summary>Removes the link of Vincular; true when there was one.</summary>
+        public static bool Desvincular(string uno, uint id1, string dos, uint id2)
+        {
+            return Execute("DELETE FROM " + uno + dos + " WHERE Id" + uno + " = @id1 AND Id" + dos + " = @id2", new { id1, id2 }) > 0;
+        }
+
         /// <summary>Whether the table has a row with the id (read through cn and tx when given).</summary>
         public static bool Existe(string tabla, uint id, IDbConnection cn = null, IDbTransaction tx = null)
         {
