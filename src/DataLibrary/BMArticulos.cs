@@ -60,9 +60,7 @@ namespace Nyx.DataLibrary
         /// <summary>Lines whose name contains filtro.Nombre, with filtro.Status (empty / Todos: any).</summary>
         public static Lineas ObtenerLineas(Linea filtro, uint pagina, uint registros)
         {
-            var nombre = filtro?.Nombre ?? "";
-            return new Lineas(Db.Query<Linea>("SELECT * FROM Linea WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
-                new { nombre, like = "%" + nombre + "%", status = filtro?.Status ?? Status.Todos }, pagina, registros));
+            return new Lineas(Db.PorNombre<Linea>("Linea", filtro?.Nombre ?? "", filtro?.Status ?? Status.Todos, "Nombre", pagina, registros));
         }
 
         public static bool GuardarLinea(ref Linea registro)
@@ -104,9 +102,7 @@ namespace Nyx.DataLibrary
         /// <summary>Extensions whose name contains filtro.Nombre, with filtro.Status (empty / Todos: any).</summary>
         public static Extensiones ObtenerExtensiones(Extension filtro, uint pagina, uint registros)
         {
-            var nombre = filtro?.Nombre ?? "";
-            return new Extensiones(Db.Query<Extension>("SELECT * FROM Extension WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
-                new { nombre, like = "%" + nombre + "%", status = filtro?.Status ?? Status.Todos }, pagina, registros));
+            return new Extensiones(Db.PorNombre<Extension>("Extension", filtro?.Nombre ?? "", filtro?.Status ?? Status.Todos, "Nombre", pagina, registros));
         }
 
         public static bool GuardarExtension(ref Extension registro)
@@ -150,9 +146,7 @@ namespace Nyx.DataLibrary
         /// <summary>Characteristics whose name contains nombre (empty: any).</summary>
         public static Caracteristicas BuscarCaracteristicas(string nombre, Status status, uint pagina, uint registros)
         {
-            nombre = nombre ?? "";
-            return new Caracteristicas(Db.Query<Caracteristica>("SELECT * FROM Caracteristica WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
-                new { nombre, like = "%" + nombre + "%", status }, pagina, registros));
+            return new Caracteristicas(Db.PorNombre<Caracteristica>("Caracteristica", nombre ?? "", status, "Nombre", pagina, registros));
         }
 
         public static bool GuardarCaracteristica(ref Caracteristica registro)

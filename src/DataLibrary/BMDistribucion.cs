@@ -304,8 +304,7 @@ namespace Nyx.DataLibrary
 
         static bool Actual(OrdenTransporte registro)
         {
-            var orden = ObtenerOrdenTransporte(registro.Id);
-            foreach (var p in typeof(OrdenTransporte).GetProperties()) p.SetValue(registro, p.GetValue(orden));
+            Db.Copiar(ObtenerOrdenTransporte(registro.Id), registro);
             return true;
         }
 

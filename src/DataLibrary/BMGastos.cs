@@ -35,7 +35,7 @@ namespace Nyx.DataLibrary
             var g = registro == null ? null : ObtenerGastoPorId(registro.Id);
             if (g == null) return false;
             g.Comprobaciones = ObtenerComprobacionesPorGasto(g.Id);
-            foreach (var p in typeof(Gasto).GetProperties()) p.SetValue(registro, p.GetValue(g));
+            Db.Copiar(g, registro);
             return true;
         }
 

@@ -19,14 +19,6 @@ namespace Nyx.DataLibrary
             return string.IsNullOrEmpty(s) || s == "0" ? "" : s;
         }
 
-        /// <summary>Rows of a name-and-status catalogue whose name contains nombre.</summary>
-        static List<T> PorNombre<T>(string tabla, string nombre, Status status, uint pagina, uint registros)
-        {
-            nombre = Texto(nombre);
-            return Db.Query<T>("SELECT * FROM " + tabla + " WHERE (@nombre = '' OR Nombre LIKE CONCAT('%', @nombre, '%')) AND (@status = 0 OR Status = @status) ORDER BY Nombre, Id",
-                new { nombre, status }, pagina, registros);
-        }
-
         #region Plazos
         public static Plazo ObtenerPlazo(uint id)
         {
@@ -36,7 +28,7 @@ namespace Nyx.DataLibrary
         /// <summary>Terms whose name contains the filter's, with its status (empty / Todos: any).</summary>
         public static Plazos ObtenerPlazos(Plazo filtro, uint pagina, uint registros)
         {
-            return new Plazos(PorNombre<Plazo>("Plazo", filtro?.Nombre, filtro?.Status ?? Status.Todos, pagina, registros));
+            return new Plazos(Db.PorNombre<Plazo>("Plazo", Texto(filtro?.Nombre), filtro?.Status ?? Status.Todos, "Nombre, Id", pagina, registros));
         }
 
         public static bool GuardarPlazo(Plazo registro)
@@ -65,7 +57,7 @@ namespace Nyx.DataLibrary
         /// <summary>Periods whose name contains the filter's, with its status (empty / Todos: any).</summary>
         public static Periodos ObtenerPeriodos(Periodo filtro, uint pagina, uint registros)
         {
-            return new Periodos(PorNombre<Periodo>("Periodo", filtro?.Nombre, filtro?.Status ?? Status.Todos, pagina, registros));
+            return new Periodos(Db.PorNombre<Periodo>("Periodo", Texto(filtro?.Nombre), filtro?.Status ?? Status.Todos, "Nombre, Id", pagina, registros));
         }
 
         public static bool GuardarPeriodo(Periodo registro)

@@ -47,7 +47,7 @@ namespace Nyx.DataLibrary
         {
             var leida = ObtenerVenta(venta.Id);
             if (leida == null) return false;
-            foreach (var p in typeof(Venta).GetProperties()) p.SetValue(venta, p.GetValue(leida));
+            Db.Copiar(leida, venta);
             return true;
         }
 

@@ -70,6 +70,13 @@ namespace Nyx.DataLibrary.Common
             return ds;
         }
 
+        /// <summary>Rows of a name-and-status catalogue whose name contains nombre ("": any) with status (Todos: any), by orden.</summary>
+        public static List<T> PorNombre<T>(string tabla, string nombre, Status status, string orden, uint pagina, uint registros)
+        {
+            return Query<T>("SELECT * FROM " + tabla + " WHERE (@nombre = '' OR Nombre LIKE CONCAT('%', @nombre, '%')) AND (@status = 0 OR Status = @status) ORDER BY " + orden,
+                new { nombre, status }, pagina, registros);
+        }
+
         public static T First<T>(string sql, object args = null)
         {
             using (var cn = Open()) return cn.QueryFirstOrDefault<T>(sql, args);
@@ -189,6 +196,12 @@ namespace Nyx.DataLibrary.Common
         public static bool Save<T>(T entity, string tabla)
         {
             using (var cn = Open()) return Save(entity, tabla, cn);
+        }
+
+        /// <summary>Copies every property of desde onto hacia.</summary>
+        public static void Copiar<T>(T desde, T hacia)
+        {
+            foreach (var p in typeof(T).GetProperties()) p.SetValue(hacia, p.GetValue(desde));
         }
 
         /// <summary>Marks the row cancelled.</summary>
