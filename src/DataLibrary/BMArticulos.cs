@@ -350,17 +350,22 @@ namespace Nyx.DataLibrary
         /// <summary>The article's amounts in region idRegion (0: any), of price types of tipo, with status (Todos: any).</summary>
         public static ArticuloPrecios ObtenerPreciosPorArticulo(uint idArticulo, uint idRegion, TipoPrecio tipo, Status status)
         {
-            return new ArticuloPrecios(Db.Query<ArticuloPrecio>("SELECT ap.* FROM ArticuloPrecio ap JOIN Precio p ON p.Id = ap.IdPrecio WHERE ap.IdArticulo = @idArticulo "
+            return new ArticuloPrecios(Precios(new[] { idArticulo }, idRegion, tipo, status));
+        }
+
+        static List<ArticuloPrecio> Precios(uint[] ids, uint idRegion, TipoPrecio tipo, Status status)
+        {
+            return Db.Query<ArticuloPrecio>("SELECT ap.* FROM ArticuloPrecio ap JOIN Precio p ON p.Id = ap.IdPrecio WHERE ap.IdArticulo IN @ids "
                 + "AND (@idRegion = 0 OR ap.IdRegion = @idRegion) AND (@tipo = 0 OR p.Tipo = @tipo) AND (@status = 0 OR ap.Status = @status) ORDER BY ap.IdRegion, p.Nombre",
-                new { idArticulo, idRegion, tipo, status }));
+                new { ids, idRegion, tipo, status });
         }
 
         /// <summary>Articles whose description or model contains articulo, each with its amounts in idRegion (0: any); status filters both.</summary>
         public static Articulos ObtenerPrecios(string articulo, uint idRegion, Status status, uint pagina, uint registros)
         {
             var articulos = BuscarArticulos(0, new Articulo { Status = status }, articulo, pagina, registros);
-            foreach (var a in articulos)
-                a.Importes = ObtenerPreciosPorArticulo(a.Id, idRegion, TipoPrecio.Todos, status);
+            var importes = Precios(articulos.Select(a => a.Id).ToArray(), idRegion, TipoPrecio.Todos, status).ToLookup(p => p.IdArticulo);
+            foreach (var a in articulos) a.Importes = new ArticuloPrecios(importes[a.Id]);
             return articulos;
         }
         #endregion

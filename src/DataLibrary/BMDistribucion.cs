@@ -168,7 +168,8 @@ namespace Nyx.DataLibrary
         {
             var lista = Peticiones(" AND EXISTS (SELECT 1 FROM Entrega e WHERE e.Origen = @traslado AND e.IdOrigen = p.Id AND e.Status = @Activo AND (@idSucursal = 0 "
                 + "OR e.IdSucursal = @idSucursal))", solicitudInicial, solicitudFinal, requeridaInicial, requeridaFinal, idSucursal, status, pagina, registros);
-            lista.ForEach(p => p.Entregas = Entregas(TipoOrigenEntrega.TrasladoSinCosto, new[] { p.Id }, idSucursal));
+            var entregas = Entregas(TipoOrigenEntrega.TrasladoSinCosto, lista.Select(p => p.Id).ToArray(), idSucursal).ToLookup(e => e.IdOrigen);
+            lista.ForEach(p => p.Entregas = new Entregas(entregas[p.Id]));
             return lista;
         }
 

@@ -121,8 +121,9 @@ namespace Nyx.DataLibrary
         static Comprobaciones Comprobaciones(string condicion, object args)
         {
             var lista = Db.Query<Comprobacion>("SELECT * FROM Comprobacion WHERE " + condicion + " ORDER BY Id", args);
-            foreach (var c in lista)
-                c.Conceptos = new ConceptosComprobacion(Db.Query<ConceptoComprobacion>("SELECT * FROM ConceptoComprobacion WHERE IdComprobacion = @Id ORDER BY Id", new { c.Id }));
+            var conceptos = Db.Query<ConceptoComprobacion>("SELECT * FROM ConceptoComprobacion WHERE IdComprobacion IN @ids ORDER BY Id",
+                new { ids = lista.Select(c => c.Id).ToArray() }).ToLookup(x => x.IdComprobacion);
+            foreach (var c in lista) c.Conceptos = new ConceptosComprobacion(conceptos[c.Id]);
             return new Comprobaciones(lista);
         }
 

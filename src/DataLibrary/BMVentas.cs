@@ -328,8 +328,17 @@ namespace Nyx.DataLibrary
         static Cancelaciones Cancelaciones(string condicion, object args, uint pagina = 0, uint registros = 0, bool conDetalles = true)
         {
             var lista = new Cancelaciones(Db.Query<Cancelacion>("SELECT * FROM Cancelacion WHERE " + condicion + " ORDER BY Id", args, pagina, registros));
-            if (conDetalles) lista.ForEach(c => c.Detalles = ObtenerDetallesCancelacion(c.Id));
+            if (!conDetalles) return lista;
+            var detalles = LineasDeCancelacion(lista.Select(c => c.Id).ToArray()).ToLookup(d => d.IdCancelacion);
+            lista.ForEach(c => c.Detalles = new DetallesCancelacion(detalles[c.Id]));
             return lista;
+        }
+
+        /// <summary>The active lines of the cancellations (read through cn and tx when given).</summary>
+        static List<DetalleCancelacion> LineasDeCancelacion(uint[] ids, IDbConnection cn = null, IDbTransaction tx = null)
+        {
+            return Db.Con(cn, c => c.Query<DetalleCancelacion>("SELECT * FROM DetalleCancelacion WHERE IdCancelacion IN @ids AND Status = @Activo ORDER BY Id",
+                new { ids, Status.Activo }, tx).ToList());
         }
 
         public static Cancelacion ObtenerCancelacion(uint id)
@@ -420,8 +429,7 @@ namespace Nyx.DataLibrary
 
         public static DetallesCancelacion ObtenerDetallesCancelacion(uint id)
         {
-            return new DetallesCancelacion(Db.Query<DetalleCancelacion>("SELECT * FROM DetalleCancelacion WHERE IdCancelacion = @id AND Status = @Activo ORDER BY Id",
-                new { id, Status.Activo }));
+            return new DetallesCancelacion(LineasDeCancelacion(new[] { id }));
         }
 
         public static bool CancelarDetalleCancelacion(uint id)
@@ -454,7 +462,7 @@ namespace Nyx.DataLibrary
                 var c = Abierta(cn, tx, id, tipo);
                 venta = c == null ? null : Db.Bloquear<Venta>(cn, tx, "Venta", c.IdVenta);
                 if (venta == null) return false;
-                var lineas = ObtenerDetallesCancelacion(id);
+                var lineas = LineasDeCancelacion(new[] { id }, cn, tx);
                 foreach (var d in lineas)
                 {
                     var v = cn.QueryFirstOrDefault<DetalleVenta>("SELECT * FROM DetalleVenta WHERE IdVenta = @IdVenta AND IdArticulo = @IdArticulo FOR UPDATE",
