@@ -148,7 +148,7 @@ namespace Nyx.DataLibrary
         {
             var d = ObtenerDetalleOrden(id);
             return d != null && d.Status != StatusOrdenCompra.Cancelada && Pendiente(d.IdOrden)
-                && Db.Execute("UPDATE DetalleOrdenCompra SET Status = @oCancelada WHERE Id = @id; " + TotalOrden.Replace("@id", "@IdOrden"), Args(new { id, d.IdOrden })) > 0;
+                && Db.Execute("UPDATE DetalleOrdenCompra SET Status = @oCancelada WHERE Id = @id", Args(new { id })) + Db.Execute(TotalOrden, Args(new { id = d.IdOrden })) > 0;
         }
         #endregion
 
@@ -293,7 +293,7 @@ namespace Nyx.DataLibrary
         {
             var d = ObtenerDetalleCompra(id);
             return d != null && d.Status != StatusCompra.Cancelada && Pendiente(new Compra { Id = d.IdCompra })
-                && Db.Execute("UPDATE DetalleCompra SET Status = @cCancelada WHERE Id = @id; " + TotalCompra.Replace("@id", "@IdCompra"), Args(new { id, d.IdCompra })) > 0;
+                && Db.Execute("UPDATE DetalleCompra SET Status = @cCancelada WHERE Id = @id", Args(new { id })) + Db.Execute(TotalCompra, Args(new { id = d.IdCompra })) > 0;
         }
 
         /// <summary>The cost the article was last bought at in a processed purchase, or null.</summary>

@@ -155,8 +155,8 @@ namespace Nyx.DataLibrary
             return Db.InTransaction((cn, tx) =>
             {
                 var d = cn.QueryFirstOrDefault<SolicitudNCDetalle>("SELECT * FROM SolicitudNCDetalle WHERE Id = @id AND Status <> @cancelada", Args(new { id }), tx);
-                return d != null && Pendiente(cn, tx, d.IdSolicitud) && cn.Execute("UPDATE SolicitudNCDetalle SET Status = @cancelada WHERE Id = @Id; "
-                    + TotalSolicitud.Replace("@id", "@IdSolicitud"), Args(d), tx) > 0;
+                return d != null && Pendiente(cn, tx, d.IdSolicitud) && cn.Execute("UPDATE SolicitudNCDetalle SET Status = @cancelada WHERE Id = @Id", Args(new { d.Id }), tx)
+                    + cn.Execute(TotalSolicitud, Args(new { id = d.IdSolicitud }), tx) > 0;
             });
         }
 
@@ -188,10 +188,15 @@ namespace Nyx.DataLibrary
                 Db.InTransaction((c, t) => (r = DesaplicarPagosChequess(ids, c, t)) != null);
                 return r;
             }
+            Desaplicar(cn, tx, ids);
+            return Solicitudes(cn, tx, ids);
+        }
+
+        static void Desaplicar(IDbConnection cn, IDbTransaction tx, uint[] ids)
+        {
             cn.Execute("UPDATE PagoProveedor SET Status = @cancelado, FechaCancelacion = NOW() WHERE Status <> @cancelado AND IdSolicitud IN "
                 + "(SELECT Id FROM SolicitudNotaCredito WHERE Id IN @ids AND Status = @procesada); UPDATE SolicitudNotaCredito SET Status = @pendiente WHERE Id IN @ids AND Status = @procesada",
                 Args(new { ids }), tx);
-            return Solicitudes(cn, tx, ids);
         }
 
         /// <summary>
@@ -233,7 +238,7 @@ namespace Nyx.DataLibrary
             if (idSolicitudes?.Length > 0 && ids.Length > 0)
                 Db.InTransaction((cn, tx) =>
                 {
-                    if (desunir) DesaplicarPagosChequess(idSolicitudes, cn, tx);
+                    if (desunir) Desaplicar(cn, tx, idSolicitudes);
                     cn.Execute("DELETE FROM SolicitudCFDI WHERE IdSolicitud IN @idSolicitudes AND IdComprobante IN @ids", new { idSolicitudes, ids }, tx);
                     r = Solicitudes(cn, tx, idSolicitudes);
                     return true;
