@@ -36,22 +36,28 @@ namespace Nyx.DataLibrary
             return new CreditoRealVentas(Db.Query<CreditoRealVenta>("SELECT * FROM CreditoRealVenta WHERE " + condicion + " ORDER BY Id", Args(args), pagina, registros));
         }
 
+        /// <summary>The latest credit (by Id) that meets condicion, or null.</summary>
+        static CreditoRealVenta Ultimo(string condicion, object args)
+        {
+            return Db.First<CreditoRealVenta>("SELECT * FROM CreditoRealVenta WHERE " + condicion + " ORDER BY Id DESC", Args(args));
+        }
+
         #region Créditos
         public static CreditoRealVenta ObtenerCredito(uint id) { return Db.PorId<CreditoRealVenta>(TCredito, id); }
 
         public static CreditoRealVenta ObtenerCreditoPorFactura(string serie, uint folio)
         {
-            return Creditos("Serie = @serie AND Folio = @folio", new { serie, folio }).LastOrDefault();
+            return Ultimo("Serie = @serie AND Folio = @folio", new { serie, folio });
         }
 
         public static CreditoRealVenta ObtenerInfoCreditoPorReferencia(string referencia)
         {
-            return Creditos("Referencia = @referencia", new { referencia }).LastOrDefault();
+            return Ultimo("Referencia = @referencia", new { referencia });
         }
 
         public static CreditoRealVenta ObtenerInfoCreditoPorVenta(uint idVenta)
         {
-            return Creditos("IdVenta = @idVenta", new { idVenta }).LastOrDefault();
+            return Ultimo("IdVenta = @idVenta", new { idVenta });
         }
 
         public static CreditoRealVentas ObtenerCreditos(uint idSucursal, uint idPolitica, StatusCreditoReal status, uint pagina, uint registros)
