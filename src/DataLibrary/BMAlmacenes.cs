@@ -50,13 +50,7 @@ namespace Nyx.DataLibrary
             using (var cn = Db.Open()) return Existencia(cn, null, tabla, condicion, args);
         }
 
-        /// <summary>Each column equals the filter's value of the same name, or the value is 0 (any).</summary>
-        static string Filtro(params string[] columnas)
-        {
-            return " WHERE " + string.Join(" AND ", columnas.Select(c => "(@" + c + " = 0 OR " + c + " = @" + c + ")"));
-        }
-
-        static readonly string FiltroFisico = Filtro("Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "IdReferencia", "Status");
+        static readonly string FiltroFisico = " WHERE " + Db.Iguales("", "Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "IdReferencia", "Status");
 
         static bool EsMovimiento(TipoMovimiento movimiento)
         {
@@ -328,8 +322,8 @@ namespace Nyx.DataLibrary
 
         public static ExistenciasDisponibles ObtenerExistenciaDisponible(ExistenciaDisponible filtro, uint pagina, uint registros)
         {
-            return new ExistenciasDisponibles(Db.Query<ExistenciaDisponible>("SELECT * FROM ExistenciaDisponible"
-                + Filtro("Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "Status") + " ORDER BY Id",
+            return new ExistenciasDisponibles(Db.Query<ExistenciaDisponible>("SELECT * FROM ExistenciaDisponible WHERE "
+                + Db.Iguales("", "Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "Status") + " ORDER BY Id",
                 filtro ?? new ExistenciaDisponible(), pagina, registros));
         }
 
@@ -349,8 +343,8 @@ namespace Nyx.DataLibrary
 
         public static ExistenciasFiscales ObtenerExistenciaFiscal(ExistenciaFiscal filtro, uint pagina, uint registros)
         {
-            return new ExistenciasFiscales(Db.Query<ExistenciaFiscal>("SELECT * FROM ExistenciaFiscal"
-                + Filtro("Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "Status") + " ORDER BY Id",
+            return new ExistenciasFiscales(Db.Query<ExistenciaFiscal>("SELECT * FROM ExistenciaFiscal WHERE "
+                + Db.Iguales("", "Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "Status") + " ORDER BY Id",
                 filtro ?? new ExistenciaFiscal(), pagina, registros));
         }
 

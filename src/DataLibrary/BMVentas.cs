@@ -57,7 +57,7 @@ namespace Nyx.DataLibrary
             TipoVenta tipo, StatusVenta status, uint pagina, uint registros, string condicion = "")
         {
             var columnas = new[] { "IdCliente", "IdRazonSocial", "IdDireccion", "IdPolitica", "IdSucursal", "IdVendedor", "Facturada", "Cobrada", "Tipo", "Status" };
-            return Consultar(string.Join(" AND ", columnas.Select(c => "(@" + c + " = 0 OR v." + c + " = @" + c + ")"))
+            return Consultar(Db.Iguales("v.", columnas)
                 + " AND (@folioInicial = 0 OR v.Id >= @folioInicial) AND (@folioFinal = 0 OR v.Id <= @folioFinal) AND (@desde IS NULL OR v.FechaVenta >= @desde)"
                 + " AND (@hasta IS NULL OR v.FechaVenta < @hasta) AND (@conSaldo = 0 OR (v.Saldo > 0) = (@conSaldo = 1))" + condicion,
                 new { folioInicial, folioFinal, idCliente, idRazonSocial, idDireccion, idPolitica, desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1),

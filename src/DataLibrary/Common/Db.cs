@@ -152,6 +152,12 @@ namespace Nyx.DataLibrary.Common
             return " WHERE " + string.Join(" AND ", w);
         }
 
+        /// <summary>Each column (after alias, e.g. "v.") equals the parameter of its name, or that parameter is 0 (any): the conditions joined by AND.</summary>
+        public static string Iguales(string alias, params string[] columnas)
+        {
+            return string.Join(" AND ", columnas.Select(c => "(@" + c + " = 0 OR " + alias + c + " = @" + c + ")"));
+        }
+
         /// <summary>The end of a date range as an exclusive bound: the next day (MinValue stays: no bound).</summary>
         public static DateTime Hasta(DateTime fecha)
         {
