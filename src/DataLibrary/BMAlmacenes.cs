@@ -50,13 +50,7 @@ namespace Nyx.DataLibrary
             using (var cn = Db.Open()) return Existencia(cn, null, tabla, condicion, args);
         }
 
-        /// <summary>Each column equals the filter's value of the same name, or the value is 0 (any).</summary>
-        static string Filtro(params string[] columnas)
-        {
-            return " WHERE " + string.Join(" AND ", columnas.Select(c => "(@" + c + " = 0 OR " + c + " = @" + c + ")"));
-        }
-
-        static readonly string FiltroFisico = Filtro("Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "IdReferencia", "Status");
+        static readonly string FiltroFisico = " WHERE " + Db.Iguales("", "Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "IdReferencia", "Status");
 
         static bool EsMovimiento(TipoMovimiento movimiento)
         {
@@ -159,7 +153,7 @@ namespace Nyx.DataLibrary
         #region Kardex fisico
         public static ExistenciaFisica ObtenerExistenciaFisicaPorId(uint id)
         {
-            return Db.First<ExistenciaFisica>("SELECT * FROM ExistenciaFisica WHERE Id = @id", new { id });
+            return Db.PorId<ExistenciaFisica>("ExistenciaFisica", id);
         }
 
         public static SeriesArticulos ObtenerSeriesArticulos(uint idExistenciaFisica)
@@ -171,8 +165,8 @@ namespace Nyx.DataLibrary
         static ExistenciasFisicas Movimientos(ExistenciaFisica filtro, DateTime fechaInicial, DateTime fechaFinal, uint pagina, uint registros, string condicion)
         {
             var p = new DynamicParameters(filtro ?? new ExistenciaFisica());
-            p.Add("desde", fechaInicial == DateTime.MinValue ? (DateTime?)null : fechaInicial.Date);
-            p.Add("hasta", fechaFinal == DateTime.MinValue ? (DateTime?)null : fechaFinal.Date.AddDays(1));
+            p.Add("desde", Db.Dia(fechaInicial));
+            p.Add("hasta", Db.Dia(fechaFinal, 1));
             return new ExistenciasFisicas(Db.Query<ExistenciaFisica>("SELECT * FROM ExistenciaFisica" + FiltroFisico
                 + " AND (@desde IS NULL OR Creado >= @desde) AND (@hasta IS NULL OR Creado < @hasta)" + condicion + " ORDER BY Id", p, pagina, registros));
         }
@@ -217,11 +211,6 @@ namespace Nyx.DataLibrary
                 new { id, autorizado = StatusMovimientoFisico.Autorizado, pendiente = StatusMovimientoFisico.Pendiente }) > 0;
         }
 
-        static ExistenciaFisica Bloquear(IDbConnection cn, IDbTransaction tx, uint id)
-        {
-            return cn.QueryFirstOrDefault<ExistenciaFisica>("SELECT * FROM ExistenciaFisica WHERE Id = @id FOR UPDATE", new { id }, tx);
-        }
-
         static uint Existencia(IDbConnection cn, IDbTransaction tx, ExistenciaFisica e)
         {
             return Existencia(cn, tx, Fisica, PorArticulo, new { idSucursal = e.IdSucursal, idArticulo = e.IdArticulo });
@@ -233,7 +222,7 @@ namespace Nyx.DataLibrary
         /// </summary>
         static bool Aplicar(IDbConnection cn, IDbTransaction tx, uint id, IEnumerable<SerieArticulo> series)
         {
-            var e = Bloquear(cn, tx, id);
+            var e = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
             if (e == null || !Abierto(e)) return false;
             long anterior = Existencia(cn, tx, e);
             var posterior = e.Movimiento == TipoMovimiento.Entrada ? anterior + e.Cantidad : anterior - e.Cantidad;
@@ -279,7 +268,7 @@ namespace Nyx.DataLibrary
         {
             Db.InTransaction((cn, tx) =>
             {
-                var e = Bloquear(cn, tx, id);
+                var e = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
                 return e != null && e.Status == StatusMovimientoFisico.Aplicado && Deshacer(cn, tx, e);
             });
             return ObtenerExistenciaFisicaPorId(id);
@@ -294,7 +283,7 @@ namespace Nyx.DataLibrary
             ExistenciaFisica parte = null;
             var ok = Db.InTransaction((cn, tx) =>
             {
-                parte = Bloquear(cn, tx, id);
+                parte = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
                 if (parte == null || !Abierto(parte) || cantidad == 0 || cantidad >= parte.Cantidad) return false;
                 cn.Execute("UPDATE ExistenciaFisica SET Cantidad = Cantidad - @cantidad WHERE Id = @id", new { cantidad, id }, tx);
                 parte.Id = 0;
@@ -310,7 +299,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var e = Bloquear(cn, tx, id);
+                var e = Db.Bloquear<ExistenciaFisica>(cn, tx, "ExistenciaFisica", id);
                 if (e == null || e.Status == StatusMovimientoFisico.Cancelado) return false;
                 if (e.Status == StatusMovimientoFisico.Aplicado && (revertir != Logical.Si || !Deshacer(cn, tx, e))) return false;
                 return cn.Execute("UPDATE ExistenciaFisica SET Status = @cancelado, Observaciones = @observaciones WHERE Id = @id",
@@ -328,13 +317,13 @@ namespace Nyx.DataLibrary
         #region Kardex disponible y fiscal
         public static ExistenciaDisponible ObtenerExistenciaDisponiblePorId(uint id)
         {
-            return Db.First<ExistenciaDisponible>("SELECT * FROM ExistenciaDisponible WHERE Id = @id", new { id });
+            return Db.PorId<ExistenciaDisponible>("ExistenciaDisponible", id);
         }
 
         public static ExistenciasDisponibles ObtenerExistenciaDisponible(ExistenciaDisponible filtro, uint pagina, uint registros)
         {
-            return new ExistenciasDisponibles(Db.Query<ExistenciaDisponible>("SELECT * FROM ExistenciaDisponible"
-                + Filtro("Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "Status") + " ORDER BY Id",
+            return new ExistenciasDisponibles(Db.Query<ExistenciaDisponible>("SELECT * FROM ExistenciaDisponible WHERE "
+                + Db.Iguales("", "Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "IdSucursal", "Status") + " ORDER BY Id",
                 filtro ?? new ExistenciaDisponible(), pagina, registros));
         }
 
@@ -349,13 +338,13 @@ namespace Nyx.DataLibrary
 
         public static ExistenciaFiscal ObtenerExistenciaFiscalPorId(uint id)
         {
-            return Db.First<ExistenciaFiscal>("SELECT * FROM ExistenciaFiscal WHERE Id = @id", new { id });
+            return Db.PorId<ExistenciaFiscal>("ExistenciaFiscal", id);
         }
 
         public static ExistenciasFiscales ObtenerExistenciaFiscal(ExistenciaFiscal filtro, uint pagina, uint registros)
         {
-            return new ExistenciasFiscales(Db.Query<ExistenciaFiscal>("SELECT * FROM ExistenciaFiscal"
-                + Filtro("Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "Status") + " ORDER BY Id",
+            return new ExistenciasFiscales(Db.Query<ExistenciaFiscal>("SELECT * FROM ExistenciaFiscal WHERE "
+                + Db.Iguales("", "Origen", "IdOrigen", "Movimiento", "Motivo", "IdArticulo", "Status") + " ORDER BY Id",
                 filtro ?? new ExistenciaFiscal(), pagina, registros));
         }
 
@@ -373,24 +362,7 @@ namespace Nyx.DataLibrary
         /// <summary>The query as table nombre of a DataSet, page pagina of registros rows (every row when either is 0).</summary>
         static DataSet Tabla(string nombre, string sql, object args, int pagina, int registros)
         {
-            var p = Args(args);
-            if (pagina > 0 && registros > 0)
-            {
-                sql += " LIMIT @pRegistros OFFSET @pDesde";
-                p.Add("pRegistros", registros);
-                p.Add("pDesde", (pagina - 1) * registros);
-            }
-            var ds = new DataSet();
-            var tabla = ds.Tables.Add(nombre);
-            using (var cn = Db.Open())
-            using (var r = cn.ExecuteReader(sql, p))
-            {
-                // Row by row: DataTable.Load would merge the rows that share an article's key.
-                for (var i = 0; i < r.FieldCount; i++) tabla.Columns.Add(r.GetName(i), r.GetFieldType(i));
-                var valores = new object[r.FieldCount];
-                while (r.Read()) { r.GetValues(valores); tabla.Rows.Add(valores); }
-            }
-            return ds;
+            return Db.Tabla(nombre, sql, Args(args), Pagina(pagina), Pagina(registros));
         }
 
         /// <summary>Available stock (above 0) of the active articles of a line (0: any) whose model or description has the text.</summary>

@@ -14,25 +14,6 @@ namespace Nyx.DataLibrary
     /// </summary>
     public static partial class BMArticulos
     {
-        static bool Existe(string tabla, uint id)
-        {
-            return Db.First<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }) > 0;
-        }
-
-        /// <summary>Links two records in the table named after both (e.g. LineaCaracteristica); true when both exist.</summary>
-        static bool Vincular(string tabla1, uint id1, string tabla2, uint id2)
-        {
-            var args = new { id1, id2 };
-            Db.Execute("INSERT IGNORE INTO " + tabla1 + tabla2 + " (Id" + tabla1 + ", Id" + tabla2 + ") SELECT x.Id, y.Id FROM "
-                + tabla1 + " x JOIN " + tabla2 + " y ON y.Id = @id2 WHERE x.Id = @id1", args);
-            return Db.First<int>("SELECT COUNT(*) FROM " + tabla1 + tabla2 + " WHERE Id" + tabla1 + " = @id1 AND Id" + tabla2 + " = @id2", args) > 0;
-        }
-
-        static bool Desvincular(string tabla1, uint id1, string tabla2, uint id2)
-        {
-            return Db.Execute("DELETE FROM " + tabla1 + tabla2 + " WHERE Id" + tabla1 + " = @id1 AND Id" + tabla2 + " = @id2", new { id1, id2 }) > 0;
-        }
-
         static Caracteristicas CaracteristicasDe(string tabla, uint id)
         {
             return new Caracteristicas(Db.Query<Caracteristica>("SELECT c.* FROM Caracteristica c JOIN " + tabla + "Caracteristica x ON x.IdCaracteristica = c.Id WHERE x.Id"
@@ -42,7 +23,7 @@ namespace Nyx.DataLibrary
         #region Marcas
         public static Marca ObtenerMarca(uint id)
         {
-            return Db.First<Marca>("SELECT * FROM Marca WHERE Id = @id", new { id });
+            return Db.PorId<Marca>("Marca", id);
         }
 
         public static Marcas ObtenerMarcas(Status status, uint pagina, uint registros)
@@ -71,7 +52,7 @@ namespace Nyx.DataLibrary
         /// <summary>The line with its characteristics.</summary>
         public static Linea ObtenerLinea(uint id)
         {
-            var linea = Db.First<Linea>("SELECT * FROM Linea WHERE Id = @id", new { id });
+            var linea = Db.PorId<Linea>("Linea", id);
             if (linea != null) linea.Caracteristicas = CaracteristicasDe("Linea", id);
             return linea;
         }
@@ -79,9 +60,7 @@ namespace Nyx.DataLibrary
         /// <summary>Lines whose name contains filtro.Nombre, with filtro.Status (empty / Todos: any).</summary>
         public static Lineas ObtenerLineas(Linea filtro, uint pagina, uint registros)
         {
-            var nombre = filtro?.Nombre ?? "";
-            return new Lineas(Db.Query<Linea>("SELECT * FROM Linea WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
-                new { nombre, like = "%" + nombre + "%", status = filtro?.Status ?? Status.Todos }, pagina, registros));
+            return new Lineas(Db.PorNombre<Linea>("Linea", filtro?.Nombre ?? "", filtro?.Status ?? Status.Todos, "Nombre", pagina, registros));
         }
 
         public static bool GuardarLinea(ref Linea registro)
@@ -102,12 +81,12 @@ namespace Nyx.DataLibrary
 
         public static bool AgregarCaracteristicaPorLinea(uint idLinea, uint idCaracteristica)
         {
-            return Vincular("Linea", idLinea, "Caracteristica", idCaracteristica);
+            return Db.Vincular("Linea", idLinea, "Caracteristica", idCaracteristica);
         }
 
         public static bool RemoverCaracteristicaPorLinea(uint idLinea, uint idCaracteristica)
         {
-            return Desvincular("Linea", idLinea, "Caracteristica", idCaracteristica);
+            return Db.Desvincular("Linea", idLinea, "Caracteristica", idCaracteristica);
         }
         #endregion
 
@@ -115,7 +94,7 @@ namespace Nyx.DataLibrary
         /// <summary>The extension with its characteristics.</summary>
         public static Extension ObtenerExtension(uint id)
         {
-            var extension = Db.First<Extension>("SELECT * FROM Extension WHERE Id = @id", new { id });
+            var extension = Db.PorId<Extension>("Extension", id);
             if (extension != null) extension.Caracteristicas = CaracteristicasDe("Extension", id);
             return extension;
         }
@@ -123,9 +102,7 @@ namespace Nyx.DataLibrary
         /// <summary>Extensions whose name contains filtro.Nombre, with filtro.Status (empty / Todos: any).</summary>
         public static Extensiones ObtenerExtensiones(Extension filtro, uint pagina, uint registros)
         {
-            var nombre = filtro?.Nombre ?? "";
-            return new Extensiones(Db.Query<Extension>("SELECT * FROM Extension WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
-                new { nombre, like = "%" + nombre + "%", status = filtro?.Status ?? Status.Todos }, pagina, registros));
+            return new Extensiones(Db.PorNombre<Extension>("Extension", filtro?.Nombre ?? "", filtro?.Status ?? Status.Todos, "Nombre", pagina, registros));
         }
 
         public static bool GuardarExtension(ref Extension registro)
@@ -146,19 +123,19 @@ namespace Nyx.DataLibrary
 
         public static bool AgregarCaracteristicaPorExtension(uint idExtension, uint idCaracteristica)
         {
-            return Vincular("Extension", idExtension, "Caracteristica", idCaracteristica);
+            return Db.Vincular("Extension", idExtension, "Caracteristica", idCaracteristica);
         }
 
         public static bool RemoverCaracteristicaPorExtension(uint idExtension, uint idCaracteristica)
         {
-            return Desvincular("Extension", idExtension, "Caracteristica", idCaracteristica);
+            return Db.Desvincular("Extension", idExtension, "Caracteristica", idCaracteristica);
         }
         #endregion
 
         #region Caracteristicas
         public static Caracteristica ObtenerCaracteristica(uint id)
         {
-            return Db.First<Caracteristica>("SELECT * FROM Caracteristica WHERE Id = @id", new { id });
+            return Db.PorId<Caracteristica>("Caracteristica", id);
         }
 
         public static Caracteristicas ObtenerCaracteristicas(Status status, uint pagina, uint registros)
@@ -169,9 +146,7 @@ namespace Nyx.DataLibrary
         /// <summary>Characteristics whose name contains nombre (empty: any).</summary>
         public static Caracteristicas BuscarCaracteristicas(string nombre, Status status, uint pagina, uint registros)
         {
-            nombre = nombre ?? "";
-            return new Caracteristicas(Db.Query<Caracteristica>("SELECT * FROM Caracteristica WHERE (@nombre = '' OR Nombre LIKE @like) AND (@status = 0 OR Status = @status) ORDER BY Nombre",
-                new { nombre, like = "%" + nombre + "%", status }, pagina, registros));
+            return new Caracteristicas(Db.PorNombre<Caracteristica>("Caracteristica", nombre ?? "", status, "Nombre", pagina, registros));
         }
 
         public static bool GuardarCaracteristica(ref Caracteristica registro)
@@ -203,7 +178,7 @@ namespace Nyx.DataLibrary
         /// <summary>The article with its characteristics and their values.</summary>
         public static Articulo ObtenerArticulo(uint id)
         {
-            var articulo = Db.First<Articulo>("SELECT * FROM Articulo WHERE Id = @id", new { id });
+            var articulo = Db.PorId<Articulo>("Articulo", id);
             if (articulo != null) articulo.Caracteristicas = ObtenerCaracteristicasPorArticulo(id, Status.Todos, 0, 0);
             return articulo;
         }
@@ -276,7 +251,7 @@ namespace Nyx.DataLibrary
         public static Caracteristica AgregarCaracteristicaPorArticulo(uint idArticulo, uint idCaracteristica, string valor)
         {
             var caracteristica = ObtenerCaracteristica(idCaracteristica);
-            if (caracteristica == null || !Existe("Articulo", idArticulo)) return null;
+            if (caracteristica == null || !Db.Existe("Articulo", idArticulo)) return null;
             Db.Execute("INSERT INTO ArticuloCaracteristica (IdArticulo, IdCaracteristica, Valor) VALUES (@idArticulo, @idCaracteristica, @valor) "
                 + "ON DUPLICATE KEY UPDATE Valor = @valor", new { idArticulo, idCaracteristica, valor });
             caracteristica.Valor = valor;
@@ -285,7 +260,7 @@ namespace Nyx.DataLibrary
 
         public static bool RemoverCaracteristicaPorArticulo(uint idArticulo, uint idCaracteristica)
         {
-            return Desvincular("Articulo", idArticulo, "Caracteristica", idCaracteristica);
+            return Db.Desvincular("Articulo", idArticulo, "Caracteristica", idCaracteristica);
         }
 
         /// <summary>The article's cost; 0 for an unknown article.</summary>
@@ -320,12 +295,12 @@ namespace Nyx.DataLibrary
         /// <summary>The branch carries the article from now on; false when either is unknown.</summary>
         public static bool AsociarArticuloConSucursal(uint idArticulo, uint idSucursal)
         {
-            return Vincular("Articulo", idArticulo, "Sucursal", idSucursal);
+            return Db.Vincular("Articulo", idArticulo, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalPorArticulo(uint idArticulo, uint idSucursal)
         {
-            return Desvincular("Articulo", idArticulo, "Sucursal", idSucursal);
+            return Db.Desvincular("Articulo", idArticulo, "Sucursal", idSucursal);
         }
 
         /// <summary>No branch carries the article any more.</summary>
@@ -339,7 +314,7 @@ namespace Nyx.DataLibrary
         #region Precios
         public static Precio ObtenerPrecio(uint id)
         {
-            return Db.First<Precio>("SELECT * FROM Precio WHERE Id = @id", new { id });
+            return Db.PorId<Precio>("Precio", id);
         }
 
         /// <summary>Price types of tipo and status (Todos: any).</summary>
@@ -375,17 +350,22 @@ namespace Nyx.DataLibrary
         /// <summary>The article's amounts in region idRegion (0: any), of price types of tipo, with status (Todos: any).</summary>
         public static ArticuloPrecios ObtenerPreciosPorArticulo(uint idArticulo, uint idRegion, TipoPrecio tipo, Status status)
         {
-            return new ArticuloPrecios(Db.Query<ArticuloPrecio>("SELECT ap.* FROM ArticuloPrecio ap JOIN Precio p ON p.Id = ap.IdPrecio WHERE ap.IdArticulo = @idArticulo "
+            return new ArticuloPrecios(Precios(new[] { idArticulo }, idRegion, tipo, status));
+        }
+
+        static List<ArticuloPrecio> Precios(uint[] ids, uint idRegion, TipoPrecio tipo, Status status)
+        {
+            return Db.Query<ArticuloPrecio>("SELECT ap.* FROM ArticuloPrecio ap JOIN Precio p ON p.Id = ap.IdPrecio WHERE ap.IdArticulo IN @ids "
                 + "AND (@idRegion = 0 OR ap.IdRegion = @idRegion) AND (@tipo = 0 OR p.Tipo = @tipo) AND (@status = 0 OR ap.Status = @status) ORDER BY ap.IdRegion, p.Nombre",
-                new { idArticulo, idRegion, tipo, status }));
+                new { ids, idRegion, tipo, status });
         }
 
         /// <summary>Articles whose description or model contains articulo, each with its amounts in idRegion (0: any); status filters both.</summary>
         public static Articulos ObtenerPrecios(string articulo, uint idRegion, Status status, uint pagina, uint registros)
         {
             var articulos = BuscarArticulos(0, new Articulo { Status = status }, articulo, pagina, registros);
-            foreach (var a in articulos)
-                a.Importes = ObtenerPreciosPorArticulo(a.Id, idRegion, TipoPrecio.Todos, status);
+            var importes = Precios(articulos.Select(a => a.Id).ToArray(), idRegion, TipoPrecio.Todos, status).ToLookup(p => p.IdArticulo);
+            foreach (var a in articulos) a.Importes = new ArticuloPrecios(importes[a.Id]);
             return articulos;
         }
         #endregion
@@ -393,7 +373,7 @@ namespace Nyx.DataLibrary
         #region Cambios de precio
         public static CambioPrecio ObtenerCambioPrecio(uint id)
         {
-            return Db.First<CambioPrecio>("SELECT * FROM CambioPrecio WHERE Id = @id", new { id });
+            return Db.PorId<CambioPrecio>("CambioPrecio", id);
         }
 
         /// <summary>The article's price changes in region idRegion (0: any) with status (Todos: any), newest first.</summary>
@@ -432,7 +412,7 @@ namespace Nyx.DataLibrary
         /// <summary>A pending change writes its amount to the article's active price (a new one when it has none) and is applied.</summary>
         static void AplicarCambioPrecio(uint id, IDbConnection cn, IDbTransaction tx)
         {
-            var cambio = cn.QueryFirstOrDefault<CambioPrecio>("SELECT * FROM CambioPrecio WHERE Id = @id FOR UPDATE", new { id }, tx);
+            var cambio = Db.Bloquear<CambioPrecio>(cn, tx, "CambioPrecio", id);
             if (cambio == null || cambio.Status != StatusCambioPrecio.Pendiente) return;
             var args = new { cambio.IdArticulo, cambio.IdRegion, cambio.IdPrecio, cambio.Importe, Status.Activo };
             if (cn.Execute("UPDATE ArticuloPrecio SET Importe = @Importe WHERE IdArticulo = @IdArticulo AND IdRegion = @IdRegion AND IdPrecio = @IdPrecio AND Status = @Activo", args, tx) == 0)
@@ -484,7 +464,7 @@ namespace Nyx.DataLibrary
         #region Fletes
         public static Flete ObtenerFlete(uint id)
         {
-            return Db.First<Flete>("SELECT * FROM Flete WHERE Id = @id", new { id });
+            return Db.PorId<Flete>("Flete", id);
         }
 
         /// <summary>The active freight rate from branch idOrigen to branch idDestino.</summary>
@@ -532,12 +512,12 @@ namespace Nyx.DataLibrary
         /// <summary>The article's web-store data; null when none was saved.</summary>
         public static ArticuloWeb ObtenerParaWeb(uint id)
         {
-            return Db.First<ArticuloWeb>("SELECT * FROM ArticuloWeb WHERE Id = @id", new { id });
+            return Db.PorId<ArticuloWeb>("ArticuloWeb", id);
         }
 
         public static bool GuardarParaWeb(ArticuloWeb registro)
         {
-            if (registro == null || !Existe("Articulo", registro.Id)) return false;
+            if (registro == null || !Db.Existe("Articulo", registro.Id)) return false;
             Db.Execute("INSERT INTO ArticuloWeb (Id, Descripcion, Resumen) VALUES (@Id, @Descripcion, @Resumen) "
                 + "ON DUPLICATE KEY UPDATE Descripcion = @Descripcion, Resumen = @Resumen", registro);
             return true;

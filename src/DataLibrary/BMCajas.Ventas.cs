@@ -10,7 +10,7 @@ namespace Nyx.DataLibrary
     {
         public static Pago ObtenerPago(uint id)
         {
-            return Db.First<Pago>("SELECT * FROM Pago WHERE Id = @id", new { id });
+            return Db.PorId<Pago>("Pago", id);
         }
 
         public static Pagos ObtenerPagosPorVenta(uint idVenta)
@@ -31,7 +31,7 @@ namespace Nyx.DataLibrary
                 + "AND (@idVenta = 0 OR IdVenta = @idVenta) AND (@idRazonSocial = 0 OR IdRazonSocial = @idRazonSocial) AND (@idDireccion = 0 OR IdDireccion = @idDireccion) "
                 + "AND (@serie IN ('', '0') OR Serie = @serie) AND (@folio = 0 OR Folio = @folio) AND (@desde IS NULL OR Fecha >= @desde) AND (@hasta IS NULL OR Fecha < @hasta) "
                 + "AND (@origen = 0 OR Origen = @origen) AND (@status = 0 OR Status = @status) ORDER BY Id", new { tipo, idMovimiento, idVenta, idRazonSocial, idDireccion,
-                    serie = serie ?? "", folio, origen, status, desde = BMVentas.Dia(fechaInicial), hasta = BMVentas.Dia(fechaFinal, 1) }, pagina, registros));
+                    serie = serie ?? "", folio, origen, status, desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1) }, pagina, registros));
         }
 
         public static CesionCliente ObtenerCreditosrealPorVenta(uint idVenta, StatusPagoCredito status)
@@ -44,7 +44,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var c = cn.QueryFirstOrDefault<CesionCliente>("SELECT * FROM CesionCliente WHERE Id = @idCredito FOR UPDATE", new { idCredito }, tx);
+                var c = Db.Bloquear<CesionCliente>(cn, tx, "CesionCliente", idCredito);
                 if (c?.Status != StatusPagoCredito.Vigente || importe <= 0 || importe > c.Saldo) return false;
                 cn.Execute("UPDATE CesionCliente SET Saldo = Saldo - @importe WHERE Id = @idCredito", new { importe, idCredito }, tx);
                 return Db.Save(new Pago { IdVenta = c.IdVenta, IdMovimiento = idMovimiento, Tipo = TipoPago.CREDITOREAL, Importe = importe, FechaPago = DateTime.Now,

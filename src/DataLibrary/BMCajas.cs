@@ -15,11 +15,6 @@ namespace Nyx.DataLibrary
     /// </summary>
     public static partial class BMCajas
     {
-        static T Uno<T>(string tabla, uint id)
-        {
-            return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
-        }
-
         /// <summary>The args with the states the queries name.</summary>
         static DynamicParameters Args(object args = null)
         {
@@ -44,7 +39,7 @@ namespace Nyx.DataLibrary
         #region Catálogos
         public static MetodoPago ObtenerMetodoPago(uint id)
         {
-            return Uno<MetodoPago>("MetodoPago", id);
+            return Db.PorId<MetodoPago>("MetodoPago", id);
         }
 
         /// <summary>The methods offered for the credit form: its own and those of every form.</summary>
@@ -72,7 +67,7 @@ namespace Nyx.DataLibrary
 
         public static Banco ObtenerBanco(uint id)
         {
-            return Uno<Banco>("Banco", id);
+            return Db.PorId<Banco>("Banco", id);
         }
 
         public static Bancos ObtenerBancos(Status status, uint pagina, uint registros)
@@ -97,7 +92,7 @@ namespace Nyx.DataLibrary
 
         public static Caja ObtenerCaja(uint id)
         {
-            return Uno<Caja>("Caja", id);
+            return Db.PorId<Caja>("Caja", id);
         }
 
         public static Cajas ObtenerCajas(uint idSucursal, string serie, Status status, uint pagina, uint registros)
@@ -125,7 +120,7 @@ namespace Nyx.DataLibrary
 
         public static PolizaSeguro ObtenerPolizaSeguro(uint id)
         {
-            return Uno<PolizaSeguro>("PolizaSeguro", id);
+            return Db.PorId<PolizaSeguro>("PolizaSeguro", id);
         }
 
         public static PolizaSeguro ObtenerPolizaSeguroPorVenta(uint idVenta)
@@ -175,16 +170,17 @@ namespace Nyx.DataLibrary
         {
             const string actual = "SELECT * FROM MovimientoCaja WHERE IdSucursal = @idSucursal AND IdEmpleado = @idEmpleado AND Status = @abierta ORDER BY Id DESC";
             var args = Args(new { idSucursal, idEmpleado = BMPersonal.ObtenerIdEmpleadoEnSesion() });
-            if (Db.First<MovimientoCaja>(actual, args) == null)
-                Db.Execute("INSERT INTO MovimientoCaja (IdCaja, IdSucursal, IdEmpleado, FechaApertura, Status) SELECT c.Id, c.IdSucursal, @idEmpleado, NOW(), @abierta FROM Caja c "
-                    + "WHERE c.IdSucursal = @idSucursal AND c.Status = @Activo AND @idEmpleado > 0 AND NOT EXISTS (SELECT 1 FROM MovimientoCaja m WHERE m.IdCaja = c.Id "
-                    + "AND m.Status = @abierta) ORDER BY c.Id LIMIT 1", args);
+            var sesion = Db.First<MovimientoCaja>(actual, args);
+            if (sesion != null) return sesion;
+            Db.Execute("INSERT INTO MovimientoCaja (IdCaja, IdSucursal, IdEmpleado, FechaApertura, Status) SELECT c.Id, c.IdSucursal, @idEmpleado, NOW(), @abierta FROM Caja c "
+                + "WHERE c.IdSucursal = @idSucursal AND c.Status = @Activo AND @idEmpleado > 0 AND NOT EXISTS (SELECT 1 FROM MovimientoCaja m WHERE m.IdCaja = c.Id "
+                + "AND m.Status = @abierta) ORDER BY c.Id LIMIT 1", args);
             return Db.First<MovimientoCaja>(actual, args);
         }
 
         public static MovimientoCaja ObtenerMovimiento(uint id)
         {
-            return Uno<MovimientoCaja>("MovimientoCaja", id);
+            return Db.PorId<MovimientoCaja>("MovimientoCaja", id);
         }
 
         public static MovimientosCaja ObtenerMovimientos(DateTime fechaInicial, DateTime fechaFinal, uint idCaja, uint idSucursal, StatusCaja status, uint pagina, uint registros)
@@ -238,11 +234,6 @@ namespace Nyx.DataLibrary
             return new Pagos(Db.Query<Pago>("SELECT * FROM Pago WHERE IdComprobante = @idComprobante AND Tipo = @comision ORDER BY Id", Args(new { idComprobante })));
         }
 
-        static Pago Bloquear(IDbConnection cn, IDbTransaction tx, uint id)
-        {
-            return cn.QueryFirstOrDefault<Pago>("SELECT * FROM Pago WHERE Id = @id FOR UPDATE", new { id }, tx);
-        }
-
         /// <summary>Marks the sale collected when its settled payments cover it, not collected otherwise.</summary>
         static bool Cobrada(IDbConnection cn, IDbTransaction tx, uint idVenta)
         {
@@ -293,21 +284,15 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var v = cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @idVenta FOR UPDATE", new { idVenta }, tx);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", idVenta);
                 if (v == null || (v.Status != StatusVenta.PorEntregar && v.Status != StatusVenta.Entregada)) return false;
                 var args = Args(new { idVenta });
                 if (cn.ExecuteScalar<int>("SELECT COUNT(*) FROM Pago WHERE IdVenta = @idVenta AND Status = @espera", args, tx) > 0) return true;
                 var saldo = v.Importe - cn.ExecuteScalar<decimal>("SELECT COALESCE(SUM(Importe), 0) FROM Pago WHERE IdVenta = @idVenta AND Status = @pagado", args, tx);
-                var politica = BMPoliticas.ObtenerPoliticaCredito(v.IdPolitica);
-                var n = Math.Max(1, BMPoliticas.ObtenerPlazo(politica?.IdPlazo ?? 0)?.Pagos ?? 1);
-                var dias = BMPoliticas.ObtenerPeriodo(politica?.IdPeriodo ?? 0)?.Dias ?? 0;
-                var parte = Math.Round(saldo / n, 2);
-                for (var i = 0; i < n && saldo > 0; i++)
-                {
-                    var fecha = v.FechaVenta.Date.AddDays(dias * i);
-                    Db.Save(new Pago { IdVenta = idVenta, IdCliente = v.IdCliente, Tipo = TipoPago.ABONO_CUENTA, Importe = i < n - 1 ? parte : saldo - parte * (n - 1),
-                        FechaPago = fecha, FechaProgramada = fecha, Status = StatusPago.EnEspera, ModificadoPor = BMPersonal.ObtenerIdEmpleadoEnSesion() }, "Pago", cn, tx);
-                }
+                if (saldo > 0)
+                    foreach (var (fecha, importe) in BMPoliticas.Calendario(v.IdPolitica, saldo, v.FechaVenta.Date, 0))
+                        Db.Save(new Pago { IdVenta = idVenta, IdCliente = v.IdCliente, Tipo = TipoPago.ABONO_CUENTA, Importe = importe, FechaPago = fecha, FechaProgramada = fecha,
+                            Status = StatusPago.EnEspera, ModificadoPor = BMPersonal.ObtenerIdEmpleadoEnSesion() }, "Pago", cn, tx);
                 return true;
             }) ? ObtenerPagosPorVenta(idVenta) : null;
         }
@@ -316,23 +301,26 @@ namespace Nyx.DataLibrary
         public static Pago AplicarPago(uint idMovimiento, uint idPago, uint idMetodoPago, uint idSaldoFavor, decimal importe, Cheque cheque)
         {
             Pago p = null;
-            return Db.InTransaction((cn, tx) =>
-            {
-                if (!Liquidar(cn, tx, p = Bloquear(cn, tx, idPago), idMovimiento, idMetodoPago, cheque?.IdBanco ?? 0, idSaldoFavor, importe)) return false;
-                if (string.IsNullOrEmpty(cheque?.Folio)) return true;
-                cheque.Id = 0;
-                cheque.IdPago = idPago;
-                cheque.Importe = importe;
-                cheque.Fecha = cheque.Fecha == DateTime.MinValue ? DateTime.Now : cheque.Fecha;
-                return Db.Save(cheque, "Cheque", cn, tx);
-            }) ? p : null;
+            return Db.InTransaction((cn, tx) => Liquidar(cn, tx, p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago), idMovimiento, idMetodoPago, cheque?.IdBanco ?? 0, idSaldoFavor,
+                importe) && GuardarCheque(cn, tx, cheque, idPago, importe)) ? p : null;
+        }
+
+        /// <summary>Keeps the cheque, when it has a folio, as what paid importe of payment idPago.</summary>
+        static bool GuardarCheque(IDbConnection cn, IDbTransaction tx, Cheque cheque, uint idPago, decimal importe)
+        {
+            if (string.IsNullOrEmpty(cheque?.Folio)) return true;
+            cheque.Id = 0;
+            cheque.IdPago = idPago;
+            cheque.Importe = importe;
+            cheque.Fecha = cheque.Fecha == DateTime.MinValue ? DateTime.Now : cheque.Fecha;
+            return Db.Save(cheque, "Cheque", cn, tx);
         }
 
         /// <summary>Unapplies a payment settled in the session, while the session is open.</summary>
         public static Pago DesaplicarPago(uint idPago, uint idMovimiento)
         {
             Pago p = null;
-            return Db.InTransaction((cn, tx) => (p = Bloquear(cn, tx, idPago))?.Status == StatusPago.Pagado && p.IdMovimiento == idMovimiento
+            return Db.InTransaction((cn, tx) => (p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago))?.Status == StatusPago.Pagado && p.IdMovimiento == idMovimiento
                 && Abierta(cn, tx, idMovimiento) && Desaplicar(cn, tx, p)) ? p : null;
         }
 
@@ -356,7 +344,7 @@ namespace Nyx.DataLibrary
         public static Pagos Intercambiar(uint idPagoOrigen, uint idPagoDestino)
         {
             Pago o = null, d = null;
-            return Db.InTransaction((cn, tx) => (o = Bloquear(cn, tx, idPagoOrigen)) != null && (d = Bloquear(cn, tx, idPagoDestino)) != null && o.Id != d.Id
+            return Db.InTransaction((cn, tx) => (o = Db.Bloquear<Pago>(cn, tx, "Pago", idPagoOrigen)) != null && (d = Db.Bloquear<Pago>(cn, tx, "Pago", idPagoDestino)) != null && o.Id != d.Id
                 && o.IdVenta == d.IdVenta && o.Status != StatusPago.Cancelado && d.Status != StatusPago.Cancelado
                 && cn.Execute("UPDATE Pago SET FechaProgramada = @fecha WHERE Id = @Id", new[] { new { o.Id, fecha = d.FechaProgramada }, new { d.Id, fecha = o.FechaProgramada } }, tx) == 2)
                 ? ObtenerPagosPorVenta(o.IdVenta) : null;
@@ -366,14 +354,14 @@ namespace Nyx.DataLibrary
         public static Pago CobrarAlEntregar(uint idMovimiento, uint idPago, uint idMetodoPago, decimal importe)
         {
             Pago p = null;
-            return Db.InTransaction((cn, tx) => Liquidar(cn, tx, p = Bloquear(cn, tx, idPago), idMovimiento, idMetodoPago, 0, 0, importe)) ? p : null;
+            return Db.InTransaction((cn, tx) => Liquidar(cn, tx, p = Db.Bloquear<Pago>(cn, tx, "Pago", idPago), idMovimiento, idMetodoPago, 0, 0, importe)) ? p : null;
         }
 
         public static Pago CancelarPago(uint id, string observaciones)
         {
             Db.InTransaction((cn, tx) =>
             {
-                var p = Bloquear(cn, tx, id);
+                var p = Db.Bloquear<Pago>(cn, tx, "Pago", id);
                 if (p == null || p.Status == StatusPago.Cancelado || (p.Status == StatusPago.Pagado && !Desaplicar(cn, tx, p))) return false;
                 return cn.Execute("UPDATE Pago SET Status = @pCancelado, Observaciones = @observaciones WHERE Id = @id", Args(new { id, observaciones }), tx) > 0
                     && Cobrada(cn, tx, p.IdVenta);
@@ -386,7 +374,7 @@ namespace Nyx.DataLibrary
         {
             return pago != null && Db.InTransaction((cn, tx) =>
             {
-                var v = cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @IdVenta FOR UPDATE", pago, tx);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", pago.IdVenta);
                 if (v?.Status != StatusVenta.Apartado || pago.Importe > v.Importe - cn.ExecuteScalar<decimal>("SELECT COALESCE(SUM(Importe), 0) FROM Pago WHERE IdVenta = @IdVenta "
                     + "AND Status = @pagado", Args(new { pago.IdVenta }), tx)) return false;
                 pago.Id = 0;
@@ -450,7 +438,7 @@ namespace Nyx.DataLibrary
         #region Saldos a favor
         public static SaldoAFavor ObtenerSaldoAFavor(uint id)
         {
-            return Uno<SaldoAFavor>("SaldoAFavor", id);
+            return Db.PorId<SaldoAFavor>("SaldoAFavor", id);
         }
 
         public static SaldosAFavor ObtenerSaldosAFavor(Status status, uint pagina, uint registros)
@@ -503,7 +491,7 @@ namespace Nyx.DataLibrary
         #region Cheques
         public static Cheque ObtenerCheque(uint id)
         {
-            return Uno<Cheque>("Cheque", id);
+            return Db.PorId<Cheque>("Cheque", id);
         }
 
         public static Cheques ObtenerChequesPorVenta(uint idVenta)
@@ -834,7 +822,7 @@ namespace Nyx.DataLibrary
 
         public static Contrarecibo ObtenerContrarecibo(uint id)
         {
-            return Uno<Contrarecibo>("Contrarecibo", id);
+            return Db.PorId<Contrarecibo>("Contrarecibo", id);
         }
 
         public static Contrarecibos ObtenerContrarecibos(DateTime fechaInicial, DateTime fechaFinal, TipoContrarecibo tipo, Status status, uint pagina, uint registros)
@@ -884,8 +872,8 @@ namespace Nyx.DataLibrary
 
         public static PagoCredito ObtenerCredito(uint id)
         {
-            var c = Uno<PagoCredito>("PagoCredito", id);
-            if (c != null) c.Comprobante = Uno<Comprobante>("Comprobante", c.IdComprobante);
+            var c = Db.PorId<PagoCredito>("PagoCredito", id);
+            if (c != null) c.Comprobante = Db.PorId<Comprobante>("Comprobante", c.IdComprobante);
             return c;
         }
 

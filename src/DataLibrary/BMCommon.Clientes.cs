@@ -25,7 +25,7 @@ namespace Nyx.DataLibrary
 
         public static RazonSocial ObtenerRazonSocial(uint id)
         {
-            return Db.First<RazonSocial>("SELECT * FROM RazonSocial WHERE Id = @id", new { id });
+            return Db.PorId<RazonSocial>("RazonSocial", id);
         }
 
         public static RazonesSociales ObtenerRazonesSociales(Status status, uint pagina, uint registros)
@@ -65,16 +65,12 @@ namespace Nyx.DataLibrary
         /// <summary>Links the company name to the customer; false when either does not exist.</summary>
         public static bool AsignarRazonSocialCliente(uint idCliente, uint idRazonSocial)
         {
-            var args = new { idCliente, idRazonSocial };
-            Db.Execute("INSERT IGNORE INTO ClienteRazonSocial (IdCliente, IdRazonSocial) SELECT c.Id, r.Id FROM Cliente c"
-                + " JOIN RazonSocial r ON r.Id = @idRazonSocial WHERE c.Id = @idCliente", args);
-            return Db.First<int>("SELECT COUNT(*) FROM ClienteRazonSocial WHERE IdCliente = @idCliente AND IdRazonSocial = @idRazonSocial", args) > 0;
+            return Db.Vincular("Cliente", idCliente, "RazonSocial", idRazonSocial);
         }
 
         public static bool EliminarRazonSocialCliente(uint idCliente, uint idRazonSocial)
         {
-            return Db.Execute("DELETE FROM ClienteRazonSocial WHERE IdCliente = @idCliente AND IdRazonSocial = @idRazonSocial",
-                new { idCliente, idRazonSocial }) > 0;
+            return Db.Desvincular("Cliente", idCliente, "RazonSocial", idRazonSocial);
         }
 
         // Addresses: a Direccion row, linked to its owner (Cliente or RazonSocial) in table <owner>Lugar.
@@ -87,7 +83,7 @@ namespace Nyx.DataLibrary
 
         public static Direccion ObtenerDireccion(uint id)
         {
-            return Db.First<Direccion>("SELECT * FROM Direccion WHERE Id = @id", new { id });
+            return Db.PorId<Direccion>("Direccion", id);
         }
 
         static Lugares LugaresDe(string dueno, uint id, Status status)
@@ -152,7 +148,7 @@ namespace Nyx.DataLibrary
         /// <summary>The customer with its added columns (the mobile phone).</summary>
         public static ClienteAddColumns Obtenerclientecel(uint id)
         {
-            return Db.First<ClienteAddColumns>("SELECT * FROM Cliente WHERE Id = @id", new { id });
+            return Db.PorId<ClienteAddColumns>("Cliente", id);
         }
 
         /// <summary>A wholesale customer or prospect; null for a customer with no wholesale data.</summary>

@@ -13,7 +13,7 @@ namespace Nyx.DataLibrary
         #region Proveedores
         public static Proveedor ObtenerProveedor(uint id)
         {
-            return Db.First<Proveedor>("SELECT * FROM Proveedor WHERE Id = @id", new { id });
+            return Db.PorId<Proveedor>("Proveedor", id);
         }
 
         /// <summary>Suppliers whose name and RFC contain the filter's, with its status (empty / Todos: any).</summary>
@@ -59,17 +59,12 @@ namespace Nyx.DataLibrary
             return p;
         }
 
-        static T Por<T>(string tabla, uint id)
-        {
-            return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
-        }
-
         #region Ordenes
         const string TotalOrden = "UPDATE OrdenCompra SET Importe = (SELECT COALESCE(SUM(Cantidad * Costo), 0) FROM DetalleOrdenCompra WHERE IdOrden = @id AND Status <> @oCancelada) WHERE Id = @id";
 
         public static OrdenCompra ObtenerOrden(uint id)
         {
-            var orden = Por<OrdenCompra>("OrdenCompra", id);
+            var orden = Db.PorId<OrdenCompra>("OrdenCompra", id);
             if (orden != null) orden.Detalles = ObtenerDetallesPorOrden(id);
             return orden;
         }
@@ -105,7 +100,7 @@ namespace Nyx.DataLibrary
 
         static bool Pendiente(uint idOrden)
         {
-            return Por<OrdenCompra>("OrdenCompra", idOrden)?.Status == StatusOrdenCompra.Pendiente;
+            return Db.PorId<OrdenCompra>("OrdenCompra", idOrden)?.Status == StatusOrdenCompra.Pendiente;
         }
 
         /// <summary>Only a pending order changes; its total comes from its lines.</summary>
@@ -126,7 +121,7 @@ namespace Nyx.DataLibrary
 
         public static DetalleOrdenCompra ObtenerDetalleOrden(uint id)
         {
-            return Por<DetalleOrdenCompra>("DetalleOrdenCompra", id);
+            return Db.PorId<DetalleOrdenCompra>("DetalleOrdenCompra", id);
         }
 
         public static DetalleOrdenCompra ObtenerDetalleOrdenPorArticulo(uint idOrden, uint idArticulo)
@@ -153,7 +148,7 @@ namespace Nyx.DataLibrary
         {
             var d = ObtenerDetalleOrden(id);
             return d != null && d.Status != StatusOrdenCompra.Cancelada && Pendiente(d.IdOrden)
-                && Db.Execute("UPDATE DetalleOrdenCompra SET Status = @oCancelada WHERE Id = @id; " + TotalOrden.Replace("@id", "@IdOrden"), Args(new { id, d.IdOrden })) > 0;
+                && Db.Execute("UPDATE DetalleOrdenCompra SET Status = @oCancelada WHERE Id = @id", Args(new { id })) + Db.Execute(TotalOrden, Args(new { id = d.IdOrden })) > 0;
         }
         #endregion
 
@@ -245,14 +240,10 @@ namespace Nyx.DataLibrary
             {
                 var c = cn.QueryFirstOrDefault<Compra>("SELECT * FROM Compra WHERE Id = @Id AND Status = @cPendiente FOR UPDATE", Args(new { registro.Id }), tx);
                 if (c == null || c.Importe == 0 || !Mover(cn, tx, c, TipoMovimiento.Entrada)) return false;
-                var politica = BMPoliticas.ObtenerPoliticaCredito(c.IdPolitica);
-                var n = (int)Math.Max(1, politica == null ? 0 : BMPoliticas.ObtenerPlazo(politica.IdPlazo)?.Pagos ?? 0);
-                var dias = politica == null ? 0 : BMPoliticas.ObtenerPeriodo(politica.IdPeriodo)?.Dias ?? 0;
-                decimal total = c.Importe + c.Impuesto, parte = Math.Round(total / n, 2);
                 var desde = (c.FechaFactura == DateTime.MinValue ? c.Fecha : c.FechaFactura).Date;
-                for (var i = 1; i <= n; i++)
+                foreach (var (fecha, importe) in BMPoliticas.Calendario(c.IdPolitica, c.Importe + c.Impuesto, desde, 1))
                     cn.Execute("INSERT INTO PagoProveedor (IdCompra, IdProveedor, Importe, FechaProgramada, Tipo, Status) VALUES (@Id, @IdProveedor, @importe, @fecha, @tipo, @pPendiente)",
-                        Args(new { c.Id, c.IdProveedor, importe = i < n ? parte : total - parte * (n - 1), fecha = desde.AddDays(dias * i), tipo = TipoPagoProveedor.Parcialidad }), tx);
+                        Args(new { c.Id, c.IdProveedor, importe, fecha, tipo = TipoPagoProveedor.Parcialidad }), tx);
                 return cn.Execute("UPDATE OrdenCompra SET Status = @oSurtida WHERE Id = @IdOrden; UPDATE Compra SET Status = @cProcesada WHERE Id = @Id", Args(new { c.Id, c.IdOrden }), tx) > 0;
             });
             if (ok) registro.Status = StatusCompra.Procesada;
@@ -264,7 +255,7 @@ namespace Nyx.DataLibrary
         {
             return Db.InTransaction((cn, tx) =>
             {
-                var c = cn.QueryFirstOrDefault<Compra>("SELECT * FROM Compra WHERE Id = @id FOR UPDATE", new { id }, tx);
+                var c = Db.Bloquear<Compra>(cn, tx, "Compra", id);
                 if (c == null || c.Status == StatusCompra.Cancelada || (c.Status == StatusCompra.Procesada && (cn.ExecuteScalar<int>("SELECT COUNT(*) FROM PagoProveedor "
                     + "WHERE IdCompra = @id AND IdMetodoPago <> 0 AND Status <> @pCancelado", Args(new { id }), tx) > 0 || !Mover(cn, tx, c, TipoMovimiento.Salida)))) return false;
                 return cn.Execute("UPDATE PagoProveedor SET Status = @pCancelado, FechaCancelacion = NOW() WHERE IdCompra = @id AND Status <> @pCancelado; "
@@ -275,7 +266,7 @@ namespace Nyx.DataLibrary
 
         public static DetalleCompra ObtenerDetalleCompra(uint id)
         {
-            return Por<DetalleCompra>("DetalleCompra", id);
+            return Db.PorId<DetalleCompra>("DetalleCompra", id);
         }
 
         public static DetalleCompra ObtenerDetalleCompraPorArticulo(uint idCompra, uint idArticulo)
@@ -302,7 +293,7 @@ namespace Nyx.DataLibrary
         {
             var d = ObtenerDetalleCompra(id);
             return d != null && d.Status != StatusCompra.Cancelada && Pendiente(new Compra { Id = d.IdCompra })
-                && Db.Execute("UPDATE DetalleCompra SET Status = @cCancelada WHERE Id = @id; " + TotalCompra.Replace("@id", "@IdCompra"), Args(new { id, d.IdCompra })) > 0;
+                && Db.Execute("UPDATE DetalleCompra SET Status = @cCancelada WHERE Id = @id", Args(new { id })) + Db.Execute(TotalCompra, Args(new { id = d.IdCompra })) > 0;
         }
 
         /// <summary>The cost the article was last bought at in a processed purchase, or null.</summary>

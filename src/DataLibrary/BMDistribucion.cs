@@ -26,18 +26,13 @@ namespace Nyx.DataLibrary
             return p;
         }
 
-        static T Uno<T>(string tabla, uint id)
-        {
-            return Db.First<T>("SELECT * FROM " + tabla + " WHERE Id = @id", new { id });
-        }
-
         static List<T> Catalogo<T>(string tabla, string condicion, object args, uint pagina = 0, uint registros = 0)
         {
             return Db.Query<T>("SELECT * FROM " + tabla + " WHERE (@status = 0 OR Status = @status)" + condicion + " ORDER BY Id", args, pagina, registros);
         }
 
         #region Codigos postales, zonas y vehiculos
-        public static CodigoPostal ObtenerCodigoPostal(uint id) { return Uno<CodigoPostal>(Postal, id); }
+        public static CodigoPostal ObtenerCodigoPostal(uint id) { return Db.PorId<CodigoPostal>(Postal, id); }
 
         public static CodigosPostales ObtenerCodigosPostales(Status status, uint pagina, uint registros)
         {
@@ -60,7 +55,7 @@ namespace Nyx.DataLibrary
 
         public static CodigosPostales CancelarCodigosPostales(uint[] ids) { return new CodigosPostales(Db.Cancel<CodigoPostal>(Postal, ids)); }
 
-        public static Zona ObtenerZona(uint id) { return Uno<Zona>(TablaZona, id); }
+        public static Zona ObtenerZona(uint id) { return Db.PorId<Zona>(TablaZona, id); }
 
         public static Zonas ObtenerZonas(Status status, uint pagina, uint registros)
         {
@@ -78,7 +73,7 @@ namespace Nyx.DataLibrary
 
         public static Zonas CancelarZonas(uint[] ids) { return new Zonas(Db.Cancel<Zona>(TablaZona, ids)); }
 
-        public static Vehiculo ObtenerVehiculo(uint id) { return Uno<Vehiculo>(TablaVehiculo, id); }
+        public static Vehiculo ObtenerVehiculo(uint id) { return Db.PorId<Vehiculo>(TablaVehiculo, id); }
 
         public static Vehiculos ObtenerVehiculos(Status status, uint pagina, uint registros)
         {
@@ -149,8 +144,8 @@ namespace Nyx.DataLibrary
         {
             return new Peticiones(Db.Query<Peticion>("SELECT * FROM Peticion p WHERE (@status = 0 OR p.Status = @status) AND (@sd IS NULL OR p.FechaSolicitud >= @sd) "
                 + "AND (@sh IS NULL OR p.FechaSolicitud < @sh) AND (@rd IS NULL OR p.FechaRequerida >= @rd) AND (@rh IS NULL OR p.FechaRequerida < @rh)" + condicion
-                + " ORDER BY p.Id", Args(new { idSucursal, status, sd = BMVentas.Dia(solicitudInicial), sh = BMVentas.Dia(solicitudFinal, 1),
-                    rd = BMVentas.Dia(requeridaInicial), rh = BMVentas.Dia(requeridaFinal, 1) }), pagina, registros));
+                + " ORDER BY p.Id", Args(new { idSucursal, status, sd = Db.Dia(solicitudInicial), sh = Db.Dia(solicitudFinal, 1),
+                    rd = Db.Dia(requeridaInicial), rh = Db.Dia(requeridaFinal, 1) }), pagina, registros));
         }
 
         public static Peticiones ObtenerPeticiones(DateTime solicitudInicial, DateTime solicitudFinal, DateTime requeridaInicial, DateTime requeridaFinal,
@@ -173,13 +168,14 @@ namespace Nyx.DataLibrary
         {
             var lista = Peticiones(" AND EXISTS (SELECT 1 FROM Entrega e WHERE e.Origen = @traslado AND e.IdOrigen = p.Id AND e.Status = @Activo AND (@idSucursal = 0 "
                 + "OR e.IdSucursal = @idSucursal))", solicitudInicial, solicitudFinal, requeridaInicial, requeridaFinal, idSucursal, status, pagina, registros);
-            lista.ForEach(p => p.Entregas = Entregas(TipoOrigenEntrega.TrasladoSinCosto, new[] { p.Id }, idSucursal));
+            var entregas = Entregas(TipoOrigenEntrega.TrasladoSinCosto, lista.Select(p => p.Id).ToArray(), idSucursal).ToLookup(e => e.IdOrigen);
+            lista.ForEach(p => p.Entregas = new Entregas(entregas[p.Id]));
             return lista;
         }
 
         public static Peticion ObtenerPeticion(uint id)
         {
-            var p = Uno<Peticion>("Peticion", id);
+            var p = Db.PorId<Peticion>("Peticion", id);
             if (p != null) p.Detalle = ObtenerDetallesPeticionPorPeticion(id);
             return p;
         }
@@ -251,7 +247,7 @@ namespace Nyx.DataLibrary
                 && cn.Execute("UPDATE Entrega SET Status = @Cancelado WHERE Origen = @traslado AND IdOrigen = @id", Args(new { id }), tx) >= 0);
         }
 
-        public static DetallePeticion ObtenerDetallePeticion(uint id) { return Uno<DetallePeticion>("DetallePeticion", id); }
+        public static DetallePeticion ObtenerDetallePeticion(uint id) { return Db.PorId<DetallePeticion>("DetallePeticion", id); }
 
         public static DetallesPeticion ObtenerDetallesPeticionPorPeticion(uint idPeticion)
         {
@@ -309,14 +305,13 @@ namespace Nyx.DataLibrary
 
         static bool Actual(OrdenTransporte registro)
         {
-            var orden = ObtenerOrdenTransporte(registro.Id);
-            foreach (var p in typeof(OrdenTransporte).GetProperties()) p.SetValue(registro, p.GetValue(orden));
+            Db.Copiar(ObtenerOrdenTransporte(registro.Id), registro);
             return true;
         }
 
         public static OrdenTransporte ObtenerOrdenTransporte(uint id)
         {
-            var orden = Uno<OrdenTransporte>("OrdenTransporte", id);
+            var orden = Db.PorId<OrdenTransporte>("OrdenTransporte", id);
             if (orden != null) orden.Entregas = EntregasDeOrden(id);
             return orden;
         }
@@ -328,8 +323,8 @@ namespace Nyx.DataLibrary
             return new OrdenesTransporte(Db.Query<OrdenTransporte>("SELECT * FROM OrdenTransporte WHERE (@idSucursal = 0 OR IdSucursal = @idSucursal) "
                 + "AND (@idVehiculo = 0 OR IdVehiculo = @idVehiculo) AND (@idChofer = 0 OR IdChofer = @idChofer) AND KmInicial >= @kmInicial AND (@kmFinal = 0 OR KmFinal <= @kmFinal) "
                 + "AND (@sd IS NULL OR FechaSalida >= @sd) AND (@sh IS NULL OR FechaSalida < @sh) AND (@rd IS NULL OR FechaRetorno >= @rd) AND (@rh IS NULL OR FechaRetorno < @rh) "
-                + "AND (@status = 0 OR Status = @status) ORDER BY Id", new { idSucursal, idVehiculo, idChofer, kmInicial, kmFinal, status, sd = BMVentas.Dia(salidaInicial),
-                    sh = BMVentas.Dia(salidaFinal, 1), rd = BMVentas.Dia(retornoInicial), rh = BMVentas.Dia(retornoFinal, 1) }, pagina, registros));
+                + "AND (@status = 0 OR Status = @status) ORDER BY Id", new { idSucursal, idVehiculo, idChofer, kmInicial, kmFinal, status, sd = Db.Dia(salidaInicial),
+                    sh = Db.Dia(salidaFinal, 1), rd = Db.Dia(retornoInicial), rh = Db.Dia(retornoFinal, 1) }, pagina, registros));
         }
 
         static bool Guardar(IDbConnection cn, IDbTransaction tx, OrdenTransporte o)

@@ -26,7 +26,7 @@ namespace Nyx.DataLibrary
 
         public static Gasto ObtenerGastoPorId(uint id)
         {
-            return Db.First<Gasto>("SELECT * FROM Gasto WHERE Id = @id", new { id });
+            return Db.PorId<Gasto>("Gasto", id);
         }
 
         /// <summary>Fills registro with its expense and proofs.</summary>
@@ -35,7 +35,7 @@ namespace Nyx.DataLibrary
             var g = registro == null ? null : ObtenerGastoPorId(registro.Id);
             if (g == null) return false;
             g.Comprobaciones = ObtenerComprobacionesPorGasto(g.Id);
-            foreach (var p in typeof(Gasto).GetProperties()) p.SetValue(registro, p.GetValue(g));
+            Db.Copiar(g, registro);
             return true;
         }
 
@@ -121,8 +121,9 @@ namespace Nyx.DataLibrary
         static Comprobaciones Comprobaciones(string condicion, object args)
         {
             var lista = Db.Query<Comprobacion>("SELECT * FROM Comprobacion WHERE " + condicion + " ORDER BY Id", args);
-            foreach (var c in lista)
-                c.Conceptos = new ConceptosComprobacion(Db.Query<ConceptoComprobacion>("SELECT * FROM ConceptoComprobacion WHERE IdComprobacion = @Id ORDER BY Id", new { c.Id }));
+            var conceptos = Db.Query<ConceptoComprobacion>("SELECT * FROM ConceptoComprobacion WHERE IdComprobacion IN @ids ORDER BY Id",
+                new { ids = lista.Select(c => c.Id).ToArray() }).ToLookup(x => x.IdComprobacion);
+            foreach (var c in lista) c.Conceptos = new ConceptosComprobacion(conceptos[c.Id]);
             return new Comprobaciones(lista);
         }
 
@@ -251,7 +252,7 @@ namespace Nyx.DataLibrary
 
         static Devolucion Devolucion(uint id)
         {
-            return Db.First<Devolucion>("SELECT * FROM Devolucion WHERE Id = @id", new { id });
+            return Db.PorId<Devolucion>("Devolucion", id);
         }
 
         /// <summary>Pays a refund whole with a payment method.</summary>

@@ -19,29 +19,16 @@ namespace Nyx.DataLibrary
             return string.IsNullOrEmpty(s) || s == "0" ? "" : s;
         }
 
-        /// <summary>Rows of a name-and-status catalogue whose name contains nombre.</summary>
-        static List<T> PorNombre<T>(string tabla, string nombre, Status status, uint pagina, uint registros)
-        {
-            nombre = Texto(nombre);
-            return Db.Query<T>("SELECT * FROM " + tabla + " WHERE (@nombre = '' OR Nombre LIKE CONCAT('%', @nombre, '%')) AND (@status = 0 OR Status = @status) ORDER BY Nombre, Id",
-                new { nombre, status }, pagina, registros);
-        }
-
-        static bool Existe(string tabla, uint id)
-        {
-            return Db.First<int>("SELECT COUNT(*) FROM " + tabla + " WHERE Id = @id", new { id }) > 0;
-        }
-
         #region Plazos
         public static Plazo ObtenerPlazo(uint id)
         {
-            return Db.First<Plazo>("SELECT * FROM Plazo WHERE Id = @id", new { id });
+            return Db.PorId<Plazo>("Plazo", id);
         }
 
         /// <summary>Terms whose name contains the filter's, with its status (empty / Todos: any).</summary>
         public static Plazos ObtenerPlazos(Plazo filtro, uint pagina, uint registros)
         {
-            return new Plazos(PorNombre<Plazo>("Plazo", filtro?.Nombre, filtro?.Status ?? Status.Todos, pagina, registros));
+            return new Plazos(Db.PorNombre<Plazo>("Plazo", Texto(filtro?.Nombre), filtro?.Status ?? Status.Todos, "Nombre, Id", pagina, registros));
         }
 
         public static bool GuardarPlazo(Plazo registro)
@@ -64,13 +51,13 @@ namespace Nyx.DataLibrary
         #region Periodos
         public static Periodo ObtenerPeriodo(uint id)
         {
-            return Db.First<Periodo>("SELECT * FROM Periodo WHERE Id = @id", new { id });
+            return Db.PorId<Periodo>("Periodo", id);
         }
 
         /// <summary>Periods whose name contains the filter's, with its status (empty / Todos: any).</summary>
         public static Periodos ObtenerPeriodos(Periodo filtro, uint pagina, uint registros)
         {
-            return new Periodos(PorNombre<Periodo>("Periodo", filtro?.Nombre, filtro?.Status ?? Status.Todos, pagina, registros));
+            return new Periodos(Db.PorNombre<Periodo>("Periodo", Texto(filtro?.Nombre), filtro?.Status ?? Status.Todos, "Nombre, Id", pagina, registros));
         }
 
         public static bool GuardarPeriodo(Periodo registro)
@@ -93,7 +80,7 @@ namespace Nyx.DataLibrary
         #region Formas de crédito
         public static FormaCredito ObtenerFormaCredito(uint id)
         {
-            return Db.First<FormaCredito>("SELECT * FROM FormaCredito WHERE Id = @id", new { id });
+            return Db.PorId<FormaCredito>("FormaCredito", id);
         }
 
         /// <summary>Credit forms matching the filter (see the other overload).</summary>
@@ -134,7 +121,20 @@ namespace Nyx.DataLibrary
         #region Políticas de crédito
         public static PoliticaCredito ObtenerPoliticaCredito(uint id)
         {
-            return Db.First<PoliticaCredito>("SELECT * FROM PoliticaCredito WHERE Id = @id", new { id });
+            return Db.PorId<PoliticaCredito>("PoliticaCredito", id);
+        }
+
+        /// <summary>
+        /// The instalments of total under the policy: its term's number of payments (1 at least), one every period's days from desde (the
+        /// first after primero periods), each the total's share rounded to cents, the last one taking the cents left.
+        /// </summary>
+        internal static List<(DateTime Fecha, decimal Importe)> Calendario(uint idPolitica, decimal total, DateTime desde, int primero)
+        {
+            var politica = ObtenerPoliticaCredito(idPolitica);
+            var n = Math.Max(1, politica == null ? 0 : ObtenerPlazo(politica.IdPlazo)?.Pagos ?? 0);
+            var dias = politica == null ? 0 : ObtenerPeriodo(politica.IdPeriodo)?.Dias ?? 0;
+            var parte = Math.Round(total / n, 2);
+            return Enumerable.Range(0, (int)n).Select(i => (desde.AddDays(dias * (i + primero)), i < n - 1 ? parte : total - parte * (n - 1))).ToList();
         }
 
         /// <summary>Policies matching the filter's term, period, form, price type, kind, set (Clase), name and status (0 / empty / Todos: any).</summary>
@@ -154,14 +154,13 @@ namespace Nyx.DataLibrary
         static PoliticasCredito Buscar(uint idPlazo, uint idPeriodo, uint idFormaCredito, uint idPrecio, TipoPolitica tipo, string clase, string nombre,
             DateTime fechaInicial, DateTime fechaFinal, Status status, uint pagina, uint registros)
         {
-            DateTime? desde = fechaInicial == DateTime.MinValue ? (DateTime?)null : fechaInicial.Date;
-            DateTime? hasta = fechaFinal == DateTime.MinValue ? (DateTime?)null : fechaFinal.Date.AddDays(1);
             return new PoliticasCredito(Db.Query<PoliticaCredito>("SELECT * FROM PoliticaCredito WHERE (@idPlazo = 0 OR IdPlazo = @idPlazo)"
                 + " AND (@idPeriodo = 0 OR IdPeriodo = @idPeriodo) AND (@idFormaCredito = 0 OR IdFormaCredito = @idFormaCredito)"
                 + " AND (@idPrecio = 0 OR IdPrecio = @idPrecio) AND (@tipo = 0 OR Tipo = @tipo) AND (@clase = '' OR Clase = @clase)"
                 + " AND (@nombre = '' OR Nombre LIKE CONCAT('%', @nombre, '%')) AND (@desde IS NULL OR Fecha >= @desde) AND (@hasta IS NULL OR Fecha < @hasta)"
                 + " AND (@status = 0 OR Status = @status) ORDER BY Nombre, Id",
-                new { idPlazo, idPeriodo, idFormaCredito, idPrecio, tipo, clase = clase ?? "", nombre = Texto(nombre), desde, hasta, status }, pagina, registros));
+                new { idPlazo, idPeriodo, idFormaCredito, idPrecio, tipo, clase = clase ?? "", nombre = Texto(nombre), desde = Db.Dia(fechaInicial),
+                    hasta = Db.Dia(fechaFinal, 1), status }, pagina, registros));
         }
 
         /// <summary>The policies linked to the supplier, with status (Todos: any).</summary>
@@ -211,20 +210,6 @@ namespace Nyx.DataLibrary
                 new { idPolitica });
         }
 
-        /// <summary>Links the policy with the row of table; true when both exist.</summary>
-        static bool Vincular(string tabla, uint idPolitica, uint id)
-        {
-            var args = new { idPolitica, id };
-            Db.Execute("INSERT IGNORE INTO Politica" + tabla + " (IdPolitica, Id" + tabla + ") SELECT p.Id, t.Id FROM PoliticaCredito p JOIN " + tabla
-                + " t ON t.Id = @id WHERE p.Id = @idPolitica", args);
-            return Db.First<int>("SELECT COUNT(*) FROM Politica" + tabla + " WHERE IdPolitica = @idPolitica AND Id" + tabla + " = @id", args) > 0;
-        }
-
-        static bool Desvincular(string tabla, uint idPolitica, uint id)
-        {
-            return Db.Execute("DELETE FROM Politica" + tabla + " WHERE IdPolitica = @idPolitica AND Id" + tabla + " = @id", new { idPolitica, id }) > 0;
-        }
-
         static bool DesvincularTodos(string tabla, uint idPolitica)
         {
             Db.Execute("DELETE FROM Politica" + tabla + " WHERE IdPolitica = @idPolitica", new { idPolitica });
@@ -243,12 +228,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConProveedor(uint idPolitica, uint idProveedor)
         {
-            return Vincular("Proveedor", idPolitica, idProveedor);
+            return Db.Vincular("Politica", idPolitica, "Proveedor", idProveedor, "PoliticaCredito");
         }
 
         public static bool BorrarProveedorPorPolitica(uint idPolitica, uint idProveedor)
         {
-            return Desvincular("Proveedor", idPolitica, idProveedor);
+            return Db.Desvincular("Politica", idPolitica, "Proveedor", idProveedor);
         }
 
         public static bool BorrarProveedoresPorPolitica(uint idPolitica)
@@ -263,12 +248,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConSucursal(uint idPolitica, uint idSucursal)
         {
-            return Vincular("Sucursal", idPolitica, idSucursal);
+            return Db.Vincular("Politica", idPolitica, "Sucursal", idSucursal, "PoliticaCredito");
         }
 
         public static bool BorrarSucursalPorPolitica(uint idPolitica, uint idSucursal)
         {
-            return Desvincular("Sucursal", idPolitica, idSucursal);
+            return Db.Desvincular("Politica", idPolitica, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalesPorPolitica(uint idPolitica)
@@ -283,12 +268,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConCliente(uint idPolitica, uint idCliente)
         {
-            return Vincular("Cliente", idPolitica, idCliente);
+            return Db.Vincular("Politica", idPolitica, "Cliente", idCliente, "PoliticaCredito");
         }
 
         public static bool BorrarClientePorPolitica(uint idPolitica, uint idCliente)
         {
-            return Desvincular("Cliente", idPolitica, idCliente);
+            return Db.Desvincular("Politica", idPolitica, "Cliente", idCliente);
         }
 
         public static bool BorrarClientesPorPolitica(uint idPolitica)
@@ -303,12 +288,12 @@ namespace Nyx.DataLibrary
 
         public static bool AsociarPoliticaConEmpleado(uint idPolitica, uint idEmpleado)
         {
-            return Vincular("Empleado", idPolitica, idEmpleado);
+            return Db.Vincular("Politica", idPolitica, "Empleado", idEmpleado, "PoliticaCredito");
         }
 
         public static bool BorrarEmpleadoPorPolitica(uint idPolitica, uint idEmpleado)
         {
-            return Desvincular("Empleado", idPolitica, idEmpleado);
+            return Db.Desvincular("Politica", idPolitica, "Empleado", idEmpleado);
         }
 
         public static bool BorrarEmpleadosPorPolitica(uint idPolitica)
@@ -326,14 +311,14 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the classification (Id written back); false when its policy is unknown.</summary>
         public static bool AsociarPoliticaConArticulo(Clasificacion registro)
         {
-            return registro != null && Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Clasificacion");
+            return registro != null && Db.Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Clasificacion");
         }
 
         /// <summary>Stores every classification or, when one can't be stored, none.</summary>
         public static bool AsociarPoliticaConArticulos(Clasificaciones registros)
         {
             return registros != null && Db.InTransaction((cn, tx) => registros.All(r => r != null
-                && cn.ExecuteScalar<int>("SELECT COUNT(*) FROM PoliticaCredito WHERE Id = @IdPolitica", r, tx) > 0 && Db.Save(r, "Clasificacion", cn, tx)));
+                && Db.Existe("PoliticaCredito", r.IdPolitica, cn, tx) && Db.Save(r, "Clasificacion", cn, tx)));
         }
 
         public static bool BorrarArticuloPorPolitica(uint idClasificacion)
@@ -357,7 +342,7 @@ namespace Nyx.DataLibrary
         /// <summary>Adds the tier, or updates the policy's tier with the same lower limit; false when the policy is unknown.</summary>
         public static bool AsociarPoliticaConMonedero(Tabulador registro)
         {
-            if (registro == null || !Existe("PoliticaCredito", registro.IdPolitica)) return false;
+            if (registro == null || !Db.Existe("PoliticaCredito", registro.IdPolitica)) return false;
             Db.Execute("INSERT INTO Tabulador (IdPolitica, LimiteInferior, LimiteSuperior, Porcentaje) VALUES (@IdPolitica, @LimiteInferior, @LimiteSuperior, @Porcentaje)"
                 + " ON DUPLICATE KEY UPDATE LimiteSuperior = @LimiteSuperior, Porcentaje = @Porcentaje", registro);
             return true;
@@ -384,15 +369,7 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the promotion (active unless sent with a status); false when its policy is unknown.</summary>
         public static bool AsociarPoliticaConPromocion(Promocion registro)
         {
-            return registro != null && Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Promocion");
-        }
-
-        /// <summary>Gives the promotions of ids the status; the promotions as they then stand.</summary>
-        static Promociones CambiarStatus(uint[] ids, Status status)
-        {
-            if (ids == null || ids.Length == 0) return new Promociones();
-            Db.Execute("UPDATE Promocion SET Status = @status WHERE Id IN @ids", new { ids, status });
-            return new Promociones(Db.Query<Promocion>("SELECT * FROM Promocion WHERE Id IN @ids ORDER BY Id", new { ids }));
+            return registro != null && Db.Existe("PoliticaCredito", registro.IdPolitica) && Db.Save(registro, "Promocion");
         }
 
         static bool CambiarStatusPorPolitica(uint idPolitica, Status status)
@@ -403,12 +380,12 @@ namespace Nyx.DataLibrary
 
         public static bool CancelarPromocionPorId(uint idPromocion)
         {
-            return CambiarStatus(new[] { idPromocion }, Status.Cancelado).Count > 0;
+            return Db.CambiarStatus<Promocion>("Promocion", new[] { idPromocion }, Status.Cancelado).Count > 0;
         }
 
         public static Promociones CancelarPromociones(uint[] ids)
         {
-            return CambiarStatus(ids, Status.Cancelado);
+            return new Promociones(Db.CambiarStatus<Promocion>("Promocion", ids, Status.Cancelado));
         }
 
         public static bool CancelarPromocionesPorPolitica(uint idPolitica)
@@ -418,12 +395,12 @@ namespace Nyx.DataLibrary
 
         public static bool ActivarPromocionPorId(uint idPromocion)
         {
-            return CambiarStatus(new[] { idPromocion }, Status.Activo).Count > 0;
+            return Db.CambiarStatus<Promocion>("Promocion", new[] { idPromocion }, Status.Activo).Count > 0;
         }
 
         public static Promociones ActivarPromociones(uint[] ids)
         {
-            return CambiarStatus(ids, Status.Activo);
+            return new Promociones(Db.CambiarStatus<Promocion>("Promocion", ids, Status.Activo));
         }
 
         public static bool ActivarPromocionesPorPolitica(uint idPolitica)

@@ -19,7 +19,7 @@ namespace Nyx.DataLibrary
 
         public static Taller ObtenerTaller(uint id)
         {
-            return Db.First<Taller>("SELECT * FROM Taller WHERE Id = @id", new { id });
+            return Db.PorId<Taller>("Taller", id);
         }
 
         public static Talleres ObtenerTalleres(Status status, uint pagina, uint registros)
@@ -30,7 +30,7 @@ namespace Nyx.DataLibrary
 
         public static OrdenServicio ObtenerOrdenServicio(uint id)
         {
-            return Db.First<OrdenServicio>("SELECT * FROM OrdenServicio WHERE Id = @id", new { id });
+            return Db.PorId<OrdenServicio>("OrdenServicio", id);
         }
 
         static OrdenesServicio Ordenes(string condicion, DateTime fechaInicial, DateTime fechaFinal, OrigenServicio origen, uint idSucursal, uint idAlmacen, uint idTaller,
@@ -60,7 +60,7 @@ namespace Nyx.DataLibrary
         {
             return registro != null && Db.InTransaction((cn, tx) =>
             {
-                var actual = cn.QueryFirstOrDefault<OrdenServicio>("SELECT * FROM OrdenServicio WHERE Id = @Id FOR UPDATE", registro, tx);
+                var actual = Db.Bloquear<OrdenServicio>(cn, tx, "OrdenServicio", registro.Id);
                 if (registro.Id != 0 && actual?.Status != StatusOrdenServicio.Pendiente) return false;
                 registro.CreadoPor = actual?.CreadoPor ?? BMPersonal.ObtenerIdEmpleadoEnSesion();
                 if (registro.Fecha == DateTime.MinValue) registro.Fecha = actual?.Fecha ?? DateTime.Now;
@@ -121,7 +121,7 @@ namespace Nyx.DataLibrary
 
         public static SeguimientoServicio ObtenerSeguimiento(uint id)
         {
-            return Db.First<SeguimientoServicio>("SELECT * FROM SeguimientoServicio WHERE Id = @id", new { id });
+            return Db.PorId<SeguimientoServicio>("SeguimientoServicio", id);
         }
 
         public static SeguimientosServicio ObtenerSeguimientos(uint idOrden, DateTime fechaInicial, DateTime fechaFinal, uint pagina, uint registros)

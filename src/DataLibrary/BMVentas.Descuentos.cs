@@ -24,15 +24,10 @@ namespace Nyx.DataLibrary
 
         const string Orden = " ORDER BY d.FechaInicio, d.Id";
 
-        static bool ExisteDescuento(uint id)
-        {
-            return Db.First<int>("SELECT COUNT(*) FROM Descuento WHERE Id = @id", new { id }) > 0;
-        }
-
         #region Descuentos
         public static Descuento ObtenerDescuento(uint id)
         {
-            return Db.First<Descuento>("SELECT * FROM Descuento WHERE Id = @id", new { id });
+            return Db.PorId<Descuento>("Descuento", id);
         }
 
         /// <summary>
@@ -42,14 +37,13 @@ namespace Nyx.DataLibrary
         public static Descuentos ObtenerDescuentos(uint idPrecio, string descripcion, DateTime fechaInicioInicial, DateTime fechaInicioFinal,
             DateTime fechaFinalInicial, DateTime fechaFinalFinal, TipoDescuento tipo, ModalidadDescuento modalidad, StatusDescuento status, uint pagina, uint registros)
         {
-            Func<DateTime, DateTime?> fecha = f => f == DateTime.MinValue ? (DateTime?)null : f.Date;
             return new Descuentos(Db.Query<Descuento>("SELECT * FROM Descuento WHERE (@idPrecio = 0 OR IdPrecio = @idPrecio)"
                 + " AND (@descripcion = '' OR Descripcion LIKE CONCAT('%', @descripcion, '%'))"
                 + " AND (@inicioDesde IS NULL OR DATE(FechaInicio) >= @inicioDesde) AND (@inicioHasta IS NULL OR DATE(FechaInicio) <= @inicioHasta)"
                 + " AND (@finalDesde IS NULL OR DATE(FechaFinal) >= @finalDesde) AND (@finalHasta IS NULL OR DATE(FechaFinal) <= @finalHasta)"
                 + " AND (@tipo = 0 OR Tipo = @tipo) AND (@modalidad = 0 OR Modalidad = @modalidad) AND (@status = 0 OR Status = @status) ORDER BY FechaInicio, Id",
-                new { idPrecio, descripcion = descripcion ?? "", inicioDesde = fecha(fechaInicioInicial), inicioHasta = fecha(fechaInicioFinal),
-                    finalDesde = fecha(fechaFinalInicial), finalHasta = fecha(fechaFinalFinal), tipo, modalidad, status }, pagina, registros));
+                new { idPrecio, descripcion = descripcion ?? "", inicioDesde = Db.Dia(fechaInicioInicial), inicioHasta = Db.Dia(fechaInicioFinal),
+                    finalDesde = Db.Dia(fechaFinalInicial), finalHasta = Db.Dia(fechaFinalFinal), tipo, modalidad, status }, pagina, registros));
         }
 
         public static Descuentos ObtenerDescuentosActivos(uint pagina, uint registros)
@@ -113,14 +107,12 @@ namespace Nyx.DataLibrary
         /// <summary>The discount applies in the branch from now on; false when either is unknown.</summary>
         public static bool AsociarDescuentoConSucursal(uint idDescuento, uint idSucursal)
         {
-            var args = new { idDescuento, idSucursal };
-            Db.Execute("INSERT IGNORE INTO DescuentoSucursal (IdDescuento, IdSucursal) SELECT d.Id, s.Id FROM Descuento d JOIN Sucursal s ON s.Id = @idSucursal WHERE d.Id = @idDescuento", args);
-            return Db.First<int>("SELECT COUNT(*) FROM DescuentoSucursal WHERE IdDescuento = @idDescuento AND IdSucursal = @idSucursal", args) > 0;
+            return Db.Vincular("Descuento", idDescuento, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalPorDescuento(uint idDescuento, uint idSucursal)
         {
-            return Db.Execute("DELETE FROM DescuentoSucursal WHERE IdDescuento = @idDescuento AND IdSucursal = @idSucursal", new { idDescuento, idSucursal }) > 0;
+            return Db.Desvincular("Descuento", idDescuento, "Sucursal", idSucursal);
         }
 
         public static bool BorrarSucursalesPorDescuento(uint idDescuento)
@@ -139,14 +131,14 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the classification (Id written back); false when its discount is unknown.</summary>
         public static bool AsociarDescuentoConArticulo(Clasificacion registro)
         {
-            return registro != null && ExisteDescuento(registro.IdDescuento) && Db.Save(registro, "Clasificacion");
+            return registro != null && Db.Existe("Descuento", registro.IdDescuento) && Db.Save(registro, "Clasificacion");
         }
 
         /// <summary>Stores every classification or, when one can't be stored, none.</summary>
         public static bool AsociarDescuentoConArticulos(Clasificaciones registros)
         {
             return registros != null && Db.InTransaction((cn, tx) => registros.All(r => r != null
-                && cn.ExecuteScalar<int>("SELECT COUNT(*) FROM Descuento WHERE Id = @IdDescuento", r, tx) > 0 && Db.Save(r, "Clasificacion", cn, tx)));
+                && Db.Existe("Descuento", r.IdDescuento, cn, tx) && Db.Save(r, "Clasificacion", cn, tx)));
         }
 
         public static bool BorrarArticuloPorDescuento(uint idClasificacion)
@@ -170,14 +162,14 @@ namespace Nyx.DataLibrary
         /// <summary>Stores the placement (Id written back); false when its discount is unknown.</summary>
         public static bool AsociarDescuentoConPolitica(ClasificacionPolitica registro)
         {
-            return registro != null && ExisteDescuento(registro.IdDescuento) && Db.Save(registro, "ClasificacionPolitica");
+            return registro != null && Db.Existe("Descuento", registro.IdDescuento) && Db.Save(registro, "ClasificacionPolitica");
         }
 
         /// <summary>Stores every placement or, when one can't be stored, none.</summary>
         public static bool AsociarDescuentoConPoliticas(ClasificacionesPolitica registros)
         {
             return registros != null && Db.InTransaction((cn, tx) => registros.All(r => r != null
-                && cn.ExecuteScalar<int>("SELECT COUNT(*) FROM Descuento WHERE Id = @IdDescuento", r, tx) > 0 && Db.Save(r, "ClasificacionPolitica", cn, tx)));
+                && Db.Existe("Descuento", r.IdDescuento, cn, tx) && Db.Save(r, "ClasificacionPolitica", cn, tx)));
         }
 
         public static bool BorrarPoliticaPorDescuento(uint idClasificacionPolitica)

@@ -29,17 +29,6 @@ namespace Nyx.DataLibrary
             return new Ventas(Db.Query<Venta>(SqlVentas + condicion + " ORDER BY v.Id", Args(args), pagina, registros));
         }
 
-        static Venta Bloquear(IDbConnection cn, IDbTransaction tx, uint id)
-        {
-            return cn.QueryFirstOrDefault<Venta>("SELECT * FROM Venta WHERE Id = @id FOR UPDATE", new { id }, tx);
-        }
-
-        /// <summary>The day of fecha (plus mas days); null for MinValue, the "any" of a date filter.</summary>
-        internal static DateTime? Dia(DateTime fecha, int mas = 0)
-        {
-            return fecha == DateTime.MinValue ? (DateTime?)null : fecha.Date.AddDays(mas);
-        }
-
         #region Ventas
         public static Venta ObtenerVenta(uint id)
         {
@@ -58,7 +47,7 @@ namespace Nyx.DataLibrary
         {
             var leida = ObtenerVenta(venta.Id);
             if (leida == null) return false;
-            foreach (var p in typeof(Venta).GetProperties()) p.SetValue(venta, p.GetValue(leida));
+            Db.Copiar(leida, venta);
             return true;
         }
 
@@ -68,10 +57,10 @@ namespace Nyx.DataLibrary
             TipoVenta tipo, StatusVenta status, uint pagina, uint registros, string condicion = "")
         {
             var columnas = new[] { "IdCliente", "IdRazonSocial", "IdDireccion", "IdPolitica", "IdSucursal", "IdVendedor", "Facturada", "Cobrada", "Tipo", "Status" };
-            return Consultar(string.Join(" AND ", columnas.Select(c => "(@" + c + " = 0 OR v." + c + " = @" + c + ")"))
+            return Consultar(Db.Iguales("v.", columnas)
                 + " AND (@folioInicial = 0 OR v.Id >= @folioInicial) AND (@folioFinal = 0 OR v.Id <= @folioFinal) AND (@desde IS NULL OR v.FechaVenta >= @desde)"
                 + " AND (@hasta IS NULL OR v.FechaVenta < @hasta) AND (@conSaldo = 0 OR (v.Saldo > 0) = (@conSaldo = 1))" + condicion,
-                new { folioInicial, folioFinal, idCliente, idRazonSocial, idDireccion, idPolitica, desde = Dia(fechaInicial), hasta = Dia(fechaFinal, 1),
+                new { folioInicial, folioFinal, idCliente, idRazonSocial, idDireccion, idPolitica, desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1),
                     idSucursal, idVendedor, facturada, cobrada, conSaldo, tipo, status }, pagina, registros);
         }
 
@@ -111,7 +100,7 @@ namespace Nyx.DataLibrary
             return Db.InTransaction((cn, tx) =>
             {
                 var actual = registro.Id == 0 ? new Venta { Status = StatusVenta.Pendiente, FechaVenta = DateTime.Now, Facturada = Logical.No, Cobrada = Logical.No }
-                    : Bloquear(cn, tx, registro.Id);
+                    : Db.Bloquear<Venta>(cn, tx, "Venta", registro.Id);
                 if (actual?.Status != StatusVenta.Pendiente) return false;
                 registro.Status = actual.Status;
                 registro.FechaVenta = actual.FechaVenta;
@@ -151,7 +140,7 @@ namespace Nyx.DataLibrary
             var lineas = new List<DetalleVenta>();
             var ok = Db.InTransaction((cn, tx) =>
             {
-                venta = Bloquear(cn, tx, id);
+                venta = Db.Bloquear<Venta>(cn, tx, "Venta", id);
                 if (venta == null || venta.Status != StatusVenta.Pendiente && venta.Status != StatusVenta.PorAutorizar) return false;
                 lineas = cn.Query<DetalleVenta>("SELECT * FROM DetalleVenta WHERE IdVenta = @id", new { id }, tx).ToList();
                 var faltan = 0;
@@ -193,7 +182,7 @@ namespace Nyx.DataLibrary
             var politica = BMPoliticas.ObtenerPoliticaCredito(idPolitica);
             if (politica == null || !Db.InTransaction((cn, tx) =>
             {
-                var v = Bloquear(cn, tx, idVenta);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", idVenta);
                 if (v?.Status != StatusVenta.Pendiente) return false;
                 v.IdPolitica = idPolitica;
                 v.RegimenFiscal = regimenfiscal;
@@ -227,7 +216,7 @@ namespace Nyx.DataLibrary
         #region Detalles
         public static DetalleVenta ObtenerDetalleVenta(uint id)
         {
-            return Db.First<DetalleVenta>("SELECT * FROM DetalleVenta WHERE Id = @id", new { id });
+            return Db.PorId<DetalleVenta>("DetalleVenta", id);
         }
 
         public static DetalleVenta ObtenerDetalleVentaPorArticulo(uint idVenta, uint idArticulo)
@@ -246,7 +235,7 @@ namespace Nyx.DataLibrary
             if (venta == null || detalle == null || venta.Id == 0 && !GuardarVenta(venta, venta.RegimenFiscal)) return false;
             return Db.InTransaction((cn, tx) =>
             {
-                var v = Bloquear(cn, tx, venta.Id);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", venta.Id);
                 if (v?.Status != StatusVenta.Pendiente || !GuardarLinea(cn, tx, v, detalle) || !Totalizar(cn, tx, v)) return false;
                 venta.Importe = v.Importe;
                 return true;
@@ -258,7 +247,7 @@ namespace Nyx.DataLibrary
             return Db.InTransaction((cn, tx) =>
             {
                 var d = cn.QueryFirstOrDefault<DetalleVenta>("SELECT * FROM DetalleVenta WHERE Id = @id", new { id }, tx);
-                var v = d == null ? null : Bloquear(cn, tx, d.IdVenta);
+                var v = d == null ? null : Db.Bloquear<Venta>(cn, tx, "Venta", d.IdVenta);
                 if (v?.Status != StatusVenta.Pendiente || cantidad == 0 || cantidad > d.Cantidad) return false;
                 cn.Execute(cantidad == d.Cantidad ? "DELETE FROM DetalleVenta WHERE Id = @id"
                     : "UPDATE DetalleVenta SET Cantidad = Cantidad - @cantidad, Importe = Cantidad * Precio WHERE Id = @id", new { id, cantidad }, tx);
@@ -299,7 +288,7 @@ namespace Nyx.DataLibrary
         {
             if (venta == null || entregas == null || entregas.Count == 0 || !Db.InTransaction((cn, tx) =>
             {
-                var v = Bloquear(cn, tx, venta.Id);
+                var v = Db.Bloquear<Venta>(cn, tx, "Venta", venta.Id);
                 if (v?.Status != StatusVenta.PorEntregar) return false;
                 if (idSucursal == 0) idSucursal = v.IdSucursal;
                 foreach (var e in entregas)
@@ -339,8 +328,17 @@ namespace Nyx.DataLibrary
         static Cancelaciones Cancelaciones(string condicion, object args, uint pagina = 0, uint registros = 0, bool conDetalles = true)
         {
             var lista = new Cancelaciones(Db.Query<Cancelacion>("SELECT * FROM Cancelacion WHERE " + condicion + " ORDER BY Id", args, pagina, registros));
-            if (conDetalles) lista.ForEach(c => c.Detalles = ObtenerDetallesCancelacion(c.Id));
+            if (!conDetalles) return lista;
+            var detalles = LineasDeCancelacion(lista.Select(c => c.Id).ToArray()).ToLookup(d => d.IdCancelacion);
+            lista.ForEach(c => c.Detalles = new DetallesCancelacion(detalles[c.Id]));
             return lista;
+        }
+
+        /// <summary>The active lines of the cancellations (read through cn and tx when given).</summary>
+        static List<DetalleCancelacion> LineasDeCancelacion(uint[] ids, IDbConnection cn = null, IDbTransaction tx = null)
+        {
+            return Db.Con(cn, c => c.Query<DetalleCancelacion>("SELECT * FROM DetalleCancelacion WHERE IdCancelacion IN @ids AND Status = @Activo ORDER BY Id",
+                new { ids, Status.Activo }, tx).ToList());
         }
 
         public static Cancelacion ObtenerCancelacion(uint id)
@@ -357,7 +355,7 @@ namespace Nyx.DataLibrary
             bool conDetalles, TipoCancelacion tipo = TipoCancelacion.Normal)
         {
             return Cancelaciones("Tipo = @tipo AND (@idVenta = 0 OR IdVenta = @idVenta) AND (@desde IS NULL OR Fecha >= @desde) AND (@hasta IS NULL OR Fecha < @hasta) "
-                + "AND (@status = 0 OR Status = @status)", new { tipo, idVenta, desde = Dia(fechaInicial), hasta = Dia(fechaFinal, 1), status }, pagina, registros, conDetalles);
+                + "AND (@status = 0 OR Status = @status)", new { tipo, idVenta, desde = Db.Dia(fechaInicial), hasta = Db.Dia(fechaFinal, 1), status }, pagina, registros, conDetalles);
         }
 
         public static Cancelaciones ObtenerCancelacionesDacion(uint idVenta, DateTime fechaInicial, DateTime fechaFinal, StatusCancelacion status, uint pagina,
@@ -426,13 +424,12 @@ namespace Nyx.DataLibrary
 
         public static DetalleCancelacion ObtenerDetalleCancelacion(uint id)
         {
-            return Db.First<DetalleCancelacion>("SELECT * FROM DetalleCancelacion WHERE Id = @id", new { id });
+            return Db.PorId<DetalleCancelacion>("DetalleCancelacion", id);
         }
 
         public static DetallesCancelacion ObtenerDetallesCancelacion(uint id)
         {
-            return new DetallesCancelacion(Db.Query<DetalleCancelacion>("SELECT * FROM DetalleCancelacion WHERE IdCancelacion = @id AND Status = @Activo ORDER BY Id",
-                new { id, Status.Activo }));
+            return new DetallesCancelacion(LineasDeCancelacion(new[] { id }));
         }
 
         public static bool CancelarDetalleCancelacion(uint id)
@@ -463,9 +460,9 @@ namespace Nyx.DataLibrary
             return Db.InTransaction((cn, tx) =>
             {
                 var c = Abierta(cn, tx, id, tipo);
-                venta = c == null ? null : Bloquear(cn, tx, c.IdVenta);
+                venta = c == null ? null : Db.Bloquear<Venta>(cn, tx, "Venta", c.IdVenta);
                 if (venta == null) return false;
-                var lineas = ObtenerDetallesCancelacion(id);
+                var lineas = LineasDeCancelacion(new[] { id }, cn, tx);
                 foreach (var d in lineas)
                 {
                     var v = cn.QueryFirstOrDefault<DetalleVenta>("SELECT * FROM DetalleVenta WHERE IdVenta = @IdVenta AND IdArticulo = @IdArticulo FOR UPDATE",
