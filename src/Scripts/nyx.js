@@ -83,7 +83,7 @@ var Nyx = (function () {
     if (f.type === 'bool') i.checked = !!v;
     else if (f.type === 'date') i.value = v ? String(v).substring(0, 10) : '';
     else if (f.type === 'json') i.value = v === null || v === undefined ? '' : typeof v === 'string' ? v : JSON.stringify(v);
-    else i.value = v === null || v === undefined ? '' : v;
+    else { i.value = v === null || v === undefined ? '' : v; if (i.selectedIndex < 0) i.selectedIndex = 0; } // a select always holds one of its options
   }
 
   // Builds a form of fields; returns {node, values(), fill(obj)}.
@@ -99,7 +99,7 @@ var Nyx = (function () {
         fields.forEach(function (f, n) { setPath(o, f.name, read(inputs[n], f)); });
         return o;
       },
-      fill: function (o) { fields.forEach(function (f, n) { write(inputs[n], f, getPath(o || {}, f.name)); }); }
+      fill: function (o) { fields.forEach(function (f, n) { write(inputs[n], f, o ? getPath(o, f.name) : f.value); }); } // no record: the fields' own values
     };
   }
 
@@ -120,10 +120,10 @@ var Nyx = (function () {
       call('GET', edit.get, { id: id }).then(function (o) { current = o; editForm.fill(o); show(out, o); }).catch(function (e) { show(out, e.message); });
     }
 
-    // Posts the edit form (over the record it shows) to action and shows the answer there.
+    // Posts the edit form (over the record it shows) to action and shows the answer there; an answered record (not true/false) fills the form.
     function post(action) {
       return function () {
-        call('POST', action, editForm.values(current || edit.base)).then(function (r) { if (r) { current = r; editForm.fill(r); } show(out, r === null ? 'No se guardó' : r); }).catch(function (e) { show(out, e.message); });
+        call('POST', action, editForm.values(current || edit.base)).then(function (r) { if (r && typeof r === 'object') { current = r; editForm.fill(r); } show(out, r === null ? 'No se guardó' : r); }).catch(function (e) { show(out, e.message); });
       };
     }
 
@@ -157,7 +157,7 @@ var Nyx = (function () {
     });
     if (editForm) {
       var buttons = [
-        el('button', { text: 'Nuevo', onclick: function () { current = null; editForm.fill({}); } }),
+        el('button', { text: 'Nuevo', onclick: function () { current = null; editForm.fill(null); } }),
         edit.save && el('button', { text: 'Guardar', onclick: post(edit.save) })];
       (edit.more || []).forEach(function (m) { buttons.push(el('button', { text: m[0], onclick: post(m[1]) })); });
       if (edit.cancel) buttons.push(el('button', { text: 'Cancelar', onclick: function () {
