@@ -65,14 +65,14 @@ namespace Nyx.DataLibrary
 
         /// <summary>
         /// Stores a voucher pending, made out to its company name's RFC (without one, the general public's); a new one takes the next
-        /// folio of its kind and series. Lines, when it has them, replace those it had.
+        /// folio of its series (series and folio name one voucher, whose files bear them). Lines, when it has them, replace those it had.
         /// </summary>
         internal static bool Guardar(IDbConnection cn, IDbTransaction tx, Comprobante c)
         {
             c.Status = StatusComprobante.Pendiente;
             c.RFC = (c.IdRazonSocial > 0 ? cn.ExecuteScalar<string>("SELECT Rfc FROM RazonSocial WHERE Id = @IdRazonSocial", c, tx) : null) ?? RfcPublico;
             if (c.Folio == 0)
-                c.Folio = cn.ExecuteScalar<uint>("SELECT COALESCE(MAX(Folio), 0) + 1 FROM Comprobante WHERE Tipo = @Tipo AND Serie = @Serie FOR UPDATE", c, tx);
+                c.Folio = cn.ExecuteScalar<uint>("SELECT COALESCE(MAX(Folio), 0) + 1 FROM Comprobante WHERE Serie = @Serie FOR UPDATE", c, tx);
             if (!Db.Save(c, "Comprobante", cn, tx)) return false;
             if (c.Conceptos != null)
             {

@@ -22,7 +22,7 @@ namespace Nyx.DataLibrary
             p.AddDynamicParams(new { pagado = StatusPago.Pagado, espera = StatusPago.EnEspera, pCancelado = StatusPago.Cancelado, abierta = StatusCaja.Abierta,
                 creditoreal = TipoPago.CREDITOREAL, comision = TipoPago.COMISION, Status.Activo, Status.Cancelado, Logical.Si, Logical.No,
                 cerrada = StatusCaja.Cerrada, realizada = StatusPoliza.Realizada, autorizada = StatusPoliza.Autorizada, ppCancelado = StatusPagoProveedor.Cancelado,
-                parcialidad = TipoPagoProveedor.Parcialidad, vigente = StatusPagoCredito.Vigente });
+                parcialidad = TipoPagoProveedor.Parcialidad, notacredito = TipoPagoProveedor.NotaCredito, vigente = StatusPagoCredito.Vigente });
             return p;
         }
 
@@ -546,7 +546,7 @@ namespace Nyx.DataLibrary
                 + " GROUP BY p.IdMetodoPago, mp.Cuenta, mp.Nombre", "''", "Cobranza del día"),
             Generadas("SELECT CAST(0 AS UNSIGNED) AS Id, pr.Rfc AS Cuenta, COALESCE(ch.Folio, '') AS Referencia, pr.Nombre AS Concepto" + PagosProveedor + "pp.Tipo = @parcialidad AND pp.FechaPago >= @Fecha "
                 + "AND pp.FechaPago < @Fecha + INTERVAL 1 DAY AND (@Cuenta = '' OR ch.Cuenta = @Cuenta) AND (@Referencia = '' OR ch.Folio = @Referencia)", "@Cuenta", "Bancos"),
-            Generadas("SELECT CAST(0 AS UNSIGNED) AS Id, pr.Rfc AS Cuenta, '' AS Referencia, pr.Nombre AS Concepto" + PagosProveedor + "pp.IdSolicitud = @IdSolicitud", "''", "Notas de crédito")
+            Generadas("SELECT CAST(0 AS UNSIGNED) AS Id, pr.Rfc AS Cuenta, '' AS Referencia, pr.Nombre AS Concepto" + PagosProveedor + "pp.Tipo = @notacredito AND pp.IdSolicitud = @IdSolicitud", "''", "Notas de crédito")
         };
 
         static Poliza Corte(int idsucursal, DateTime fecha)
@@ -613,7 +613,7 @@ namespace Nyx.DataLibrary
 
         static bool Cancelar(string tabla, uint id)
         {
-            return Anotar(null, tabla, id, (cn, tx, idPoliza) => cn.Execute("UPDATE " + tabla + " SET Status = @Cancelado WHERE Id = @id", Args(new { id }), tx) > 0);
+            return id > 0 && Anotar(null, tabla, id, (cn, tx, idPoliza) => cn.Execute("UPDATE " + tabla + " SET Status = @Cancelado WHERE Id = @id", Args(new { id }), tx) > 0);
         }
 
         static DataSet Fichas(int idsucursal, DateTime fecha, Logical voucher)
@@ -907,14 +907,16 @@ namespace Nyx.DataLibrary
                 + "c.FolioPago = COALESCE(p.Folio, 0), c.FechaPago = p.Fecha WHERE c.Id = @idPagoCredito", Args(new { idPagoCredito }), tx) >= 0;
         }
 
-        /// <summary>Links a settled collection payment to the instalment (kept first when new); ajustarSaldo brings what the instalment shows as paid up to date.</summary>
+        /// <summary>Links a settled collection payment to the instalment (kept first when new); ajustarSaldo brings what the instalment shows as paid up to date. Linked, credito is the instalment as stored.</summary>
         public static bool AsignarPagoCobranzaACredito(uint idPago, PagoCredito credito, bool ajustarSaldo)
         {
             if (credito != null && credito.Status == StatusPagoCredito.Todos) credito.Status = StatusPagoCredito.Vigente;
-            return credito != null && Db.InTransaction((cn, tx) => (credito.Id > 0 || Db.Save(credito, "PagoCredito", cn, tx))
+            var ok = credito != null && Db.InTransaction((cn, tx) => (credito.Id > 0 || Db.Save(credito, "PagoCredito", cn, tx))
                 && cn.Execute("UPDATE Pago SET IdPagoCredito = @Id WHERE Id = @idPago AND Status = @pagado AND IdPagoCredito = 0 AND EXISTS (SELECT 1 FROM PagoCredito "
                     + "WHERE Id = @Id AND Status = @vigente)", Args(new { credito.Id, idPago, vigente = StatusPagoCredito.Vigente }), tx) > 0
                 && (!ajustarSaldo || Recalcular(cn, tx, credito.Id)));
+            if (ok) Db.Copiar(ObtenerCredito(credito.Id), credito);
+            return ok;
         }
 
         public static bool EliminarPagoCobranzaDeCredito(uint idPago, uint idPagoCredito)

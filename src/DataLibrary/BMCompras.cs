@@ -216,10 +216,10 @@ namespace Nyx.DataLibrary
                 fechaFacturaInicial, fechaFacturaFinal, fechaEntregaInicial, fechaEntregaFinal, statusPagos, pagina, registros);
         }
 
-        /// <summary>Only a pending purchase changes, against a pending order or none; the supplier's CFDI it names is assigned to it.</summary>
+        /// <summary>Only a pending purchase under a policy changes, against a pending order or none; the supplier's CFDI it names is assigned to it.</summary>
         public static bool GuardarCompra(Compra registro)
         {
-            if (registro == null || (registro.IdOrden != 0 && !Pendiente(registro.IdOrden)) || (registro.Id != 0 && !Pendiente(registro))) return false;
+            if (registro == null || !Db.Existe("PoliticaCredito", registro.IdPolitica) || (registro.IdOrden != 0 && !Pendiente(registro.IdOrden)) || (registro.Id != 0 && !Pendiente(registro))) return false;
             registro.Status = StatusCompra.Pendiente;
             if (registro.Fecha == DateTime.MinValue) registro.Fecha = DateTime.Now;
             return Db.InTransaction((cn, tx) => Db.Save(registro, "Compra", cn, tx) && cn.Execute(TotalCompra, Args(new { id = registro.Id }), tx) > 0

@@ -178,7 +178,7 @@ namespace Nyx.DataLibrary
             return ok;
         }
 
-        /// <summary>Cancels the payments that processing the requests applied; they are pending again.</summary>
+        /// <summary>Cancels the payments that processing the requests applied and frees the CFDIs it gave their purchase; they are pending again.</summary>
         public static SolicitudesNotasCreditokeep DesaplicarPagosChequess(uint[] ids, IDbConnection cn, IDbTransaction tx)
         {
             SolicitudesNotasCreditokeep r = null;
@@ -194,7 +194,9 @@ namespace Nyx.DataLibrary
 
         static void Desaplicar(IDbConnection cn, IDbTransaction tx, uint[] ids)
         {
-            cn.Execute("UPDATE PagoProveedor SET Status = @cancelado, FechaCancelacion = NOW() WHERE Status <> @cancelado AND IdSolicitud IN "
+            cn.Execute("UPDATE ComprobanteProveedor c JOIN SolicitudCFDI a ON a.IdComprobante = c.Id JOIN SolicitudNotaCredito s ON s.Id = a.IdSolicitud SET c.IdCompra = 0 "
+                + "WHERE s.Id IN @ids AND s.Status = @procesada AND c.Tipo = @egreso AND c.IdCompra = s.IdOrigen; "
+                + "UPDATE PagoProveedor SET Status = @cancelado, FechaCancelacion = NOW() WHERE Status <> @cancelado AND IdSolicitud IN "
                 + "(SELECT Id FROM SolicitudNotaCredito WHERE Id IN @ids AND Status = @procesada); UPDATE SolicitudNotaCredito SET Status = @pendiente WHERE Id IN @ids AND Status = @procesada",
                 Args(new { ids }), tx);
         }
@@ -230,7 +232,7 @@ namespace Nyx.DataLibrary
             }) ? r : null;
         }
 
-        /// <summary>Takes the CFDIs off the requests (unapplied first when desunir), which frees their balance.</summary>
+        /// <summary>Takes the CFDIs off the requests not processed (unapplied first when desunir), which frees their balance.</summary>
         static SolicitudesNotasCreditokeep Quitar(uint[] idSolicitudes, IEnumerable<uint> idComprobantes, bool desunir)
         {
             var r = new SolicitudesNotasCreditokeep();
@@ -239,7 +241,8 @@ namespace Nyx.DataLibrary
                 Db.InTransaction((cn, tx) =>
                 {
                     if (desunir) Desaplicar(cn, tx, idSolicitudes);
-                    cn.Execute("DELETE FROM SolicitudCFDI WHERE IdSolicitud IN @idSolicitudes AND IdComprobante IN @ids", new { idSolicitudes, ids }, tx);
+                    cn.Execute("DELETE a FROM SolicitudCFDI a JOIN SolicitudNotaCredito s ON s.Id = a.IdSolicitud WHERE a.IdSolicitud IN @idSolicitudes AND a.IdComprobante IN @ids "
+                        + "AND s.Status <> @procesada", Args(new { idSolicitudes, ids }), tx);
                     r = Solicitudes(cn, tx, idSolicitudes);
                     return true;
                 });

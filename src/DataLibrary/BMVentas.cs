@@ -35,8 +35,8 @@ namespace Nyx.DataLibrary
             var venta = Consultar("v.Id = @id", new { id }).FirstOrDefault();
             if (venta != null)
             {
-                venta.Cliente = BMCommon.ObtenerCliente(venta.IdCliente);
-                venta.RazonSocial = BMCommon.ObtenerRazonSocial(venta.IdRazonSocial);
+                venta.Cliente = BMCommon.ObtenerCliente(venta.IdCliente) ?? new Cliente();
+                venta.RazonSocial = BMCommon.ObtenerRazonSocial(venta.IdRazonSocial) ?? new RazonSocial();
                 venta.Detalle = ObtenerDetallesPorVenta(id);
                 venta.Entregas = ObtenerEntregasPorVenta(id);
             }

@@ -249,6 +249,7 @@ namespace Nyx.Tests
             Assert.False(api.Modificartipopago(pagos[1].Id, efectivo, 0, s, hoy));
             Assert.False(api.Cancelarpartida((uint)partida, s, hoy));
             Assert.False(api.CancelarDetalleFicha((uint)ficha, s, hoy));
+            Assert.False(api.Cancelarpartida(0, s, hoy)); // 0 is no entry, not a new one
             Assert.Single(Tabla(api.AltaFicha(s, hoy, 0, hoy, "EFECTIVO", 1, "D2", 0)).Rows);
             Assert.Equal("Efectivo", Tabla(api.ObtenerClientesCredito("101", "Efec")).Rows[0]["Nombre"]);
         }

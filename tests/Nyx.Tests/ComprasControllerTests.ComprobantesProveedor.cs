@@ -56,12 +56,12 @@ namespace Nyx.Tests
             Assert.Equal(factura, api.ObtenerComprobantesParaAsignar(new LocalizarComprobanteProveedorModel { RFC = rfc, Tipo = Ingreso }).Single().Id);
             Assert.Equal(nota, api.ObtenerComprobantesParaAsignarDOS(new LocalizarComprobanteProveedorModelDOS { proveedorrecibir = prov.ToString(), Tipo = Egreso }).Single().Id);
             Assert.Equal(100m, Libre(nota));
-            var c = Compra(prov, 0, Articulo(), 1, 1000);
+            var c = Compra(prov, Politica(1, 30), Articulo(), 1, 1000);
             c.IdComprobante = factura;
             Assert.NotNull(api.GuardarCompra(c));
             Assert.Empty(api.ObtenerComprobantesParaAsignar(new LocalizarComprobanteProveedorModel { IdProveedor = prov, Tipo = Ingreso }));
             Assert.Equal(factura, api.ObtenerRastreoCompra(c.Id).Comprobantes.Single().Id);
-            var ajena = Compra(otro, 0, Articulo(), 1, 1);
+            var ajena = Compra(otro, Politica(1, 30), Articulo(), 1, 1);
             ajena.IdComprobante = factura;
             Assert.Null(api.GuardarCompra(ajena));
         }
@@ -100,7 +100,7 @@ namespace Nyx.Tests
             Assert.Equal(StatusSolicitudNC.Pendiente, api.DesaplicarPagosChequess(new SolicitudNotaCreditoModelkeepp { Id = new[] { s.Id } }).Single().Status);
             Assert.Empty(api.GenReportedos(id));
             Assert.True(api.CancelarSolicitud(s.Id));
-            Assert.Null(api.ProcesarSolicitudNC(new SolicitudNotaCredito { Id = Solicitud(Compra(c.IdProveedor, 0, Articulo(), 1, 1), "x", 1).Id }));
+            Assert.Null(api.ProcesarSolicitudNC(new SolicitudNotaCredito { Id = Solicitud(Compra(c.IdProveedor, Politica(1, 30), Articulo(), 1, 1), "x", 1).Id }));
         }
 
         [Fact]
@@ -127,6 +127,8 @@ namespace Nyx.Tests
             Assert.Equal(new decimal?[] { 100, 30 }, new[] { Libre(n1), Libre(n2) });
             Assert.Single(Asignar(new[] { n1 }, s.Id, 0, 100));
             api.ProcesarSolicitudNC(s);
+            api.BajaCfdiDeSolicitud(new SolicitudNotaCreditoModelkeepp { Id = new[] { s.Id }, llenarId = n1, saldoaenviardeCFDIIGUALACEROo = "0" });
+            Assert.Null(Libre(n1)); // processed: only unapplying takes it off
             api.BajaCfdiDeSolicitudDESUNIRFACTURAS(new SolicitudNotaCreditoModelkeepp { Id = new[] { s.Id }, llenarId = n1, saldoaenviardeCFDIIGUALACEROo = "0" });
             Assert.Equal(100m, Libre(n1));
             Assert.Equal(StatusSolicitudNC.Pendiente, api.ObtenerSolicitudNC(s.Id).Status);

@@ -96,6 +96,7 @@ namespace Nyx.Tests
             Assert.Equal(StatusOrdenCompra.Surtida, api.ObtenerInfoCompra(c.Id).Orden.Status);
             Assert.Equal(3, api.ObtenerRastreoCompra(c.Id).Pagos.Count);
             Assert.Null(api.ProcesarCompra(new Compra { Id = c.Id }));
+            Assert.Null(api.GuardarCompra(new Compra { IdSucursal = suc, IdProveedor = prov })); // no policy to plan its payments
             Assert.Null(api.GuardarDetalleCompra(new CompraModel { Compra = c, Detalle = new DetalleCompra { IdArticulo = art, Cantidad = 1 } }));
             Assert.Equal(250m, api.ObtenerUltimoCostoCompra(art).Costo);
             Web.Request("http://localhost/?ids=" + art + "," + Articulo());
@@ -110,7 +111,7 @@ namespace Nyx.Tests
         {
             Web.SignIn();
             var art = Articulo();
-            Assert.True(api.CancelarCompra(Compra(Proveedor(), 0, art, 1, 10).Id));
+            Assert.True(api.CancelarCompra(Compra(Proveedor(), Politica(1, 30), art, 1, 10).Id));
             var c = Compra(Proveedor(), Politica(2, 15), art, 3, 10);
             api.ProcesarCompra(c);
             Assert.True(api.CancelarCompra(c.Id));
@@ -120,7 +121,7 @@ namespace Nyx.Tests
             var pagada = PorPagar();
             api.AplicarPagoProveedor(new PagoCompraModel { IdPago = Pagos(pagada.Id)[0].Id, IdMetodoPago = 1, Importe = 1160 });
             Assert.False(api.CancelarCompra(pagada.Id));
-            var vendida = Compra(Proveedor(), 0, art, 2, 10);
+            var vendida = Compra(Proveedor(), Politica(1, 30), art, 2, 10);
             api.ProcesarCompra(vendida);
             var salida = new ExistenciaFisica { IdSucursal = suc, IdArticulo = art, Movimiento = TipoMovimiento.Salida, Cantidad = 1 };
             new AlmacenesController().GuardarKardexExistenciaFisica(salida);

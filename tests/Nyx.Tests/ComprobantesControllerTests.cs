@@ -109,6 +109,15 @@ namespace Nyx.Tests
         }
 
         [Fact]
+        public void FacturaYNotaDeCredito_DeUnaSerie_CadaUnaConSusArchivos()
+        {
+            var v = Venta();
+            var f = api.EmitirComprobante(new EmitirComprobanteModel { comprobante = api.GenerarComprobantes(v.Id, sesion.Id).Comprobantes.Single(), t1 = "G03" });
+            Assert.NotNull(api.ProcesarNotaCredito(new GuardarComprobanteModel { Comprobante = new Comprobante { IdVenta = v.Id, IdRazonSocial = razon, Serie = f.Serie, Conceptos = Linea(20) } }));
+            Assert.Contains(f.Timbre.UUID, File.ReadAllText(ResourceHelper.GetAppSetting("APL.XMLPath") + f.NombreXML));
+        }
+
+        [Fact]
         public void ActualizarPago_SettlesThenReplaces()
         {
             var v = Venta();
