@@ -79,11 +79,11 @@ namespace Nyx.DataLibrary
                 "Status = {0}", status) + " ORDER BY Id DESC", p, pagina, registros));
         }
 
-        static OrdenesCompraDOS OrdenesDOS(uint folio, uint idProveedor, string condicion, object valor, uint pagina, uint registros)
+        static OrdenesCompraDOS OrdenesDOS(uint folio, uint idProveedor, string condicion, object valor, uint pagina, uint registros, string siempre = "")
         {
             var p = new DynamicParameters();
             return new OrdenesCompraDOS(Db.Query<OrdenCompraDOS>("SELECT o.*, p.Nombre AS NombreProveedor FROM OrdenCompra o LEFT JOIN Proveedor p ON p.Id = o.IdProveedor"
-                + Db.Filtro(p, "o.Id = {0}", folio, "o.IdProveedor = {0}", idProveedor, "o.Tipo = {0}", TipoOrdenCompra.Orden, condicion, valor) + " ORDER BY o.Id DESC", p, pagina, registros));
+                + Db.Filtro(p, "o.Id = {0}", folio, "o.IdProveedor = {0}", idProveedor, "o.Tipo = {0}", TipoOrdenCompra.Orden, condicion, valor) + siempre + " ORDER BY o.Id DESC", p, pagina, registros));
         }
 
         /// <summary>The pending orders to receive.</summary>
@@ -95,7 +95,7 @@ namespace Nyx.DataLibrary
         /// <summary>The orders that a purchase with the invoice (empty: any) was received against.</summary>
         public static OrdenesCompraDOS ObtenerOrdenesTRES(uint folio, uint idProveedor, string factura, uint pagina, uint registros)
         {
-            return OrdenesDOS(folio, idProveedor, "o.Id IN (SELECT IdOrden FROM Compra WHERE Factura = {0})", factura, pagina, registros);
+            return OrdenesDOS(folio, idProveedor, "o.Id IN (SELECT IdOrden FROM Compra WHERE Factura = {0})", factura, pagina, registros, " AND o.Id IN (SELECT IdOrden FROM Compra)");
         }
 
         static bool Pendiente(uint idOrden)

@@ -178,7 +178,7 @@ namespace Nyx.DataLibrary
             return ok;
         }
 
-        /// <summary>Cancels the payments that processing the requests applied and frees the CFDIs it gave their purchase; they are pending again.</summary>
+        /// <summary>Cancels the payments that processing the requests applied and frees the CFDIs it gave their purchase that no other processed request or active payment uses; they are pending again.</summary>
         public static SolicitudesNotasCreditokeep DesaplicarPagosChequess(uint[] ids, IDbConnection cn, IDbTransaction tx)
         {
             SolicitudesNotasCreditokeep r = null;
@@ -195,7 +195,9 @@ namespace Nyx.DataLibrary
         static void Desaplicar(IDbConnection cn, IDbTransaction tx, uint[] ids)
         {
             cn.Execute("UPDATE ComprobanteProveedor c JOIN SolicitudCFDI a ON a.IdComprobante = c.Id JOIN SolicitudNotaCredito s ON s.Id = a.IdSolicitud SET c.IdCompra = 0 "
-                + "WHERE s.Id IN @ids AND s.Status = @procesada AND c.Tipo = @egreso AND c.IdCompra = s.IdOrigen; "
+                + "WHERE s.Id IN @ids AND s.Status = @procesada AND c.Tipo = @egreso AND c.IdCompra = s.IdOrigen AND NOT EXISTS (SELECT 1 FROM SolicitudCFDI b JOIN SolicitudNotaCredito o "
+                + "ON o.Id = b.IdSolicitud WHERE b.IdComprobante = c.Id AND o.Status = @procesada AND o.Id NOT IN @ids) AND NOT EXISTS (SELECT 1 FROM PagoProveedor g "
+                + "WHERE g.IdNota = c.Id AND g.Status <> @cancelado); "
                 + "UPDATE PagoProveedor SET Status = @cancelado, FechaCancelacion = NOW() WHERE Status <> @cancelado AND IdSolicitud IN "
                 + "(SELECT Id FROM SolicitudNotaCredito WHERE Id IN @ids AND Status = @procesada); UPDATE SolicitudNotaCredito SET Status = @pendiente WHERE Id IN @ids AND Status = @procesada",
                 Args(new { ids }), tx);

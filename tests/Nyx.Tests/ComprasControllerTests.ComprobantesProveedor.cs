@@ -126,14 +126,18 @@ namespace Nyx.Tests
             api.BajaCfdiDeSolicitudnormal(new SolicitudNotaCreditoModelkeepp { IdSolicitudd = new[] { s.Id }, IdComprobantee = new[] { n1, n2 }, idcfdifijo = n2 });
             Assert.Equal(new decimal?[] { 100, 30 }, new[] { Libre(n1), Libre(n2) });
             Assert.Single(Asignar(new[] { n1 }, s.Id, 0, 100));
+            var s2 = Solicitud(c, "x", 30);
+            Asignar(new[] { n2 }, s2.Id, 0, 30);
+            api.ProcesarSolicitudNC(s2);
             api.ProcesarSolicitudNC(s);
             api.BajaCfdiDeSolicitud(new SolicitudNotaCreditoModelkeepp { Id = new[] { s.Id }, llenarId = n1, saldoaenviardeCFDIIGUALACEROo = "0" });
             Assert.Null(Libre(n1)); // processed: only unapplying takes it off
             api.BajaCfdiDeSolicitudDESUNIRFACTURAS(new SolicitudNotaCreditoModelkeepp { Id = new[] { s.Id }, llenarId = n1, saldoaenviardeCFDIIGUALACEROo = "0" });
             Assert.Equal(100m, Libre(n1));
+            Assert.Equal(new[] { n2 }, api.ObtenerNotasCreditoPorCompra(c.Id).Select(n => n.Id)); // still used by s2
             Assert.Equal(StatusSolicitudNC.Pendiente, api.ObtenerSolicitudNC(s.Id).Status);
             api.BajaCfdiDeSolicitudnormalDESUNIRFACTURAS(new SolicitudNotaCreditoModelkeepp { IdSolicitudd = new[] { s.Id }, IdComprobantee = new[] { n2 } });
-            Assert.Equal(80m, Libre(n2));
+            Assert.Equal(50m, Libre(n2));
         }
 
         [Fact]
