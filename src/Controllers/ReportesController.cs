@@ -1064,7 +1064,8 @@ namespace Nyx.Controllers
             string[] words = cadena.Split(Zeion.Mail.MailManager._emailSeparator);
             foreach (var word in words)
             {
-                ApalachesFacturas.generacionfactura.clscfd.mandarcorreoSolicitud("facturacion@correo.example", word, "smtp.gmail.com", "facturacion@correo.example", "<SMTP_PASSWORD>", param);
+                ApalachesFacturas.generacionfactura.clscfd.mandarcorreoSolicitud(Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), word, "smtp.gmail.com",
+                    Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion.Password"), param);
             }
             return null;
         }
@@ -1202,7 +1203,8 @@ namespace Nyx.Controllers
             string[] words = cadena.Split(Zeion.Mail.MailManager._emailSeparator);
             foreach (var word in words)
             {
-                ApalachesFacturas.generacionfactura.clscfd.mandarcorreoSolicitud("facturacion@correo.example", word, "smtp.gmail.com", "facturacion@correo.example", "<SMTP_PASSWORD>", param);
+                ApalachesFacturas.generacionfactura.clscfd.mandarcorreoSolicitud(Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), word, "smtp.gmail.com",
+                    Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion.Password"), param);
             }
             return null;
         }

@@ -73,8 +73,8 @@ namespace Nyx.Tests
         {
             var login = Web.NuevoEmpleado();
             Web.SignIn(login);
-            Assert.False(new AccountController().ChangePassword("mala", "nueva"));
-            Assert.True(new AccountController().ChangePassword("secreto", "nueva"));
+            Assert.False(new AccountController().ChangePassword(new ChangePasswordModel { OldPassword = "mala", NewPassword = "nueva" }));
+            Assert.True(new AccountController().ChangePassword(new ChangePasswordModel { OldPassword = "secreto", NewPassword = "nueva" }));
             Web.Request();
             Assert.False(new AccountController().SignIn(Login(login)));
             Assert.True(new AccountController().SignIn(Login(login, "nueva")));
@@ -84,7 +84,7 @@ namespace Nyx.Tests
         public void ChangePassword_WithoutPassport_GivesFalse()
         {
             Web.Request();
-            Assert.False(new AccountController().ChangePassword("secreto", "nueva"));
+            Assert.False(new AccountController().ChangePassword(new ChangePasswordModel { OldPassword = "secreto", NewPassword = "nueva" }));
             Assert.Equal(HttpStatusCode.Unauthorized, Web.Authorize<AccountController>("ChangePassword").StatusCode);
         }
 

@@ -143,9 +143,8 @@ namespace Nyx.Tests
             var activa = api.ObtenerDireccionesPorCliente(cliente.Id, Status.Activo).Single();
             Assert.Equal("Entrega", activa.Descripcion);
 
-            // For an unknown owner the address is saved but linked to nobody.
-            var suelta = api.GuardarDireccionRazon(new RazonSocialDireccionModel { Razon = new RazonSocial { Id = uint.MaxValue }, Lugar = Lugar("X") });
-            Assert.NotEqual(0u, suelta.Id);
+            // For an unknown owner the link fails, and the save answers null.
+            Assert.Null(api.GuardarDireccionRazon(new RazonSocialDireccionModel { Razon = new RazonSocial { Id = uint.MaxValue }, Lugar = Lugar("X") }));
             Assert.Empty(api.ObtenerDireccionesPorRazonSocial(uint.MaxValue, Status.Todos));
         }
 

@@ -144,10 +144,14 @@ namespace Nyx.Tests
         public void Cfdi_PrintedAsPdf_AndItsStateAtTheTaxService()
         {
             Web.SignIn();
-            var xml = Path.GetTempFileName();
-            File.WriteAllText(xml, "<cfdi:Comprobante xmlns:cfdi='http://www.sat.gob.mx/cfd/3' Version='3.3' Total='116'><cfdi:Emisor Rfc='AAA010101AAA'/></cfdi:Comprobante>");
+            var xml = Web.Unico() + ".xml";
+            Directory.CreateDirectory(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath").ToString());
+            File.WriteAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath") + xml, "<cfdi:Comprobante xmlns:cfdi='http://www.sat.gob.mx/cfd/3' Version='3.3' Total='116'><cfdi:Emisor Rfc='AAA010101AAA'/></cfdi:Comprobante>");
             api.GenerarPDF(new SolicitudNotaCreditoModelkeeppPDF { rutaXML = xml, rutaPDF = xml + ".pdf" });
-            Assert.StartsWith("%PDF", File.ReadAllText(xml + ".pdf"));
+            Assert.StartsWith("%PDF", File.ReadAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath") + xml + ".pdf"));
+            var fuera = Path.GetTempFileName(); // a PDF outside its folder is not written
+            Assert.Throws<System.Web.Http.HttpResponseException>(() => api.GenerarPDF(new SolicitudNotaCreditoModelkeeppPDF { rutaXML = xml, rutaPDF = fuera }));
+            Assert.Equal(0, new FileInfo(fuera).Length);
             string vigente = Guid.NewGuid().ToString(), cancelado = Guid.NewGuid().ToString();
             Db.Execute("INSERT INTO CfdiTimbre (UUID, Rfc, Total, Fecha, Cancelado) VALUES (@vigente, 'AAA010101AAA', 116, NOW(), 0), (@cancelado, 'AAA010101AAA', 116, NOW(), 1)",
                 new { vigente, cancelado });

@@ -111,7 +111,7 @@ namespace Nyx.Tests
         [Fact]
         public void OrdenTransporte_Transfer_DispatchTakesTheStockOut_FinishPutsItIn()
         {
-            Web.SignIn();
+            var token = Web.SignIn();
             var g = Aleatorio();
             uint pide = Sucursal(g), surte = Sucursal(g), art = Articulo(surte, 5), chofer = Insertar("INSERT INTO Empleado (Nombre) VALUES ('chofer')");
             Db.Execute("INSERT INTO SucursalPersonal (IdSucursal, IdPersonal) VALUES (@surte, @chofer)", new { surte, chofer });
@@ -122,7 +122,8 @@ namespace Nyx.Tests
             Assert.Equal(2, info.SucursalesDelGrupo.Count);
 
             var p = api.ProcesarPeticion(Pedir(surte, new Peticion { IdSucursal = pide }, art, 3).Peticion);
-            var entregas = api.ObtenerEntregasPorOrigenes(TipoOrigenEntrega.TrasladoSinCosto, new[] { p.Id }).ToArray();
+            Web.Request($"http://localhost/?ids={p.Id}&origen=TrasladoSinCosto", token); // the list as one value, before the origin
+            var entregas = api.ObtenerEntregasPorOrigenes(TipoOrigenEntrega.TrasladoSinCosto, null).ToArray();
             var orden = api.AsignarEntregasOrdenTransporte(Carga(new OrdenTransporte { IdSucursal = surte, IdVehiculo = vehiculo.Id, IdChofer = chofer }, entregas));
             Assert.Equal(StatusOrdenTransporte.Pendiente, orden.Status);
             Assert.Null(api.AsignarEntregasOrdenTransporte(Carga(new OrdenTransporte { IdSucursal = surte }, entregas)));

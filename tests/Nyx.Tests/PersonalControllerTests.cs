@@ -63,8 +63,8 @@ namespace Nyx.Tests
         {
             var login = Web.NuevoEmpleado();
             Web.SignIn();
-            Assert.True(new PersonalController().CambiarPassword(login, "nueva"));
-            Assert.False(new PersonalController().CambiarPassword("nadie" + login, "nueva"));
+            Assert.True(new PersonalController().CambiarPassword(new LoginModel { UserName = login, Password = "nueva" }));
+            Assert.False(new PersonalController().CambiarPassword(new LoginModel { UserName = "nadie" + login, Password = "nueva" }));
             Web.Request();
             Assert.False(new AccountController().SignIn(new LoginModel { UserName = login, Password = "secreto", Device = Web.Dispositivo }));
             Assert.True(new AccountController().SignIn(new LoginModel { UserName = login, Password = "nueva", Device = Web.Dispositivo }));

@@ -94,13 +94,19 @@ namespace Nyx.Tests
         [Fact]
         public void ExportarExcel_WritesAWorkbookOfTheOrdersFound()
         {
+            Web.Request();
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, Web.Authorize<ServicioTecnicoController>("ObtenerOrdenesServicioExcell2").StatusCode);
             Web.SignIn();
             EnTaller();
             var salida = new System.IO.MemoryStream();
             HttpContext.Current.Response.Filter = salida;
             Assert.Null(api.ObtenerOrdenesServicioExcell2(new OrdenesServicioModel { IdTaller = taller }));
             using (var libro = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(salida.ToArray())))
-                Assert.Equal("no enciende", libro.Workbook.Worksheets["Rec"].Cells[4, 18].Value);
+            {
+                var hoja = libro.Workbook.Worksheets["Rec"];
+                Assert.Equal(new object[] { "SINTOMA", "no enciende", "SUCURSAL", "3", "A3:Z4" },
+                    new[] { hoja.Cells[3, 18].Value, hoja.Cells[4, 18].Value, hoja.Cells[3, 21].Value, hoja.Cells[4, 21].Text, hoja.Tables[0].Address.Address });
+            }
         }
     }
 }

@@ -57,14 +57,15 @@ namespace Nyx.Tests
         public void SucursalesDePersonal_AssignListAndRemove()
         {
             var login = Web.NuevoEmpleado();
-            Web.SignIn(login);
+            var token = Web.SignIn(login);
             var id = BMPersonal.ObtenerIdEmpleadoEnSesion();
             var api = new SucursalesController();
             var a = NuevaSucursal();
             var b = NuevaSucursal();
             var c = NuevaSucursal();
             Assert.True(api.AsignarSucursalAPersonal(a.Id, id, true));
-            Assert.Equal(new[] { a.Id, b.Id, c.Id }.OrderBy(i => i), api.AsignarSucursalesAPersonal(new[] { b.Id, c.Id, a.Id }, id).Select(s => s.IdSucursal).OrderBy(i => i));
+            Web.Request($"http://localhost/?idPersonal={id}&ids={b.Id},{c.Id},{a.Id}", token); // the list as the screen sends it, after the employee
+            Assert.Equal(new[] { a.Id, b.Id, c.Id }.OrderBy(i => i), api.AsignarSucursalesAPersonal(null, id).Select(s => s.IdSucursal).OrderBy(i => i));
             Assert.True(api.AsignarSucursalAPersonal(b.Id, id, true));
             var mias = api.ObtenerPorPersonal(Status.Activo);
             Assert.Equal(b.Id, mias.Single(s => s.Predeterminada).IdSucursal);

@@ -186,7 +186,10 @@ namespace Nyx.Tests
             var c = api.ProcesarCancelacion(new Cancelacion { IdVenta = v.Id, Detalles = new DetallesCancelacion { new DetalleCancelacion { IdArticulo = a, Cantidad = 2 } } });
             Assert.Equal(StatusCancelacion.Procesada, c.Status);
             foreach (var f in new[] { f1, f2 })
+            {
                 Assert.Equal("CanceladoPreviamente", clscfd.CANCELARTIMBRENuevo(DAComprobantes.ObtenerTimbre(f, null).UUID, "XAXX010101000", 0, "", "").codigo);
+                Assert.Equal(Status.Cancelado, DAComprobantes.ObtenerTimbre(f, null).Status); // the local stamp too
+            }
             Assert.Equal(StatusVenta.Cancelada, api.ObtenerVenta(v.Id).Status);
             Assert.Equal(5u, BMAlmacenes.ObtenerExistenciaDisponible(t.IdSucursal, a));
             Assert.Equal(1u, api.ObtenerRastreoVenta(v.Id).MovimientosFisicos.Single().Cantidad);

@@ -19,15 +19,15 @@ namespace Nyx.Controllers.API
 {
     public class AccountController : ApiController
     {
-        [HttpGet]
+        [HttpPost]
         [TelnotraAuthorizeAPI]
         [ActionName("ChangePassword")]
-        public bool ChangePassword(string oldPassword, string newPassword)
+        public bool ChangePassword(ChangePasswordModel cambio)
         {
             TelnotraPassport zp = TelnotraMembershipManager.GetCurrentPassport();
 
             if (zp != null && zp.IsValid)
-                return TelnotraMembershipManager.ChangePassword(zp, oldPassword, newPassword);
+                return TelnotraMembershipManager.ChangePassword(zp, cambio.OldPassword, cambio.NewPassword);
 
             return false;
         }

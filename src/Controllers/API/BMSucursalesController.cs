@@ -142,9 +142,9 @@ namespace Nyx.Controllers.API
         [ActionName("AsignarSucursalesAPersonal")]
         public SucursalesPersonal AsignarSucursalesAPersonal(uint[] ids, uint idPersonal)
         {
-            // This uses the same first-query-value fallback for the branch ids.
+            // The branch ids may also come as one "ids" value listing them.
             if (ids == null && HttpContext.Current.Request.QueryString.Count > 0)
-                ids = HttpContext.Current.Request.QueryString[0].FromStringToUIntArray();
+                ids = HttpContext.Current.Request.QueryString["ids"].FromStringToUIntArray();
 
             if (BMSucursales.AsignarSucursalesAPersonal(ids, idPersonal))
                 return BMSucursales.ObtenerSucursalesPorPersonal(idPersonal, Status.Todos);

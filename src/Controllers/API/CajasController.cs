@@ -600,6 +600,12 @@ namespace Nyx.Controllers.API
                 Zeion.Log.LogManager.Log(e);
                 throw;
             }
+            finally
+            {
+                // The uploaded file is only read here.
+                foreach (MultipartFileData file in provider.FileData)
+                    System.IO.File.Delete(file.LocalFileName);
+            }
 
             return null;
         }
@@ -701,7 +707,13 @@ namespace Nyx.Controllers.API
             catch (Exception e)
             {
                 Zeion.Log.LogManager.Log(e);
-                return null;
+                throw;
+            }
+            finally
+            {
+                // The uploaded file is only read here.
+                foreach (MultipartFileData file in provider.FileData)
+                    System.IO.File.Delete(file.LocalFileName);
             }
 
         }

@@ -98,12 +98,11 @@ namespace Nyx.Controllers.API
         public Lugar GuardarDireccionRazon(RazonSocialDireccionModel info)
         {
             // The address must be saved first because its Id is needed for the link; if the save
-            // fails nothing is linked and null is returned.
+            // or the link fails null is returned.
             if (!BMCommon.GuardarDireccion(info.Lugar))
                 return null;
-            // The result of the link call is ignored, so the address is returned even if linking
-            // it to the company name did not succeed.
-            BMCommon.AsignarDireccionRazonSocial(info.Razon.Id, info.Lugar.Id, info.Lugar.Descripcion);
+            if (!BMCommon.AsignarDireccionRazonSocial(info.Razon.Id, info.Lugar.Id, info.Lugar.Descripcion))
+                return null;
             return info.Lugar;
         }
         [HttpGet]
@@ -238,10 +237,11 @@ namespace Nyx.Controllers.API
         public Lugar GuardarDireccionCliente(ClienteDireccionModel info)
         {
             // As with company name addresses, the address is saved before it is linked to the
-            // customer, and the result of the link is not checked.
+            // customer, and a failed link returns null.
             if (!BMCommon.GuardarDireccion(info.Lugar))
                 return null;
-            BMCommon.AsignarDireccionCliente(info.Cliente.Id, info.Lugar.Id, info.Lugar.Descripcion);
+            if (!BMCommon.AsignarDireccionCliente(info.Cliente.Id, info.Lugar.Id, info.Lugar.Descripcion))
+                return null;
             return info.Lugar;
         }
         [HttpGet]

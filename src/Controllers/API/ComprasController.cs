@@ -473,7 +473,7 @@ namespace Nyx.Controllers.API
 		[ActionName("ObtenerComprobantesParaAsignarDOS")]
 		public ComprobantesProveedor ObtenerComprobantesParaAsignarDOS(LocalizarComprobanteProveedorModelDOS opciones)
 		{
-			opciones.IdProveedor = Convert.ToUInt16(opciones.proveedorrecibir);
+			opciones.IdProveedor = Convert.ToUInt32(opciones.proveedorrecibir);
 			return BMComprobanteProveedor.ObtenerComprobantesParaAsignarDOS(opciones.IdProveedor, opciones.RFC, opciones.Tipo);
 		}
 
@@ -530,6 +530,9 @@ namespace Nyx.Controllers.API
 		[ActionName("GenerarPDF")]
 		public void GenerarPDF(SolicitudNotaCreditoModelkeeppPDF recibir)
 		{
+			// The XML is read under APL.XMLPath and the PDF written under APL.PDFPath, never elsewhere.
+			recibir.rutaXML = DentroDeCarpeta("APL.XMLPath", recibir.rutaXML);
+			recibir.rutaPDF = DentroDeCarpeta("APL.PDFPath", recibir.rutaPDF);
 			string version = ObtenerVersion(recibir.rutaXML);
 			if (version == "3.3")
 			{
@@ -538,6 +541,16 @@ namespace Nyx.Controllers.API
 			else
 				if (version == "3.2")
 					new WELRIFEN.V32.CreaPDF(recibir.rutaXML, recibir.rutaPDF, recibir.Imagen);
+		}
+
+		/// <summary>The path (a name under the setting's folder, or a full path) when it stays in that folder; else 400.</summary>
+		static string DentroDeCarpeta(string clave, string ruta)
+		{
+			string carpeta = System.IO.Path.GetFullPath(ResourceHelper.GetAppSetting(clave).ToString()).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+			string completa = System.IO.Path.GetFullPath(System.IO.Path.Combine(carpeta, ruta ?? string.Empty));
+			if (!completa.StartsWith(carpeta, StringComparison.Ordinal))
+				throw new HttpResponseException(HttpStatusCode.BadRequest);
+			return completa;
 		}
 
 		static string ObtenerVersion(string rutaXML)

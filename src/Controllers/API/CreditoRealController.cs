@@ -155,10 +155,9 @@ namespace Nyx.Controllers.API
         public CreditoRealVentas MarcarCreditosRecibido(uint[] ids, string observaciones)
         {
             // Model binding may leave the array null when ids arrive as a single delimited value.
-            // In that case the first query string value, whatever its key, is split into uints, so
-            // ids must be the first parameter in the URL.
+            // In that case the "ids" query string value is split into uints.
             if (ids == null && HttpContext.Current.Request.QueryString.Count > 0)
-                ids = HttpContext.Current.Request.QueryString[0].FromStringToUIntArray();
+                ids = HttpContext.Current.Request.QueryString["ids"].FromStringToUIntArray();
 
             return BMCreditoReal.MarcarCreditosRecibido(ids, observaciones);
         }
@@ -168,7 +167,7 @@ namespace Nyx.Controllers.API
         public CreditoRealVentas RechazarDocumentos(uint[] ids, string observaciones)
         {
             if (ids == null && HttpContext.Current.Request.QueryString.Count > 0)
-                ids = HttpContext.Current.Request.QueryString[0].FromStringToUIntArray();
+                ids = HttpContext.Current.Request.QueryString["ids"].FromStringToUIntArray();
 
             return BMCreditoReal.RechazarDocumentos(ids, observaciones);
         }
@@ -291,6 +290,12 @@ namespace Nyx.Controllers.API
             {
                 LogManager.Log(ex);
                 return null;
+            }
+            finally
+            {
+                // The uploaded file is only read here.
+                foreach (var file in provider.FileData)
+                    System.IO.File.Delete(file.LocalFileName);
             }
         }
 
@@ -468,6 +473,12 @@ namespace Nyx.Controllers.API
             catch (Exception ex)
             {
                 LogManager.Log(ex);
+            }
+            finally
+            {
+                // The uploaded file is only read here.
+                foreach (var file in provider.FileData)
+                    System.IO.File.Delete(file.LocalFileName);
             }
             return null;
         }

@@ -345,7 +345,7 @@ namespace Nyx.Controllers.API
 		[ActionName("ObtenerEntregasPorOrigenes")]
 		public Entregas ObtenerEntregasPorOrigenes(TipoOrigenEntrega origen, uint[] ids)
 		{
-			if (ids == null && HttpContext.Current.Request.QueryString.Count > 0) ids = Utilities.FromStringToUIntArray(HttpContext.Current.Request.QueryString[1]);
+			if (ids == null && HttpContext.Current.Request.QueryString.Count > 0) ids = Utilities.FromStringToUIntArray(HttpContext.Current.Request.QueryString["ids"]);
 			return BMDistribucion.ObtenerEntregasPorOrigenes(origen, ids);
 		}
 		#endregion

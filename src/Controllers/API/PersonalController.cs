@@ -33,11 +33,11 @@ namespace Nyx.Controllers.API
         {
             return BMPersonal.ObtenerEmpleadosPorSucursal(id);
         }
-		[HttpGet]
+		[HttpPost]
 		[ActionName("CambiarPassword")]
-		public bool CambiarPassword(string login, string password)
+		public bool CambiarPassword(LoginModel cuenta)
 		{
-			return BMPersonal.CambiarContraseña(login, password);
+			return BMPersonal.CambiarContraseña(cuenta.UserName, cuenta.Password);
 		}
 
 		[HttpPost]

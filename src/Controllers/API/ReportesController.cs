@@ -101,9 +101,9 @@ namespace Nyx.Controllers.API
                 if (item != "")
                 {
                     ApalachesFacturas.generacionfactura.clscfd.MandarCorreoOrdenCompra(
-                                                                           "ordenes@correo.example", item,
+                                                                           ConfigHelper.GetString("Nyx.Correo.Ordenes"), item,
                                                                            "smtp.gmail.com",
-                                                                           "ordenes@correo.example", "<SMTP_PASSWORD>",
+                                                                           ConfigHelper.GetString("Nyx.Correo.Ordenes"), ConfigHelper.GetString("Nyx.Correo.Ordenes.Password"),
                                                                            nombreArchivo);
                 }
             }
@@ -487,10 +487,9 @@ namespace Nyx.Controllers.API
             var passport = TelnotraMembershipManager.GetCurrentPassport();
             if (passport != null && passport.IsValid)
             {
-                // When the request has parameters, the ids array is replaced by the first request
-                // parameter parsed as a list of unsigned integers.
-                if (System.Web.HttpContext.Current.Request.Params.Count > 0)
-                    ids = System.Web.HttpContext.Current.Request.Params[0].FromStringToUIntArray();
+                // The ids may also come as one "ids" parameter listing them.
+                if (System.Web.HttpContext.Current.Request.Params["ids"] != null)
+                    ids = System.Web.HttpContext.Current.Request.Params["ids"].FromStringToUIntArray();
                 return BackgroundTask.Prepare(new object[] {ids, aplicados}, GenerarEntradasAlmacenTask);
             }
             return null;

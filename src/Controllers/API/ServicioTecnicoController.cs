@@ -71,7 +71,6 @@ namespace Nyx.Controllers.API
         }
 
         [HttpPost]
-        [System.Web.Http.AllowAnonymous]
         public IHttpActionResult ObtenerOrdenesServicioExcell2(OrdenesServicioModel opciones)
         {
 
@@ -100,31 +99,31 @@ namespace Nyx.Controllers.API
                 int columna = 1;
                 //objeto/campos que deseas visualizar en excel
                 hoja_reporte.Cells[idColumna, columna++].Value = "ID";
-                hoja_reporte.Cells[idColumna, columna++].Value = "USERNAME";
-                hoja_reporte.Cells[idColumna, columna++].Value = "FIRSTNAME";
-                hoja_reporte.Cells[idColumna, columna++].Value = "LASTNAME";
-                hoja_reporte.Cells[idColumna, columna++].Value = "CITY";
-                hoja_reporte.Cells[idColumna, columna++].Value = "STATE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "POSTALCODE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "COUNTRY";
-                hoja_reporte.Cells[idColumna, columna++].Value = "PHONE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "EXPIRATIONDATE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "EMAIL";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ORDERESTATUS";
-                hoja_reporte.Cells[idColumna, columna++].Value = "PAYMENESTATUS";
-                hoja_reporte.Cells[idColumna, columna++].Value = "OrderPaymentType";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ShippingCharge";
-                hoja_reporte.Cells[idColumna, columna++].Value = "SubTotal";
-                hoja_reporte.Cells[idColumna, columna++].Value = "Total";
-                hoja_reporte.Cells[idColumna, columna++].Value = "Street";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ExteriorNumber";
-                hoja_reporte.Cells[idColumna, columna++].Value = "InteriorNumber";
-                hoja_reporte.Cells[idColumna, columna++].Value = "Reference";
-                hoja_reporte.Cells[idColumna, columna++].Value = "Neighborhood";
-                hoja_reporte.Cells[idColumna, columna++].Value = "CellPhone";
-                hoja_reporte.Cells[idColumna, columna++].Value = "Quantity";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ItemDescription";
-                hoja_reporte.Cells[idColumna, columna++].Value = "UnitPrice";
+                hoja_reporte.Cells[idColumna, columna++].Value = "CARTA CAMBIO";
+                hoja_reporte.Cells[idColumna, columna++].Value = "CLIENTE";
+                hoja_reporte.Cells[idColumna, columna++].Value = "COMPONENTES";
+                hoja_reporte.Cells[idColumna, columna++].Value = "DESCRIPCION ARTICULO";
+                hoja_reporte.Cells[idColumna, columna++].Value = "FACTURA";
+                hoja_reporte.Cells[idColumna, columna++].Value = "FECHA";
+                hoja_reporte.Cells[idColumna, columna++].Value = "FOLIO DEVOLUCION";
+                hoja_reporte.Cells[idColumna, columna++].Value = "FOLIO COMPROBANTE";
+                hoja_reporte.Cells[idColumna, columna++].Value = "GRAVEDAD";
+                hoja_reporte.Cells[idColumna, columna++].Value = "NOMBRE CLIENTE";
+                hoja_reporte.Cells[idColumna, columna++].Value = "OBSERVACIONES";
+                hoja_reporte.Cells[idColumna, columna++].Value = "ORDEN SERV TALLER";
+                hoja_reporte.Cells[idColumna, columna++].Value = "REPORTA";
+                hoja_reporte.Cells[idColumna, columna++].Value = "SERIE";
+                hoja_reporte.Cells[idColumna, columna++].Value = "SERIE COMPROBANTE";
+                hoja_reporte.Cells[idColumna, columna++].Value = "VENTA";
+                hoja_reporte.Cells[idColumna, columna++].Value = "SINTOMA";
+                hoja_reporte.Cells[idColumna, columna++].Value = "ORIGEN";
+                hoja_reporte.Cells[idColumna, columna++].Value = "PEDIDO NEGATIVO";
+                hoja_reporte.Cells[idColumna, columna++].Value = "SUCURSAL";
+                hoja_reporte.Cells[idColumna, columna++].Value = "ALMACEN";
+                hoja_reporte.Cells[idColumna, columna++].Value = "TALLER";
+                hoja_reporte.Cells[idColumna, columna++].Value = "ARTICULO";
+                hoja_reporte.Cells[idColumna, columna++].Value = "FECHA FINALIZACION";
+                hoja_reporte.Cells[idColumna, columna++].Value = "STATUS";
 
 
 
@@ -166,7 +165,7 @@ namespace Nyx.Controllers.API
 
                     hoja_reporte.Cells[idColumna, columna++].Value = item.SerieComprobante;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.OrdenServtaller;
+                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdVenta;
 
                     hoja_reporte.Cells[idColumna, columna++].Value = item.Sintoma;
 
@@ -174,30 +173,30 @@ namespace Nyx.Controllers.API
 
                     hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
+                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdSucursal;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
+                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdAlmacen;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
+                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdTaller;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
+                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdArticulo;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
+                    hoja_reporte.Cells[idColumna, columna++].Value = item.FechaFinalizacion;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
+                    hoja_reporte.Cells[idColumna, columna++].Value = item.Status;
 
 
                     idColumna++;
                 }
                 hoja_reporte.Cells.AutoFitColumns();
-                var table = hoja_reporte.Cells[3, 1, idColumna, 26];
+                var table = hoja_reporte.Cells[3, 1, idColumna - 1, 26];
 
                 var tablaVentas = hoja_reporte.Tables.Add(table, "tabla");
 
                 System.Web.HttpContext.Current.Response.ClearContent();
                 System.Web.HttpContext.Current.Response.BinaryWrite(excel.GetAsByteArray());
                 System.Web.HttpContext.Current.Response.AddHeader("content-disposition", "attachment;filename=ORDERS.xlsx");
-                System.Web.HttpContext.Current.Response.ContentType = "application/excel";
+                System.Web.HttpContext.Current.Response.ContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
                 System.Web.HttpContext.Current.Response.Flush();
                 System.Web.HttpContext.Current.Response.End();
 

@@ -772,14 +772,16 @@ namespace Nyx.Controllers.API
                             {
                                 registro.mensaje = "Cfdi cancelados en su totalidad";
                                 Nyx.DataLibrary.Data.DACancelaciones.Guardarestatussat(registro, null, null);
+                                // As with a single invoice, each local stamp is marked cancelled once
+                                // the service confirmed its void.
+                                foreach (Comprobante comprobante2 in Listacomprobantes)
+                                    Nyx.DataLibrary.Data.DAComprobantes.CancelarTimbre(comprobante2.Id, 1u, null, null);
                             }
                             else
                             {
                                 registro.mensaje = "Error al cancelar";
                                 Nyx.DataLibrary.Data.DACancelaciones.Guardarestatussat(registro, null, null);
-                                // In the batch path, local stamps are not marked cancelled here,
-                                // and any failure stops the process after the status message is
-                                // saved.
+                                // Any failure stops the process after the status message is saved.
                                 throw new Telnotra.Exceptions.TelnotraException("En proceso");
                             }
                         }
