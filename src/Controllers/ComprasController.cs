@@ -237,12 +237,12 @@ namespace Nyx.Controllers
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
             rutapdf = "PDF";
             var guid = Guid.NewGuid();
-            string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
+            // Each request exports to a file of its own (its guid), so concurrent requests never
+            // serve each other's output; the download keeps the report's name.
+            string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
             string archivopdf1Local = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
 
-            // The export file name is fixed, so concurrent requests write to the same file and may
-            // serve each other's output.
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
            
             // The report is closed and disposed before the download. Only the exported file on
@@ -254,11 +254,11 @@ namespace Nyx.Controllers
 
             string fqns = "";
             fqns = archivopdf1Name;
-            string pathtoupload = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString() + fqns;
+            string pathtoupload = archivopdf1;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
-            // fqns already ends in ".pdf", so the downloaded name ends in ".pdf.pdf".
-            Response.AddHeader("Content-Disposition", "attachment; filename=" + fqns + ".pdf");
+            // fqns already ends in ".pdf", so no second extension is added.
+            Response.AddHeader("Content-Disposition", "attachment; filename=" + fqns);
             Response.ContentType = "application/octet-stream";
             Response.WriteFile(toDownload.FullName);
             // Response.End ends the response; in MVC the action still runs on and returns null, which
@@ -429,7 +429,7 @@ namespace Nyx.Controllers
             string pathtoupload = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString() + fqns;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
-            Response.AddHeader("Content-Disposition", "attachment; filename=" + fqns + ".pdf");
+            Response.AddHeader("Content-Disposition", "attachment; filename=" + fqns);
             Response.ContentType = "application/octet-stream";
             Response.WriteFile(toDownload.FullName);
             Response.End();
@@ -743,7 +743,7 @@ namespace Nyx.Controllers
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
             rutapdf = "PDF";
             var guid = Guid.NewGuid();
-            string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
+            string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
             string archivopdf1Local = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
@@ -755,7 +755,7 @@ namespace Nyx.Controllers
 
             string fqns = "";
             fqns = archivopdf1Name;
-            string pathtoupload = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString() + fqns;
+            string pathtoupload = archivopdf1;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
             // The name already carries ".pdf", so no second extension is added here.
@@ -1127,7 +1127,7 @@ namespace Nyx.Controllers
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPath").ToString();
             rutapdf = "PDF";
             var guid = Guid.NewGuid();
-            string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
+            string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
             string archivopdf1Local = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
@@ -1139,7 +1139,7 @@ namespace Nyx.Controllers
 
             string fqns = "";
             fqns = archivopdf1Name;
-            string pathtoupload = ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + fqns;
+            string pathtoupload = archivopdf1;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
             Response.AddHeader("Content-Disposition", "attachment; filename=" + fqns);

@@ -61,6 +61,8 @@ namespace Nyx.Controllers
             // Re-encodes with the source format instead of copying the file bytes, so the output
             // depends on System.Drawing's encoder for that format.
             img.Save(context.HttpContext.Response.OutputStream, format);
+            // Releases the image's handle and the lock on its file.
+            img.Dispose();
         }
     }
 

@@ -102,8 +102,8 @@ namespace Nyx.Controllers
         {
             var passport = ZeionMembershipManager.GetCurrentPassport();
 
-            if (HttpContext.Request.Params.Count > 0)
-                ids = Utilities.FromStringToUIntArray(HttpContext.Request.Params[0]);
+            if (HttpContext.Request.Params["ids"] != null)
+                ids = Utilities.FromStringToUIntArray(HttpContext.Request.Params["ids"]);
 
             MovimientosFisicosInfo movimientos = null;
             ExistenciasFisicas existencias = null;
@@ -461,6 +461,8 @@ namespace Nyx.Controllers
             var passport = ZeionMembershipManager.GetCurrentPassport();
 
             Venta venta = DataLibrary.BMVentas.ObtenerVenta(id);
+            if (venta == null)
+                return HttpNotFound();
 
             Nyx.Reports.Ventas.RptContratoApartado reporte = new Nyx.Reports.Ventas.RptContratoApartado();
             reporte.DataSource = venta;
@@ -624,6 +626,8 @@ namespace Nyx.Controllers
                     comprobante.CreadoPor = 1;
                     comprobante.ModificadoPor = 1;
                     result = DataLibrary.Data.DAComprobantes.GuardarComprobanteTraslado(comprobante, tW.Connection, tW.Transaction);
+                    if (!result)
+                        return new HttpStatusCodeResult(System.Net.HttpStatusCode.InternalServerError);
                     tW.Commit();
                     resutd = DataLibrary.Data.DAComprobantes.ObtenerParaEmitirTraslado(id);
                     EmisionComprobante datosComprobanteFactura = ApalachesFacturas.generacionfactura.clscfd.FACTURAdatos(resutd, false, false, orden, "0");
@@ -634,7 +638,7 @@ namespace Nyx.Controllers
                      
                         string pathPDFFile = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + datosComprobanteFactura.NombrePDF;
                         System.IO.FileInfo pdfFile = new System.IO.FileInfo(pathPDFFile);
-                        Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura.NombrePDF + ".pdf");
+                        Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura.NombrePDF);
                         Response.ContentType = "application/octet-stream";
                         Response.WriteFile(pdfFile.FullName);
                         Response.End();
@@ -647,7 +651,7 @@ namespace Nyx.Controllers
                     resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, datosComprobantefactura2.Fecha, datosComprobantefactura2.UUID, datosComprobanteFactura2.NombreXML, datosComprobanteFactura2.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
                     string pathPDFFile2 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + datosComprobanteFactura2.NombrePDF;
                     System.IO.FileInfo pdfFile2 = new System.IO.FileInfo(pathPDFFile2);
-                    Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura2.NombrePDF + ".pdf");
+                    Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura2.NombrePDF);
                     Response.ContentType = "application/octet-stream";
                     Response.WriteFile(pdfFile2.FullName);
                     Response.End();
@@ -666,7 +670,7 @@ namespace Nyx.Controllers
                 {
                     string pathPDFFile3 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + resutd.NombrePDF;
                     System.IO.FileInfo pdfFile3 = new System.IO.FileInfo(pathPDFFile3);
-                    Response.AddHeader("Content-Disposition", "attachment; filename=" + resutd.NombrePDF + ".pdf");
+                    Response.AddHeader("Content-Disposition", "attachment; filename=" + resutd.NombrePDF);
                     Response.ContentType = "application/octet-stream";
                     Response.WriteFile(pdfFile3.FullName);
                     Response.End();
@@ -800,7 +804,7 @@ namespace Nyx.Controllers
             string param = generapdf;
             string strFilePath = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + param;
             System.IO.FileInfo pdfFile = new System.IO.FileInfo(strFilePath);
-            Response.AddHeader("Content-Disposition", "attachment; filename=" + param + ".pdf");
+            Response.AddHeader("Content-Disposition", "attachment; filename=" + param);
             Response.ContentType = "application/octet-stream";
             Response.WriteFile(pdfFile.FullName);
             Response.End();
@@ -931,7 +935,7 @@ namespace Nyx.Controllers
             string param = generapdf;
             string strFilePath = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + param;
             System.IO.FileInfo pdfFile = new System.IO.FileInfo(strFilePath);
-            Response.AddHeader("Content-Disposition", "attachment; filename=" + param + ".pdf");
+            Response.AddHeader("Content-Disposition", "attachment; filename=" + param);
             Response.ContentType = "application/octet-stream";
             Response.WriteFile(pdfFile.FullName);
             Response.End();
@@ -1056,10 +1060,9 @@ namespace Nyx.Controllers
             string param = generapdf;
             string strFilePath = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + param;
             System.IO.FileInfo pdfFile = new System.IO.FileInfo(strFilePath);
-            Response.AddHeader("Content-Disposition", "attachment; filename=" + param + ".pdf");
+            Response.AddHeader("Content-Disposition", "attachment; filename=" + param);
             Response.ContentType = "application/octet-stream";
             Response.WriteFile(pdfFile.FullName);
-            Response.End();
             string cadena = emails;
             string[] words = cadena.Split(Zeion.Mail.MailManager._emailSeparator);
             foreach (var word in words)
@@ -1067,6 +1070,8 @@ namespace Nyx.Controllers
                 ApalachesFacturas.generacionfactura.clscfd.mandarcorreoSolicitud(Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), word, "smtp.gmail.com",
                     Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion.Password"), param);
             }
+            // Ending the response may end the request's thread, so it comes after the mails.
+            Response.End();
             return null;
         }
 
@@ -1195,10 +1200,9 @@ namespace Nyx.Controllers
             string param = generapdf;
             string strFilePath = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + param;
             System.IO.FileInfo pdfFile = new System.IO.FileInfo(strFilePath);
-            Response.AddHeader("Content-Disposition", "attachment; filename=" + param + ".pdf");
+            Response.AddHeader("Content-Disposition", "attachment; filename=" + param);
             Response.ContentType = "application/octet-stream";
             Response.WriteFile(pdfFile.FullName);
-            Response.End();
             string cadena = emails;
             string[] words = cadena.Split(Zeion.Mail.MailManager._emailSeparator);
             foreach (var word in words)
@@ -1206,6 +1210,8 @@ namespace Nyx.Controllers
                 ApalachesFacturas.generacionfactura.clscfd.mandarcorreoSolicitud(Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), word, "smtp.gmail.com",
                     Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion"), Telnotra.Configuration.ConfigHelper.GetString("Nyx.Correo.Facturacion.Password"), param);
             }
+            // Ending the response may end the request's thread, so it comes after the mails.
+            Response.End();
             return null;
         }
 
@@ -1304,7 +1310,7 @@ namespace Nyx.Controllers
                     EmisionComprobante datosComprobanteFactura = ApalachesFacturas.generacionfactura.clscfd.FACTURAdatos(resutd, false, true, orden, "0");
                     string pathPDFFile3 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + datosComprobanteFactura.NombrePDF;
                     System.IO.FileInfo pdfFile3 = new System.IO.FileInfo(pathPDFFile3);
-                    Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura.NombrePDF + ".pdf");
+                    Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura.NombrePDF);
                     Response.ContentType = "application/octet-stream";
                     Response.WriteFile(pdfFile3.FullName);
                     Response.End();

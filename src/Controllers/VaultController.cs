@@ -28,7 +28,9 @@ namespace Nyx.Controllers
             }
             else
             {
-                byte[] bdatos = Convert.FromBase64String(id);
+                byte[] bdatos;
+                try { bdatos = Convert.FromBase64String(id); }
+                catch (FormatException) { return View(new DescargarModel()); } // not a link of this page: the empty form
                 string cadenaExtremo = System.Text.Encoding.UTF8.GetString(bdatos, 0, bdatos.Length);
                 if (ModelState.IsValid && !string.IsNullOrEmpty(cadenaExtremo))
                 {

@@ -28,7 +28,7 @@ namespace Nyx.Filters
                     // Names the enum does not define are skipped, so an unknown posted value is
                     // dropped instead of failing the bind.
                     foreach (var value in values.Where(v => Enum.IsDefined(bindingContext.ModelType, v)))
-                        cast |= (uint)Enum.Parse(bindingContext.ModelType, value);
+                        cast |= Convert.ToInt64(Enum.Parse(bindingContext.ModelType, value));
                     // Parsing the numeric string gives a value of the enum type even when no
                     // single member equals the combination.
                     objectValue = Enum.Parse(bindingContext.ModelType, cast.ToString());

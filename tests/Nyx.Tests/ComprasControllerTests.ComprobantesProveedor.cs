@@ -167,9 +167,12 @@ namespace Nyx.Tests
             var contexto = new Web.Sitio();
             mvc.ControllerContext = new ControllerContext(contexto, new RouteData(), mvc);
             Assert.Null(accion(mvc));
-            Assert.StartsWith("%PDF", File.ReadAllText(contexto.Descarga.Archivo));
+            Assert.StartsWith("%PDF", File.ReadAllText(archivo = contexto.Descarga.Archivo));
             return contexto.Descarga.Encabezado;
         }
+
+        /// <summary>The file that Pdf last sent.</summary>
+        static string archivo;
 
         [Fact]
         public void ComprasPdf_RequestVsInvoices_AndSupplierStatement_WithItsTotals()
@@ -181,8 +184,11 @@ namespace Nyx.Tests
             api.GuardarDetalleSolicitud(new SolicitudNCDetalleModel { Solicitud = s, Detalle = new SolicitudNCDetalle { IdCompra = PorPagar().Id, Importe = 5 } });
             api.ProcesarSolicitudNC(s);
             var hoy = DateTime.Today.ToString("yyyy-MM-dd");
-            Assert.Equal("attachment; filename=PDFReporte_Pagos_A_Proveedor.pdf.pdf", Pdf(m => m.ProyectGenFacts(s.Id, hoy)));
-            Assert.Equal("attachment; filename=PDF" + c.Factura + ".pdf.pdf", Pdf(m => m.ProyectGenFactsFacts(s.Id, hoy, c.Factura)));
+            Assert.Equal("attachment; filename=PDFReporte_Pagos_A_Proveedor.pdf", Pdf(m => m.ProyectGenFacts(s.Id, hoy)));
+            var primero = archivo;
+            Pdf(m => m.ProyectGenFacts(s.Id, hoy));
+            Assert.NotEqual(primero, archivo); // each request its own file
+            Assert.Equal("attachment; filename=PDF" + c.Factura + ".pdf", Pdf(m => m.ProyectGenFactsFacts(s.Id, hoy, c.Factura)));
             Assert.Equal("attachment; filename=PDFReporte_Pagos_A_Proveedor.pdf", Pdf(m => m.ProyectoGasparT(c.IdProveedor, hoy, hoy, hoy)));
             Pdf(m => m.ProyectoGasparTOld(c.IdProveedor, hoy, hoy, hoy));
             Assert.Equal(1160m, DAComprobanteProveedor.ReporteGasparUno(c.IdProveedor, hoy, hoy).Single().ImporteCompra);

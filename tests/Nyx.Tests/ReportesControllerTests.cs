@@ -88,7 +88,7 @@ namespace Nyx.Tests
             var entrada = Db.First<ExistenciaFisica>("SELECT * FROM ExistenciaFisica WHERE Origen = @compra AND IdOrigen = @Id", new { compra = TipoOrigenFisico.Compra, c.Id });
             var pendiente = new ExistenciaFisica { IdSucursal = c.IdSucursal, IdArticulo = entrada.IdArticulo, Movimiento = TipoMovimiento.Salida, Cantidad = 1, Descripcion = Unico() };
             BMAlmacenes.GuardarExistenciaFisica(pendiente);
-            Web.Request("http://localhost/?ids=" + entrada.Id + "," + pendiente.Id + "&aplicados=false", passport);
+            Web.Request("http://localhost/?aplicados=false&ids=" + entrada.Id + "," + pendiente.Id, passport);
             texto = Visor(Mvc().EntradasAlmacen(null, false));
             Assert.Contains(c.Factura, texto);
             Assert.Contains("Entradas: True", texto.Replace("</th><td>", ": "));
@@ -210,7 +210,7 @@ namespace Nyx.Tests
             Assert.Null(Mvc().ProyectSoloControllerPdfidcompras(s.Id, hora));
             Assert.Equal("PDF" + hora + s.Id + ".pdf", Pdf());
             Assert.Null(Mvc().ProyectSoloControllerPdfemail(s.Id, "c", "a@b.example;c@d.example", hora + "e"));
-            Assert.Equal("attachment; filename=PDF" + hora + "e" + c.Factura + ".pdf.pdf", descarga.Encabezado);
+            Assert.Equal("attachment; filename=PDF" + hora + "e" + c.Factura + ".pdf", descarga.Encabezado);
             Assert.Null(Mvc().ProyectSoloControllerPdfidcomprasemail(s.Id, "c", "a@b.example", hora + "f"));
             Pdf();
             Assert.Equal(400, Assert.IsType<HttpStatusCodeResult>(Mvc().ProyectSoloControllerPdf(s.Id, "../x")).StatusCode);

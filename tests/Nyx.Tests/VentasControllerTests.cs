@@ -276,6 +276,7 @@ namespace Nyx.Tests
             Assert.Contains("Saldo " + "120.00".PadLeft(15), venta);
             foreach (var r in new[] { c.TicketAbonoApartado(pago), c.TicketComision(pago) }) Assert.Contains("Anterior 150.00 ", ticket(r));
             Assert.Contains("Cajero Administrador", ticket(c.TicketUltracredito(pago)));
+            Assert.ThrowsAny<Exception>(() => ticket(c.Ticket(uint.MaxValue))); // no such payment: an error, not an empty ticket
         }
 
         [Fact]

@@ -309,9 +309,10 @@ namespace Nyx.Controllers.Results
                 #endregion
 
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException)) // ending the response is no error
             {
                 LogManager.Log(ex);
+                throw;
             }
         }
 
