@@ -354,8 +354,6 @@ namespace Nyx.Controllers.API
 			if (passport == null || !passport.IsValid)
 				throw new HttpResponseException(HttpStatusCode.Unauthorized);
 
-			var idUsuario = passport.UserId;
-
 			var root = MVCGlobals.PathTemporal;
 			var provider = new MultipartFormDataStreamProvider(root);
 			try
@@ -369,7 +367,6 @@ namespace Nyx.Controllers.API
 				foreach (var file in provider.FileData)
 				{
 
-					var fileInfo = file;
 					localname = file.LocalFileName;
 					filename = file.Headers.ContentDisposition.FileName;
 					if (!filename.StartsWith("\""))
@@ -514,7 +511,6 @@ namespace Nyx.Controllers.API
 		[ActionName("ObtenerSolicitudesNC")]
 		public SolicitudesNotasCreditokeepPDF ObtenerSolicitudesNC(SolicitudNotaCreditoModelkeepp opciones)
 		{
-			var fac = opciones.factura;
 			return BMComprobanteProveedor.ObtenerSolicitudesNC(
 				opciones.FechaInicial, opciones.FechaFinal, opciones.FechaEntregaInicial, opciones.FechaEntregaFinal,
                     opciones.Solicitud.IdOrigen, opciones.Solicitud.IdOrden, opciones.Solicitud.Factura, opciones.Solicitud.Serie,
@@ -594,7 +590,7 @@ namespace Nyx.Controllers.API
 		[ActionName("CANCELARTIMBREconsultaR")]
 		public bool CANCELARTIMBREconsultaR()
 		{
-			var list = BMCajas.Obtenercanceladosracimo();
+			BMCajas.Obtenercanceladosracimo();
 			return true;
 		}
 
@@ -685,7 +681,6 @@ namespace Nyx.Controllers.API
 		[ActionName("consultadesolicitud")]
 		public SolicitudLammarrowsTotal2 consultadesolicitud(SolicitudNotaCreditoModelkeeppP registro)
 		{
-			var nm = registro.Solicitud;
 			registro.IdSolicitudCFDI = Convert.ToUInt32(registro.idsollll);
 			return BMComprobanteProveedor.consultadesolicitud(registro.IdSolicitudCFDI, registro.Pagina, registro.Registros);
 		}
@@ -694,7 +689,6 @@ namespace Nyx.Controllers.API
 		[ActionName("consultadeltotalrowsCFDI")]
 		public SolicitudLammarrowsTotal2 consultadeltotalrowsCFDI(SolicitudNotaCreditoModelkeeppP registro)
 		{
-			var nm = registro.Solicitud;
 			registro.recibircoomprobante = Convert.ToUInt32(registro.enviaridocmprobantew);
 			return BMComprobanteProveedor.consultadeltotalrowsCFDI(registro.recibircoomprobante, registro.Pagina, registro.Registros);
 		}
@@ -703,7 +697,6 @@ namespace Nyx.Controllers.API
 		[ActionName("consultaCFDI")]
 		public SolicitudCFDIS consultaCFDI(SolicitudNotaCreditoModelkeeppP registro)
 		{
-			var nm = registro.Solicitud;
 			registro.IdSolicitudCFDI = Convert.ToUInt32(registro.idsollll);
 			registro.IdProveedorrecibir = Convert.ToUInt32(registro.idProveedor);
 			registro.recibirckomprobante = Convert.ToUInt32(registro.enviaridocmprobante);
@@ -714,7 +707,6 @@ namespace Nyx.Controllers.API
 		[ActionName("consultasolocitudquetienevariasCFDI")]
 		public SolicitudCFDIS consultasolocitudquetienevariasCFDI(SolicitudNotaCreditoModelkeeppP registro)
 		{
-			var nm = registro.Solicitud;
 			registro.IdSolicitudCFDI = Convert.ToUInt32(registro.idsollll);
 			registro.IdProveedorrecibir = Convert.ToUInt32(registro.idProveedor);
 			return BMComprobanteProveedor.consultasolocitudquetienevariasCFDI(registro.IdSolicitudCFDI, registro.IdProveedorrecibir, registro.Pagina, registro.Registros);
@@ -732,7 +724,6 @@ namespace Nyx.Controllers.API
 		[ActionName("BajaCfdiDeSolicitud")]
 		public SolicitudesNotasCreditokeep BajaCfdiDeSolicitud(SolicitudNotaCreditoModelkeepp registro)
 		{
-			var nm = registro.Solicitud;
 			registro.saldoenviarcfdi = Convert.ToDecimal(registro.saldoaenviardeCFDIIGUALACEROo);
 			return BMComprobanteProveedor.BajaCfdiDeSolicitud(registro.Id, registro.Status, registro.saldoenviarcfdi, registro.llenarId);
 		}
@@ -740,7 +731,6 @@ namespace Nyx.Controllers.API
 		[ActionName("BajaCfdiDeSolicitudnormal")]
 		public SolicitudesNotasCreditokeep BajaCfdiDeSolicitudnormal(SolicitudNotaCreditoModelkeepp registro)
 		{
-			var nm = registro.Solicitud;
 			return BMComprobanteProveedor.BajaCfdiDeSolicitudnormal(registro.IdSolicitudd, registro.IdComprobantee, registro.idcfdifijo, registro.saldonocero, registro.saldosicero, registro.enviarestatus);
 		}
 
@@ -749,7 +739,6 @@ namespace Nyx.Controllers.API
 		[ActionName("BajaCfdiDeSolicitudDESUNIRFACTURAS")]
 		public SolicitudesNotasCreditokeep BajaCfdiDeSolicitudDESUNIRFACTURAS(SolicitudNotaCreditoModelkeepp registro)
 		{
-			var nm = registro.Solicitud;
 			registro.saldoenviarcfdi = Convert.ToDecimal(registro.saldoaenviardeCFDIIGUALACEROo);
 			return BMComprobanteProveedor.BajaCfdiDeSolicitudDESUNIRFACTURAS(registro.Id, registro.Status, registro.saldoenviarcfdi, registro.llenarId);
 		}
@@ -758,7 +747,6 @@ namespace Nyx.Controllers.API
 		[ActionName("BajaCfdiDeSolicitudnormalDESUNIRFACTURAS")]
 		public SolicitudesNotasCreditokeep BajaCfdiDeSolicitudnormalDESUNIRFACTURAS(SolicitudNotaCreditoModelkeepp registro)
 		{
-			var nm = registro.Solicitud;
 			return BMComprobanteProveedor.BajaCfdiDeSolicitudnormalDESUNIRFACTURAS(registro.IdSolicitudd, registro.IdComprobantee, registro.idcfdifijo, registro.saldonocero, registro.saldosicero, registro.enviarestatus);
 		}
 
