@@ -207,10 +207,8 @@ namespace Nyx.Controllers.API
 		[ActionName("ComprobantesProveedorObtenerportipoyfecha")]
 		public ComprobantesProveedorC ComprobantesProveedorObtenerportipoyfecha(LocalizarComprobanteProveedorModel2 opciones)
 		{
-			var A = Nyx.DataLibrary.BMComprobanteProveedor.ComprobantesProveedorObtenerportipoyfecha(
+			return Nyx.DataLibrary.BMComprobanteProveedor.ComprobantesProveedorObtenerportipoyfecha(
 									opciones.FechaInicial, opciones.FechaFinal, opciones.Tipo);
-
-			return A;
 		}
 
 
@@ -381,8 +379,7 @@ namespace Nyx.Controllers.API
 					break;
 				}
 
-				var cesiones = localname;
-				return cesiones;
+				return localname;
 			}
 			catch (Exception e)
 			{
