@@ -433,7 +433,7 @@ namespace Nyx.Controllers.API
         [ActionName("DesaplicarPagosCheques")]
         public ChequesPagarDesaplicarModel DesaplicarPagosCheques(String folio)
         {
-            ChequesPagarDesaplicar pagot = BMCajas.DesaplicarPagosCheques(folio);
+            BMCajas.DesaplicarPagosCheques(folio);
 
             return null;
         }
@@ -674,7 +674,6 @@ namespace Nyx.Controllers.API
             if (passport == null || !passport.IsValid)
                 throw new HttpResponseException(System.Net.HttpStatusCode.Unauthorized);
 
-            uint idUsuario = passport.UserId;
             string root = MVCGlobals.PathTemporal;
             var provider = new MultipartFormDataStreamProvider(root);
 
