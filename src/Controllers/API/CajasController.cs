@@ -700,8 +700,7 @@ namespace Nyx.Controllers.API
                     break;
                 }
 
-                PagosTransferenciaModel campos = ProcesarXmlSPEI(localname);
-                return campos;
+                return ProcesarXmlSPEI(localname);
             }
             catch (Exception e)
             {
@@ -784,9 +783,7 @@ namespace Nyx.Controllers.API
 
         private static string VarXml(XmlElement xAtt, string strVar)
         {
-            String StrVal = null;
-            StrVal = xAtt.GetAttribute(strVar) ?? "";
-            return StrVal;
+            return xAtt.GetAttribute(strVar) ?? "";
         }
 
         [HttpPost]
