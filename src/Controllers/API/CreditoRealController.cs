@@ -447,10 +447,8 @@ namespace Nyx.Controllers.API
                 await Request.Content.ReadAsMultipartAsync(provider);
                 string filename = string.Empty;
                 string localname = string.Empty;
-                MultipartFileData fileInfo = null;
                 foreach (var file in provider.FileData)
                 {
-                    fileInfo = file;
                     localname = file.LocalFileName;
                     filename = file.Headers.ContentDisposition.FileName;
                     if (!filename.StartsWith("\""))
@@ -505,9 +503,6 @@ namespace Nyx.Controllers.API
                     string[] fields = tfp.ReadFields();
                     if (rows++ == 0 || fields.Length < 10)
                         continue;
-                    // This reference is computed but not used; the row's Referencia comes from
-                    // field 6 instead.
-                    var referencia = fields.Length > 11 ? fields[11] : string.Empty;
 
                     cesiones.Add(new PagoCredito()
                     {
