@@ -464,9 +464,9 @@ namespace Nyx.Controllers.API
 
                 // When the file yields no rows, execution falls through to the final return and
                 // the caller gets null, the same as on an exception.
-                PagosCreditos cesiones = ProcesarArchivoParcialidades(localname, idUsuario);
-                if (cesiones != null && cesiones.Count > 0)
-                    return BMCajas.ValidarPagosCreditos(cesiones);
+                PagosCreditos parcialidades = ProcesarArchivoParcialidades(localname, idUsuario);
+                if (parcialidades != null && parcialidades.Count > 0)
+                    return BMCajas.ValidarPagosCreditos(parcialidades);
             }
             catch (Exception ex)
             {
@@ -488,7 +488,7 @@ namespace Nyx.Controllers.API
         /// </summary>
         private static PagosCreditos ProcesarArchivoParcialidades(string filename, uint idUsuario)
         {
-            PagosCreditos cesiones = new PagosCreditos();
+            PagosCreditos parcialidades = new PagosCreditos();
             CultureInfo cultura = new CultureInfo("es-MX");
             using (TextFieldParser tfp = new TextFieldParser(filename))
             {
@@ -504,7 +504,7 @@ namespace Nyx.Controllers.API
                     if (rows++ == 0 || fields.Length < 10)
                         continue;
 
-                    cesiones.Add(new PagoCredito()
+                    parcialidades.Add(new PagoCredito()
                     {
                         Serie = fields[2],
                         Folio = Convert.ToUInt32(fields[3]),
@@ -517,7 +517,7 @@ namespace Nyx.Controllers.API
                 }
             }
 
-            return cesiones;
+            return parcialidades;
         }
         #endregion
 
