@@ -90,8 +90,6 @@ namespace Nyx.Controllers.API
             var f = DownloadManager.CreateFile();
             Nyx.Controllers.ReportesController.GuardarComoPDFCompras(rptCuenta, f);
             var nombreArchivo = f.HASH;
-            var nombrePDF = "";
-            nombrePDF = nombreArchivo + ".Pdf";
             var emails = opciones.Emails;
             // Each address is sent separately, and empty entries left by the split are skipped.
             // The method returns true no matter how the sends turn out.
