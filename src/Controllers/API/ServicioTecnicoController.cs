@@ -87,15 +87,13 @@ namespace Nyx.Controllers.API
                 var hoja_reporte = excel.Workbook.Worksheets.Add("rec");
                 hoja_reporte.Name = "Rec";
 
-                int idColumna = 1;
-
                 hoja_reporte.Cells[1, 1].Value = "LISTADO SEGUIMIENTOS ";
                 hoja_reporte.Cells[1, 1, 1, 10].Merge = true;
                 hoja_reporte.Cells[1, 1].AddComment("Listado de Seguimientos", "");
 
 
 
-                idColumna = 3;
+                int idColumna = 3;
                 int columna = 1;
                 //objeto/campos que deseas visualizar en excel
                 hoja_reporte.Cells[idColumna, columna++].Value = "ID";
@@ -191,7 +189,7 @@ namespace Nyx.Controllers.API
                 hoja_reporte.Cells.AutoFitColumns();
                 var table = hoja_reporte.Cells[3, 1, idColumna - 1, 26];
 
-                var tablaVentas = hoja_reporte.Tables.Add(table, "tabla");
+                hoja_reporte.Tables.Add(table, "tabla");
 
                 System.Web.HttpContext.Current.Response.ClearContent();
                 System.Web.HttpContext.Current.Response.BinaryWrite(excel.GetAsByteArray());
@@ -273,7 +271,6 @@ namespace Nyx.Controllers.API
         public OrdenServicio FinalizarOrdenServiciototal(FinalizarServiciototalModel opciones)
         {
             uint id = opciones.idServicio;
-            ComprobantesProveedor nc = opciones.notasdecredito;
             BMServicioTecnico.FinalizarOrdenServiciototal(id, opciones.notasdecredito);
             return BMServicioTecnico.ObtenerOrdenServicio(id);
 
