@@ -261,8 +261,7 @@ namespace Nyx.Controllers.API
         [ActionName("Traercartacambio2x")]
         public CartaCambio Traercartacambio2x(uint id)
         {
-              uint idservicio = id;
-            return BMServicioTecnico.ObtenerCartaCambio(idservicio);
+            return BMServicioTecnico.ObtenerCartaCambio(id);
         }
 
 
@@ -314,8 +313,7 @@ namespace Nyx.Controllers.API
         [ActionName("Obtenernotasdecredito2")]
         public CartaCambio Obtenernotasdecredito2(obtenernotasdecreditoModel opciones)
         {
-            uint idservvicio = opciones.Servicio.Id;
-            return BMServicioTecnico.ObtenerCartaCambio(idservvicio);
+            return BMServicioTecnico.ObtenerCartaCambio(opciones.Servicio.Id);
         }
 
 
