@@ -93,101 +93,101 @@ namespace Nyx.Controllers.API
 
 
 
-                int idColumna = 3;
+                int fila = 3;
                 int columna = 1;
                 //objeto/campos que deseas visualizar en excel
-                hoja_reporte.Cells[idColumna, columna++].Value = "ID";
-                hoja_reporte.Cells[idColumna, columna++].Value = "CARTA CAMBIO";
-                hoja_reporte.Cells[idColumna, columna++].Value = "CLIENTE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "COMPONENTES";
-                hoja_reporte.Cells[idColumna, columna++].Value = "DESCRIPCION ARTICULO";
-                hoja_reporte.Cells[idColumna, columna++].Value = "FACTURA";
-                hoja_reporte.Cells[idColumna, columna++].Value = "FECHA";
-                hoja_reporte.Cells[idColumna, columna++].Value = "FOLIO DEVOLUCION";
-                hoja_reporte.Cells[idColumna, columna++].Value = "FOLIO COMPROBANTE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "GRAVEDAD";
-                hoja_reporte.Cells[idColumna, columna++].Value = "NOMBRE CLIENTE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "OBSERVACIONES";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ORDEN SERV TALLER";
-                hoja_reporte.Cells[idColumna, columna++].Value = "REPORTA";
-                hoja_reporte.Cells[idColumna, columna++].Value = "SERIE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "SERIE COMPROBANTE";
-                hoja_reporte.Cells[idColumna, columna++].Value = "VENTA";
-                hoja_reporte.Cells[idColumna, columna++].Value = "SINTOMA";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ORIGEN";
-                hoja_reporte.Cells[idColumna, columna++].Value = "PEDIDO NEGATIVO";
-                hoja_reporte.Cells[idColumna, columna++].Value = "SUCURSAL";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ALMACEN";
-                hoja_reporte.Cells[idColumna, columna++].Value = "TALLER";
-                hoja_reporte.Cells[idColumna, columna++].Value = "ARTICULO";
-                hoja_reporte.Cells[idColumna, columna++].Value = "FECHA FINALIZACION";
-                hoja_reporte.Cells[idColumna, columna++].Value = "STATUS";
+                hoja_reporte.Cells[fila, columna++].Value = "ID";
+                hoja_reporte.Cells[fila, columna++].Value = "CARTA CAMBIO";
+                hoja_reporte.Cells[fila, columna++].Value = "CLIENTE";
+                hoja_reporte.Cells[fila, columna++].Value = "COMPONENTES";
+                hoja_reporte.Cells[fila, columna++].Value = "DESCRIPCION ARTICULO";
+                hoja_reporte.Cells[fila, columna++].Value = "FACTURA";
+                hoja_reporte.Cells[fila, columna++].Value = "FECHA";
+                hoja_reporte.Cells[fila, columna++].Value = "FOLIO DEVOLUCION";
+                hoja_reporte.Cells[fila, columna++].Value = "FOLIO COMPROBANTE";
+                hoja_reporte.Cells[fila, columna++].Value = "GRAVEDAD";
+                hoja_reporte.Cells[fila, columna++].Value = "NOMBRE CLIENTE";
+                hoja_reporte.Cells[fila, columna++].Value = "OBSERVACIONES";
+                hoja_reporte.Cells[fila, columna++].Value = "ORDEN SERV TALLER";
+                hoja_reporte.Cells[fila, columna++].Value = "REPORTA";
+                hoja_reporte.Cells[fila, columna++].Value = "SERIE";
+                hoja_reporte.Cells[fila, columna++].Value = "SERIE COMPROBANTE";
+                hoja_reporte.Cells[fila, columna++].Value = "VENTA";
+                hoja_reporte.Cells[fila, columna++].Value = "SINTOMA";
+                hoja_reporte.Cells[fila, columna++].Value = "ORIGEN";
+                hoja_reporte.Cells[fila, columna++].Value = "PEDIDO NEGATIVO";
+                hoja_reporte.Cells[fila, columna++].Value = "SUCURSAL";
+                hoja_reporte.Cells[fila, columna++].Value = "ALMACEN";
+                hoja_reporte.Cells[fila, columna++].Value = "TALLER";
+                hoja_reporte.Cells[fila, columna++].Value = "ARTICULO";
+                hoja_reporte.Cells[fila, columna++].Value = "FECHA FINALIZACION";
+                hoja_reporte.Cells[fila, columna++].Value = "STATUS";
 
 
 
 
-                idColumna = 4; //informacion de filas
+                fila = 4; //informacion de filas
 
                 foreach (var item in lista)
                 {
                     columna = 1;
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Id;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Id;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.CartaCambio;
+                    hoja_reporte.Cells[fila, columna++].Value = item.CartaCambio;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Cliente;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Cliente;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Componentes;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Componentes;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.DescripcionArticulo;
+                    hoja_reporte.Cells[fila, columna++].Value = item.DescripcionArticulo;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Factura;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Factura;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Fecha;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Fecha;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Foldevolucion;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Foldevolucion;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.FolioComprobante;
+                    hoja_reporte.Cells[fila, columna++].Value = item.FolioComprobante;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Gravedad;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Gravedad;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.NombreCliente;
+                    hoja_reporte.Cells[fila, columna++].Value = item.NombreCliente;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Observaciones;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Observaciones;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.OrdenServtaller;
+                    hoja_reporte.Cells[fila, columna++].Value = item.OrdenServtaller;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Reporta;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Reporta;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Serie;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Serie;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.SerieComprobante;
+                    hoja_reporte.Cells[fila, columna++].Value = item.SerieComprobante;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdVenta;
+                    hoja_reporte.Cells[fila, columna++].Value = item.IdVenta;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Sintoma;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Sintoma;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Origen;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Origen;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.PedidoNegativo;
+                    hoja_reporte.Cells[fila, columna++].Value = item.PedidoNegativo;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdSucursal;
+                    hoja_reporte.Cells[fila, columna++].Value = item.IdSucursal;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdAlmacen;
+                    hoja_reporte.Cells[fila, columna++].Value = item.IdAlmacen;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdTaller;
+                    hoja_reporte.Cells[fila, columna++].Value = item.IdTaller;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.IdArticulo;
+                    hoja_reporte.Cells[fila, columna++].Value = item.IdArticulo;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.FechaFinalizacion;
+                    hoja_reporte.Cells[fila, columna++].Value = item.FechaFinalizacion;
 
-                    hoja_reporte.Cells[idColumna, columna++].Value = item.Status;
+                    hoja_reporte.Cells[fila, columna++].Value = item.Status;
 
 
-                    idColumna++;
+                    fila++;
                 }
                 hoja_reporte.Cells.AutoFitColumns();
-                var table = hoja_reporte.Cells[3, 1, idColumna - 1, 26];
+                var table = hoja_reporte.Cells[3, 1, fila - 1, 26];
 
                 hoja_reporte.Tables.Add(table, "tabla");
 
