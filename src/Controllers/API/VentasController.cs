@@ -258,18 +258,15 @@ namespace Nyx.Controllers.API
             ClientesCrediErp Listacomprobantes = new ClientesCrediErp();
             WSNyxCrediErpSoapClient proxyinformacion = new WSNyxCrediErpSoapClient();
             wsInformacionOriginacionRequest informacionsolicitud = new wsInformacionOriginacionRequest();
-            wsInformacionOriginacionResponse informacionresponsiva = new wsInformacionOriginacionResponse();
-            WSInformacion informacioncliente = new WSInformacion();
             informacionsolicitud.AuthHeader = new AuthHeader();
             informacionsolicitud.Input = new InformacionOriginacion();
-            WSInformacion agregar = new WSInformacion();
             informacionsolicitud.AuthHeader.UsuarioNombre = "USUARIO_SERVICIO";
             informacionsolicitud.AuthHeader.UsuarioClave = "CLAVE_SERVICIO";
             informacionsolicitud.Input.sApellidoPaterno = opciones.Paterno;
             informacionsolicitud.Input.sApellidoMaterno = opciones.Materno;
             informacionsolicitud.Input.sPrimerNombre = opciones.Nombre;
             informacionsolicitud.Input.sSegundoNombre = opciones.SegundoNombre;
-            agregar = proxyinformacion.wsInformacionOriginacion(informacionsolicitud.AuthHeader, informacionsolicitud.Input);
+            WSInformacion agregar = proxyinformacion.wsInformacionOriginacion(informacionsolicitud.AuthHeader, informacionsolicitud.Input);
 
 
             Listacomprobantes.nidprospecto = agregar.nIdProspecto;
