@@ -82,8 +82,7 @@ namespace Nyx.Controllers.API
         [System.Web.Http.ActionName("ObtenerVenta")]
         public Venta ObtenerVenta(uint id)
         {
-            Venta registro = BMVentas.ObtenerVenta(id);
-            return registro;
+            return BMVentas.ObtenerVenta(id);
         }
 
         /// <summary>
@@ -786,8 +785,7 @@ namespace Nyx.Controllers.API
                 }
                 if (BMVentas.ProcesarCancelacion(idCancelacion))
                 {
-                    Cancelacion cancelacion = BMVentas.ObtenerCancelacion(idCancelacion);
-                    return cancelacion;
+                    return BMVentas.ObtenerCancelacion(idCancelacion);
                 }
                 return null;
             }
