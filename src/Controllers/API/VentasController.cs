@@ -656,7 +656,7 @@ namespace Nyx.Controllers.API
         /// </summary>
         public static string VarXml(XmlElement xAtt, string strVar)
         {
-            string XmlVar = xAtt.GetAttribute(strVar).ToString();
+            string XmlVar = xAtt.GetAttribute(strVar);
             if (XmlVar == null)
             {
                 XmlVar = "";
@@ -764,7 +764,7 @@ namespace Nyx.Controllers.API
                             // The outcome is true when at least one invoice did not come back as
                             // "Cancelado". Only a fully successful batch lets processing continue.
                             bool resultado = timbrecanceladoMasivos.Exists((timbrecanceladoMasivo L) => L.codigo != "Cancelado");
-                            if (resultado == false)
+                            if (!resultado)
                             {
                                 registro.mensaje = "Cfdi cancelados en su totalidad";
                                 Nyx.DataLibrary.Data.DACancelaciones.Guardarestatussat(registro, null, null);
