@@ -254,7 +254,7 @@ namespace Nyx.Controllers.API
         [System.Web.Http.ActionName("ObtenerClientescredierp")]
         public ClientesCrediErp ObtenerClientescredierp(ClientesCrediErp opciones)
         {
-            ClientesCrediErp Listacomprobantes = new ClientesCrediErp();
+            ClientesCrediErp cliente = new ClientesCrediErp();
             WSNyxCrediErpSoapClient proxyinformacion = new WSNyxCrediErpSoapClient();
             wsInformacionOriginacionRequest informacionsolicitud = new wsInformacionOriginacionRequest();
             informacionsolicitud.AuthHeader = new AuthHeader();
@@ -265,20 +265,20 @@ namespace Nyx.Controllers.API
             informacionsolicitud.Input.sApellidoMaterno = opciones.Materno;
             informacionsolicitud.Input.sPrimerNombre = opciones.Nombre;
             informacionsolicitud.Input.sSegundoNombre = opciones.SegundoNombre;
-            WSInformacion agregar = proxyinformacion.wsInformacionOriginacion(informacionsolicitud.AuthHeader, informacionsolicitud.Input);
+            WSInformacion informacion = proxyinformacion.wsInformacionOriginacion(informacionsolicitud.AuthHeader, informacionsolicitud.Input);
 
 
-            Listacomprobantes.nidprospecto = agregar.nIdProspecto;
-            Listacomprobantes.Scalle = agregar.sCalle;
-            Listacomprobantes.Scolonia = agregar.sColonia;
-            Listacomprobantes.Scp = agregar.sCP;
-            Listacomprobantes.Sestadolug = agregar.sEstadoLug;
-            Listacomprobantes.SMunicipio = agregar.sMunicipio;
-            Listacomprobantes.Snumeroint = agregar.sNroInt;
-            Listacomprobantes.Snumext = agregar.sNroExt;
-            Listacomprobantes.Sestado = agregar.sEstado;
+            cliente.nidprospecto = informacion.nIdProspecto;
+            cliente.Scalle = informacion.sCalle;
+            cliente.Scolonia = informacion.sColonia;
+            cliente.Scp = informacion.sCP;
+            cliente.Sestadolug = informacion.sEstadoLug;
+            cliente.SMunicipio = informacion.sMunicipio;
+            cliente.Snumeroint = informacion.sNroInt;
+            cliente.Snumext = informacion.sNroExt;
+            cliente.Sestado = informacion.sEstado;
 
-            return Listacomprobantes;
+            return cliente;
         }
 
 
