@@ -141,7 +141,6 @@ namespace Nyx.Controllers
             string rsempresa = "";
             string rsdireccion = "";
             string rstelefono = "";
-            string rsNombreBanco = "";
             decimal rsSumaImp = 0;
             int Addicionales = 0;
             string rsEstatusSolicitud = "";
@@ -230,18 +229,14 @@ namespace Nyx.Controllers
             reporte.SetDataSource(ds);
 
 
-            string host = "https://portal.example/Vault/";
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
             string rutaxml = "";
-            string rutapdf = "";
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
-            rutapdf = "PDF";
             var guid = Guid.NewGuid();
             // Each request exports to a file of its own (its guid), so concurrent requests never
             // serve each other's output; the download keeps the report's name.
             string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
-            string archivopdf1Local = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
 
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
            
@@ -334,7 +329,6 @@ namespace Nyx.Controllers
             string rsempresa = "";
             string rsdireccion = "";
             string rstelefono = "";
-            string rsNombreBanco = "";
             decimal rsSumaImp = 0;
             int Addicionales = 0;
             string rsEstatusSolicitud = "";
@@ -406,17 +400,12 @@ namespace Nyx.Controllers
             reporte.SetDataSource(ds);
 
 
-            string host = "https://portal.example/Vault/";
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
             string rutaxml = "";
-            string rutapdf = "";
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
-            rutapdf = "PDF";
-            var guid = Guid.NewGuid();
             // The PDF is named after the invoice asked for.
             string archivopdf1 = rutaxml + "PDF" + sendFactura + ".pdf";
             string archivopdf1Name = "PDF" + sendFactura + ".pdf";
-            string archivopdf1Local = rutaxml + "PDF" + sendFactura + ".pdf";
 
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
           
@@ -490,18 +479,13 @@ namespace Nyx.Controllers
             string rsempresa = "";
             string rsdireccion = "";
             string rstelefono = "";
-            uint rsidsolicitud = 0;
-            int rsidcompra = 0;
             string rsmetodopago = "";
             string rstipodesglose = "";
-            string rsnotacredito = "";
             string rsnotarevisada = "";
-            int contLastRow = 0;
             string contpagostotales = "";
             decimal stringPago;
             stringPago = 0;
 
-            int estatusDev = 0;
             int renglon_agregar = 0;
             string dsFechaBlanco = "";
 
@@ -509,7 +493,6 @@ namespace Nyx.Controllers
             decimal devolucioncantidad = 0;
             decimal bonificacioncantidad = 0;
             decimal totalColumna = 0;
-            int chequeofactura = 1;
             int recorrersi = 0;
             decimal sumamovimientos = 0;
             decimal sumacolumnapagos = 0;
@@ -537,15 +520,11 @@ namespace Nyx.Controllers
                 rsnombre = genpdfmostrarcasi[0].Nombre;
                 mostGeneraFact = genpdfmostrarcasi[i].IdCompras;
                 uint devolValuecom = Convert.ToUInt32(mostGeneraFact);
-                rsidsolicitud = devolValuecom;
-                rsidcompra = genpdfmostrarcasi[0].IdCompras;
                 // These are the movements of one purchase within the date range.
                 ReporteGasTTs genpdfmostrar = DAComprobanteProveedor.ReporteGasparDos(id, devolValuecom, fecha1, fecha2);
 
                 // This is per-purchase state and must be reset here. Otherwise the first-row and
                 // blank-row logic would carry over from the previous purchase.
-                rsnotacredito = "";
-                estatusDev = 0;
                 renglon_agregar = 0;
                 recorrersi = 0;
                 sumamovimientos = 0;
@@ -580,8 +559,6 @@ namespace Nyx.Controllers
                         uint devolValuecom3 = Convert.ToUInt32(rsIdssol);
                         uint devolValuecom4 = Convert.ToUInt32(rsidcompra2);
 
-                        rsnotacredito = "";
-
                         ReporteGasTTs genpdfmostrarnotas1 = DAComprobanteProveedor.ReporteGasparTres(id, devolValuecom4, devolValuecom2, devolValuecom3, fecha1, fecha2);
                         if (genpdfmostrarnotas1.Count == 1)
                         {
@@ -589,7 +566,6 @@ namespace Nyx.Controllers
                             for (int y = 0; y < genpdfmostrarnotas1.Count; y++)
                             {
                                 rstipodesglose = genpdfmostrarnotas1[y].Tipodesglose;
-                                rsnotacredito = "si";
                                 if (rsnotarevisada == "")
                                 {
                                     rsnotarevisada = "no";
@@ -736,16 +712,12 @@ namespace Nyx.Controllers
             reporte.SetDataSource(ds);
 
 
-            string host = "https://portal.example/Vault/";
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
             string rutaxml = "";
-            string rutapdf = "";
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
-            rutapdf = "PDF";
             var guid = Guid.NewGuid();
             string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
-            string archivopdf1Local = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
             reporte.Close();
             reporte.Dispose();
@@ -812,13 +784,10 @@ namespace Nyx.Controllers
             string rsempresa = "";
             string rsdireccion = "";
             string rstelefono = "";
-            uint rsidsolicitud = 0;
-            int rsidcompra = 0;
             string rsmetodopago = "";
             string rstipodesglose = "";
             string rsnotacredito = "";
             string rsnotarevisada = "";
-            int contLastRow = 0;
             string contpagostotales = "";
             decimal stringPago;
             stringPago = 0;
@@ -872,8 +841,6 @@ namespace Nyx.Controllers
                     rsnombre = genpdfmostrarcasi[0].Nombre;
                     mostGeneraFact = genpdfmostrarcasi[i].IdCompras;
                     uint devolValuecom = Convert.ToUInt32(mostGeneraFact);
-                    rsidsolicitud = devolValuecom;
-                    rsidcompra = genpdfmostrarcasi[0].IdCompras;
                     ReporteGasTTs genpdfmostrar = DAComprobanteProveedor.ReporteGasparDos(id, devolValuecom, fecha1, fecha2);
 
                     rsnotacredito = "";
@@ -1118,18 +1085,14 @@ namespace Nyx.Controllers
             reporte.SetDataSource(ds);
 
 
-            string host = "https://portal.example/Vault/";
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
             string rutaxml = "";
-            string rutapdf = "";
             // This uses APL.PDFPath, not APL.PDFPathR. The export and the read-back here must use
             // the same setting.
             rutaxml = ResourceHelper.GetAppSetting("APL.PDFPath").ToString();
-            rutapdf = "PDF";
             var guid = Guid.NewGuid();
             string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
-            string archivopdf1Local = rutaxml + "PDFReporte_Pagos_A_Proveedor.pdf";
             reporte.ExportToDisk(CrystalDecisions.Shared.ExportFormatType.PortableDocFormat, archivopdf1);
             reporte.Close();
             reporte.Dispose();
