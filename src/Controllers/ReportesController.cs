@@ -527,8 +527,7 @@ namespace Nyx.Controllers
             Telerik.Reporting.InstanceReportSource reportSource = new Telerik.Reporting.InstanceReportSource();
             reportSource.ReportDocument = reporte;
             Telerik.Reporting.Processing.RenderingResult reportResult = reportPrs.RenderReport("PDF", reportSource, null);
-            string gtrogu = fileInfo.FileID;
-            string fName = fileInfo.Filepath; // named after gtrogu, the FileID (== HASH, by which the order's mail finds it)
+            string fName = fileInfo.Filepath; // named after the FileID (== HASH, by which the order's mail finds it)
 
             using (FileStream fstream = new FileStream(fName, FileMode.Create))
             {
@@ -1002,7 +1001,6 @@ namespace Nyx.Controllers
             decimal param26 = new decimal();
             int param27 = 0;
             string param28 = "";
-            string param29 = "";
             for (int i = 0; i < god.Count; i++)
             {
 
@@ -1034,7 +1032,6 @@ namespace Nyx.Controllers
                 param26 = god[0].SumImporPagos;
                 param27 = god[0].IdSolicitudN;
                 param28 = god[0].EstatusSoli;
-                param29 = god[0].Emails;
                 dt.Rows.Add(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, param12, param13, param14, param15, param16, param17, param18, param19, param20, param21, param22, param23, param24, param26, param27, param28);
             }
             if (!EsNombreArchivoValido("PDF" + param2 + param1 + ".pdf"))
@@ -1134,7 +1131,6 @@ namespace Nyx.Controllers
             int param27 = 0;
             string param28 = "";
             decimal param30 = new decimal();
-            string param29 = "";
             Nyx.Entities.GenPdf2s god = Nyx.DataLibrary.Data.DAComprobanteProveedor.GenReportedosidcom(id);
 
             int vivi = 0;
@@ -1173,7 +1169,6 @@ namespace Nyx.Controllers
                     param27 = god2[0].IdSolicitudN;
                     param28 = god2[0].EstatusSoli;
                     param30 = god2[0].ImporteFullSolicitudNc;
-                    param29 = god2[0].Emails;
                     dt.Rows.Add(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, param12, param13, param14, param15, param16, param17, param18, param19, param20, param21, param22, param23, param24, param26, param27, param28, param30);
                 }
             }
