@@ -555,7 +555,7 @@ namespace Nyx.Controllers
                         int rsidcompra2 = genpdfmostrar[ii].IdCompras;
                         uint rsidsolicitud2 = genpdfmostrar[ii].Id;
                         int rsIdssol = genpdfmostrar[ii].IdSSol;
-                        uint devolValuecom2 = Convert.ToUInt32(rsidsolicitud2);
+                        uint devolValuecom2 = rsidsolicitud2;
                         uint devolValuecom3 = Convert.ToUInt32(rsIdssol);
                         uint devolValuecom4 = Convert.ToUInt32(rsidcompra2);
 
@@ -858,7 +858,7 @@ namespace Nyx.Controllers
                             int rsidcompra2 = genpdfmostrar[ii].IdCompras;
                             uint rsidsolicitud2 = genpdfmostrar[ii].Id;
                             int rsIdssol = genpdfmostrar[ii].IdSSol;
-                            uint devolValuecom2 = Convert.ToUInt32(rsidsolicitud2);
+                            uint devolValuecom2 = rsidsolicitud2;
                             uint devolValuecom3 = Convert.ToUInt32(rsIdssol);
                             uint devolValuecom4 = Convert.ToUInt32(rsidcompra2);
 
