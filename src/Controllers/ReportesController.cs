@@ -591,7 +591,7 @@ namespace Nyx.Controllers
                     }
                 }
             }
-            if (traslados == false)
+            if (!traslados)
             {
                 return View();
             }
@@ -1287,7 +1287,7 @@ namespace Nyx.Controllers
                     }
                 }
             }
-            if (traslados == false)
+            if (!traslados)
             {
                 return View();
             }
