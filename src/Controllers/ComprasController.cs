@@ -220,18 +220,16 @@ namespace Nyx.Controllers
             // Renaming the table or a column breaks the field binding in the report.
             reporte.Load(varpdf + "FinalProyectNyxSNCVfVs.rpt");
             DataSet ds = new DataSet();
-            DataTable dt2 = new DataTable();
             // The report is bound to a copy placed in a new DataSet. The working table dt is never
             // attached to it.
-            dt2 = dt.Copy();
+            DataTable dt2 = dt.Copy();
             dt2.TableName = "DataTable1";
             ds.Tables.Add(dt2);
             reporte.SetDataSource(ds);
 
 
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
-            string rutaxml = "";
-            rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
+            string rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
             var guid = Guid.NewGuid();
             // Each request exports to a file of its own (its guid), so concurrent requests never
             // serve each other's output; the download keeps the report's name.
@@ -247,8 +245,7 @@ namespace Nyx.Controllers
 
 
 
-            string fqns = "";
-            fqns = archivopdf1Name;
+            string fqns = archivopdf1Name;
             string pathtoupload = archivopdf1;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
@@ -393,16 +390,14 @@ namespace Nyx.Controllers
             string varpdf = ResourceHelper.GetAppSetting("APL.RPTPath").ToString();
             reporte.Load(varpdf + "FinalProyectNyxSNCVfVs.rpt");
             DataSet ds = new DataSet();
-            DataTable dt2 = new DataTable();
-            dt2 = dt.Copy();
+            DataTable dt2 = dt.Copy();
             dt2.TableName = "DataTable1";
             ds.Tables.Add(dt2);
             reporte.SetDataSource(ds);
 
 
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
-            string rutaxml = "";
-            rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
+            string rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
             // The PDF is named after the invoice asked for.
             string archivopdf1 = rutaxml + "PDF" + sendFactura + ".pdf";
             string archivopdf1Name = "PDF" + sendFactura + ".pdf";
@@ -413,8 +408,7 @@ namespace Nyx.Controllers
             reporte.Dispose();
 
 
-            string fqns = "";
-            fqns = archivopdf1Name;
+            string fqns = archivopdf1Name;
             string pathtoupload = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString() + fqns;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
@@ -705,16 +699,14 @@ namespace Nyx.Controllers
             // same table name "DataTable1".
             reporte.Load(varpdf + "ProyectoGasTReporte.rpt");
             DataSet ds = new DataSet();
-            DataTable dt2 = new DataTable();
-            dt2 = dt.Copy();
+            DataTable dt2 = dt.Copy();
             dt2.TableName = "DataTable1";
             ds.Tables.Add(dt2);
             reporte.SetDataSource(ds);
 
 
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
-            string rutaxml = "";
-            rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
+            string rutaxml = ResourceHelper.GetAppSetting("APL.PDFPathR").ToString();
             var guid = Guid.NewGuid();
             string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
@@ -725,8 +717,7 @@ namespace Nyx.Controllers
 
 
 
-            string fqns = "";
-            fqns = archivopdf1Name;
+            string fqns = archivopdf1Name;
             string pathtoupload = archivopdf1;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
@@ -1078,18 +1069,16 @@ namespace Nyx.Controllers
             string varpdf = ResourceHelper.GetAppSetting("APL.RPTPath").ToString();
             reporte.Load(varpdf + "ProyectoGasT.rpt");
             DataSet ds = new DataSet();
-            DataTable dt2 = new DataTable();
-            dt2 = dt.Copy();
+            DataTable dt2 = dt.Copy();
             dt2.TableName = "DataTable1";
             ds.Tables.Add(dt2);
             reporte.SetDataSource(ds);
 
 
             string urlTimbrado = ResourceHelper.GetAppSetting("CFD.PDFFormByKey").ToString();
-            string rutaxml = "";
             // This uses APL.PDFPath, not APL.PDFPathR. The export and the read-back here must use
             // the same setting.
-            rutaxml = ResourceHelper.GetAppSetting("APL.PDFPath").ToString();
+            string rutaxml = ResourceHelper.GetAppSetting("APL.PDFPath").ToString();
             var guid = Guid.NewGuid();
             string archivopdf1 = rutaxml + "PDFReporte_Pagos_A_Proveedor" + guid + ".pdf";
             string archivopdf1Name = "PDFReporte_Pagos_A_Proveedor.pdf";
@@ -1100,8 +1089,7 @@ namespace Nyx.Controllers
 
 
 
-            string fqns = "";
-            fqns = archivopdf1Name;
+            string fqns = archivopdf1Name;
             string pathtoupload = archivopdf1;
             System.IO.FileInfo toDownload =
                   new System.IO.FileInfo(pathtoupload);
