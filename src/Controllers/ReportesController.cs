@@ -630,9 +630,9 @@ namespace Nyx.Controllers
                     tW.Commit();
                     resutd = DataLibrary.Data.DAComprobantes.ObtenerParaEmitirTraslado(id);
                     EmisionComprobante datosComprobanteFactura = ApalachesFacturas.generacionfactura.clscfd.FACTURAdatos(resutd, false, false, orden, "0");
-                    Timbre datosComprobantefactura = datosComprobanteFactura.Timbre;
-                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, datosComprobantefactura.Fecha, datosComprobantefactura.UUID, datosComprobanteFactura.NombreXML, datosComprobanteFactura.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
-                    if (datosComprobantefactura.UUID != "")
+                    Timbre timbre = datosComprobanteFactura.Timbre;
+                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, timbre.Fecha, timbre.UUID, datosComprobanteFactura.NombreXML, datosComprobanteFactura.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
+                    if (timbre.UUID != "")
                     {
                      
                         string pathPDFFile = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + datosComprobanteFactura.NombrePDF;
@@ -645,9 +645,9 @@ namespace Nyx.Controllers
                     else // the first stamping gave no UUID: once more, with this attempt's stamp and files
                     {
                     EmisionComprobante datosComprobanteFactura2 = ApalachesFacturas.generacionfactura.clscfd.FACTURAdatos(resutd, false, false, orden, "0");                   
-                    Timbre datosComprobantefactura2 = datosComprobanteFactura2.Timbre;
+                    Timbre timbre2 = datosComprobanteFactura2.Timbre;
 
-                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, datosComprobantefactura2.Fecha, datosComprobantefactura2.UUID, datosComprobanteFactura2.NombreXML, datosComprobanteFactura2.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
+                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, timbre2.Fecha, timbre2.UUID, datosComprobanteFactura2.NombreXML, datosComprobanteFactura2.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
                     string pathPDFFile2 = Zeion.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath").ToString() + datosComprobanteFactura2.NombrePDF;
                     System.IO.FileInfo pdfFile2 = new System.IO.FileInfo(pathPDFFile2);
                     Response.AddHeader("Content-Disposition", "attachment; filename=" + datosComprobanteFactura2.NombrePDF);
@@ -662,8 +662,8 @@ namespace Nyx.Controllers
                 if (resutd.NombrePDF == "")
                 {
                     EmisionComprobante datosComprobanteFactura = ApalachesFacturas.generacionfactura.clscfd.FACTURAdatos(resutd, false, false, orden, "0");
-                    Timbre datosComprobantefactura = datosComprobanteFactura.Timbre;
-                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, datosComprobantefactura.Fecha, datosComprobantefactura.UUID, datosComprobanteFactura.NombreXML, datosComprobanteFactura.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
+                    Timbre timbre = datosComprobanteFactura.Timbre;
+                    resutd.Timbre = DataLibrary.Data.DAComprobantes.EmitirTraslado(resutd.Id, timbre.Fecha, timbre.UUID, datosComprobanteFactura.NombreXML, datosComprobanteFactura.NombrePDF, DataLibrary.BMPersonal.ObtenerIdEmpleadoEnSesion());
                 }
                 else
                 {
