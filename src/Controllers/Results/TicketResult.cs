@@ -40,28 +40,28 @@ namespace Nyx.Controllers.Results
                 response.ContentType = "text/plain";
                 response.AddHeader("Content-Disposition", string.Format("attachment; filename=NyxTicket_{0}.ntk", IdPago));
 
-                var rutaTemplate = string.Empty;
+                var layout = string.Empty;
                 switch (Tipo)
                 {
                     case TipoTicket.APARTADO:
-                        rutaTemplate = LayoutHelper.GetLayout("Tickets/TicketApartado.txt");
+                        layout = LayoutHelper.GetLayout("Tickets/TicketApartado.txt");
                         break;
                     case TipoTicket.VENTA:
-                        rutaTemplate = LayoutHelper.GetLayout("Tickets/TicketVenta.txt");
+                        layout = LayoutHelper.GetLayout("Tickets/TicketVenta.txt");
                         break;
                     case TipoTicket.COMISION:
-                        rutaTemplate = LayoutHelper.GetLayout("Tickets/Comision.txt");
+                        layout = LayoutHelper.GetLayout("Tickets/Comision.txt");
                         break;
                     case TipoTicket.ULTRACREDITO:
-                        rutaTemplate = LayoutHelper.GetLayout("Tickets/Ultracredito.txt");
+                        layout = LayoutHelper.GetLayout("Tickets/Ultracredito.txt");
                         break;
                 }
 
-                if (string.IsNullOrWhiteSpace(rutaTemplate)) return;
+                if (string.IsNullOrWhiteSpace(layout)) return;
 
                 var regex = @"\[(?<dato>[^\]]*)\]";
 
-                Match match = Regex.Match(rutaTemplate, regex, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+                Match match = Regex.Match(layout, regex, RegexOptions.IgnoreCase | RegexOptions.Multiline);
                 if (!match.Success) return;
 
                 var matches = new Dictionary<string, string>();
@@ -188,7 +188,7 @@ namespace Nyx.Controllers.Results
                 {
                     bool alignRight;
                     string valor;
-                    string tmpLayout = rutaTemplate;
+                    string tmpLayout = layout;
                     var cultureES = new CultureInfo("es-MX");
 
                     foreach (KeyValuePair<string, string> mt in matches)
