@@ -141,7 +141,7 @@ namespace Nyx.Tests
         }
 
         [Fact]
-        public void Cfdi_PrintedAsPdf_AndItsStateAtTheTaxService()
+        public async Task Cfdi_PrintedAsPdf_AndItsStateAtTheTaxService()
         {
             Web.SignIn();
             var xml = Web.Unico() + ".xml";
@@ -149,6 +149,9 @@ namespace Nyx.Tests
             File.WriteAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath") + xml, "<cfdi:Comprobante xmlns:cfdi='http://www.sat.gob.mx/cfd/3' Version='3.3' Total='116'><cfdi:Emisor Rfc='AAA010101AAA'/></cfdi:Comprobante>");
             api.GenerarPDF(new SolicitudNotaCreditoModelkeeppPDF { rutaXML = xml, rutaPDF = xml + ".pdf" });
             Assert.StartsWith("%PDF", File.ReadAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath") + xml + ".pdf"));
+            var subido = await new ComprasController { Request = Web.Subir(File.ReadAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath") + xml), "p.xml") }.CargarComprobante();
+            api.GenerarPDF(new SolicitudNotaCreditoModelkeeppPDF { rutaXML = subido, rutaPDF = xml + "s.pdf" }); // an uploaded supplier CFDI prints too
+            Assert.StartsWith("%PDF", File.ReadAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath") + xml + "s.pdf"));
             var fuera = Path.GetTempFileName(); // a PDF outside its folder is not written
             Assert.Throws<System.Web.Http.HttpResponseException>(() => api.GenerarPDF(new SolicitudNotaCreditoModelkeeppPDF { rutaXML = xml, rutaPDF = fuera }));
             Assert.Equal(0, new FileInfo(fuera).Length);

@@ -523,9 +523,9 @@ namespace Nyx.Controllers.API
 		[ActionName("GenerarPDF")]
 		public void GenerarPDF(SolicitudNotaCreditoModelkeeppPDF recibir)
 		{
-			// The XML is read under APL.XMLPath and the PDF written under APL.PDFPath, never elsewhere.
-			recibir.rutaXML = DentroDeCarpeta("APL.XMLPath", recibir.rutaXML);
-			recibir.rutaPDF = DentroDeCarpeta("APL.PDFPath", recibir.rutaPDF);
+			// The XML is read under APL.XMLPath or under the uploads' folder, and the PDF written under APL.PDFPath, never elsewhere.
+			recibir.rutaXML = DentroDeCarpeta(recibir.rutaXML, ResourceHelper.GetAppSetting("APL.XMLPath").ToString(), MVCGlobals.PathTemporal);
+			recibir.rutaPDF = DentroDeCarpeta(recibir.rutaPDF, ResourceHelper.GetAppSetting("APL.PDFPath").ToString());
 			string version = ObtenerVersion(recibir.rutaXML);
 			if (version == "3.3")
 			{
@@ -536,14 +536,17 @@ namespace Nyx.Controllers.API
 					new WELRIFEN.V32.CreaPDF(recibir.rutaXML, recibir.rutaPDF, recibir.Imagen);
 		}
 
-		/// <summary>The path (a name under the setting's folder, or a full path) when it stays in that folder; else 400.</summary>
-		static string DentroDeCarpeta(string clave, string ruta)
+		/// <summary>The path (a name under the first folder, or a full path) when it stays in one of the folders; else 400.</summary>
+		static string DentroDeCarpeta(string ruta, params string[] carpetas)
 		{
-			string carpeta = System.IO.Path.GetFullPath(ResourceHelper.GetAppSetting(clave).ToString()).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
-			string completa = System.IO.Path.GetFullPath(System.IO.Path.Combine(carpeta, ruta ?? string.Empty));
-			if (!completa.StartsWith(carpeta, StringComparison.Ordinal))
-				throw new HttpResponseException(HttpStatusCode.BadRequest);
-			return completa;
+			foreach (string c in carpetas)
+			{
+				string carpeta = System.IO.Path.GetFullPath(c).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+				string completa = System.IO.Path.GetFullPath(System.IO.Path.Combine(carpeta, ruta ?? string.Empty));
+				if (completa.StartsWith(carpeta, StringComparison.Ordinal))
+					return completa;
+			}
+			throw new HttpResponseException(HttpStatusCode.BadRequest);
 		}
 
 		static string ObtenerVersion(string rutaXML)
