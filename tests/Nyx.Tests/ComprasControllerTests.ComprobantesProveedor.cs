@@ -146,10 +146,11 @@ namespace Nyx.Tests
             Web.SignIn();
             var xml = Web.Unico() + ".xml";
             Directory.CreateDirectory(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath").ToString());
-            File.WriteAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath") + xml, "<cfdi:Comprobante xmlns:cfdi='http://www.sat.gob.mx/cfd/3' Version='3.3' Total='116'><cfdi:Emisor Rfc='AAA010101AAA'/></cfdi:Comprobante>");
+            var cfdi = "<cfdi:Comprobante xmlns:cfdi='http://www.sat.gob.mx/cfd/3' Version='3.3' Total='116'><cfdi:Emisor Rfc='AAA010101AAA'/></cfdi:Comprobante>";
+            File.WriteAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath") + xml, cfdi);
             api.GenerarPDF(new SolicitudNotaCreditoModelkeeppPDF { rutaXML = xml, rutaPDF = xml + ".pdf" });
             Assert.StartsWith("%PDF", File.ReadAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath") + xml + ".pdf"));
-            var subido = await new ComprasController { Request = Web.Subir(File.ReadAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.XMLPath") + xml), "p.xml") }.CargarComprobante();
+            var subido = await new ComprasController { Request = Web.Subir(cfdi, "p.xml") }.CargarComprobante();
             api.GenerarPDF(new SolicitudNotaCreditoModelkeeppPDF { rutaXML = subido, rutaPDF = xml + "s.pdf" }); // an uploaded supplier CFDI prints too
             Assert.StartsWith("%PDF", File.ReadAllText(Telnotra.Helpers.ResourceHelper.GetAppSetting("APL.PDFPath") + xml + "s.pdf"));
             var fuera = Path.GetTempFileName(); // a PDF outside its folder is not written
