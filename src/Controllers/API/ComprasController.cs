@@ -536,7 +536,7 @@ namespace Nyx.Controllers.API
 					new WELRIFEN.V32.CreaPDF(recibir.rutaXML, recibir.rutaPDF, recibir.Imagen);
 		}
 
-		/// <summary>The path (a name under the first folder, or a full path) when it stays in one of the folders; else 400.</summary>
+		/// <summary>The path (a name tried under each folder in turn, or a full path) when it stays in one of the folders; else 400.</summary>
 		static string DentroDeCarpeta(string ruta, params string[] carpetas)
 		{
 			foreach (string c in carpetas)
